@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace MFAttributes
+{
+    public class DialogueIDAttribute : PropertyAttribute
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace MFAttributes
+{
+    public sealed class ItemDefinitionIDAttribute : PropertyAttribute
+    {
+    }
+}

@@ -1,0 +1,24 @@
+using CALVAREN.Items.Data;
+using System;
+using UnityEngine;
+
+namespace CALVAREN.Items.Data
+{
+    [System.Serializable]
+    public class AreaHarvestingData : ICustomItemProperty
+    {
+        public void ConfigureFromStringDefinition(string definition)
+        {
+        }
+
+        public string GetStringDefinition()
+        {
+            return "";
+        }
+
+        public ReferencedProperty ToProperty()
+        {
+            return new ReferencedProperty(this, typeof(AreaHarvestingData));
+        }
+    }
+}

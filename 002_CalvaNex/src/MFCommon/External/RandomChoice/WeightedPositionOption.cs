@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace CALVAREN.RandomChoice.Data
+{
+	[System.Serializable]
+    public class WeightedPositionOption : WeightedIntOption<Vector3>
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Moonfrost.UI.Screens.Debug
+{
+    public class UIDebugInfoView : UIScreenView
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Moonfrost.WorldMap.Editing
+{
+    public abstract class MapEditorAction
+    {
+    }
+}

@@ -1,0 +1,10 @@
+namespace Moonfrost.WorldMap.Editing
+{
+    public class BuildModeStructureSelector
+    {
+        public BuildModeStructureSelector()
+        {
+
+        }
+    }
+}

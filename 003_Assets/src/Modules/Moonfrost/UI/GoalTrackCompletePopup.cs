@@ -1,0 +1,9 @@
+using TMPro;
+using UnityEngine;
+
+namespace Moonfrost.UI
+{
+    public class GoalTrackCompletePopup : UIScreenView
+    {
+    }
+}

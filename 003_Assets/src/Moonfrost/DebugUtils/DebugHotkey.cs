@@ -1,0 +1,17 @@
+using UnityEngine;
+
+namespace Moonfrost.DebugUtils
+{
+    public abstract class DebugHotkey : DebugUIElement
+    {
+        [SerializeField] private KeyCode m_key;
+
+        private void Update()
+        {
+            if (Input.GetKeyDown(m_key))
+                OnKeyPressed();
+        }
+
+        protected abstract void OnKeyPressed();
+    }
+}

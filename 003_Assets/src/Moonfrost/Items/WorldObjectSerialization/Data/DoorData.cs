@@ -1,0 +1,57 @@
+using CALVAREN;
+using CALVAREN.Serialisation;
+using Moonfrost.Serialization.Helpers;
+using Moonfrost.WorldMap.Data;
+
+namespace Moonfrost.Items.Data
+{
+	[System.Serializable]
+    public class DoorData : ICustomSerializable, Moonfrost.Data.IIdentifiable<string>
+    {
+        public string guid;
+        public string itemId;
+        public SerializableVector3 posworld;
+        public EnumRotation rotation;
+        public bool open;
+
+		#region Data.IIdentifiable
+		public string Id => guid;
+		#endregion
+
+		public DoorData(string guid, DataStaticItem item, bool open)
+        {
+	        this.guid = guid;
+	        itemId = item.itemId;
+	        posworld = item.posworld;
+            rotation = item.rotation;
+            this.open = open;
+        }
+
+        public DoorData(string serializedData)
+        {
+	        var entries = serializedData.Split(ClientDefinitionSeparator.GeneralSeparator);
+	        guid = entries[0];
+	        itemId = entries[1];
+	        var vector3 = entries[2].Split(ClientDefinitionSeparator.ArraySeparator);
+	        posworld = new SerializableVector3(
+		        float.Parse(vector3[0]),
+		        float.Parse(vector3[1]),
+		        float.Parse(vector3[2]));
+	        rotation = (EnumRotation)System.Enum.Parse(typeof(EnumRotation), entries[3]);
+	        open = bool.Parse(entries[4]);
+
+        }
+
+        public string SerializeCustom()
+        {
+	        return $"{guid}{ClientDefinitionSeparator.GeneralSeparator}" +
+	               $"{itemId}{ClientDefinitionSeparator.GeneralSeparator}" +
+	               $"{posworld.x}{ClientDefinitionSeparator.ArraySeparator}" +
+	               $"{posworld.y}{ClientDefinitionSeparator.ArraySeparator}" +
+	               $"{posworld.z}{ClientDefinitionSeparator.GeneralSeparator}" +
+	               $"{rotation}{ClientDefinitionSeparator.GeneralSeparator}" +
+	               $"{open}";
+        }
+    }
+
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+namespace Moonfrost.Tools
+{
+	public class DestroyOnAwake : MonoBehaviour
+	{
+		private void Awake()
+		{
+			Destroy(gameObject);
+		}
+	}
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Moonfrost.Configurations
+{
+    public class ConfigurationSystem
+    {
+        #region Config
+        public const string PHYSICS_DIR = "Moonfrost/Physics/PhysicalLayerConfig";
+        #endregion
+    }
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace Moonfrost.WorldMap
+{
+    [RequireComponent(typeof(Map))]
+    [ExecuteAlways]
+    public class MapScenePopulator : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Moonfrost
+{
+    public class ActionIcon : MonoBehaviour
+    {
+        public SpriteRenderer ItemIconRenderer;
+    }
+}

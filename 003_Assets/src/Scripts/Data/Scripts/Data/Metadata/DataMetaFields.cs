@@ -1,0 +1,7 @@
+namespace Moonfrost.Data.Metadata
+{
+    [System.Serializable]
+    public class DataMetaFields
+    {
+    }
+}

@@ -1,0 +1,16 @@
+using UnityEngine.AddressableAssets;
+
+namespace Moonfrost.WorldMap.Editing
+{
+    //=========================================================================
+
+    [System.Serializable]
+    public class AssetReferenceBuildModeWallHandle : AssetReferenceT<BuildModeWallHandle>
+    {
+        //---------------------------------------------------------------------
+
+        public AssetReferenceBuildModeWallHandle(string guid) : base(guid)
+        {
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using UnityEngine.AddressableAssets;
+
+namespace Moonfrost.WorldMap.Data
+{
+    [System.Serializable]
+    public class DataMapSORef : AssetReferenceT<DataMapSO>
+    {
+        public DataMapSORef(string guid) : base(guid)
+        {
+        }
+    }
+}

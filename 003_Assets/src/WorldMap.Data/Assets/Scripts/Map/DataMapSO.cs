@@ -1,0 +1,10 @@
+using Moonfrost.WorldMap.Data.Zone;
+using UnityEngine;
+
+namespace Moonfrost.WorldMap.Data
+{
+    public class DataMapSO : ScriptableObject
+    {
+        public DataMap Data;
+    }
+}

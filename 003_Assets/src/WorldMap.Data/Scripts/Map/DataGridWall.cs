@@ -1,0 +1,26 @@
+using System;
+using System.Collections.Generic;
+using CALVAREN.WorldMap.Grid.Models;
+using UnityEngine;
+
+namespace Moonfrost.WorldMap.Data
+{
+    [Serializable]
+    public class DataGridWall
+    {
+        public List<DataWallSegment> Segments = new();
+
+        public DataGridWallModel GetSerializableModel()
+        {
+            DataGridWallModel model = new DataGridWallModel();
+            model.segments = new DataWallSegmentModel[Segments.Count];
+            for (var index = 0; index < Segments.Count; index++)
+            {
+                DataWallSegment floorTile = Segments[index];
+                model.segments[index] = floorTile.GetSerializableModel();
+            }
+
+            return model;
+        }
+    }
+}

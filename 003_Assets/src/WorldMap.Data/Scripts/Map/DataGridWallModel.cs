@@ -1,0 +1,58 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+using UnityEngine;
+
+namespace Moonfrost.WorldMap.Data
+{
+    public class DataGridWallModel
+    {
+        public DataWallSegmentModel[] segments;
+        
+        public DataGridWallModel() {}
+
+        public DataGridWallModel(string serializedData)
+        {
+            if (string.IsNullOrEmpty(serializedData))
+            {
+                segments = Array.Empty<DataWallSegmentModel>();
+                return;
+            }
+            
+            string[] splitString = serializedData.Split("|");
+            segments = new DataWallSegmentModel[splitString.Length];
+            for (int i = 0; i < splitString.Length; i++)
+            {
+                segments[i] = new DataWallSegmentModel(splitString[i]);
+            }
+        }
+
+        public string Serialize()
+        {
+            StringBuilder builder = new StringBuilder();
+            for (var index = 0; index < segments.Length; index++)
+            {
+                DataWallSegmentModel model = segments[index];
+                builder.Append(model.SerializeCustom());
+                if (index < segments.Length - 1)
+                {
+                    builder.Append("|");
+                }
+            }
+
+            return builder.ToString();
+        }
+
+        public DataGridWall GetData()
+        {
+            DataGridWall dataGridFloor = new DataGridWall();
+            dataGridFloor.Segments = new List<DataWallSegment>(segments.Length);
+            for (int i = 0; i < segments.Length; i++)
+            {
+                dataGridFloor.Segments.Add(segments[i].GetData());
+            }
+            
+            return dataGridFloor;
+        }
+    }
+}

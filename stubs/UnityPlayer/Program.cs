@@ -1,0 +1,280 @@
+// Stand-in for the Unity player: loads the boot prefab, runs the player loop and takes commands between frames.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using UnityEngine;
+using UnityEngine.AddressableAssets;
+using Object = UnityEngine.Object;
+
+namespace UnityPlayer
+{
+    internal static class Program
+    {
+        private const string BootAddress = "Moonfrost/Boot";
+        private const int MaxDiffLines = 40;
+
+        private static int Main(string[] args)
+        {
+            int script = Array.IndexOf(args, "--script");
+            TextReader input = script >= 0 && script + 1 < args.Length ? new StreamReader(args[script + 1]) : Console.In;
+            Assembly.Load("Moonfrost");
+            PlayerLoopRunner.InstallContext();
+            GameObject boot = Addressables.LoadAssetAsync<GameObject>(BootAddress).WaitForCompletion();
+            if (boot == null)
+            {
+                Console.Error.WriteLine($"No boot prefab at address {BootAddress}");
+                return 1;
+            }
+            Console.WriteLine($"> boot {BootAddress}");
+            Changes(() =>
+            {
+                Object.Instantiate(boot).name = boot.name;
+                PlayerLoopRunner.RunFrame();
+            });
+            string line;
+            while ((line = input.ReadLine()) != null)
+            {
+                line = line.Trim();
+                if (line.Length == 0 || line.StartsWith("#"))
+                {
+                    continue;
+                }
+                Console.WriteLine("> " + line);
+                if (line == "quit")
+                {
+                    Quit();
+                    return 0;
+                }
+                try
+                {
+                    Run(line);
+                }
+                catch (Exception e)
+                {
+                    Console.WriteLine($"! {e.GetType().Name}: {e.Message}");
+                }
+            }
+            Console.WriteLine("> quit");
+            Quit();
+            return 0;
+        }
+
+        private static void Run(string line)
+        {
+            string[] words = line.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+            string rest = words.Length > 1 ? words[1].Trim() : "";
+            switch (words[0])
+            {
+                case "frames":
+                    Changes(() => Frames(int.Parse(rest)));
+                    break;
+                case "wait":
+                    Changes(() => Wait(float.Parse(rest, CultureInfo.InvariantCulture)));
+                    break;
+                case "tree":
+                    foreach ((string path, string details) in Tree())
+                    {
+                        Console.WriteLine(new string(' ', 2 * path.Count(c => c == '/')) + path.Substring(path.LastIndexOf('/') + 1) + details);
+                    }
+                    break;
+                case "click":
+                    Changes(() => Interact(() => Click(Find(rest))));
+                    break;
+                case "type":
+                    Changes(() => Interact(() => TypeText(rest)));
+                    break;
+                case "key":
+                    Changes(() => Interact(() => Hooks.Key(rest)));
+                    break;
+                case "point":
+                    string[] xz = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                    Changes(() => Interact(() => Hooks.Point(float.Parse(xz[0], CultureInfo.InvariantCulture), float.Parse(xz[1], CultureInfo.InvariantCulture))));
+                    break;
+                case "sheet":
+                    Hooks.Sheet();
+                    break;
+                case "press":
+                    Changes(() => Interact(() => Hooks.Press(rest)));
+                    break;
+                default:
+                    Console.WriteLine("! commands: frames N, wait SECONDS, tree, click PATH, type PATH TEXT, key ACTION, point X Z, sheet, press LABEL, quit");
+                    break;
+            }
+        }
+
+        private static void Frames(int count)
+        {
+            for (int i = 0; i < count; i++)
+            {
+                PlayerLoopRunner.RunFrame();
+            }
+            Console.WriteLine($"  frame {Time.frameCount}, time {Time.time:0.##}s");
+        }
+
+        private static void Wait(float seconds)
+        {
+            float end = Time.time + seconds;
+            int limit = (int)(seconds / PlayerLoopRunner.FrameStep) * 4 + 2;
+            for (int i = 0; i < limit && Time.time < end; i++)
+            {
+                PlayerLoopRunner.RunFrame();
+            }
+            Console.WriteLine($"  frame {Time.frameCount}, time {Time.time:0.##}s");
+        }
+
+        /// <summary>An input takes effect inside a frame, as the event system's does.</summary>
+        private static void Interact(Action input)
+        {
+            input();
+            PlayerLoopRunner.RunFrame();
+        }
+
+        /// <summary>Runs an action and prints the lines of the active hierarchy it removed and added.</summary>
+        private static void Changes(Action action)
+        {
+            List<string> before = Tree().Select(e => e.path + e.details).ToList();
+            action();
+            List<string> after = Tree().Select(e => e.path + e.details).ToList();
+            var removed = new List<string>(before);
+            var added = new List<string>();
+            foreach (string entry in after)
+            {
+                if (!removed.Remove(entry))
+                {
+                    added.Add(entry);
+                }
+            }
+            foreach (string entry in removed.Take(MaxDiffLines))
+            {
+                Console.WriteLine("  - " + entry);
+            }
+            foreach (string entry in added.Take(MaxDiffLines))
+            {
+                Console.WriteLine("  + " + entry);
+            }
+            int hidden = Math.Max(0, removed.Count - MaxDiffLines) + Math.Max(0, added.Count - MaxDiffLines);
+            if (hidden > 0)
+            {
+                Console.WriteLine($"  ... {hidden} more changes (see tree)");
+            }
+        }
+
+        private static IEnumerable<GameObject> Roots() =>
+            Object.FindObjectsOfType(typeof(GameObject), false).Cast<GameObject>().Where(go => go.transform.parent == null);
+
+        /// <summary>The active hierarchy: each object's path and its details (components, text, button label).</summary>
+        private static List<(string path, string details)> Tree()
+        {
+            var lines = new List<(string, string)>();
+            foreach (GameObject root in Roots())
+            {
+                AddLines(root.transform, root.name, lines);
+            }
+            return lines;
+        }
+
+        private static void AddLines(Transform t, string path, List<(string, string)> lines)
+        {
+            Component[] components = t.gameObject.GetComponents<Component>().Where(c => !(c is Transform)).ToArray();
+            string line = "";
+            if (components.Length > 0)
+            {
+                line += " [" + string.Join(", ", components.Select(c => c.GetType().Name + (c is Behaviour b && !b.enabled ? "(off)" : ""))) + "]";
+            }
+            string text = components.Select(TextOf).FirstOrDefault(s => s != null);
+            if (text != null)
+            {
+                line += $" \"{text}\"";
+            }
+            if (components.Any(c => Is(c, "UnityEngine.UI.Button")))
+            {
+                string label = t.GetComponentsInChildren<Component>().Select(TextOf).FirstOrDefault(s => !string.IsNullOrEmpty(s));
+                line += $" <button \"{label}\">";
+            }
+            lines.Add((path, line));
+            foreach (Transform child in t)
+            {
+                if (child.gameObject.activeSelf)
+                {
+                    AddLines(child, path + "/" + child.gameObject.name, lines);
+                }
+            }
+        }
+
+        private static bool Is(object obj, string fullName)
+        {
+            for (Type t = obj?.GetType(); t != null; t = t.BaseType)
+            {
+                if (t.FullName == fullName)
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        private static string TextOf(Component c) =>
+            Is(c, "TMPro.TMP_Text") || Is(c, "UnityEngine.UI.Text") ? (string)c.GetType().GetProperty("text")?.GetValue(c) : null;
+
+        /// <summary>The active GameObject at a path "Root/Child/Grandchild".</summary>
+        internal static GameObject Find(string path)
+        {
+            string[] parts = path.Split('/', 2);
+            foreach (GameObject root in Roots().Where(r => r.name == parts[0]))
+            {
+                Transform found = parts.Length == 1 ? root.transform : root.transform.Find(parts[1]);
+                if (found != null && found.gameObject.activeInHierarchy)
+                {
+                    return found.gameObject;
+                }
+            }
+            throw new ArgumentException($"no active object at {path}");
+        }
+
+        /// <summary>Sends a pointer click as the event system does: to the click handlers of the object or its nearest parent with one.</summary>
+        private static void Click(GameObject target)
+        {
+            for (Transform t = target.transform; t != null; t = t.parent)
+            {
+                Component[] handlers = t.gameObject.GetComponents<Component>()
+                    .Where(c => c is Behaviour b ? b.isActiveAndEnabled : true)
+                    .Where(c => c.GetType().GetInterface("UnityEngine.EventSystems.IPointerClickHandler") != null).ToArray();
+                if (handlers.Length > 0)
+                {
+                    Type dataType = handlers[0].GetType().GetInterface("UnityEngine.EventSystems.IPointerClickHandler").GetMethods()[0].GetParameters()[0].ParameterType;
+                    object data = dataType.GetConstructors().FirstOrDefault(k => k.GetParameters().Length == 1)?.Invoke(new object[] { null })
+                                  ?? RuntimeHelpers.GetUninitializedObject(dataType);
+                    foreach (Component handler in handlers)
+                    {
+                        handler.GetType().GetInterface("UnityEngine.EventSystems.IPointerClickHandler").GetMethods()[0].Invoke(handler, new[] { data });
+                    }
+                    return;
+                }
+            }
+            Component button = target.GetComponents<Component>().FirstOrDefault(c => Is(c, "UnityEngine.UI.Button"))
+                               ?? throw new ArgumentException($"{target.name} has no Button nor click handler");
+            object onClick = button.GetType().GetProperty("onClick").GetValue(button);
+            onClick.GetType().GetMethod("Invoke", Type.EmptyTypes).Invoke(onClick, null);
+        }
+
+        private static void TypeText(string rest)
+        {
+            string[] parts = rest.Split(' ', 2);
+            GameObject target = Find(parts[0]);
+            Component field = target.GetComponents<Component>().FirstOrDefault(c => Is(c, "TMPro.TMP_InputField") || Is(c, "UnityEngine.UI.InputField"))
+                              ?? throw new ArgumentException($"{target.name} has no input field");
+            field.GetType().GetProperty("text").SetValue(field, parts.Length > 1 ? parts[1] : "");
+        }
+
+        /// <summary>Quits as the player does: OnApplicationQuit, Application.quitting, then every object destroyed.</summary>
+        private static void Quit()
+        {
+            Hooks.Quit();
+            PlayerLoopRunner.DestroyAll();
+        }
+    }
+}

@@ -117,7 +117,14 @@ namespace UnityEngine.AddressableAssets
             catch (Exception e)
             {
                 failure = e;
-                Debug.LogException(e);
+                if (e is InvalidKeyException)
+                {
+                    Debug.LogError($"{e.GetType().Name}: {e.Message}");
+                }
+                else
+                {
+                    Debug.LogException(e);
+                }
             }
             return new AsyncOperationHandle<TObject>(ResourceOperation.Done(result, failure));
         }

@@ -11,7 +11,6 @@ namespace UnityEngine.AddressableAssets
 {
     internal sealed class SerializedJsonReader
     {
-        private const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
         private static readonly Dictionary<Type, Dictionary<string, MemberInfo>> _members = new Dictionary<Type, Dictionary<string, MemberInfo>>();
 
         private readonly string _address;
@@ -237,7 +236,7 @@ namespace UnityEngine.AddressableAssets
             {
                 return;
             }
-            foreach (FieldInfo field in MembersOf(target.GetType()).Values.OfType<FieldInfo>().Distinct())
+            foreach (FieldInfo field in UnitySerialization.SerializedFields(target.GetType()))
             {
                 Type type = field.FieldType;
                 if (field.IsDefined(typeof(SerializeReference), true) || typeof(Object).IsAssignableFrom(type))
@@ -266,12 +265,10 @@ namespace UnityEngine.AddressableAssets
         }
 
         private static bool IsSerializableClass(Type type) =>
-            type.IsClass && !type.IsAbstract && Attribute.IsDefined(type, typeof(SerializableAttribute), false)
-            && !(type.Namespace ?? "").StartsWith("System") && !typeof(Delegate).IsAssignableFrom(type)
+            type.IsClass && !type.IsArray && !(type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) && UnitySerialization.IsSerializableType(type) && type != typeof(string)
             && type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null;
 
-        /// <summary>The fields Unity serializes (public or [SerializeField]/[SerializeReference], not static/readonly/[NonSerialized]),
-        /// by name and by plain name; engine types also by settable property.</summary>
+        /// <summary>The fields Unity serializes, by name and by plain name (most derived first); engine types also by settable property.</summary>
         private static Dictionary<string, MemberInfo> MembersOf(Type type)
         {
             if (_members.TryGetValue(type, out Dictionary<string, MemberInfo> members))
@@ -279,18 +276,17 @@ namespace UnityEngine.AddressableAssets
                 return members;
             }
             members = new Dictionary<string, MemberInfo>();
-            for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
+            FieldInfo[] fields = UnitySerialization.SerializedFields(type).Reverse().ToArray();
+            foreach (FieldInfo field in fields)
             {
-                foreach (FieldInfo field in t.GetFields(Fields))
-                {
-                    if (field.IsInitOnly || field.IsNotSerialized
-                        || !(field.IsPublic || field.IsDefined(typeof(SerializeField), true) || field.IsDefined(typeof(SerializeReference), true)))
-                    {
-                        continue;
-                    }
-                    members.TryAdd(field.Name, field);
-                    members.TryAdd(Plain(field.Name), field);
-                }
+                members.TryAdd(field.Name, field);
+            }
+            foreach (FieldInfo field in fields)
+            {
+                members.TryAdd(Plain(field.Name), field);
+            }
+            for (Type t = type; t != null; t = t.BaseType)
+            {
                 if (t.Assembly == typeof(Object).Assembly)
                 {
                     foreach (PropertyInfo property in t.GetProperties(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))

@@ -1,0 +1,395 @@
+// Stand-in for the engine's built-in components (renderers, colliders, camera, animator, audio, particles):
+// they keep the values they are given and do nothing else.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Renderer : Component
+    {
+        private Material[] _materials = { new Material() };
+
+        public bool enabled { get; set; } = true;
+        public Bounds bounds { get; set; }
+        public int sortingOrder { get; set; }
+
+        public Material material
+        {
+            get => _materials.Length > 0 ? _materials[0] : null;
+            set => _materials = new[] { value };
+        }
+
+        public Material sharedMaterial
+        {
+            get => material;
+            set => material = value;
+        }
+
+        public Material[] materials
+        {
+            get => _materials;
+            set => _materials = value;
+        }
+
+        public Material[] sharedMaterials
+        {
+            get => _materials;
+            set => _materials = value;
+        }
+    }
+
+    public class MeshRenderer : Renderer
+    {
+    }
+
+    public class SkinnedMeshRenderer : Renderer
+    {
+    }
+
+    public class SpriteRenderer : Renderer
+    {
+        public Sprite sprite { get; set; }
+        public Color color { get; set; } = Color.white;
+        public bool flipX { get; set; }
+    }
+
+    public class MeshFilter : Component
+    {
+        public Mesh mesh { get; set; }
+        public Mesh sharedMesh { get; set; }
+    }
+
+    public class Collider : Component
+    {
+        public bool enabled { get; set; } = true;
+        public bool isTrigger { get; set; }
+        public Bounds bounds => new Bounds(transform.position, Vector3.one);
+        public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
+
+        public Vector3 ClosestPoint(Vector3 position) => bounds.ClosestPoint(position);
+    }
+
+    public class BoxCollider : Collider
+    {
+        public Vector3 center { get; set; }
+        public Vector3 size { get; set; } = Vector3.one;
+    }
+
+    public class SphereCollider : Collider
+    {
+        public Vector3 center { get; set; }
+        public float radius { get; set; } = 0.5f;
+    }
+
+    public class CapsuleCollider : Collider
+    {
+        public Vector3 center { get; set; }
+        public float radius { get; set; } = 0.5f;
+        public float height { get; set; } = 2f;
+    }
+
+    public class MeshCollider : Collider
+    {
+        public Mesh sharedMesh { get; set; }
+    }
+
+    public enum ForceMode
+    {
+        Force,
+        Acceleration,
+        Impulse,
+        VelocityChange
+    }
+
+    public class Rigidbody : Component
+    {
+        public Vector3 velocity { get; set; }
+        public Vector3 angularVelocity { get; set; }
+        public bool isKinematic { get; set; }
+        public bool useGravity { get; set; } = true;
+        public float mass { get; set; } = 1f;
+
+        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
+        {
+        }
+
+        public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
+        {
+        }
+
+        public void MovePosition(Vector3 position) => transform.position = position;
+    }
+
+    public enum CollisionFlags
+    {
+        None = 0,
+        Sides = 1,
+        Above = 2,
+        Below = 4
+    }
+
+    /// <summary>Moves its transform by exactly what it is told; it stands on the ground (no physics).</summary>
+    public class CharacterController : Collider
+    {
+        public Vector3 velocity { get; private set; }
+        public bool isGrounded => true;
+        public float height { get; set; } = 2f;
+        public float radius { get; set; } = 0.5f;
+        public Vector3 center { get; set; }
+        public float stepOffset { get; set; }
+        public float slopeLimit { get; set; }
+
+        public CollisionFlags Move(Vector3 motion)
+        {
+            var flat = new Vector3(motion.x, 0f, motion.z);
+            transform.position += flat;
+            velocity = Time.deltaTime > 0f ? flat / Time.deltaTime : Vector3.zero;
+            return CollisionFlags.Below;
+        }
+
+        public bool SimpleMove(Vector3 speed)
+        {
+            Move(speed * Time.deltaTime);
+            return true;
+        }
+    }
+
+    public static class Physics
+    {
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = -1)
+        {
+            hitInfo = default;
+            return false;
+        }
+
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = -1)
+        {
+            hitInfo = default;
+            return false;
+        }
+
+        public static bool Raycast(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = -1) => false;
+
+        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = -1) => Array.Empty<RaycastHit>();
+
+        public static void SyncTransforms()
+        {
+        }
+    }
+
+    public enum CameraClearFlags
+    {
+        Skybox = 1,
+        SolidColor = 2,
+        Depth = 3,
+        Nothing = 4
+    }
+
+    /// <summary>An orthographic-or-perspective camera that maps points with its transform; nothing is drawn.</summary>
+    public class Camera : Behaviour
+    {
+        public static Camera main { get; set; }
+
+        public float orthographicSize { get; set; } = 5f;
+        public bool orthographic { get; set; }
+        public float fieldOfView { get; set; } = 60f;
+        public float nearClipPlane { get; set; } = 0.3f;
+        public float farClipPlane { get; set; } = 1000f;
+        public float aspect => (float)Screen.width / Screen.height;
+        public int cullingMask { get; set; } = -1;
+        public Color backgroundColor { get; set; }
+        public RenderTexture targetTexture { get; set; }
+        public Matrix4x4 projectionMatrix { get; set; }
+
+        private void Awake()
+        {
+            if (main == null)
+            {
+                main = this;
+            }
+        }
+
+        public Vector3 WorldToViewportPoint(Vector3 position)
+        {
+            Vector3 local = transform.InverseTransformPoint(position);
+            float halfHeight = orthographic ? orthographicSize : Mathf.Max(local.z, 0.0001f) * Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
+            float halfWidth = halfHeight * aspect;
+            return new Vector3(0.5f + local.x / (2f * halfWidth), 0.5f + local.y / (2f * halfHeight), local.z);
+        }
+
+        public Vector3 WorldToScreenPoint(Vector3 position)
+        {
+            Vector3 v = WorldToViewportPoint(position);
+            return new Vector3(v.x * Screen.width, v.y * Screen.height, v.z);
+        }
+
+        public Vector3 ScreenToWorldPoint(Vector3 position) => ScreenPointToRay(position).GetPoint(position.z);
+
+        public Ray ScreenPointToRay(Vector3 position)
+        {
+            float vx = position.x / Screen.width - 0.5f, vy = position.y / Screen.height - 0.5f;
+            if (orthographic)
+            {
+                Vector3 origin = transform.TransformPoint(new Vector3(vx * 2f * orthographicSize * aspect, vy * 2f * orthographicSize, 0f));
+                return new Ray(origin, transform.forward);
+            }
+            float halfHeight = Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
+            var dir = new Vector3(vx * 2f * halfHeight * aspect, vy * 2f * halfHeight, 1f);
+            return new Ray(transform.position, transform.TransformDirection(dir));
+        }
+
+        public void Render()
+        {
+        }
+    }
+
+    public enum LightType
+    {
+        Spot,
+        Directional,
+        Point
+    }
+
+    public class Light : Behaviour
+    {
+        public float intensity { get; set; } = 1f;
+        public Color color { get; set; } = Color.white;
+        public LightType type { get; set; }
+        public float range { get; set; } = 10f;
+    }
+
+    public struct AnimatorStateInfo
+    {
+        public float normalizedTime { get; set; }
+        public float length { get; set; }
+        internal string Name { get; set; }
+
+        public bool IsName(string name) => Name == name;
+    }
+
+    /// <summary>Keeps the parameters it is given and the state it was told to play.</summary>
+    public class Animator : Behaviour
+    {
+        private readonly Dictionary<int, object> _parameters = new Dictionary<int, object>();
+        private string _state;
+
+        public float speed { get; set; } = 1f;
+        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
+
+        public static int StringToHash(string name) => name?.GetHashCode() ?? 0;
+
+        public void SetTrigger(string name) => _parameters[StringToHash(name)] = true;
+        public void SetTrigger(int id) => _parameters[id] = true;
+        public void ResetTrigger(string name) => _parameters[StringToHash(name)] = false;
+        public void SetBool(string name, bool value) => _parameters[StringToHash(name)] = value;
+        public void SetBool(int id, bool value) => _parameters[id] = value;
+        public bool GetBool(string name) => _parameters.TryGetValue(StringToHash(name), out object v) && (bool)v;
+        public void SetFloat(string name, float value) => _parameters[StringToHash(name)] = value;
+        public void SetFloat(int id, float value) => _parameters[id] = value;
+        public float GetFloat(string name) => _parameters.TryGetValue(StringToHash(name), out object v) ? (float)v : 0f;
+        public void SetInteger(string name, int value) => _parameters[StringToHash(name)] = value;
+        public void SetInteger(int id, int value) => _parameters[id] = value;
+        public int GetInteger(string name) => _parameters.TryGetValue(StringToHash(name), out object v) ? (int)v : 0;
+        public void Play(string stateName) => _state = stateName;
+        public void Play(string stateName, int layer) => _state = stateName;
+        public void Play(string stateName, int layer, float normalizedTime) => _state = stateName;
+
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo { Name = _state, normalizedTime = 1f };
+    }
+
+    public class Animation : Behaviour
+    {
+        public bool isPlaying => false;
+
+        public bool Play() => true;
+
+        public bool Play(string animation) => true;
+    }
+
+    public abstract class StateMachineBehaviour : ScriptableObject
+    {
+        public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+        {
+        }
+
+        public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+        {
+        }
+
+        public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+        {
+        }
+    }
+
+    public class ParticleSystem : Component
+    {
+        public bool isPlaying { get; private set; }
+
+        public void Play() => isPlaying = true;
+
+        public void Play(bool withChildren) => isPlaying = true;
+
+        public void Stop() => isPlaying = false;
+
+        public void Stop(bool withChildren) => isPlaying = false;
+
+        public void Clear()
+        {
+        }
+    }
+
+    public class AudioSource : Behaviour
+    {
+        public AudioClip clip { get; set; }
+        public float volume { get; set; } = 1f;
+        public float pitch { get; set; } = 1f;
+        public bool loop { get; set; }
+        public bool playOnAwake { get; set; } = true;
+        public bool isPlaying { get; private set; }
+
+        public void Play() => isPlaying = clip != null;
+
+        public void Stop() => isPlaying = false;
+
+        public void Pause() => isPlaying = false;
+
+        public void PlayOneShot(AudioClip clip, float volumeScale = 1f)
+        {
+        }
+    }
+
+    public class AudioListener : Behaviour
+    {
+    }
+
+    public enum KeyCode
+    {
+        None = 0,
+        Backspace = 8,
+        Tab = 9,
+        Return = 13,
+        Escape = 27,
+        Space = 32,
+        Alpha0 = 48,
+        Alpha1 = 49,
+        Alpha2 = 50,
+        Alpha3 = 51,
+        A = 97,
+        D = 100,
+        E = 101,
+        Q = 113,
+        S = 115,
+        W = 119,
+        F1 = 282,
+        F2 = 283,
+        F3 = 284
+    }
+
+    /// <summary>The old input manager: no device is attached, so no key is ever down.</summary>
+    public static class Input
+    {
+        public static bool GetKeyDown(KeyCode key) => false;
+        public static bool GetKey(KeyCode key) => false;
+        public static Vector3 mousePosition => Vector3.zero;
+    }
+}

@@ -1,7 +1,10 @@
 // The player's hooks into stand-ins of other packages: input actions, the world pointer, the debug sheet, quitting.
 using System;
+using System.Linq;
 using System.Reflection;
+using UnityDebugSheet.Runtime.Core.Scripts;
 using UnityEngine;
+using UnityEngine.InputSystem;
 using Object = UnityEngine.Object;
 
 namespace UnityPlayer
@@ -10,13 +13,59 @@ namespace UnityPlayer
     {
         private const BindingFlags AnyInstance = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
-        public static void Key(string action) => throw new NotSupportedException("key: no input system hook yet");
+        private static readonly string[] PointerActions = { "Point", "MousePosition", "Mouse Position" };
 
-        public static void Point(float x, float z) => throw new NotSupportedException("point: no pointer hook yet");
+        /// <summary>Taps an input action of the game's maps ("Map/Action" or "Action"), with an optional value ("1", "0 1").</summary>
+        public static void Key(string line)
+        {
+            string[] words = line.Split(' ', 2);
+            InputAction action = InputAction.Find(words[0]) ?? throw new ArgumentException($"no input action {words[0]}");
+            if (!action.Perform(InputAction.ParseValue(words.Length > 1 ? words[1] : null)))
+            {
+                Console.WriteLine($"  {action} is disabled");
+            }
+        }
 
-        public static void Sheet() => throw new NotSupportedException("sheet: no debug sheet hook yet");
+        /// <summary>Puts the mouse over world point (x, 0, z) as seen by the main camera, and moves the enabled pointer actions there.</summary>
+        public static void Point(float x, float z)
+        {
+            Camera camera = Camera.main ?? throw new InvalidOperationException("no main camera");
+            Vector3 screen = camera.WorldToScreenPoint(new Vector3(x, 0f, z));
+            var position = new Vector2(screen.x, screen.y);
+            Mouse.current.position.value = position;
+            foreach (InputAction action in InputAction.all)
+            {
+                if (action.enabled && PointerActions.Any(n => string.Equals(n, action.name, StringComparison.OrdinalIgnoreCase)))
+                {
+                    action.Press(position);
+                }
+            }
+            Console.WriteLine($"  pointer at screen {position}");
+        }
 
-        public static void Press(string label) => throw new NotSupportedException("press: no debug sheet hook yet");
+        public static void Sheet()
+        {
+            DefaultDebugPageBase page = CurrentPage();
+            Console.WriteLine($"  page {page.PageTitle}");
+            foreach (DebugCell cell in page.Cells)
+            {
+                Console.WriteLine("    " + cell);
+            }
+        }
+
+        /// <summary>Presses the current page's cell with that label; text after the label is the cell's argument.</summary>
+        public static void Press(string text)
+        {
+            DefaultDebugPageBase page = CurrentPage();
+            DebugCell cell = page.Cells.FirstOrDefault(c => string.Equals(c.Label, text, StringComparison.OrdinalIgnoreCase))
+                             ?? page.Cells.Where(c => c.Label.Length > 0 && text.StartsWith(c.Label + " ", StringComparison.OrdinalIgnoreCase))
+                                 .OrderByDescending(c => c.Label.Length).FirstOrDefault()
+                             ?? throw new ArgumentException($"no cell {text} on page {page.PageTitle}");
+            cell.Press(text.Length > cell.Label.Length ? text.Substring(cell.Label.Length + 1) : null);
+        }
+
+        private static DefaultDebugPageBase CurrentPage() =>
+            DebugSheet.Instance?.CurrentPage ?? throw new InvalidOperationException("no debug sheet open");
 
         /// <summary>OnApplicationQuit on every behaviour in the scene, then Application.Quit (wantsToQuit, quitting, destroy all).</summary>
         public static void Quit()

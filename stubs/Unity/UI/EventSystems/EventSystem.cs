@@ -1,0 +1,13 @@
+// Stand-in for UnityEngine.EventSystems.EventSystem (Unity UI package): only the current instance.
+namespace UnityEngine.EventSystems
+{
+    public class EventSystem : UIBehaviour
+    {
+        public static EventSystem current { get; set; }
+
+        private void OnEnable()
+        {
+            current = this;
+        }
+    }
+}

@@ -29,7 +29,7 @@ namespace UnityPlayer
         /// <summary>Puts the mouse over world point (x, 0, z) as seen by the main camera, and moves the enabled pointer actions there.</summary>
         public static void Point(float x, float z)
         {
-            Camera camera = Camera.main ?? throw new InvalidOperationException("no main camera");
+            Camera camera = Camera.main ?? Object.FindObjectOfType<Camera>() ?? throw new InvalidOperationException("no camera");
             Vector3 screen = camera.WorldToScreenPoint(new Vector3(x, 0f, z));
             var position = new Vector2(screen.x, screen.y);
             Mouse.current.position.value = position;

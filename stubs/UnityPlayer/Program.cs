@@ -5,9 +5,11 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.CompilerServices;
+using TMPro;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using Object = UnityEngine.Object;
 
 namespace UnityPlayer
@@ -185,14 +187,14 @@ namespace UnityPlayer
             {
                 line += " [" + string.Join(", ", components.Select(c => c.GetType().Name + (c is Behaviour b && !b.enabled ? "(off)" : ""))) + "]";
             }
-            string text = components.Select(TextOf).FirstOrDefault(s => s != null);
+            string text = t.gameObject.GetComponent<TMP_Text>()?.text;
             if (text != null)
             {
                 line += $" \"{text}\"";
             }
-            if (components.Any(c => Is(c, "UnityEngine.UI.Button")))
+            if (t.gameObject.GetComponent<Button>() != null)
             {
-                string label = t.GetComponentsInChildren<Component>().Select(TextOf).FirstOrDefault(s => !string.IsNullOrEmpty(s));
+                string label = t.GetComponentsInChildren<TMP_Text>().Select(c => c.text).FirstOrDefault(s => !string.IsNullOrEmpty(s));
                 line += $" <button \"{label}\">";
             }
             lines.Add((path, line));
@@ -204,21 +206,6 @@ namespace UnityPlayer
                 }
             }
         }
-
-        private static bool Is(object obj, string fullName)
-        {
-            for (Type t = obj?.GetType(); t != null; t = t.BaseType)
-            {
-                if (t.FullName == fullName)
-                {
-                    return true;
-                }
-            }
-            return false;
-        }
-
-        private static string TextOf(Component c) =>
-            Is(c, "TMPro.TMP_Text") || Is(c, "UnityEngine.UI.Text") ? (string)c.GetType().GetProperty("text")?.GetValue(c) : null;
 
         /// <summary>The active GameObject at a path "Root/Child/Grandchild".</summary>
         internal static GameObject Find(string path)
@@ -240,34 +227,28 @@ namespace UnityPlayer
         {
             for (Transform t = target.transform; t != null; t = t.parent)
             {
-                Component[] handlers = t.gameObject.GetComponents<Component>()
-                    .Where(c => c is Behaviour b ? b.isActiveAndEnabled : true)
-                    .Where(c => c.GetType().GetInterface("UnityEngine.EventSystems.IPointerClickHandler") != null).ToArray();
+                IPointerClickHandler[] handlers = t.gameObject.GetComponents<IPointerClickHandler>()
+                    .Where(h => !(h is Behaviour b) || b.isActiveAndEnabled).ToArray();
                 if (handlers.Length > 0)
                 {
-                    Type dataType = handlers[0].GetType().GetInterface("UnityEngine.EventSystems.IPointerClickHandler").GetMethods()[0].GetParameters()[0].ParameterType;
-                    object data = dataType.GetConstructors().FirstOrDefault(k => k.GetParameters().Length == 1)?.Invoke(new object[] { null })
-                                  ?? RuntimeHelpers.GetUninitializedObject(dataType);
-                    foreach (Component handler in handlers)
+                    var data = new PointerEventData(EventSystem.current) { pointerPress = t.gameObject, button = PointerEventData.InputButton.Left };
+                    foreach (IPointerClickHandler handler in handlers)
                     {
-                        handler.GetType().GetInterface("UnityEngine.EventSystems.IPointerClickHandler").GetMethods()[0].Invoke(handler, new[] { data });
+                        handler.OnPointerClick(data);
                     }
                     return;
                 }
             }
-            Component button = target.GetComponents<Component>().FirstOrDefault(c => Is(c, "UnityEngine.UI.Button"))
-                               ?? throw new ArgumentException($"{target.name} has no Button nor click handler");
-            object onClick = button.GetType().GetProperty("onClick").GetValue(button);
-            onClick.GetType().GetMethod("Invoke", Type.EmptyTypes).Invoke(onClick, null);
+            throw new ArgumentException($"{target.name} has no click handler");
         }
 
+        /// <summary>Sets an input field's text (its onValueChanged runs).</summary>
         private static void TypeText(string rest)
         {
             string[] parts = rest.Split(' ', 2);
             GameObject target = Find(parts[0]);
-            Component field = target.GetComponents<Component>().FirstOrDefault(c => Is(c, "TMPro.TMP_InputField") || Is(c, "UnityEngine.UI.InputField"))
-                              ?? throw new ArgumentException($"{target.name} has no input field");
-            field.GetType().GetProperty("text").SetValue(field, parts.Length > 1 ? parts[1] : "");
+            TMP_InputField field = target.GetComponent<TMP_InputField>() ?? throw new ArgumentException($"{target.name} has no input field");
+            field.text = parts.Length > 1 ? parts[1] : "";
         }
 
         /// <summary>Quits as the player does: OnApplicationQuit, Application.quitting, then every object destroyed.</summary>

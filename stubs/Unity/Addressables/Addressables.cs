@@ -26,8 +26,6 @@ namespace UnityEngine.AddressableAssets
         public static AsyncOperationHandle<TObject> LoadAssetAsync<TObject>(object key) =>
             Run<TObject>(() => AddressablesFolder.Load(AddressablesFolder.AddressOf(key), typeof(TObject)));
 
-        public static AsyncOperationHandle<TObject> LoadAssetAsync<TObject>(IResourceLocation location) => LoadAssetAsync<TObject>((object)location);
-
         public static AsyncOperationHandle<IList<TObject>> LoadAssetsAsync<TObject>(object key, Action<TObject> callback) =>
             Run<IList<TObject>>(() =>
             {
@@ -68,9 +66,6 @@ namespace UnityEngine.AddressableAssets
 
         public static AsyncOperationHandle<GameObject> InstantiateAsync(object key, Transform parent = null, bool instantiateInWorldSpace = false, bool trackHandle = true) =>
             Run<GameObject>(() => Track(Object.Instantiate(LoadPrefab(key), parent, instantiateInWorldSpace)));
-
-        public static AsyncOperationHandle<GameObject> InstantiateAsync(object key, Vector3 position, Quaternion rotation, Transform parent = null, bool trackHandle = true) =>
-            Run<GameObject>(() => Track(Object.Instantiate(LoadPrefab(key), position, rotation, parent)));
 
         public static bool ReleaseInstance(GameObject instance)
         {

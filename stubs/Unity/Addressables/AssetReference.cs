@@ -23,15 +23,9 @@ namespace UnityEngine.AddressableAssets
 
         public virtual object RuntimeKey => m_AssetGUID;
 
-        public string SubObjectName { get; set; }
-
         public AsyncOperationHandle OperationHandle { get; private set; }
 
         public Object Asset => OperationHandle.Result as Object;
-
-        public bool IsDone => OperationHandle.IsDone;
-
-        public bool IsValid() => OperationHandle.IsValid();
 
         public virtual bool RuntimeKeyIsValid() => !string.IsNullOrEmpty(m_AssetGUID);
 
@@ -45,15 +39,10 @@ namespace UnityEngine.AddressableAssets
         public AsyncOperationHandle<GameObject> InstantiateAsync(Transform parent = null, bool instantiateInWorldSpace = false) =>
             Addressables.InstantiateAsync(m_AssetGUID, parent, instantiateInWorldSpace);
 
-        public AsyncOperationHandle<GameObject> InstantiateAsync(Vector3 position, Quaternion rotation, Transform parent = null) =>
-            Addressables.InstantiateAsync(m_AssetGUID, position, rotation, parent);
-
         public void ReleaseAsset()
         {
             OperationHandle = default;
         }
-
-        public void ReleaseInstance(GameObject instance) => Addressables.ReleaseInstance(instance);
 
         public override string ToString() => "[" + m_AssetGUID + "]";
     }

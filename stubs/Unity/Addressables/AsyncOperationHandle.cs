@@ -76,15 +76,13 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
 
         public Exception OperationException => Operation?.Exception;
 
-        public float PercentComplete => IsDone ? 1f : 0f;
-
         public Task<object> Task => Operation.AsTask<object>();
 
         public bool IsValid() => Operation != null;
 
         public object WaitForCompletion() => Result;
 
-        public AsyncOperationHandle<T> Convert<T>() => new AsyncOperationHandle<T>(Operation);
+        internal AsyncOperationHandle<T> Convert<T>() => new AsyncOperationHandle<T>(Operation);
 
         public event Action<AsyncOperationHandle> Completed
         {
@@ -115,8 +113,6 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         public bool IsDone => Operation == null || Operation.IsDone;
 
         public Exception OperationException => Operation?.Exception;
-
-        public float PercentComplete => IsDone ? 1f : 0f;
 
         public Task<TObject> Task => Operation.AsTask<TObject>();
 

@@ -1,5 +1,6 @@
 // Stand-in for a UnityEvent's persistent (prefab-wired) call: target object, method name, optional constant argument.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 
@@ -29,62 +30,75 @@ namespace UnityEngine.Events
 
         internal void Invoke(object[] eventArgs)
         {
-            object target = ResolveTarget();
-            if (target == null || string.IsNullOrEmpty(_methodName))
+            if (string.IsNullOrEmpty(_methodName))
             {
                 return;
             }
+            foreach (var target in Candidates())
+            {
+                if (TryInvoke(target, eventArgs))
+                {
+                    return;
+                }
+            }
+            Debug.LogWarning($"UnityEvent: no method {_methodName} on {(_target == null ? "null" : _target.name)}");
+        }
+
+        private bool TryInvoke(object target, object[] eventArgs)
+        {
             var methods = target.GetType()
                 .GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
                 .Where(m => m.Name == _methodName)
                 .ToList();
-            var dynamicCall = methods.FirstOrDefault(m => eventArgs.Length > 0 && m.GetParameters().Length == eventArgs.Length && _argument == null);
+            var dynamicCall = methods.FirstOrDefault(m => eventArgs.Length > 0 && _argument == null && m.GetParameters().Length == eventArgs.Length);
             if (dynamicCall != null)
             {
                 dynamicCall.Invoke(target, eventArgs);
-                return;
+                return true;
             }
             var oneArg = methods.FirstOrDefault(m => m.GetParameters().Length == 1);
             if (_argument != null && oneArg != null)
             {
                 oneArg.Invoke(target, new[] { Convert(_argument, oneArg.GetParameters()[0].ParameterType) });
-                return;
+                return true;
             }
             var noArg = methods.FirstOrDefault(m => m.GetParameters().Length == 0);
             if (noArg != null)
             {
                 noArg.Invoke(target, null);
-                return;
+                return true;
             }
-            Debug.LogWarning($"UnityEvent: no method {_methodName} on {target.GetType().Name}");
+            return false;
         }
 
-        private object ResolveTarget()
+        /// <summary>The target, or, for a GameObject or a named type, the components that may hold the method.</summary>
+        private IEnumerable<object> Candidates()
         {
             if (_target == null)
             {
-                return null;
+                yield break;
             }
-            if (string.IsNullOrEmpty(_targetType) || _target.GetType().FullName == _targetType)
+            var type = string.IsNullOrEmpty(_targetType)
+                ? null
+                : AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(_targetType, false)).FirstOrDefault(t => t != null);
+            var go = _target as GameObject ?? (_target as Component)?.gameObject;
+            if (type != null && !type.IsInstanceOfType(_target) && go != null)
             {
-                return _target;
+                var component = type == typeof(GameObject) ? (object)go : go.GetComponent(type);
+                if (component != null)
+                {
+                    yield return component;
+                }
+                yield break;
             }
-            var type = AppDomain.CurrentDomain.GetAssemblies()
-                .Select(a => a.GetType(_targetType, false))
-                .FirstOrDefault(t => t != null);
-            if (type == null)
+            yield return _target;
+            if (_target is GameObject && type == null)
             {
-                return _target;
+                foreach (var component in go.GetComponents<Component>())
+                {
+                    yield return component;
+                }
             }
-            if (_target is GameObject go)
-            {
-                return type == typeof(GameObject) ? go : go.GetComponent(type);
-            }
-            if (_target is Component component && !type.IsInstanceOfType(component))
-            {
-                return component.GetComponent(type);
-            }
-            return _target;
         }
 
         private static object Convert(string value, Type type)

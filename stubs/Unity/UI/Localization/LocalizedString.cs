@@ -72,6 +72,12 @@ namespace UnityEngine.Localization
             return Resolve(arguments != null && arguments.Length > 0 ? arguments : Arguments);
         }
 
+        /// <summary>Answers at once (the tables are local files); awaitable, and ToUniTask() as the game calls it.</summary>
+        public System.Threading.Tasks.Task<string> GetLocalizedStringAsync()
+        {
+            return System.Threading.Tasks.Task.FromResult(GetLocalizedString());
+        }
+
         private string Resolve(IList<object> arguments)
         {
             if (_tableEntryReference.IsEmpty)

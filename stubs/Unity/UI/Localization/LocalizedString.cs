@@ -8,6 +8,7 @@ using UnityEngine.Localization.Tables;
 namespace UnityEngine.Localization
 {
     [Serializable]
+    [Newtonsoft.Json.JsonConverter(typeof(LocalizedStringJsonConverter))]
     public class LocalizedString
     {
         public delegate void ChangeHandler(string value);
@@ -41,7 +42,8 @@ namespace UnityEngine.Localization
             set => _tableEntryReference = value;
         }
 
-        public bool IsEmpty => _tableReference.IsEmpty || _tableEntryReference.IsEmpty;
+        /// <summary>True when there is no entry; a key without a table still answers (with the key).</summary>
+        public bool IsEmpty => _tableEntryReference.IsEmpty;
 
         /// <summary>Smart-string arguments: dictionaries or objects whose members fill {Name} placeholders.</summary>
         public IList<object> Arguments { get; set; }

@@ -8,6 +8,7 @@ using UnityEngine.Localization.Tables;
 namespace UnityEngine.Localization
 {
     [Serializable]
+    [Newtonsoft.Json.JsonConverter(typeof(LocalizedStringJsonConverter))]
     public class LocalizedString
     {
         public delegate void ChangeHandler(string value);
@@ -41,7 +42,8 @@ namespace UnityEngine.Localization
             set => _tableEntryReference = value;
         }
 
-        public bool IsEmpty => _tableReference.IsEmpty || _tableEntryReference.IsEmpty;
+        /// <summary>True when there is no entry; a key without a table still answers (with the key).</summary>
+        public bool IsEmpty => _tableEntryReference.IsEmpty;
 
         /// <summary>Smart-string arguments: dictionaries or objects whose members fill {Name} placeholders.</summary>
         public IList<object> Arguments { get; set; }
@@ -70,6 +72,12 @@ namespace UnityEngine.Localization
         public string GetLocalizedString(params object[] arguments)
         {
             return Resolve(arguments != null && arguments.Length > 0 ? arguments : Arguments);
+        }
+
+        /// <summary>Answers at once (the tables are local files); awaitable, and ToUniTask() as the game calls it.</summary>
+        public System.Threading.Tasks.Task<string> GetLocalizedStringAsync()
+        {
+            return System.Threading.Tasks.Task.FromResult(GetLocalizedString());
         }
 
         private string Resolve(IList<object> arguments)

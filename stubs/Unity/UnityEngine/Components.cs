@@ -188,7 +188,14 @@ namespace UnityEngine
     /// <summary>An orthographic-or-perspective camera that maps points with its transform; nothing is drawn.</summary>
     public class Camera : Behaviour
     {
-        public static Camera main { get; set; }
+        public static Camera main
+        {
+            get
+            {
+                Camera[] cameras = FindObjectsOfType<Camera>();
+                return System.Array.Find(cameras, c => c.enabled && c.CompareTag("MainCamera")) ?? System.Array.Find(cameras, c => c.enabled);
+            }
+        }
 
         public float orthographicSize { get; set; } = 5f;
         public bool orthographic { get; set; }
@@ -200,14 +207,6 @@ namespace UnityEngine
         public Color backgroundColor { get; set; }
         public RenderTexture targetTexture { get; set; }
         public Matrix4x4 projectionMatrix { get; set; }
-
-        private void Awake()
-        {
-            if (main == null)
-            {
-                main = this;
-            }
-        }
 
         public Vector3 WorldToViewportPoint(Vector3 position)
         {

@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.SceneManagement: the game runs in one scene; loading a scene instantiates the prefab at the
 // address named by the scene path, if there is one (e.g. a map), and unloading destroys what that load made.
-using System;
 using System.Collections.Generic;
 using System.IO;
 
@@ -44,12 +43,9 @@ namespace UnityEngine.SceneManagement
         private static readonly List<LoadedScene> s_scenes = new List<LoadedScene>();
         private static LoadedScene s_active;
 
-        // Loads the prefab at `address` for a scene; set by the asset stand-in (returns null when there is none).
-        public static Func<string, GameObject> sceneContentLoader;
-
+        // Build scenes are not here (the player starts from the boot prefab): loading one by index does nothing.
         public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single)
         {
-            Load("#" + sceneBuildIndex, mode);
         }
 
         public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
@@ -114,8 +110,8 @@ namespace UnityEngine.SceneManagement
             }
             var scene = new LoadedScene { path = path, name = Path.GetFileNameWithoutExtension(path), loaded = true };
             s_scenes.Add(scene);
-            GameObject prefab = string.IsNullOrEmpty(path) ? null : sceneContentLoader?.Invoke(path);
-            if (prefab != null)
+            if (AddressableAssets.AddressablesFolder.FileOf(path) != null
+                && AddressableAssets.AddressablesFolder.Load(path, typeof(GameObject)) is GameObject prefab)
             {
                 scene.roots.Add(Object.Instantiate(prefab));
             }

@@ -52,7 +52,6 @@ namespace UnityEngine.InputSystem
         }
 
         private static readonly List<InputAction> s_all = new List<InputAction>();
-        private bool _enabled;
         private object _value;
 
         public event Action<CallbackContext> started;
@@ -76,12 +75,12 @@ namespace UnityEngine.InputSystem
         public string expectedControlType { get; set; }
         public InputActionMap actionMap { get; internal set; }
         public InputActionPhase phase { get; private set; } = InputActionPhase.Disabled;
-        public bool enabled => _enabled && (actionMap == null || actionMap.enabled);
+        public bool enabled { get; private set; }
         public bool triggered { get; private set; }
 
         public void Enable()
         {
-            _enabled = true;
+            enabled = true;
             if (phase == InputActionPhase.Disabled)
             {
                 phase = InputActionPhase.Waiting;
@@ -90,7 +89,7 @@ namespace UnityEngine.InputSystem
 
         public void Disable()
         {
-            _enabled = false;
+            enabled = false;
             phase = InputActionPhase.Disabled;
         }
 

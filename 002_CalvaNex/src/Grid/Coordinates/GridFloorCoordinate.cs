@@ -1,0 +1,89 @@
+using System;
+using CALVAREN.Serialisation;
+using CALVAREN.WorldMap.Grid.Models;
+using UnityEngine;
+
+namespace CALVAREN.WorldMap.Grid.Coordinates
+{
+    /// <summary>
+    /// A cell position on the floor grid, compared by value; kept apart from the other grids' coordinates,
+    /// converted through <see cref="GridCoordinate"/>.
+    /// </summary>
+    [Serializable]
+    public struct GridFloorCoordinate : IEquatable<GridFloorCoordinate>, IModelSerializable<GridCoordinateModel>
+    {
+        public int x;
+        public int y;
+        public int z;
+
+        public static readonly GridFloorCoordinate zero = new GridFloorCoordinate(0, 0, 0);
+        public static readonly GridFloorCoordinate one = new GridFloorCoordinate(1, 1, 1);
+        public static readonly GridFloorCoordinate up = new GridFloorCoordinate(0, 1, 0);
+        public static readonly GridFloorCoordinate down = new GridFloorCoordinate(0, -1, 0);
+        public static readonly GridFloorCoordinate left = new GridFloorCoordinate(-1, 0, 0);
+        public static readonly GridFloorCoordinate right = new GridFloorCoordinate(1, 0, 0);
+        public static readonly GridFloorCoordinate forward = new GridFloorCoordinate(0, 0, 1);
+        public static readonly GridFloorCoordinate back = new GridFloorCoordinate(0, 0, -1);
+
+        public GridFloorCoordinate(int x, int y, int z)
+        {
+            this.x = x;
+            this.y = y;
+            this.z = z;
+        }
+
+        public GridFloorCoordinate(GridCoordinate coordinate) : this(coordinate.x, coordinate.y, coordinate.z)
+        {
+        }
+
+        public GridFloorCoordinate(GridCoordinateModel model) : this(model.pos[0], model.pos[1], model.pos[2])
+        {
+        }
+
+        /// <summary>From the "x,y,z" form of <see cref="GridCoordinateModel.SerializeCustom"/>.</summary>
+        public GridFloorCoordinate(string serializedData) : this(new GridCoordinateModel(serializedData))
+        {
+        }
+
+        public GridCoordinateModel GetSerializableModel()
+        {
+            return new GridCoordinateModel(x, y, z);
+        }
+
+        public void DeserializeFromModel(GridCoordinateModel model)
+        {
+            x = model.pos[0];
+            y = model.pos[1];
+            z = model.pos[2];
+        }
+
+        public Vector3 ToVector3()
+        {
+            return new Vector3(x, y, z);
+        }
+
+        public static GridFloorCoordinate Min(GridFloorCoordinate a, GridFloorCoordinate b) => new GridFloorCoordinate(GridCoordinate.Min((GridCoordinate)a, (GridCoordinate)b));
+        public static GridFloorCoordinate Max(GridFloorCoordinate a, GridFloorCoordinate b) => new GridFloorCoordinate(GridCoordinate.Max((GridCoordinate)a, (GridCoordinate)b));
+
+        public static GridFloorCoordinate operator +(GridFloorCoordinate a, GridFloorCoordinate b) => new GridFloorCoordinate(a.x + b.x, a.y + b.y, a.z + b.z);
+        public static GridFloorCoordinate operator +(GridFloorCoordinate a, GridCoordinate b) => new GridFloorCoordinate(a.x + b.x, a.y + b.y, a.z + b.z);
+        public static GridFloorCoordinate operator -(GridFloorCoordinate a, GridFloorCoordinate b) => new GridFloorCoordinate(a.x - b.x, a.y - b.y, a.z - b.z);
+        public static GridFloorCoordinate operator -(GridFloorCoordinate a, GridCoordinate b) => new GridFloorCoordinate(a.x - b.x, a.y - b.y, a.z - b.z);
+        public static GridFloorCoordinate operator *(GridFloorCoordinate a, int factor) => new GridFloorCoordinate(a.x * factor, a.y * factor, a.z * factor);
+        public static GridFloorCoordinate operator *(int factor, GridFloorCoordinate a) => a * factor;
+
+        public static bool operator ==(GridFloorCoordinate a, GridFloorCoordinate b) => a.Equals(b);
+        public static bool operator !=(GridFloorCoordinate a, GridFloorCoordinate b) => !a.Equals(b);
+
+        public static explicit operator GridCoordinate(GridFloorCoordinate a) => new GridCoordinate(a.x, a.y, a.z);
+        public static explicit operator GridFloorCoordinate(GridCoordinate a) => new GridFloorCoordinate(a.x, a.y, a.z);
+
+        public bool Equals(GridFloorCoordinate other) => x == other.x && y == other.y && z == other.z;
+
+        public override bool Equals(object obj) => obj is GridFloorCoordinate other && Equals(other);
+
+        public override int GetHashCode() => HashCode.Combine(x, y, z);
+
+        public override string ToString() => $"({x}, {y}, {z})";
+    }
+}

@@ -1,0 +1,89 @@
+using System;
+using CALVAREN.Serialisation;
+using CALVAREN.WorldMap.Grid.Models;
+using UnityEngine;
+
+namespace CALVAREN.WorldMap.Grid
+{
+    /// <summary>
+    /// A cell position on the wall (tile corner) grid, compared by value; kept apart from the other grids' coordinates,
+    /// converted through <see cref="GridCoordinate"/>.
+    /// </summary>
+    [Serializable]
+    public struct GridWallCoordinate : IEquatable<GridWallCoordinate>, IModelSerializable<GridCoordinateModel>
+    {
+        public int x;
+        public int y;
+        public int z;
+
+        public static readonly GridWallCoordinate zero = new GridWallCoordinate(0, 0, 0);
+        public static readonly GridWallCoordinate one = new GridWallCoordinate(1, 1, 1);
+        public static readonly GridWallCoordinate up = new GridWallCoordinate(0, 1, 0);
+        public static readonly GridWallCoordinate down = new GridWallCoordinate(0, -1, 0);
+        public static readonly GridWallCoordinate left = new GridWallCoordinate(-1, 0, 0);
+        public static readonly GridWallCoordinate right = new GridWallCoordinate(1, 0, 0);
+        public static readonly GridWallCoordinate forward = new GridWallCoordinate(0, 0, 1);
+        public static readonly GridWallCoordinate back = new GridWallCoordinate(0, 0, -1);
+
+        public GridWallCoordinate(int x, int y, int z)
+        {
+            this.x = x;
+            this.y = y;
+            this.z = z;
+        }
+
+        public GridWallCoordinate(GridCoordinate coordinate) : this(coordinate.x, coordinate.y, coordinate.z)
+        {
+        }
+
+        public GridWallCoordinate(GridCoordinateModel model) : this(model.pos[0], model.pos[1], model.pos[2])
+        {
+        }
+
+        /// <summary>From the "x,y,z" form of <see cref="GridCoordinateModel.SerializeCustom"/>.</summary>
+        public GridWallCoordinate(string serializedData) : this(new GridCoordinateModel(serializedData))
+        {
+        }
+
+        public GridCoordinateModel GetSerializableModel()
+        {
+            return new GridCoordinateModel(x, y, z);
+        }
+
+        public void DeserializeFromModel(GridCoordinateModel model)
+        {
+            x = model.pos[0];
+            y = model.pos[1];
+            z = model.pos[2];
+        }
+
+        public Vector3 ToVector3()
+        {
+            return new Vector3(x, y, z);
+        }
+
+        public static GridWallCoordinate Min(GridWallCoordinate a, GridWallCoordinate b) => new GridWallCoordinate(GridCoordinate.Min((GridCoordinate)a, (GridCoordinate)b));
+        public static GridWallCoordinate Max(GridWallCoordinate a, GridWallCoordinate b) => new GridWallCoordinate(GridCoordinate.Max((GridCoordinate)a, (GridCoordinate)b));
+
+        public static GridWallCoordinate operator +(GridWallCoordinate a, GridWallCoordinate b) => new GridWallCoordinate(a.x + b.x, a.y + b.y, a.z + b.z);
+        public static GridWallCoordinate operator +(GridWallCoordinate a, GridCoordinate b) => new GridWallCoordinate(a.x + b.x, a.y + b.y, a.z + b.z);
+        public static GridWallCoordinate operator -(GridWallCoordinate a, GridWallCoordinate b) => new GridWallCoordinate(a.x - b.x, a.y - b.y, a.z - b.z);
+        public static GridWallCoordinate operator -(GridWallCoordinate a, GridCoordinate b) => new GridWallCoordinate(a.x - b.x, a.y - b.y, a.z - b.z);
+        public static GridWallCoordinate operator *(GridWallCoordinate a, int factor) => new GridWallCoordinate(a.x * factor, a.y * factor, a.z * factor);
+        public static GridWallCoordinate operator *(int factor, GridWallCoordinate a) => a * factor;
+
+        public static bool operator ==(GridWallCoordinate a, GridWallCoordinate b) => a.Equals(b);
+        public static bool operator !=(GridWallCoordinate a, GridWallCoordinate b) => !a.Equals(b);
+
+        public static explicit operator GridCoordinate(GridWallCoordinate a) => new GridCoordinate(a.x, a.y, a.z);
+        public static explicit operator GridWallCoordinate(GridCoordinate a) => new GridWallCoordinate(a.x, a.y, a.z);
+
+        public bool Equals(GridWallCoordinate other) => x == other.x && y == other.y && z == other.z;
+
+        public override bool Equals(object obj) => obj is GridWallCoordinate other && Equals(other);
+
+        public override int GetHashCode() => HashCode.Combine(x, y, z);
+
+        public override string ToString() => $"({x}, {y}, {z})";
+    }
+}

@@ -1,0 +1,7 @@
+namespace CALVAREN.RandomChoice
+{
+    public interface IRandomizable
+    {
+        float RandomChance { get; }
+    }
+}

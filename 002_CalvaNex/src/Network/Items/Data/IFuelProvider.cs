@@ -1,0 +1,7 @@
+namespace CALVAREN.Items.Data
+{
+    public interface IFuelProvider : IBinding
+    {
+        int Value { get; }
+    }
+}

@@ -1,0 +1,10 @@
+using Cysharp.Threading.Tasks;
+
+namespace CALVAREN.Items.Data
+{
+    public interface IItemAccessorLoader<T>
+    {
+        UniTask<T> GetItemAccessor(string itemId);
+        UniTask<T[]> GetAllItems();
+    }
+}

@@ -1,0 +1,7 @@
+namespace CALVAREN.Items.Data
+{
+    public interface IItemDefinitionLoader
+    {
+        ItemDefinition GetItemDefinition(string itemId);
+    }
+}

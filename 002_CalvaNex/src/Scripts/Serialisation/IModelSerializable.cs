@@ -1,0 +1,7 @@
+namespace CALVAREN.Serialisation
+{
+    public interface IModelSerializable<M>
+    {
+        M GetSerializableModel();
+    }
+}

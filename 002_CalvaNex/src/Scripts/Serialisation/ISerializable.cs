@@ -1,0 +1,7 @@
+namespace CALVAREN.Serialisation
+{
+    public interface ISerializable
+    {
+        string SerializeJSON();
+    }
+}

@@ -1,5 +1,6 @@
 using CALVAREN.EntryPoints;
 using CALVAREN.Items.Definition;
+using Moonfrost.Items.Components;
 using CALVAREN.WorldMap;
 
 namespace CALVAREN.Items.Data

@@ -3,7 +3,6 @@ using System.Linq;
 using CALVAREN.Items.LootItems;
 using CALVAREN.RandomChoice;
 using CALVAREN.RandomChoice.Data;
-using Moonfrost.Items.Data;
 using Moonfrost.Items.LootItems;
 using Xunit;
 
@@ -17,7 +16,7 @@ namespace Moonfrost.Tests
             var table = new ItemDropTableData(options
                 .Select(o => new ItemWeightedCollectionOption(o.weight, new List<DropItemElement> { new DropItemElement(o.itemId, o.quantity) }))
                 .ToArray());
-            return new ItemRandomChoiceProcessor(new ItemDataService(CalvarenTestCatalogue.Storage()), table);
+            return new ItemRandomChoiceProcessor(new StorageItemLoader(), table);
         }
 
         private static Dictionary<string, DropItemResult> Roll(ItemRandomChoiceProcessor processor)

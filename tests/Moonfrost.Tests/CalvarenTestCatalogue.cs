@@ -43,8 +43,8 @@ namespace Moonfrost.Tests
         }
     }
 
-    /// <summary>Hands out plain accessors over a storage, as the item service does without tags and art.</summary>
-    internal class StorageItemLoader : IItemAccessorLoader<ItemAccessor>
+    /// <summary>Hands out definitions and plain accessors over a storage, as the item service does without tags and art.</summary>
+    internal class StorageItemLoader : IItemAccessorLoader<ItemAccessor>, IItemDefinitionLoader
     {
         private readonly ItemDataStorage _storage = CalvarenTestCatalogue.Storage();
 
@@ -52,6 +52,11 @@ namespace Moonfrost.Tests
         {
             var definition = _storage.GetItem(itemId);
             return UniTask.FromResult(definition == null ? null : new ItemAccessor(definition));
+        }
+
+        public ItemDefinition GetItemDefinition(string itemId)
+        {
+            return _storage.GetItem(itemId);
         }
 
         public UniTask<ItemAccessor[]> GetAllItems()

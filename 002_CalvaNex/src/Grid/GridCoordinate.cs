@@ -9,7 +9,7 @@ namespace CALVAREN.WorldMap.Grid
     /// A cell position on a map grid (x, z horizontal, y up), compared by value.
     /// </summary>
     [Serializable]
-    public struct GridCoordinate : IEquatable<GridCoordinate>, IModelSerializable<GridCoordinateModel>
+    public struct GridCoordinate : IEquatable<GridCoordinate>, IModelSerializable<GridCoordinateModel>, ISerializable
     {
         public int x;
         public int y;
@@ -48,6 +48,12 @@ namespace CALVAREN.WorldMap.Grid
         public GridCoordinateModel GetSerializableModel()
         {
             return new GridCoordinateModel(x, y, z);
+        }
+
+        /// <summary>The "x,y,z" form that <see cref="GridCoordinate(string)"/> reads back.</summary>
+        public string SerializeJSON()
+        {
+            return GetSerializableModel().SerializeCustom();
         }
 
         public void DeserializeFromModel(GridCoordinateModel model)

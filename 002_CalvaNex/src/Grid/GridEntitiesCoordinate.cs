@@ -7,7 +7,7 @@ namespace CALVAREN.WorldMap.Grid
 {
     /// <summary>
     /// A cell position on the entity (item placement, 4 cells per terrain tile side) grid, compared by value; kept apart from the other grids' coordinates,
-    /// converted through <see cref="GridCoordinate"/>.
+    /// widened to <see cref="GridCoordinate"/> implicitly and narrowed from it explicitly.
     /// </summary>
     [Serializable]
     public struct GridEntitiesCoordinate : IEquatable<GridEntitiesCoordinate>, IModelSerializable<GridCoordinateModel>
@@ -75,7 +75,7 @@ namespace CALVAREN.WorldMap.Grid
         public static bool operator ==(GridEntitiesCoordinate a, GridEntitiesCoordinate b) => a.Equals(b);
         public static bool operator !=(GridEntitiesCoordinate a, GridEntitiesCoordinate b) => !a.Equals(b);
 
-        public static explicit operator GridCoordinate(GridEntitiesCoordinate a) => new GridCoordinate(a.x, a.y, a.z);
+        public static implicit operator GridCoordinate(GridEntitiesCoordinate a) => new GridCoordinate(a.x, a.y, a.z);
         public static explicit operator GridEntitiesCoordinate(GridCoordinate a) => new GridEntitiesCoordinate(a.x, a.y, a.z);
 
         public bool Equals(GridEntitiesCoordinate other) => x == other.x && y == other.y && z == other.z;

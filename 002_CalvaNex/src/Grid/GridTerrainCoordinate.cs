@@ -7,7 +7,7 @@ namespace CALVAREN.WorldMap.Grid
 {
     /// <summary>
     /// A cell position on the terrain tile grid, compared by value; kept apart from the other grids' coordinates,
-    /// converted through <see cref="GridCoordinate"/>.
+    /// widened to <see cref="GridCoordinate"/> implicitly and narrowed from it explicitly.
     /// </summary>
     [Serializable]
     public struct GridTerrainCoordinate : IEquatable<GridTerrainCoordinate>, IModelSerializable<GridCoordinateModel>
@@ -75,7 +75,7 @@ namespace CALVAREN.WorldMap.Grid
         public static bool operator ==(GridTerrainCoordinate a, GridTerrainCoordinate b) => a.Equals(b);
         public static bool operator !=(GridTerrainCoordinate a, GridTerrainCoordinate b) => !a.Equals(b);
 
-        public static explicit operator GridCoordinate(GridTerrainCoordinate a) => new GridCoordinate(a.x, a.y, a.z);
+        public static implicit operator GridCoordinate(GridTerrainCoordinate a) => new GridCoordinate(a.x, a.y, a.z);
         public static explicit operator GridTerrainCoordinate(GridCoordinate a) => new GridTerrainCoordinate(a.x, a.y, a.z);
 
         public bool Equals(GridTerrainCoordinate other) => x == other.x && y == other.y && z == other.z;

@@ -7,7 +7,7 @@ namespace CALVAREN.WorldMap.Grid
 {
     /// <summary>
     /// A cell position on the terrain visual (between terrain tile centres) grid, compared by value; kept apart from the other grids' coordinates,
-    /// converted through <see cref="GridCoordinate"/>.
+    /// widened to <see cref="GridCoordinate"/> implicitly and narrowed from it explicitly.
     /// </summary>
     [Serializable]
     public struct GridTerrainVisualCoordinate : IEquatable<GridTerrainVisualCoordinate>, IModelSerializable<GridCoordinateModel>
@@ -75,7 +75,7 @@ namespace CALVAREN.WorldMap.Grid
         public static bool operator ==(GridTerrainVisualCoordinate a, GridTerrainVisualCoordinate b) => a.Equals(b);
         public static bool operator !=(GridTerrainVisualCoordinate a, GridTerrainVisualCoordinate b) => !a.Equals(b);
 
-        public static explicit operator GridCoordinate(GridTerrainVisualCoordinate a) => new GridCoordinate(a.x, a.y, a.z);
+        public static implicit operator GridCoordinate(GridTerrainVisualCoordinate a) => new GridCoordinate(a.x, a.y, a.z);
         public static explicit operator GridTerrainVisualCoordinate(GridCoordinate a) => new GridTerrainVisualCoordinate(a.x, a.y, a.z);
 
         public bool Equals(GridTerrainVisualCoordinate other) => x == other.x && y == other.y && z == other.z;

@@ -7,7 +7,7 @@ namespace CALVAREN.WorldMap.Grid
 {
     /// <summary>
     /// A cell position on the wall (tile corner) grid, compared by value; kept apart from the other grids' coordinates,
-    /// converted through <see cref="GridCoordinate"/>.
+    /// widened to <see cref="GridCoordinate"/> implicitly and narrowed from it explicitly.
     /// </summary>
     [Serializable]
     public struct GridWallCoordinate : IEquatable<GridWallCoordinate>, IModelSerializable<GridCoordinateModel>
@@ -75,7 +75,7 @@ namespace CALVAREN.WorldMap.Grid
         public static bool operator ==(GridWallCoordinate a, GridWallCoordinate b) => a.Equals(b);
         public static bool operator !=(GridWallCoordinate a, GridWallCoordinate b) => !a.Equals(b);
 
-        public static explicit operator GridCoordinate(GridWallCoordinate a) => new GridCoordinate(a.x, a.y, a.z);
+        public static implicit operator GridCoordinate(GridWallCoordinate a) => new GridCoordinate(a.x, a.y, a.z);
         public static explicit operator GridWallCoordinate(GridCoordinate a) => new GridWallCoordinate(a.x, a.y, a.z);
 
         public bool Equals(GridWallCoordinate other) => x == other.x && y == other.y && z == other.z;

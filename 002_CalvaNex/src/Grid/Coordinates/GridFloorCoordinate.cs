@@ -7,7 +7,7 @@ namespace CALVAREN.WorldMap.Grid.Coordinates
 {
     /// <summary>
     /// A cell position on the floor grid, compared by value; kept apart from the other grids' coordinates,
-    /// converted through <see cref="GridCoordinate"/>.
+    /// widened to <see cref="GridCoordinate"/> implicitly and narrowed from it explicitly.
     /// </summary>
     [Serializable]
     public struct GridFloorCoordinate : IEquatable<GridFloorCoordinate>, IModelSerializable<GridCoordinateModel>
@@ -75,7 +75,7 @@ namespace CALVAREN.WorldMap.Grid.Coordinates
         public static bool operator ==(GridFloorCoordinate a, GridFloorCoordinate b) => a.Equals(b);
         public static bool operator !=(GridFloorCoordinate a, GridFloorCoordinate b) => !a.Equals(b);
 
-        public static explicit operator GridCoordinate(GridFloorCoordinate a) => new GridCoordinate(a.x, a.y, a.z);
+        public static implicit operator GridCoordinate(GridFloorCoordinate a) => new GridCoordinate(a.x, a.y, a.z);
         public static explicit operator GridFloorCoordinate(GridCoordinate a) => new GridFloorCoordinate(a.x, a.y, a.z);
 
         public bool Equals(GridFloorCoordinate other) => x == other.x && y == other.y && z == other.z;

@@ -20,6 +20,8 @@ namespace CALVAREN.Items.Container
 
         public ItemAccessor Definition => _definition;
 
+        public string ItemId => _definition?.Id;
+
         public ItemSlotAdditionalData AdditionalData => _additionalData;
 
         public IFuelProvider FuelProvider { get; private set; }

@@ -52,7 +52,7 @@ namespace CALVAREN
             }
         }
 
-        public static GridCoordinate GetGridOffset(EnumDirection direction)
+        public static GridCoordinate GetGridOffset(this EnumDirection direction)
         {
             switch (direction)
             {

@@ -63,6 +63,17 @@ namespace UnityEngine
             protected override JsonObjectContract CreateObjectContract(Type objectType)
             {
                 JsonObjectContract contract = base.CreateObjectContract(objectType);
+                if (!objectType.IsValueType)
+                {
+                    // Unity never calls a constructor with parameters: the parameterless one, else none.
+                    bool hasDefault = objectType.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null;
+                    contract.OverrideCreator = null;
+                    contract.CreatorParameters.Clear();
+                    contract.DefaultCreator = () => hasDefault
+                        ? Activator.CreateInstance(objectType, true)
+                        : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(objectType);
+                    contract.DefaultCreatorNonPublic = false;
+                }
                 if (typeof(ISerializationCallbackReceiver).IsAssignableFrom(objectType))
                 {
                     contract.OnSerializingCallbacks.Add((o, _) => ((ISerializationCallbackReceiver)o).OnBeforeSerialize());

@@ -69,6 +69,7 @@ namespace Moonfrost.ServiceManagement.Boot
             await ServiceLocator.Active.Register(new EndOfEventManager());
             await ServiceLocator.Active.Register(new DialogueManagerService());
             await ServiceLocator.Active.Register(new AnalyticsService());
+            await ServiceLocator.Active.Register(new Moonfrost.Debugging.DebuggingMenuService());
         }
     }
 }

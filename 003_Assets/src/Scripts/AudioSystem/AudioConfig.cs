@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Moonfrost.AudioSystem;
 using CALVAREN;
 using Moonfrost.Services;
-using Moonfrost.Catalogue;
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.SceneManagement;

@@ -1,5 +1,4 @@
 using Moonfrost.Data.DataLoading;
-using Moonfrost.Serialization.API;
 using Moonfrost.Services;
 
 using UnityEngine;

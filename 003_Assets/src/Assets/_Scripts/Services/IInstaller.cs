@@ -1,0 +1,9 @@
+using Cysharp.Threading.Tasks;
+
+namespace Moonfrost.Services
+{
+    public interface IInstaller
+    {
+        UniTask InstallServices();
+    }
+}

@@ -1,0 +1,8 @@
+namespace Moonfrost.Graphics.Data
+{
+    public enum EnumFacing
+    {
+        Front,
+        Back
+    }
+}

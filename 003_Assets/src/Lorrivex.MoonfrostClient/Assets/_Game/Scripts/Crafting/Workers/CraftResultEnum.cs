@@ -1,0 +1,9 @@
+namespace Moonfrost.Crafting.Workers
+{
+    public enum CraftResultEnum
+    {
+        Success,
+        Fail,
+        CraftingAlreadyComplete
+    }
+}

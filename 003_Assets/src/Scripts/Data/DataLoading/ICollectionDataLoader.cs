@@ -1,0 +1,11 @@
+using Cysharp.Threading.Tasks;
+
+namespace Moonfrost.Data.DataLoading
+{
+    public interface ICollectionDataLoader<TItem>
+    {
+        TItem[] GetAll();
+
+        UniTask<TItem[]> GetAllAsync();
+    }
+}

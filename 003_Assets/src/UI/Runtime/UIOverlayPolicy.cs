@@ -1,0 +1,8 @@
+namespace Moonfrost.UI
+{
+    public enum UIOverlayPolicy
+    {
+        Allow,
+        Disallow
+    }
+}

@@ -1,0 +1,10 @@
+namespace Moonfrost.UI
+{
+    public enum UISpawnPolicy
+    {
+        Additive,
+        Exclusive,
+        ExclusiveInclDetached,
+        Detached
+    }
+}

@@ -1,9 +1,7 @@
 using System;
 using UnityEngine;
-using Moonfrost.Managers;
 using Moonfrost.Network.DataStructures;
 using Cysharp.Threading.Tasks;
-using Moonfrost.Managers.Core;
 using System.Net.Http;
 
 namespace Moonfrost.Network.MicroServices.Identity

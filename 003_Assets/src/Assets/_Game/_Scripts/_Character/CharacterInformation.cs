@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Moonfrost.Character
+{
+    public class CharacterInformation
+    {
+        public Vector3 position;
+    }
+}

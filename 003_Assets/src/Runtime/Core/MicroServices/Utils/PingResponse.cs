@@ -1,0 +1,10 @@
+using System;
+
+namespace Moonfrost.Network.DataStructures
+{
+    [Serializable]
+    public class PingResponse
+    {
+        public long timeleft;
+    }
+}

@@ -1,0 +1,6 @@
+namespace Moonfrost.Network.QueryForms
+{
+    public interface IQueryBody
+    {
+    }
+}

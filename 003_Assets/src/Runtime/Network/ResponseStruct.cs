@@ -1,0 +1,8 @@
+namespace Moonfrost.Network
+{
+    public struct ResponseStruct
+    {
+        public int code;
+        public string message;
+    }
+}

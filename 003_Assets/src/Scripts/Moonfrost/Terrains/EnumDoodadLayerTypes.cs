@@ -1,0 +1,8 @@
+namespace Moonfrost
+{
+    public enum EnumDoodadLayerTypes
+    {
+        Flower,
+        Grass,
+    }
+}

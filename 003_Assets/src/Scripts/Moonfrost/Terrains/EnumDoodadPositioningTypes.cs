@@ -1,0 +1,9 @@
+namespace Moonfrost
+{
+    public enum EnumDoodadPositioningTypes
+    {
+        CanSpread,
+        CenteredTinyRandom,
+        CenteredOnTile,
+    }
+}

@@ -1,0 +1,9 @@
+namespace Moonfrost.WorldMap.Data.Rooms
+{
+    public enum DataRoomType
+    {
+        Inside,
+        Outside,
+        TouchesEdge,
+    }
+}

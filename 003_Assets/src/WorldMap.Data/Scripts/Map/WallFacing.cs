@@ -1,0 +1,9 @@
+namespace Moonfrost.WorldMap.Data
+{
+    public enum WallFacing
+    {
+        Left,
+        Right,
+        EastWest,
+    }
+}

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using CALVAREN;
 using CALVAREN.Serialisation;
 using CALVAREN.WorldMap.Grid;
 using UnityEngine;

@@ -1,3 +1,4 @@
+using CALVAREN;
 using CALVAREN.WorldMap.Grid;
 using Moonfrost.WorldMap.Data;
 using Moonfrost.WorldMap.Tiling;

@@ -2,14 +2,14 @@ using System;
 using System.Collections.Generic;
 using Cysharp.Threading.Tasks;
 using JetBrains.Annotations;
-using Valmedex.Data.DataLoading;
-using Valmedex.WorldMap.Components;
-using Valmedex.WorldMap.Data;
-using Valmedex.WorldMap.Grid;
+using Moonfrost.Data.DataLoading;
+using Moonfrost.WorldMap.Components;
+using Moonfrost.WorldMap.Data;
+using Moonfrost.WorldMap.Grid;
 using CALVAREN.WorldMap.Grid.Coordinates;
 using UnityEngine;
 
-namespace Valmedex.WorldMap.Workers
+namespace Moonfrost.WorldMap.Workers
 {
     public class MapFloorManager
     {

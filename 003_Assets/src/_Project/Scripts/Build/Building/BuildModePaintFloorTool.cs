@@ -1,13 +1,13 @@
 using System.Collections.Generic;
 using Cysharp.Threading.Tasks;
 using CALVAREN.WorldMap.Grid.Coordinates;
-using Valmedex.Audio.Data;
-using Valmedex.AudioSystem;
-using Valmedex.Services.Gameplay;
-using Valmedex.WorldMap.Data;
-using Valmedex.WorldMap.Workers;
+using Moonfrost.Audio.Data;
+using Moonfrost.AudioSystem;
+using Moonfrost.Services.Gameplay;
+using Moonfrost.WorldMap.Data;
+using Moonfrost.WorldMap.Workers;
 
-namespace Valmedex.WorldMap.Editing
+namespace Moonfrost.WorldMap.Editing
 {
     public class BuildModePaintFloorTool
     {

@@ -1,5 +1,5 @@
 using MFAttributes;
-using Moonfrost.Timer;
+using Timer = Moonfrost.Timer;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 

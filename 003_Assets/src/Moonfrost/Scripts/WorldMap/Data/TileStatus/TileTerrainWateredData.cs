@@ -6,7 +6,7 @@ using Moonfrost.Audio.Data;
 using Moonfrost.WorldMap.Data;
 using Moonfrost.VFX;
 using MFAttributes;
-using Timer = Moonfrost.Timer.Timer;
+using Timer = Moonfrost.Timer;
 
 namespace Moonfrost.WorldMap.Data
 {

@@ -1,4 +1,5 @@
 using System;
+using CALVAREN;
 using Moonfrost.Tags;
 using Moonfrost.WorldMap.Tiling;
 

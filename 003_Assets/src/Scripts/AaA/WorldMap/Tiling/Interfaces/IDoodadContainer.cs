@@ -1,0 +1,7 @@
+namespace Moonfrost.WorldMap
+{
+    /// <summary>An area that can carry doodads (grass, flowers).</summary>
+    public interface IDoodadContainer
+    {
+    }
+}

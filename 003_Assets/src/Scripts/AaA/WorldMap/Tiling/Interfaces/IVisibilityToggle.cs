@@ -1,0 +1,7 @@
+namespace Moonfrost.WorldMap
+{
+    public interface IVisibilityToggle
+    {
+        void SetVisible(bool visible);
+    }
+}

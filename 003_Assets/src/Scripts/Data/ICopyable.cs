@@ -1,0 +1,7 @@
+namespace Moonfrost
+{
+    public interface ICopyable<T>
+    {
+        void CopyFrom(T other);
+    }
+}

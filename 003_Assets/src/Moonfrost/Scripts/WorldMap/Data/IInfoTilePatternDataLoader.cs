@@ -1,0 +1,6 @@
+namespace Moonfrost.WorldMap.Data
+{
+    public interface IInfoTilePatternDataLoader
+    {
+    }
+}

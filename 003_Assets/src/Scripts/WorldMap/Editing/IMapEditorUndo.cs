@@ -1,0 +1,7 @@
+namespace Moonfrost.WorldMap.Editing
+{
+    public interface IMapEditorUndo
+    {
+        void RegisterMapUndo();
+    }
+}

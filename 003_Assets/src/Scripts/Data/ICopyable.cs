@@ -1,4 +1,4 @@
-namespace Moonfrost
+namespace Moonfrost.Data
 {
     public interface ICopyable<T>
     {

@@ -1,0 +1,7 @@
+namespace Moonfrost.Data
+{
+    public interface ICopyable<T>
+    {
+        void CopyFrom(T other);
+    }
+}

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Cysharp.Threading.Tasks;
 using Moonfrost.Services;
-using Moonfrost.Services.Events.GameEvents;
 using Moonfrost.Network;
 using Moonfrost.Network.Mediators;
 using Moonfrost.Network.DataStructures;

@@ -1,0 +1,8 @@
+namespace Moonfrost.UI.Screens.StartScreen
+{
+    public enum EmailConfirmationType
+    {
+        RegistrationEmail,
+        ResetPasswordEmail
+    }
+}

@@ -21,6 +21,8 @@ namespace Moonfrost.Tests
     {
         private readonly GameServer _server;
         private readonly NetworkService _network;
+        private readonly AccountServiceConfig _accountConfig;
+        private readonly string _accountUrl;
 
         public NetworkTests()
         {
@@ -35,14 +37,19 @@ namespace Moonfrost.Tests
             ServiceLocator.Create();
             Await(new CoroutineManagerInitializer().InstallServices());
             Await(ServiceLocator.Active.Register(new NetworkService()));
-            var config = Addressables.LoadAssetAsync<NetworkConfiguration>(NetworkService.NETWORK_CONFIG_PATH).WaitForCompletion();
-            config.AccountServiceConfig.accountServiceURL = _server.BaseUrl;
+            _accountConfig = Addressables.LoadAssetAsync<NetworkConfiguration>(NetworkService.NETWORK_CONFIG_PATH).WaitForCompletion().AccountServiceConfig;
+            _accountUrl = _accountConfig.accountServiceURL;
+            _accountConfig.accountServiceURL = _server.BaseUrl;
             _network = ServiceLocator.Active.Get<NetworkService>();
             _network.Activate().Forget();
             Await(UniTask.WaitUntil(() => NetworkService.ACCOUNTS_API_URL == _server.BaseUrl));
         }
 
-        public void Dispose() => _server.Dispose();
+        public void Dispose()
+        {
+            _accountConfig.accountServiceURL = _accountUrl;
+            _server.Dispose();
+        }
 
         [Fact]
         public void SignUpThenLogInWithTheRightPasswordOnly()

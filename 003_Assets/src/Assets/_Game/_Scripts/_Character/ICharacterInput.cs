@@ -1,0 +1,7 @@
+namespace Moonfrost.Character
+{
+    public interface ICharacterInput
+    {
+        bool IsQueueBreaker { get; }
+    }
+}

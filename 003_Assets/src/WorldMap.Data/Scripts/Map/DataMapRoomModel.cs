@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 using Moonfrost.WorldMap.Data.Rooms;
 using CALVAREN.WorldMap.Grid.Coordinates;

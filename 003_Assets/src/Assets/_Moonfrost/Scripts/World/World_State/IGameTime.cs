@@ -1,0 +1,9 @@
+namespace Moonfrost
+{
+    public interface IGameTime
+    {
+        GameTimestamp Timestamp { get; }
+
+        float RTToGT { get; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Moonfrost
+{
+    public enum EnumPlatform
+    {
+        All,
+        Windows,
+        Linux
+    }
+}

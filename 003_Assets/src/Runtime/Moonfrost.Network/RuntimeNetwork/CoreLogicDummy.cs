@@ -1,11 +1,12 @@
+using System;
+
 namespace CALVAREN
 {
     public static class CoreLogicDummy
     {
-        // The socket ping carries no data: the connection itself identifies the session.
         public static string GetPingPackage()
         {
-            return "{}";
+            return $"{{\"sentAt\":{DateTimeOffset.UtcNow.ToUnixTimeMilliseconds()}}}";
         }
     }
 }

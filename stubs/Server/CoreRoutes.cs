@@ -14,6 +14,14 @@ namespace Moonfrost.StandInServer
         public TimeSpan EventLength { get; set; } = TimeSpan.FromDays(7);
         private readonly long _eventStart = NowMs();
 
+        public int ContributionTotal(string uuid, string actionType, string itemId, string groupId = "")
+        {
+            lock (_lock)
+            {
+                return _contributions.GetValueOrDefault($"{uuid}/{actionType}/{itemId}/{groupId}");
+            }
+        }
+
         private Reply Timestamp() => Json(new { timestamp = NowMs().ToString() });
 
         private Reply Join(Call c)

@@ -74,17 +74,7 @@ namespace Moonfrost.Tests
         [Fact]
         public void JoinTheListedWorldAndKeepTheCharacterInTheCloud()
         {
-            LogInGuest();
-            var worlds = JsonUtility.FromJson<MainConfigList>(Await(_network.NetworkAccount.LoadMainConfigs()));
-            Assert.Single(worlds.list);
-            Assert.Equal(_server.BaseUrl, worlds.list[0].mainUrl);
-
-            // What ServerSelectionPanel.SelectConfig does with the chosen world.
-            _network.MainConfigMediator.MainConfigData = worlds.list[0];
-            _network.Activate().Forget();
-            Await(UniTask.WaitUntil(() => _network.NetworkWorld != null && Math.Abs((_network.NetworkWorld.ServerTimestamp - DateTime.UtcNow).TotalMinutes) < 1));
-
-            Assert.True(Await(_network.Join()));
+            JoinTheOnlyWorld();
             Assert.True(_network.CharacterData.isEmpty);
             Assert.Equal("local-event", _network.NetworkCharacter.eventId);
 
@@ -145,6 +135,10 @@ namespace Moonfrost.Tests
                 PlayerLoopRunner.RunFrame();
                 System.Threading.Thread.Sleep(1);
             }
+            if (!awaiter.IsCompleted)
+            {
+                throw new TimeoutException("no answer in ten seconds");
+            }
             return awaiter.GetResult();
         }
 
@@ -154,6 +148,31 @@ namespace Moonfrost.Tests
         {
             await task;
             return true;
+        }
+
+        [Fact]
+        public void ContributionsReachTheLeaderboardInOneBatch()
+        {
+            JoinTheOnlyWorld();
+            _network.NetworkContribution.Add("Harvest", "Wheat", null, 2);
+            _network.NetworkContribution.Add("Harvest", "Wheat", null, 3);
+            string uid = _network.NetworkIdentity.identityData.player.uid;
+            Await(UniTask.WaitUntil(() => _server.ContributionTotal(uid, "harvest", "wheat") > 0));
+            Assert.Equal(5, _server.ContributionTotal(uid, "harvest", "wheat"));
+        }
+
+        private void JoinTheOnlyWorld()
+        {
+            LogInGuest();
+            var worlds = JsonUtility.FromJson<MainConfigList>(Await(_network.NetworkAccount.LoadMainConfigs()));
+            Assert.Single(worlds.list);
+            Assert.Equal(_server.BaseUrl, worlds.list[0].mainUrl);
+
+            // What ServerSelectionPanel.SelectConfig does with the chosen world.
+            _network.MainConfigMediator.MainConfigData = worlds.list[0];
+            _network.Activate().Forget();
+            Await(UniTask.WaitUntil(() => _network.NetworkWorld != null && Math.Abs((_network.NetworkWorld.ServerTimestamp - DateTime.UtcNow).TotalMinutes) < 1));
+            Assert.True(Await(_network.Join()));
         }
 
         private void LogInGuest()

@@ -47,6 +47,7 @@ namespace Moonfrost.Tests
 
         public void Dispose()
         {
+            _network.NetworkContribution?.Disable();
             _accountConfig.accountServiceURL = _accountUrl;
             _server.Dispose();
         }

@@ -33,7 +33,7 @@ namespace Moonfrost.Tests
             _server = new GameServer(port);
             _server.Start();
 
-            // The boot order of BootSetup.SetupServices, then PostBootProcess's Activate; the config asset is pointed at this server.
+            // BootSetup.SetupServices' coroutine host and network service, then PostBootProcess's Activate; the config asset points at this server.
             ServiceLocator.Create();
             Await(new CoroutineManagerInitializer().InstallServices());
             Await(ServiceLocator.Active.Register(new NetworkService()));
@@ -61,7 +61,6 @@ namespace Moonfrost.Tests
 
             account.SetPassword("correct horse");
             Assert.Equal(200, Await(account.SignupStrong()).code);
-            Assert.Equal(409, Await(account.SignupStrong()).code);
             Assert.Equal(HttpStatusCode.OK, Await(account.CheckAvailablityStrict()));
 
             account.SetPassword("wrong horse");

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Moonfrost
+{
+    [CreateAssetMenu(fileName = "DynamicWindProperty", menuName = "Moonfrost/Properties/DynamicWindProperty")]
+    public class DynamicWindProperty : ScriptableProperty<DynamicWindMessage>
+    {
+    }
+}

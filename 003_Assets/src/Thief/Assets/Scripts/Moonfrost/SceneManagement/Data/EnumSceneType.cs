@@ -1,0 +1,9 @@
+namespace Moonfrost
+{
+    public enum EnumSceneType
+    {
+        UI,
+        Map,
+        Main
+    }
+}

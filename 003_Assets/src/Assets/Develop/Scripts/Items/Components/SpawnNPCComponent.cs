@@ -46,7 +46,7 @@ namespace Moonfrost.Items.Components
                 //Spawn NPC at random tile location nearby owner, or on Owner if couldnt find anywhere
                 if (randomSpace != null)
                 {
-                    SpaceContainer container = mapLoader.MapToUse.FindOrCreateContainerAtWorldPos(randomSpace.Position, _definition.AreaShape);
+                    IContainer container = mapLoader.MapToUse.FindOrCreateContainerAtWorldPos(randomSpace.Position, _definition.AreaShape);
                     container.Place(_npc);
                     return; //If spawning at a new pos, dont snap back to owner.
                 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using Cysharp.Threading.Tasks;
 using CALVAREN;
+using CALVAREN.Items.Data;
 using CALVAREN.WorldMap;
 using Moonfrost.Items.Data;
 using Moonfrost.WorldMap.Data;

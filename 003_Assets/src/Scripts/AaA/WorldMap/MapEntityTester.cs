@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using MFAttributes;
+using Moonfrost.Tags;
 using Moonfrost.Creatures;
 using UnityEngine;
 

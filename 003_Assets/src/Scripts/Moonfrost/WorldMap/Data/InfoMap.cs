@@ -5,6 +5,7 @@ using Moonfrost.Climates;
 using Moonfrost.Data;
 using Moonfrost.WorldMap.Data;
 using MFAttributes;
+using Moonfrost.Tags;
 using UnityEngine;
 using UnityEngine.Serialization;
 

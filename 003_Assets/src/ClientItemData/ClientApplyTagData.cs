@@ -1,11 +1,8 @@
 using MFAttributes;
 using CALVAREN.Items.Data;
 using Moonfrost.Items.Data;
-using Moonfrost.Items.Extensions;
-using Moonfrost.Items.ItemData;
 using Moonfrost.Serialization;
 using Moonfrost.Tags;
-using Moonfrost.Utility;
 using Newtonsoft.Json;
 using System;
 using UnityEngine;

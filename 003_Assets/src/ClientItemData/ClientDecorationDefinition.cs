@@ -1,22 +1,13 @@
 using System;
 using MFAttributes;
 using CALVAREN.Items.Data;
-using Moonfrost.Items.Extensions;
 using Moonfrost.Serialization;
 using Moonfrost.Tags;
 using Moonfrost.Tags.Data;
-using Moonfrost.Utility;
 using Newtonsoft.Json;
 using UnityEngine;
 using Cysharp.Threading.Tasks;
-using Moonfrost.Pooling;
-using Moonfrost.Items.Animation;
-using Moonfrost.Furniture;
-using CALVAREN.Items.Accessors;
-using Moonfrost.WorldEntities;
 using UnityEngine.AddressableAssets;
-using Moonfrost.Items.Animation.Conditions;
-using Moonfrost.iOS.IAP;
 using Moonfrost.Audio.Data;
 
 namespace Moonfrost.Items.Data

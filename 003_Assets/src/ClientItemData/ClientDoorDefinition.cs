@@ -1,5 +1,4 @@
 using CALVAREN.Items.Data;
-using Moonfrost.Items.Extensions;
 using Moonfrost.Serialization;
 using Newtonsoft.Json;
 using System.Text;
@@ -8,12 +7,8 @@ using UnityEngine.AddressableAssets;
 using MFAttributes;
 using Moonfrost.Tags;
 using Cysharp.Threading.Tasks;
-using Moonfrost.Pooling;
-using Moonfrost.Items.Animation;
 using Moonfrost.Tags.Data;
-using Moonfrost.Furniture;
 using System;
-using CALVAREN.Items.Accessors;
 
 namespace Moonfrost.Items.Data
 {

@@ -1,5 +1,4 @@
 using CALVAREN.Items.Data;
-using Moonfrost.Items.Extensions;
 using Newtonsoft.Json;
 using System;
 using System.Text;

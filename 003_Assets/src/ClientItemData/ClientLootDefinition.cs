@@ -1,6 +1,5 @@
 using MFAttributes;
 using CALVAREN.Items.Data;
-using Moonfrost.Items.Extensions;
 using Moonfrost.Items.LootItems;
 using Newtonsoft.Json;
 using System;

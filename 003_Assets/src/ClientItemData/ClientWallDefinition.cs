@@ -1,4 +1,3 @@
-using Moonfrost.Items.Extensions;
 using Moonfrost.Serialization.Helpers;
 using Newtonsoft.Json;
 using System;

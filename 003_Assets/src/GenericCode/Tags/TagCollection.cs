@@ -1,5 +1,4 @@
 using Moonfrost.Data;
-using Moonfrost.Data.Data;
 using System.Collections.Generic;
 using Moonfrost.Serialization;
 using System.Text;

@@ -1,4 +1,4 @@
-namespace Moonfrost
+namespace Moonfrost.Data
 {
     /// <summary>Something found by its id (static data entries, tags, saved entities).</summary>
     public interface IIdentifiable<T>

@@ -9,7 +9,7 @@ namespace MFAttributes
         Inherited = false, AllowMultiple = false)]
     public class StaticDataGroupAttribute : Attribute
     {
-        public StaticDataGroupAttribute(string dataClass, bool addressable, string labelOverride = null)
+        public StaticDataGroupAttribute(string dataClass, bool addressable = true, string labelOverride = null)
         {
             m_dataClass = dataClass;
             m_addressable = addressable;

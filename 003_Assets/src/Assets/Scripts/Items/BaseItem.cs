@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using JetBrains.Annotations;
 using CALVAREN.Items.Data;
-using CALVAREN.Reference;
 using Moonfrost.Behaviour;
 using Moonfrost.Items.Data;
 using Moonfrost.Tags;

@@ -4,7 +4,6 @@ using UnityEngine;
 using Cysharp.Threading.Tasks;
 
 using CALVAREN.Items.Data;
-using Moonfrost.HealthSystem;
 using Moonfrost.Services;
 using Moonfrost.Tags.Data;
 

@@ -1,6 +1,4 @@
-using Moonfrost.Data.Data;
 using Moonfrost.Data.DataLoading;
-using CALVAREN.CacheAndLoad;
 using UnityEngine.AddressableAssets;
 
 namespace Moonfrost.Tags.Data

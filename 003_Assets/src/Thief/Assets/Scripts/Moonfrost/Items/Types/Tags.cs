@@ -9,6 +9,8 @@ namespace Moonfrost.Tags
     public abstract class Tag : ScriptableObject, IIdentifiable<string>, IOrderable
     {
         public const string DATA_GROUP = "Moonfrost.Tag";
+        public const string NameOfDataGroup = DATA_GROUP;
+        public const string NameColumn = "Tag";
 
         public string Name => _name;
         string IIdentifiable<string>.Id => _name;

@@ -1,0 +1,8 @@
+using Moonfrost.Data.DataLoading;
+
+namespace Moonfrost.Items.Data
+{
+    public interface IDamageTypeDataLoader : IDataLoader<DamageType, string>
+    {
+    }
+}

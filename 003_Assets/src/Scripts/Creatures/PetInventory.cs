@@ -1,4 +1,3 @@
-using Moonfrost.Logic.Variables;
 using CALVAREN.Serialisation;
 using System;
 using System.Collections.Generic;

@@ -34,7 +34,7 @@ namespace Moonfrost.Character.Actions.Commands
         public bool PickUpItem(ClientItemAccessor itemDefinition, int quantity)
         {
 
-            var taken = ServiceLocator.Active.Get<PlayerProfile>().AutoInventory.GenerateItem(itemDefinition, quantity);
+            ServiceLocator.Active.Get<PlayerProfile>().AutoInventory.GenerateItem(itemDefinition, quantity);
             _mediatorProvider.NotifyItemPickedUp(itemDefinition, quantity);
 
             return true;

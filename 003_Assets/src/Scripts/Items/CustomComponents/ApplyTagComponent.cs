@@ -1,7 +1,6 @@
 using Moonfrost.Behaviour;
 using Moonfrost.Items.Data;
 using CALVAREN.Items.Data;
-using Moonfrost.Productivity;
 using Moonfrost.Tags;
 using UnityEngine;
 using UnityEngine.Events;

@@ -1,5 +1,4 @@
 using CALVAREN.Items.Container;
-using Moonfrost.Analytics;
 using Moonfrost.Items.Data;
 using CALVAREN.PlayerData;
 using CALVAREN.Items.Data;

@@ -86,7 +86,7 @@ namespace Moonfrost.Debugging.Items
         private void AddItem(ItemAccessor item)
         {
             var profile = ServiceLocator.Active.Get<PlayerProfile>();
-            IInventory inventory = profile.AutoInventory;
+            CALVAREN.PlayerData.IInventoryProvider inventory = profile.AutoInventory;
             int stackSize = (item.MaxStackSize == 0) ? 99 : item.MaxStackSize;
 
             inventory.GenerateItem(item, stackSize);

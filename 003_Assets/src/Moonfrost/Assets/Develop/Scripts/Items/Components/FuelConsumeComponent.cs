@@ -1,5 +1,4 @@
 using Cysharp.Threading.Tasks;
-using Moonfrost.Extensions;
 using Moonfrost.Services;
 using Moonfrost.UI;
 using UnityEngine;

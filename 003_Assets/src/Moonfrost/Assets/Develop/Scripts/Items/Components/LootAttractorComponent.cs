@@ -1,6 +1,5 @@
 using Moonfrost.Character;
 using CALVAREN.Items.Data;
-using CALVAREN.Inventory.Catalogue;
 using Moonfrost.Items.Data;
 using Moonfrost.Items.LootItems;
 using Moonfrost.Services;

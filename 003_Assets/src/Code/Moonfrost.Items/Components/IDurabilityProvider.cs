@@ -1,0 +1,7 @@
+namespace Moonfrost.Items.Components
+{
+    public interface IDurabilityProvider
+    {
+        int DurabilityLeft { get; }
+    }
+}

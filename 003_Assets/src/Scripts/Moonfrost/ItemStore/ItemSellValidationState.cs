@@ -1,0 +1,10 @@
+namespace Moonfrost
+{
+    public enum ItemSellValidationState
+    {
+        Valid,
+        Invalid,
+        NotEnoughQuantityToSellInInventory,
+        NoSpaceInInventory
+    }
+}

@@ -24,7 +24,9 @@ namespace Moonfrost
         public enum Direction
         {
             Down,
-            Up
+            Up,
+            Left = Down,
+            Right = Up
         }
 
         //METHODS

@@ -65,7 +65,7 @@ namespace Moonfrost.PlayerData
             _autoInventory = new AutoInventory(ToolInventory, BuildInventory);
             Equipment = new Equipment();
             Hotbar = new Hotbar(ToolInventory, 0, _playerInventoryConfig.HotbarSize - 1, 0);
-            GoalProgression = new GoalProgression();
+            GoalProgression = new GoalProgression(string.Empty);
             _petInventory = new PetInventory();
 
             Hotbar.OnSelectionChanged += OnSelectionChanged;

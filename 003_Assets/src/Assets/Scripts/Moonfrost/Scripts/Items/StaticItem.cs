@@ -13,7 +13,7 @@ using Moonfrost.WorldMap.Data;
 namespace Moonfrost.Items
 {
     [SelectionBase]
-    public class StaticItem : BaseItem, IWorldObject, CALVAREN.Serialisation.IModelSerializable<DataStaticItem>, IDamageable
+    public class StaticItem : BaseItem, IWorldObject, CALVAREN.Serialisation.IModelSerializable<DataStaticItem>, IDamageable, IStaticItemTagContainer
     {
         private CALVAREN.EnumRotation m_currentRotation;
         private CALVAREN.WorldMap.AreaShape _rotatedAreaShape;

@@ -6,6 +6,7 @@ using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.Localization;
 using Moonfrost.Items.Data;
+using Moonfrost.Tags;
 using Moonfrost.Tags.Data;
 using Moonfrost.Creatures.Data;
 using System.Runtime.Serialization;

@@ -158,7 +158,7 @@ namespace Moonfrost.Tags
 
             foreach (var tag in _unhandledTags)
             {
-                var data = tag.Id;
+                var data = ((IIdentifiable<string>)tag).Id;
                 statuses.Append(data + ",");
             }
 

@@ -1,5 +1,6 @@
 using CALVAREN.Items.Data;
 using Moonfrost.Audio.Data;
+using Moonfrost.Items.Data;
 using Moonfrost.AudioSystem;
 using Moonfrost.Services;
 using Moonfrost.WorldMap.Data;

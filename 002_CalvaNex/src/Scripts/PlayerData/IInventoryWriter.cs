@@ -1,0 +1,7 @@
+// Marker for inventories that can be written to.
+namespace CALVAREN.PlayerData
+{
+    public interface IInventoryWriter
+    {
+    }
+}

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Moonfrost;
 
 public class BaseThing : MonoBehaviour
 {

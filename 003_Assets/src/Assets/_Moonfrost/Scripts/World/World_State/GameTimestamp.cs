@@ -19,6 +19,11 @@ namespace Moonfrost
 
         public static GameTimestamp Parse(string value)
         {
+            if (string.IsNullOrEmpty(value))
+            {
+                return default;
+            }
+
             string[] parts = value.Split('/');
             return new GameTimestamp
             {

@@ -1,9 +1,0 @@
-using UnityEngine;
-
-namespace Moonfrost
-{
-    [CreateAssetMenu(fileName = "StringProperty", menuName = "Moonfrost/Properties/String")]
-    public class StringProperty : BaseProperty<string>
-    {
-    }
-}

@@ -2,7 +2,6 @@ using DevLocker.References;
 using Moonfrost.Services;
 using Moonfrost.Tags;
 using Moonfrost.WorldMap;
-using CALVAREN.Assets.Extensions;
 using CALVAREN.RandomChoice.Data;
 using System;
 using System.Collections;

@@ -1,0 +1,10 @@
+namespace Moonfrost.Character
+{
+    // The kind of input an animator command answers to.
+    public enum InputType
+    {
+        Movement,
+        Modifier,
+        SingleAction
+    }
+}

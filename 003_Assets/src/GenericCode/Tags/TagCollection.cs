@@ -1,5 +1,4 @@
 using Moonfrost.Data;
-using Moonfrost.Data.Data;
 using System.Collections.Generic;
 using Moonfrost.Serialization;
 using System.Text;
@@ -159,7 +158,7 @@ namespace Moonfrost.Tags
 
             foreach (var tag in _unhandledTags)
             {
-                var data = tag.Id;
+                var data = ((IIdentifiable<string>)tag).Id;
                 statuses.Append(data + ",");
             }
 

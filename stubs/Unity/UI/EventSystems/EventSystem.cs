@@ -5,6 +5,8 @@ namespace UnityEngine.EventSystems
     {
         public static EventSystem current { get; set; }
 
+        public bool IsPointerOverGameObject() => false;
+
         private void OnEnable()
         {
             current = this;

@@ -2,8 +2,8 @@ using UnityEngine;
 
 namespace Moonfrost
 {
-    [CreateAssetMenu(fileName = "StringProperty", menuName = "Moonfrost/Properties/StringProperty")]
-    public class StringProperty : ScriptableProperty<string>
+    [CreateAssetMenu(fileName = "StringProperty", menuName = "Moonfrost/Properties/String")]
+    public class StringProperty : BaseProperty<string>
     {
     }
 }

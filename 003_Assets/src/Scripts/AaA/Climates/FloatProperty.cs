@@ -2,8 +2,8 @@ using UnityEngine;
 
 namespace Moonfrost
 {
-    [CreateAssetMenu(fileName = "FloatProperty", menuName = "Moonfrost/Properties/FloatProperty")]
-    public class FloatProperty : ScriptableProperty<float>
+    [CreateAssetMenu(fileName = "FloatProperty", menuName = "Moonfrost/Properties/Float")]
+    public class FloatProperty : BaseProperty<float>
     {
     }
 }

@@ -2,8 +2,8 @@ using UnityEngine;
 
 namespace Moonfrost
 {
-    [CreateAssetMenu(fileName = "DynamicWindProperty", menuName = "Moonfrost/Properties/DynamicWindProperty")]
-    public class DynamicWindProperty : ScriptableProperty<DynamicWindMessage>
+    [CreateAssetMenu(fileName = "DynamicWindProperty", menuName = "Moonfrost/Properties/Dynamic Wind")]
+    public class DynamicWindProperty : BaseProperty<DynamicWindMessage>
     {
     }
 }

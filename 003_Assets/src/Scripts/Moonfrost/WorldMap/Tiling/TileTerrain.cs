@@ -20,8 +20,11 @@ namespace Moonfrost.WorldMap.Tiling
     {
         private Map _owner;
         private IInfoTerrainDataLoader _terrainDataLoader;
+        private TileTerrainConfig _config;
+        private string _visualTerrainOverride;
         private DataTerrainTile _data;
         private InfoTerrain _infoTerrain;
+        private bool _infoTerrainLoaded;
 
         private PhysicalStateCollection _physicalStates;
         private ObjectTypeCollection _objectTypes;
@@ -34,6 +37,7 @@ namespace Moonfrost.WorldMap.Tiling
 
         public TileTerrain(Map owner, IInfoTerrainDataLoader terrainDataLoader, DataTerrainTile data, TileTerrainConfig config)
         {
+            _config = config;
             SetupDependencies(owner, terrainDataLoader);
             RefreshData(data);
         }
@@ -46,11 +50,36 @@ namespace Moonfrost.WorldMap.Tiling
 
         public EnumTileElevationType ElevationType => _data.typeElevation;
         public string TerrainType => _data.typeTerrainId;
-        public InfoTerrain InfoTerrain => _infoTerrain;
+        public InfoTerrain InfoTerrain
+        {
+            get
+            {
+                if (!_infoTerrainLoaded)
+                {
+                    _infoTerrainLoaded = true;
+                    _infoTerrain = string.IsNullOrEmpty(TerrainType) || TerrainType == InfoTerrain.kEmptyTerrain || _terrainDataLoader == null
+                        ? null
+                        : _terrainDataLoader.Get(TerrainType);
+                }
+                return _infoTerrain;
+            }
+        }
 
-        /// <summary>The terrain used to pick the tile visuals: the terrain's visual substitute when it has one.</summary>
-        public string TerrainVisualType =>
-            _infoTerrain != null && !string.IsNullOrEmpty(_infoTerrain.VisualSubstitute) ? _infoTerrain.VisualSubstitute : TerrainType;
+        /// <summary>
+        /// The terrain used to pick the tile visuals: the one a status shows (tilled soil), else the terrain's visual
+        /// substitute, else the terrain itself.
+        /// </summary>
+        public string TerrainVisualType
+        {
+            get
+            {
+                if (!string.IsNullOrEmpty(_visualTerrainOverride))
+                {
+                    return _visualTerrainOverride;
+                }
+                return InfoTerrain != null && !string.IsNullOrEmpty(InfoTerrain.VisualSubstitute) ? InfoTerrain.VisualSubstitute : TerrainType;
+            }
+        }
 
         public bool IsGround => ElevationType == EnumTileElevationType.Ground;
 
@@ -135,6 +164,17 @@ namespace Moonfrost.WorldMap.Tiling
             OnTerrainTypeElevationChanged(this);
         }
 
+        /// <summary>Shows another terrain while a status lasts (null to show the tile's own terrain again).</summary>
+        public void SetVisualTerrainOverride(string terrainType)
+        {
+            if (_visualTerrainOverride == terrainType)
+            {
+                return;
+            }
+            _visualTerrainOverride = terrainType;
+            OnTerrainTypeElevationChanged(this);
+        }
+
         public bool IsTerrainType(string terrainType)
         {
             return TerrainType == terrainType;
@@ -152,7 +192,15 @@ namespace Moonfrost.WorldMap.Tiling
 
         public void OnSteppedOnto(Vector3 position, Quaternion rotation, bool run)
         {
-            InfoFootsteps footsteps = _infoTerrain?.Footsteps;
+            TileTerrainWateredData wetData = _config.WateredStatusData;
+            if (wetData.FootstepSFX != null && PhysicalStates.Wet)
+            {
+                ServiceLocator.Active.Get<AudioManager>().PlaySFX(wetData.FootstepSFX);
+                VFXSystemInitializer.system.PlayVFX(wetData.FootstepVFX, position, rotation).Forget();
+                return;
+            }
+
+            InfoFootsteps footsteps = InfoTerrain?.Footsteps;
             if (footsteps == null)
             {
                 return;
@@ -205,11 +253,11 @@ namespace Moonfrost.WorldMap.Tiling
             return $"[TileTerrain] {TerrainType} {ElevationType} ({GridPos})";
         }
 
+        /// <summary>The terrain definition is looked up again on next use, and the tags that come from it rebuilt.</summary>
         private void LoadInfoTerrain()
         {
-            _infoTerrain = string.IsNullOrEmpty(TerrainType) || TerrainType == InfoTerrain.kEmptyTerrain || _terrainDataLoader == null
-                ? null
-                : _terrainDataLoader.Get(TerrainType);
+            _infoTerrainLoaded = false;
+            _infoTerrain = null;
             _objectTypes = null;
             _materials = null;
         }
@@ -232,16 +280,18 @@ namespace Moonfrost.WorldMap.Tiling
         {
             if (_physicalStates == null)
             {
+                // One watered and one tilled processor each: the collections of spaces read index 0 of both.
                 _physicalStates = new PhysicalStateCollection(this,
-                    new IStatusProcessor<PhysicalStateTag>[1], new IStatusProcessor<PhysicalStateTag>[1]);
+                    new IStatusProcessor<PhysicalStateTag>[] { new TileTerrainWateredStatus(this, _config.WateredStatusData) },
+                    new IStatusProcessor<PhysicalStateTag>[] { new TileTerrainTilledStatus(this, _config.TilledStatusData) });
             }
 
-            _objectTypes = _infoTerrain != null ? new ObjectTypeCollection(_infoTerrain) : null;
+            _objectTypes = InfoTerrain != null ? new ObjectTypeCollection(InfoTerrain) : null;
 
             _materials = new TagCollection<MaterialTag>();
-            if (_infoTerrain != null)
+            if (InfoTerrain != null)
             {
-                foreach (Tag tag in _infoTerrain.GetAllTags())
+                foreach (Tag tag in InfoTerrain.GetAllTags())
                 {
                     if (tag is MaterialTag materialTag)
                     {

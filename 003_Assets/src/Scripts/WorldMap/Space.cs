@@ -173,9 +173,10 @@ namespace Moonfrost.WorldMap
                 areas.Select(a => (ITagContainer<MaterialTag, TagCollection<MaterialTag>>)a).ToArray());
 
             IAreaStatus mainArea = MainArea;
-            _objectTypes = mainArea != null
-                ? new ObjectTypeCollection(((ITagContainer<ObjectTypeTag, ObjectTypeCollection>)mainArea).Tags)
+            ObjectTypeCollection mainObjectTypes = mainArea != null
+                ? ((ITagContainer<ObjectTypeTag, ObjectTypeCollection>)mainArea).Tags
                 : null;
+            _objectTypes = mainObjectTypes != null ? new ObjectTypeCollection(mainObjectTypes) : null;
         }
 
         PhysicalStateCollection ITagContainer<PhysicalStateTag, PhysicalStateCollection>.Tags => PhysicalStates;

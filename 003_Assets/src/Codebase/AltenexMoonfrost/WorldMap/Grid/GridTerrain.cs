@@ -204,7 +204,7 @@ namespace Moonfrost.WorldMap.Grid
             }
         }
         
-        public IEnumerable<TileTerrain> FindTileTerrainAroundByRadius(GridTerrainCoordinate posCenter, int radius, bool isTryFindGround)
+        public IEnumerable<TileTerrain> FindTileTerrainAroundByRadius(GridTerrainCoordinate posCenter, int radius, bool isTryFindGround = true)
         {
             yield return FindTileTerrainAt(posCenter, isTryFindGround);
             

@@ -3,6 +3,7 @@ using Moonfrost.WorldMap.Components;
 using Moonfrost.WorldMap.Data;
 using Moonfrost.WorldMap.Tiling;
 using CALVAREN.WorldMap.Grid;
+using CALVAREN.WorldMap.Grid.Coordinates;
 
 namespace Moonfrost.WorldMap.Visibility
 {

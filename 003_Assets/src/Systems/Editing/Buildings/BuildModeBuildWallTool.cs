@@ -5,6 +5,7 @@ using Moonfrost.Services.Gameplay;
 using Moonfrost.WorldMap.Data;
 using Moonfrost.WorldMap.Workers;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 namespace Moonfrost.WorldMap.Editing.Buildings

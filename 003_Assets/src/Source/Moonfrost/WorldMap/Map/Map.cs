@@ -18,6 +18,7 @@ using CALVAREN.WorldMap.Grid;
 using CALVAREN.WorldMap.Grid.Coordinates;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Random = UnityEngine.Random;
 

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Cysharp.Threading.Tasks;
 using Moonfrost.Audio.Data;
 using Moonfrost.AudioSystem;

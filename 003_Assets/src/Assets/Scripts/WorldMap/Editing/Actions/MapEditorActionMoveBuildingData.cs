@@ -6,6 +6,7 @@ using CALVAREN.WorldMap;
 using CALVAREN.WorldMap.Grid;
 using CALVAREN.WorldMap.Grid.Coordinates;
 using System.Collections.Generic;
+using UnityEngine;
 
 namespace Moonfrost.WorldMap.Editing
 {

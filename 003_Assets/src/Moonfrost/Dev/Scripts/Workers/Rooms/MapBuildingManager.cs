@@ -1,8 +1,10 @@
 using CALVAREN.WorldMap.Grid.Coordinates;
+using CALVAREN.WorldMap.Grid;
 using Moonfrost.WorldMap.Data;
 using Moonfrost.WorldMap.Data.Rooms;
 using Moonfrost.WorldMap.Grid;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 namespace Moonfrost.WorldMap.Workers

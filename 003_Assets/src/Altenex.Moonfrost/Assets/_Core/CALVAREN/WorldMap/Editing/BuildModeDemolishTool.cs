@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Cysharp.Threading.Tasks;
 using Moonfrost.Items;
 using Moonfrost.Services;
@@ -121,7 +122,7 @@ namespace Moonfrost.WorldMap.Editing
 
             while (_selecting)
             {
-                if (_demolishingSelector.SelectionType == BuildModeDemolishingSelector.SelectionTypeMode.None)
+                if (_demolishingSelector.SelectionType == BuildModeDemolishingSelector.SelectionTypeEnum.None)
                 {
                     await UniTask.Yield();
                     continue;

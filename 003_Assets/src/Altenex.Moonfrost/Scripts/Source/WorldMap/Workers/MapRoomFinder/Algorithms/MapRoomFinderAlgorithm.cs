@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using CALVAREN;
 using Moonfrost.WorldMap.Data;
 using Moonfrost.WorldMap.Data.Rooms;

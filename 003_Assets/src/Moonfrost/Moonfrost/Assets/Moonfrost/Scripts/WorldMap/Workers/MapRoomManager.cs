@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using CALVAREN;
 using Moonfrost.WorldMap.Data;
 using Moonfrost.WorldMap.Data.Rooms;
 using Moonfrost.WorldMap.Grid;
@@ -114,7 +116,7 @@ namespace Moonfrost.WorldMap.Workers
             _mapRoomsByFloor.Clear();
             _mapRoomsById.Clear();
 
-            MapRoomFinder.Room[] rooms = _mapRoomFinder.FindAllRooms(_currentAlgorithm);
+            MapRoomFinder.Room[] rooms = _mapRoomFinder.FindAllRooms(_currentAlgorithm).ToArray();
             foreach (MapRoomFinder.Room room in rooms)
             {
                 DataMapRoom roomData = CreateDataMapRoom(room.RoomCoordinates, room.RoomWalls, room.RoomType);
@@ -216,7 +218,7 @@ namespace Moonfrost.WorldMap.Workers
         {
             HashSet<GridFloorCoordinate> floorCoordinatesInRooms = new HashSet<GridFloorCoordinate>(floorCoordinates);
 
-            MapRoomFinder.Room[] rooms = _mapRoomFinder.FindRooms(_currentAlgorithm, floorCoordinatesInRooms);
+            MapRoomFinder.Room[] rooms = _mapRoomFinder.FindRooms(_currentAlgorithm, floorCoordinatesInRooms).ToArray();
             foreach (MapRoomFinder.Room room in rooms)
             {
                 AddOrMergeRoom(room.RoomCoordinates, room.RoomWalls, room.RoomType);

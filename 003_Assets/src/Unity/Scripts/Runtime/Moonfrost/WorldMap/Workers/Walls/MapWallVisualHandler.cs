@@ -7,6 +7,7 @@ using Moonfrost.WorldMap.Grid;
 using Moonfrost.WorldMap.Visibility;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using CALVAREN.WorldMap;
 using CALVAREN.WorldMap.Grid;

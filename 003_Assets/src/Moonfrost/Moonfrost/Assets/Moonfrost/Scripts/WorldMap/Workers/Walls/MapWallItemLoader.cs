@@ -73,7 +73,7 @@ namespace Moonfrost.WorldMap.Workers.Walls
 
         private class MapWallItemPool : OptionalObjectPool<WallItem>
         {
-            public MapWallItemPool(UnityEngine.AddressableAssets.AssetReferenceT<WallItem> assetReference) : base(new GameObjectLoaders.AddressableRefObjectLoader<WallItem>(assetReference))
+            public MapWallItemPool(UnityEngine.AddressableAssets.AssetReferenceT<WallItem> assetReference) : base(new Moonfrost.Common.ObjectPooling.GameObjectLoaders.AddressableRefObjectLoader<WallItem>(assetReference))
             {
             }
         }

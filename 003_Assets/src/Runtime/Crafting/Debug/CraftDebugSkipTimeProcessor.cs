@@ -34,7 +34,14 @@ namespace Moonfrost.Crafting.Workers.Processors.Debug
 
         public async UniTask<CraftResult> TryProcess()
         {
-            return new(CraftResultEnum.Fail);
+            CraftingRecipeDefinition recipeDefinition = m_recipeFetcher != null && m_recipeID != null ? await m_recipeFetcher.GetAsync(m_recipeID) : null;
+            CraftingRecipeProgress recipeProgress = m_craftingProgressChecker?.GetCrafterProgress(m_crafterID, m_craftingSiteID)?.GetRecipeProgress(m_recipeID);
+            if (!ValidateCraftSkipTime(recipeDefinition, recipeProgress, out CraftResult craftResult))
+            {
+                return craftResult;
+            }
+            AlterCraftingProgression(m_crafterID, m_craftingSiteID, recipeProgress, m_craftingProgressModifier);
+            return new(CraftResultEnum.Success);
         }
 
         /// <summary>

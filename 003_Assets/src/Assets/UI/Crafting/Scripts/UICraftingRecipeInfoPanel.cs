@@ -56,7 +56,7 @@ namespace Moonfrost.UI.Crafting.Components
                     _recipeImage.gameObject.SetActive(isSet);
                     if (isSet)
                     {
-                        CraftingOutput firstOutput = definition.Outputs[0];
+                        CraftingRecipeComponent firstOutput = definition.Outputs[0];
                         ClientItemAccessor itemAccessor = firstOutput.ItemAccessor;
                         _recipeImage.sprite = itemAccessor.Thumbnail;
                     }
@@ -83,7 +83,7 @@ namespace Moonfrost.UI.Crafting.Components
                     _ownedItemText.gameObject.SetActive(showOwned);
                     if (showOwned)
                     {
-                        CraftingOutput firstOutput = definition.Outputs[0];
+                        CraftingRecipeComponent firstOutput = definition.Outputs[0];
                         ClientItemAccessor itemAccessor = firstOutput.ItemAccessor;
                         int ownedCount = inputInventory.GetItemQuantityInInventory(itemAccessor.Id);
                         _ownedItemText.text = "Owned: " + NumberShortener.ShortenNumber(ownedCount);

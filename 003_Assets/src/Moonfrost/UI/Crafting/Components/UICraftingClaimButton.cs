@@ -61,13 +61,13 @@ namespace Moonfrost.UI.Crafting.Components
 
 			string resultString = result.Message;
 
-			if(result.Result == CraftResultType.Success)
+			if(result.Result == CraftResultEnum.Success)
 			{
-				Debug.Log($"Craft Claim: {result.Result} - {resultString}");
+				UnityEngine.Debug.Log($"Craft Claim: {result.Result} - {resultString}");
 			}
 			else
 			{
-				Debug.LogError($"Craft Claim: {result.Result} - {resultString}");
+				UnityEngine.Debug.LogError($"Craft Claim: {result.Result} - {resultString}");
 			}
 
 			if(_onCraftClaim != null)

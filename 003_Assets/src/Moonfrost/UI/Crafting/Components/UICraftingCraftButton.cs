@@ -123,13 +123,13 @@ namespace Moonfrost.UI.Crafting.Components
 
 			string resultString = result.Message;
 
-			if(result.Result == CraftResultType.Success)
+			if(result.Result == CraftResultEnum.Success)
 			{
-				Debug.Log($"Craft Start: {result.Result} - {resultString}");
+				UnityEngine.Debug.Log($"Craft Start: {result.Result} - {resultString}");
 			}
 			else
 			{
-				Debug.LogError($"Craft Start: {result.Result} - {resultString}");
+				UnityEngine.Debug.LogError($"Craft Start: {result.Result} - {resultString}");
 			}
 
 			if(_onCraftStart != null)

@@ -69,7 +69,7 @@ namespace Moonfrost.UI.Crafting.Components.Debug
 
             var craftResult = await processor.TryProcess();
             string craftCancelLogMessage = $"Craft Debug Cancel: {craftResult.Result} - {craftResult.Message}";
-            if (craftResult.Result == Moonfrost.Crafting.Workers.CraftResults.Success)
+            if (craftResult.Result == Moonfrost.Crafting.Workers.CraftResultEnum.Success)
             {
                 Debug.Log(craftCancelLogMessage);
             }

@@ -1,3 +1,4 @@
+using Cysharp.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.Serialization;
 using Moonfrost.Crafting;
@@ -93,7 +94,7 @@ namespace Moonfrost.UI.Crafting
 
         private void OnCraftActionPerformed(CraftResult craftResult)
         {
-            if (craftResult.Result == CraftStartResult.Success)
+            if (craftResult.Result == CraftResultEnum.Success)
             {
                 RefreshComponents();
 

@@ -76,7 +76,7 @@ namespace Moonfrost.UI.Crafting.Components.Debug
             CraftResult data = await processor.TryProcess();
 
             var debugMessage = $"Craft Debug Skip Time: {data.Result} - {data.Message}";
-            if (data.Result == CraftResult.ResultType.Success)
+            if (data.Result == CraftResultEnum.Success)
             {
                 UnityEngine.Debug.Log(debugMessage);
             }

@@ -5,7 +5,8 @@ namespace Moonfrost.Crafting.Workers.Validators
     public enum CraftSkipTimeValidationState
     {
         Valid,
-        CraftingAlreadyComplete
+        CraftingAlreadyComplete,
+        Invalid
     }
 
     public static class CraftSkipTimeValidator

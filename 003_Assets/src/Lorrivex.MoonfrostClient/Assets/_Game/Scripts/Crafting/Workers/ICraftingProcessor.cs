@@ -1,0 +1,9 @@
+using Cysharp.Threading.Tasks;
+
+namespace Moonfrost.Crafting.Workers
+{
+    public interface ICraftingProcessor
+    {
+        UniTask<CraftResult> TryProcess();
+    }
+}

@@ -1,0 +1,8 @@
+namespace Moonfrost.Crafting.Workers.Validators
+{
+    public enum CraftCancelValidationState
+    {
+        Valid,
+        NoSpaceInInventory
+    }
+}

@@ -1,0 +1,9 @@
+namespace Moonfrost.Crafting.Workers.Validators
+{
+    public enum CraftClaimValidationState
+    {
+        Valid,
+        NoSpaceInInventory,
+        NotCompleteYet
+    }
+}

@@ -1,0 +1,7 @@
+// Namespaces that crafting files import but that hold no type of the game.
+namespace Moonfrost.Crafting.Data.Objects.Modifications { }
+namespace Moonfrost.Crafting.Objects.Instances { }
+namespace Moonfrost.Crafting.Workers.Instances { }
+namespace Moonfrost.Crafting.Workers.Recipe { }
+namespace Moonfrost.Rewards.Data { }
+namespace Moonfrost.UI.Rewards { }

@@ -1,0 +1,7 @@
+namespace Moonfrost.UI
+{
+    public interface IFilterableCategoryContainer
+    {
+        void SetDecorationsCategory(string category);
+    }
+}

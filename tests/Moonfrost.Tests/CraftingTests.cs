@@ -1,0 +1,165 @@
+// Kept out of the test build until the crafting files compile (they wait on ClientItemAccessor, PlayerProfile and
+// UnlockingData in LeftOut.props): define MOONFROST_CRAFTING, or drop this guard, once they do.
+#if MOONFROST_CRAFTING
+using System;
+using System.Collections.Generic;
+using CALVAREN.Items.Container;
+using CALVAREN.Items.Data;
+using CALVAREN.PlayerData;
+using Moonfrost.Crafting.Data;
+using Moonfrost.Crafting.Data.Objects;
+using Moonfrost.Crafting.Workers;
+using Moonfrost.Crafting.Workers.Processors;
+using Moonfrost.Crafting.Workers.Processors.Debug;
+using Moonfrost.Crafting.Workers.Progress;
+using Moonfrost.Game;
+using Moonfrost.Items.Data;
+using Moonfrost.Network;
+using Moonfrost.PlayerData;
+using Moonfrost.Services;
+using UnityEngine;
+using UnityEngine.AddressableAssets;
+using Xunit;
+
+namespace Moonfrost.Tests
+{
+    [Collection("ServiceLocator")]
+    public sealed class CraftingTests : IDisposable
+    {
+        private const string Wood = "f233a8f4362fe5c2fba429d6cc4fe2c0";
+        private const string Chair = "f9c1350b35179490ed36a6a0dd6850db";
+        private const string Site = "workbench";
+
+        private readonly GameObject _worldObject;
+        private readonly WorldState _world;
+        private readonly ItemDataService _items;
+        private readonly ICraftingRecipeDataLoader _recipes;
+        private readonly PlayerProfile _profile = new PlayerProfile();
+        private readonly CraftingProgressManager _progress;
+        private readonly Inventory _tools;
+        private readonly Inventory _build;
+        private readonly IInventoryProvider _inventory;
+        private readonly UnlockingData _unlocks = new UnlockingData("WoodenChair,WoodenChairPair");
+
+        public CraftingTests()
+        {
+            // The boot's data loaders, then GameplayServiceManager's order: progress manager, world state.
+            ServiceLocator.Create();
+            ItemDataService.InsertClientTypes();
+            EngineLoop.Run(new CoroutineManagerInitializer().InstallServices());
+            EngineLoop.Run(ServiceLocator.Active.Register(new NetworkService()));
+            EngineLoop.Run(ServiceLocator.Active.Register(new EventBus()));
+            EngineLoop.Run(new DataLoaderInitializer().InstallServices());
+            _items = ServiceLocator.Active.Get<ItemDataService>();
+            _recipes = ServiceLocator.Active.Get<CraftingRecipeDataService>().CraftingRecipeDataLoader;
+            _progress = new CraftingProgressManager(_profile);
+            EngineLoop.Run(ServiceLocator.Active.Register(_progress));
+            _worldObject = UnityEngine.Object.Instantiate(Addressables.LoadAssetAsync<GameObject>("Moonfrost/Gameplay/WorldState").WaitForCompletion());
+            _world = _worldObject.GetComponent<WorldState>();
+            EngineLoop.Run(ServiceLocator.Active.Register(_world));
+
+            _tools = NewInventory(2, false);
+            _build = NewInventory(1, true);
+            _inventory = new AutoInventory(_tools, _build);
+            _tools.GenerateItem(Item(Wood), 6);
+        }
+
+        public void Dispose()
+        {
+            ServiceLocator.Active.DestroyAll();
+            UnityEngine.Object.Destroy(_worldObject);
+            EngineLoop.Frames(1);
+        }
+
+        private Inventory NewInventory(int slots, bool decorations)
+        {
+            var inventory = new Inventory(_items, new Inventory.InventoryConfig(!decorations, decorations));
+            var data = new InventoryData();
+            for (int i = 0; i < slots; i++)
+            {
+                data.ItemList.Add(new ItemSlotModel());
+            }
+            EngineLoop.Run(inventory.RefreshData(data, _items));
+            return inventory;
+        }
+
+        private ClientItemAccessor Item(string id) => EngineLoop.Run(_items.GetItemAccessor(id));
+
+        private CraftResult Start(string recipeId, string site = Site) => EngineLoop.Run(new CraftStartProcessor(string.Empty, site, recipeId,
+            _inventory, _unlocks, _world, _items, _recipes, _progress, _progress).TryProcess());
+
+        private CraftResult Claim(string recipeId) => EngineLoop.Run(new CraftClaimProcessor(string.Empty, Site, recipeId,
+            _inventory, _world, _items, _recipes, _progress, _progress).TryProcess());
+
+        private static void RunRealSeconds(float seconds) => EngineLoop.Frames(Mathf.CeilToInt(seconds / PlayerLoopRunner.FrameStep) + 1);
+
+        [Fact]
+        public void RecipesLoadWithTheirItemsResolved()
+        {
+            CraftingRecipeDefinition[] recipes = EngineLoop.Run(_recipes.GetRangeAsync(new[] { "WoodenChair", "WoodenChairPair", "CarrotSeeds" }));
+
+            Assert.Equal(3, recipes.Length);
+            CraftingRecipeDefinition chair = Array.Find(recipes, r => r.Id == "WoodenChair");
+            Assert.True(chair.Unfolded);
+            Assert.Equal(Wood, chair.Inputs[0].ItemAccessor.Id);
+            Assert.Equal(4, chair.Inputs[0].Quantity);
+            Assert.Equal(Chair, chair.Outputs[0].ItemAccessor.Id);
+            Assert.Equal("WoodenChair", Array.Find(recipes, r => r.Id == "WoodenChairPair").VariantParent);
+        }
+
+        [Fact]
+        public void StartChecksUnlockInputsAndBusySiteThenConsumesAndRecordsProgress()
+        {
+            var notified = new List<CraftingRecipeProgress>();
+            _progress.ProgressSubscriber.SubscribeCrafterCraftingSite(string.Empty, Site, notified.Add);
+
+            Assert.Equal("UnlockingConditionUnmet", Start("CarrotSeeds").Message);
+            Assert.Equal("InsuficientInput", Start("WoodenChairPair").Message);
+
+            Assert.Equal(CraftResultEnum.Success, Start("WoodenChair").Result);
+            Assert.Equal(2, _tools.GetItemQuantityInInventory(Wood));
+            CraftingRecipeProgress recorded = _progress.GetCrafterProgress(string.Empty, Site).GetRecipeProgress("WoodenChair");
+            Assert.Equal(30, recorded.FinalCraftingDuration);
+            Assert.Single(notified);
+            Assert.Equal("CraftingSiteBusy", Start("WoodenChair").Message);
+
+            // The save keeps it: the profile's container written and read back.
+            var reloaded = new CraftingProgressDictionaryContainer(_profile.CraftingProgress.SerializeJSON());
+            Assert.Equal(recorded.StartTime.Seconds, reloaded.GetCrafterRecipeProgress(string.Empty, Site, "WoodenChair").StartTime.Seconds);
+        }
+
+        [Fact]
+        public void ClaimWaitsForGameTimeNeedsSpaceThenGivesTheOutputAndClearsProgress()
+        {
+            var crafted = new List<GameEvent.ItemCraftedEventArgs>();
+            ServiceLocator.Active.Get<EventBus>().Subscribe<GameEvent.ItemCraftedEventArgs>(crafted.Add);
+            Assert.Equal(CraftResultEnum.Success, Start("WoodenChair").Result);
+
+            RunRealSeconds(20);
+            Assert.Equal("NotCompleteYet", Claim("WoodenChair").Message);
+            RunRealSeconds(11);
+
+            _build.GenerateItem(Item(Chair), 10);
+            Assert.Equal("NoSpaceInInventory", Claim("WoodenChair").Message);
+            _build.ConsumeItem(Chair, 10);
+
+            Assert.Equal(CraftResultEnum.Success, Claim("WoodenChair").Result);
+            Assert.Equal(1, _build.GetItemQuantityInInventory(Chair));
+            Assert.Null(_progress.GetCrafterProgress(string.Empty, Site));
+            Assert.Equal(Chair, Assert.Single(crafted).Item.Id);
+        }
+
+        [Fact]
+        public void CancelGivesTheInputsBack()
+        {
+            Assert.Equal(CraftResultEnum.Success, Start("WoodenChair").Result);
+            CraftResult cancelled = EngineLoop.Run(new CraftDebugCancelProcessor(string.Empty, Site, "WoodenChair",
+                _inventory, _world, _items, _recipes, _progress, _progress).TryProcess());
+
+            Assert.Equal(CraftResultEnum.Success, cancelled.Result);
+            Assert.Equal(6, _tools.GetItemQuantityInInventory(Wood));
+            Assert.Null(_progress.GetCrafterProgress(string.Empty, Site));
+        }
+    }
+}
+#endif

@@ -1,4 +1,3 @@
-using Moonfrost.PlayerData.Skills;
 using System.Threading.Tasks;
 using UnityDebugSheet.Runtime.Core.Scripts;
 

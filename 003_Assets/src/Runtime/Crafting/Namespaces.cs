@@ -2,6 +2,5 @@
 namespace Moonfrost.Crafting.Data.Objects.Modifications { }
 namespace Moonfrost.Crafting.Objects.Instances { }
 namespace Moonfrost.Crafting.Workers.Instances { }
-namespace Moonfrost.Crafting.Workers.Recipe { }
 namespace Moonfrost.Rewards.Data { }
 namespace Moonfrost.UI.Rewards { }

@@ -43,7 +43,8 @@ namespace Moonfrost.Dialogue
             }
             else
             {
-                _dialogueView.StartConversation(_dialogueSystemController, conversationName);
+                _dialogueSystemController.StopConversation();
+                StartConversation(conversationName, completedCallback);
             }
         }
 

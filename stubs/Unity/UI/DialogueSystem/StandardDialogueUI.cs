@@ -1,10 +1,19 @@
-// Stand-in for PixelCrushers.DialogueSystem.StandardDialogueUI: remembers what it was told to show (draws nothing).
+// Stand-in for PixelCrushers.DialogueSystem.StandardDialogueUI: puts the line, its speaker and the replies on its own texts and buttons.
+using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace PixelCrushers.DialogueSystem
 {
     public class StandardDialogueUI : MonoBehaviour, IDialogueUI
     {
+        // The subtitle panel's and the menu panel's parts, kept here on the UI itself.
+        public TMP_Text portraitName;
+        public TMP_Text subtitleText;
+        public TextMeshProTypewriterEffect typewriterEffect;
+        public Button continueButton;
+        public Button[] buttons = new Button[0];
+
         public bool IsOpen { get; private set; }
 
         public float TypewriterCharsPerSecond { get; private set; } = 30f;
@@ -29,22 +38,48 @@ namespace PixelCrushers.DialogueSystem
             IsOpen = false;
             CurrentSubtitle = null;
             CurrentResponses = null;
+            if (typewriterEffect != null)
+            {
+                typewriterEffect.Halt();
+            }
+            ShowButtons(null);
+            SetActive(continueButton, false);
         }
 
         public virtual void ShowSubtitle(Subtitle subtitle)
         {
             CurrentSubtitle = subtitle;
             CurrentResponses = null;
+            ShowButtons(null);
+            SetActive(continueButton, true);
+            if (portraitName != null)
+            {
+                portraitName.text = subtitle.speakerInfo.Name;
+            }
+            if (typewriterEffect != null)
+            {
+                typewriterEffect.StartTyping(subtitle.text);
+            }
+            else if (subtitleText != null)
+            {
+                subtitleText.text = subtitle.text;
+            }
         }
 
         public virtual void ShowResponses(Subtitle subtitle, Response[] responses, float timeout)
         {
             CurrentResponses = responses;
+            SetActive(continueButton, false);
+            ShowButtons(responses);
         }
 
         public void SetTypewriterSpeed(float charactersPerSecond)
         {
             TypewriterCharsPerSecond = charactersPerSecond;
+            if (typewriterEffect != null)
+            {
+                typewriterEffect.charactersPerSecond = charactersPerSecond;
+            }
         }
 
         /// <summary>The continue button: go on past the current line.</summary>
@@ -57,6 +92,36 @@ namespace PixelCrushers.DialogueSystem
         public virtual void OnClick(Response response)
         {
             DialogueManager.instance?.SelectResponse(response);
+        }
+
+        private void ShowButtons(Response[] responses)
+        {
+            for (int i = 0; i < buttons.Length; i++)
+            {
+                Button button = buttons[i];
+                bool shown = responses != null && i < responses.Length;
+                SetActive(button, shown);
+                if (button == null || !shown)
+                {
+                    continue;
+                }
+                Response response = responses[i];
+                button.onClick.RemoveAllListeners();
+                button.onClick.AddListener(() => OnClick(response));
+                TMP_Text label = button.GetComponentInChildren<TMP_Text>(true);
+                if (label != null)
+                {
+                    label.text = response.text;
+                }
+            }
+        }
+
+        private static void SetActive(Component component, bool active)
+        {
+            if (component != null)
+            {
+                component.gameObject.SetActive(active);
+            }
         }
     }
 }

@@ -1,17 +1,31 @@
-// Stand-in for PixelCrushers.DialogueSystem.StandardUIContinueButtonFastForward: pressing it continues the conversation.
+// Stand-in for PixelCrushers.DialogueSystem.StandardUIContinueButtonFastForward: finishes the typing line, else continues the conversation.
 using UnityEngine;
 
 namespace PixelCrushers.DialogueSystem
 {
     public class StandardUIContinueButtonFastForward : MonoBehaviour
     {
+        public StandardDialogueUI dialogueUI;
+        public TextMeshProTypewriterEffect typewriterEffect;
+
         public virtual void Awake()
         {
         }
 
         public virtual void OnFastForward()
         {
-            DialogueManager.instance?.ContinueConversation();
+            if (typewriterEffect != null && typewriterEffect.isPlaying)
+            {
+                typewriterEffect.Stop();
+            }
+            else if (dialogueUI != null)
+            {
+                dialogueUI.OnContinue();
+            }
+            else
+            {
+                DialogueManager.instance?.ContinueConversation();
+            }
         }
     }
 }

@@ -7,6 +7,7 @@ using Moonfrost.Services;
 using Moonfrost.UI;
 using PixelCrushers.DialogueSystem;
 using UnityEngine;
+using UnityEngine.AddressableAssets;
 using UnityEngine.UI;
 using Xunit;
 
@@ -108,6 +109,18 @@ namespace Moonfrost.Tests
             Press(ui.continueButton);
             Assert.Equal(1, favourEnded);
             Assert.Equal(1, greetingEnded);
+        }
+
+        [Fact]
+        public void TheDialogueDebugViewStartsItsConversationByName()
+        {
+            var screen = Addressables.LoadAssetAsync<UIScreenDefinition>("Moonfrost/Dialogue/DialogueDebugScreen").WaitForCompletion();
+            ServiceLocator.Active.Get<UIManager>().LoadScreen(screen);
+            EngineLoop.Frames(3);
+
+            Press(UnityEngine.Object.FindObjectOfType<DialogueDebugComponent>().GetComponent<Button>());
+            Assert.Equal("Favour", DialogueManager.instance.lastConversationStarted);
+            Assert.Equal(1, OpenView().CurrentSubtitle.dialogueEntry.id);
         }
 
         [Fact]

@@ -328,7 +328,7 @@ namespace Moonfrost.UI.Screens.StartScreen
 
             _networkService.NetworkAccount.SetPassword(password);
             var setResult = await _networkService.NetworkAccount.SetNewPassword();
-            Debug.LogWarning(setResult);
+            UnityEngine.Debug.LogWarning(setResult);
 
             if (setResult) // successful
             {

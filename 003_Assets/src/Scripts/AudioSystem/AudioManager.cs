@@ -80,9 +80,10 @@ namespace Moonfrost.AudioSystem
             audioSource.PlayOneShot(audioSource.clip, audioSource.volume);
         }
 
-        public int StartContinuousSFX(AudioSFXConfigBase config, Transform source = null)
+        // Takes the typewriter sound of the dialogue display settings too, which that package holds as a ScriptableObject.
+        public int StartContinuousSFX(ScriptableObject sfxAsset, Transform source = null)
         {
-            if (config == null)
+            if (!(sfxAsset is AudioSFXConfigBase config))
             {
                 return -1;
             }

@@ -67,9 +67,10 @@ namespace Moonfrost.AudioSystem
             }
         }
 
-        public void PlaySFX(AudioSFXConfigBase config, Transform source = null)
+        // Sound assets come as ScriptableObject too: the dialogue package holds the game's AudioSFXConfigBase assets as such.
+        public void PlaySFX(ScriptableObject sfxAsset, Transform source = null)
         {
-            if (config == null)
+            if (!(sfxAsset is AudioSFXConfigBase config))
             {
                 return;
             }
@@ -80,7 +81,6 @@ namespace Moonfrost.AudioSystem
             audioSource.PlayOneShot(audioSource.clip, audioSource.volume);
         }
 
-        // Takes the typewriter sound of the dialogue display settings too, which that package holds as a ScriptableObject.
         public int StartContinuousSFX(ScriptableObject sfxAsset, Transform source = null)
         {
             if (!(sfxAsset is AudioSFXConfigBase config))

@@ -1,0 +1,6 @@
+namespace GameEvent
+{
+    public class BuildModeOpened
+    {
+    }
+}

@@ -1,0 +1,12 @@
+namespace GameEvent
+{
+    public class NPCInteractionEventArgs
+    {
+        public string NpcName { get; }
+
+        public NPCInteractionEventArgs(string npcName)
+        {
+            NpcName = npcName;
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace GameEvent
+{
+    public class PhaseChangedEventArgs
+    {
+        public bool IsGameplay { get; }
+
+        public PhaseChangedEventArgs(bool isGameplay)
+        {
+            IsGameplay = isGameplay;
+        }
+    }
+}

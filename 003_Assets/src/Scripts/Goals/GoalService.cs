@@ -271,7 +271,7 @@ namespace Moonfrost.PlayerData.Goals
                 return;
 
             if (goal.Type == GoalType.Till) {
-                if (!(args.Recipient as IAreaStatus).IsInState<IPhysicalState>((x) => x.Tilled))
+                if (!(args.Recipient as IAreaStatus).IsInState((x) => x.Tilled))
                     return;
             }
 

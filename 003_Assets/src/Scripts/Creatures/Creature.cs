@@ -2,7 +2,6 @@ using DG.Tweening;
 using Moonfrost.Behaviour;
 using Moonfrost.Character.Actions.Commands;
 using Moonfrost.Creatures.InteractionComponents;
-using Moonfrost.CustomComponents;
 using Moonfrost.Tags;
 using Moonfrost.WorldMap;
 using Moonfrost.WorldMap.Data;
@@ -17,7 +16,6 @@ using RoboRyanTron.Unite2017.Variables;
 using UnityEngine;
 using UnityEngine.AI;
 using UnityEngine.Serialization;
-using Moonfrost.Logic.Variables;
 using Moonfrost.Services;
 
 namespace Moonfrost.Creatures

@@ -15,6 +15,7 @@ using UnityEngine.Localization;
 using UnityEngine.Localization.Settings;
 using UnityEngine;
 using Object = UnityEngine.Object;
+using Space = Moonfrost.WorldMap.Space;
 
 namespace Moonfrost.PlayerData.Goals
 {

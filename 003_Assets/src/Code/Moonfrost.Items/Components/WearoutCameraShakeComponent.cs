@@ -1,7 +1,6 @@
 using CALVAREN.Items.Data;
 using Moonfrost.Items;
 using Moonfrost.Items.Components;
-using Moonfrost.Items.Messaging;
 using Moonfrost.UI.Structures;
 using Moonfrost.UI.Behaviour;
 using UnityEngine;

@@ -2,6 +2,7 @@ using Moonfrost.Services;
 using Moonfrost.WorldMap;
 using UnityEngine;
 using UnityEngine.Serialization;
+using Moonfrost.Tags;
 
 namespace Moonfrost.Behaviour
 {

@@ -1,7 +1,6 @@
 using Cysharp.Threading.Tasks;
 
 using Moonfrost.Crafting.Data.Objects;
-using Moonfrost.Crafting.Workers.Recipe;
 using Moonfrost.Data.DataLoading;
 using Moonfrost.Items.Data;
 

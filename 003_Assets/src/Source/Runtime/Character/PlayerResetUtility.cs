@@ -6,6 +6,7 @@ using Moonfrost.Services;
 using Moonfrost.WorldMap;
 
 using UnityEngine;
+using Space = Moonfrost.WorldMap.Space;
 
 
 namespace Moonfrost.Character

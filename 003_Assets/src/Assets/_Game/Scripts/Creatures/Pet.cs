@@ -13,6 +13,7 @@ using UnityEngine;
 using UnityEngine.AI;
 
 using EA = CALVAREN.Essentials.ExtensionMethods;
+using Space = Moonfrost.WorldMap.Space;
 namespace Moonfrost.Creatures
 {
     [RequireComponent(typeof(NavMeshAgent))]

@@ -1,6 +1,5 @@
 using Moonfrost.Items;
 using Moonfrost.Items.Components;
-using Moonfrost.Items.Messaging;
 using Moonfrost.UI.Structures;
 using Moonfrost.UI.Behaviour;
 using UnityEngine;

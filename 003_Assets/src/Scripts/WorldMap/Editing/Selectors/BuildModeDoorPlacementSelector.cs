@@ -10,6 +10,7 @@ using Moonfrost.WorldMap.Data;
 using CALVAREN.WorldMap.Grid;
 using CALVAREN.WorldMap.Grid.Coordinates;
 using UnityEngine;
+using Space = Moonfrost.WorldMap.Space;
 
 namespace Moonfrost.WorldMap.Editing
 {

@@ -5,6 +5,7 @@ using Moonfrost.WorldMap;
 using CALVAREN.Items.Data;
 using System;
 using UnityEngine;
+using Space = Moonfrost.WorldMap.Space;
 
 namespace Moonfrost.Items.Components
 {

@@ -5,6 +5,7 @@ using Moonfrost.VFX;
 using Moonfrost.WorldMap;
 using System;
 using UnityEngine;
+using Space = Moonfrost.WorldMap.Space;
 
 namespace Moonfrost.Items.Components
 {

@@ -3,6 +3,7 @@ using Moonfrost.WorldMap;
 using Moonfrost.WorldMap.Components;
 using CALVAREN.Items.Data;
 using UnityEngine;
+using Space = Moonfrost.WorldMap.Space;
 
 namespace Moonfrost.Items.Components
 {

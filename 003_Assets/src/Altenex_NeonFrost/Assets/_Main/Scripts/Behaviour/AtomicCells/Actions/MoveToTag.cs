@@ -2,6 +2,7 @@ using Moonfrost.Services;
 using Moonfrost.Tags;
 using Moonfrost.WorldMap;
 using UnityEngine;
+using Space = Moonfrost.WorldMap.Space;
 
 namespace Moonfrost.Behaviour
 {

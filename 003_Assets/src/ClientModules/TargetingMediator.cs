@@ -5,7 +5,6 @@ using UnityEngine;
 using Moonfrost.Items;
 using CALVAREN.Items.SlotType;
 using Moonfrost.Buildings.View;
-using Moonfrost.Inventory.View;
 using Moonfrost.Character.Actions.Commands;
 using Moonfrost.Salvaging;
 using Moonfrost.Items.Data;

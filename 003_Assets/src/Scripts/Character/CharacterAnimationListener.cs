@@ -22,8 +22,8 @@ namespace Moonfrost.Character
             Bounds = new GridCoordinate(4, 4),
             BoundShapes = new CALVAREN.WorldMap.Data.Definitions.ShapeCoordinates[]
             {
-                new CALVAREN.WorldMap.Data.Definitions.ShapeCoordinates(start: GridCoordinate.zero,
-                    end: new GridCoordinate(3,3))
+                new CALVAREN.WorldMap.Data.Definitions.ShapeCoordinates(minCoordinate: GridCoordinate.zero,
+                    maxCoordinate: new GridCoordinate(3,3))
             }
         };
 

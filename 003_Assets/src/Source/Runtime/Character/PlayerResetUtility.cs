@@ -38,7 +38,7 @@ namespace Moonfrost.Character
 
             _cameraSystem.Targeting.GetGroundAtWorldPosition(position, out Vector3 ground);
 
-            Moonfrost.WorldMap.Space safeArea = _mapLoader.MapToUse.FindUnoccupiedGroundNearby(ground, maxRange:20);
+            Moonfrost.WorldMap.Space safeArea = _mapLoader.MapToUse.FindUnoccupiedGroundNearby(ground, radius:20);
 
             if (safeArea != null)
             {               

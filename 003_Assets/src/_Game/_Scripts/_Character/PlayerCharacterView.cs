@@ -155,7 +155,7 @@ namespace Moonfrost.Character
         {
             if (item != null)
             {
-                if (item.CustomAttachJoint != JointName.None)
+                if (item.CustomAttachJoint != CharacterPrefabData.JointName.None)
                 {
                     item.transform.SetParent(_characterPrefabData.GetTransformForJoint(item.CustomAttachJoint), false);
                 }

@@ -4,6 +4,7 @@ using Moonfrost.WorldMap.Components;
 using Moonfrost.WorldMap.Data;
 using Moonfrost.WorldMap.Data.Rooms;
 using Moonfrost.WorldMap.Tiling;
+using CALVAREN.WorldMap.Grid;
 using CALVAREN.WorldMap.Grid.Coordinates;
 
 namespace Moonfrost.CameraService

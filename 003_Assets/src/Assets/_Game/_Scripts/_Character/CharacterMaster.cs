@@ -1,6 +1,7 @@
 using System;
 using JetBrains.Annotations;
 using Moonfrost.Character.Actions;
+using Moonfrost.Character.Actions.Mediators;
 using Moonfrost.Character.Factory;
 using Moonfrost.PlayerData;
 using Moonfrost.PlayerData.Presence;

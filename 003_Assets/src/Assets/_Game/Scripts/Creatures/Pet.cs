@@ -2,7 +2,6 @@ using MFAttributes;
 
 using Moonfrost.Character;
 using Moonfrost.Character.Actions.Commands;
-using Moonfrost.Objects;
 using Moonfrost.Services;
 using Moonfrost.WorldMap;
 
@@ -12,7 +11,6 @@ using CALVAREN.WorldMap.Grid;
 using UnityEngine;
 using UnityEngine.AI;
 
-using EA = CALVAREN.Essentials.ExtensionMethods;
 using Space = Moonfrost.WorldMap.Space;
 namespace Moonfrost.Creatures
 {

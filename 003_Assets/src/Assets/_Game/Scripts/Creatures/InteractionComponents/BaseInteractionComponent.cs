@@ -1,7 +1,6 @@
 using Moonfrost.Character;
 using Moonfrost.PlayerData;
 using Moonfrost.Services;
-using Moonfrost.Objects;
 
 using UnityEngine;
 

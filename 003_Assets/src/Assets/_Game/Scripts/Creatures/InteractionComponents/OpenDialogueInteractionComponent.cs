@@ -5,7 +5,6 @@ using Moonfrost.Services;
 using System.Collections.Generic;
 using UnityEngine;
 using GameEvent;
-using Moonfrost.Objects;
 
 namespace Moonfrost.Creatures.InteractionComponents
 {

@@ -1,4 +1,3 @@
-using Moonfrost.Objects;
 
 using UnityEngine;
 

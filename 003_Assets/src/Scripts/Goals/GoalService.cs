@@ -369,9 +369,13 @@ namespace Moonfrost.PlayerData.Goals
         }
 
         public void CompleteAll() {
+            while (Goal != null)
+                CompleteCurrent();
         }
 
         public void CompleteCurrent() {
+            if (Goal != null)
+                SubmitProgress(GoalProgression, Goal.Quantity - GoalProgression.StepProgress);
         }
 
         private PlayerGoalTrack _goalTrack;

@@ -115,6 +115,17 @@ namespace Moonfrost.Tests
             Assert.Equal(2, _profile.GoalProgression.TrackStep);
             Assert.Contains("WoodenChairPair", _profile.UnlockingData.Recipes);
         }
+
+        [Fact]
+        public void DebugCompleteAllRunsTheTrackToItsEnd()
+        {
+            _goals.CompleteAll();
+            EngineLoop.Frames(3);
+
+            Assert.Null(_goals.Goal);
+            Assert.Equal(4, _completed.Count);
+            Assert.Contains("WoodenChairPair", _profile.UnlockingData.Recipes);
+        }
     }
 #endif
 }

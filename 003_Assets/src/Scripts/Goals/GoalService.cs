@@ -15,6 +15,7 @@ using UnityEngine.Localization;
 using UnityEngine.Localization.Settings;
 using UnityEngine;
 using Object = UnityEngine.Object;
+using Space = Moonfrost.WorldMap.Space;
 
 namespace Moonfrost.PlayerData.Goals
 {
@@ -271,7 +272,7 @@ namespace Moonfrost.PlayerData.Goals
                 return;
 
             if (goal.Type == GoalType.Till) {
-                if (!(args.Recipient as IAreaStatus).IsInState<IPhysicalState>((x) => x.Tilled))
+                if (!(args.Recipient as IAreaStatus).IsInState((x) => x.Tilled))
                     return;
             }
 
@@ -368,9 +369,13 @@ namespace Moonfrost.PlayerData.Goals
         }
 
         public void CompleteAll() {
+            while (Goal != null)
+                CompleteCurrent();
         }
 
         public void CompleteCurrent() {
+            if (Goal != null)
+                SubmitProgress(GoalProgression, Goal.Quantity - GoalProgression.StepProgress);
         }
 
         private PlayerGoalTrack _goalTrack;

@@ -23,6 +23,11 @@ namespace Moonfrost.Services.Gameplay
         [SerializeField] private AudioSFXConfigBase _itemRotatedSFX;
         [SerializeField] private AudioSFXConfigBase _itemSelectedSFX;
         [SerializeField] private AudioSFXConfigBase _itemStoredSFX;
+        [SerializeField] private AudioSFXConfigBase _onDemolishConfirmSFX;
+        [SerializeField] private AudioSFXConfigBase _onDemolishSelectionStartSFX;
+        [SerializeField] private AudioSFXConfigBase _onDemolishUnselectionStartSFX;
+        [SerializeField] private AudioSFXConfigBase _onDemolishSelectionAreaIncreaseSfx;
+        [SerializeField] private AudioSFXConfigBase _onDemolishSelectionAreaDecreaseSFX;
         [SerializeField] private AudioSFXConfigBase _defaultItemPlacedSFX;
         [SerializeField] private List<ItemPlacedEntry> _itemPlacedSFX = new List<ItemPlacedEntry>();
 
@@ -32,6 +37,11 @@ namespace Moonfrost.Services.Gameplay
         public AudioSFXConfigBase ItemRotatedSFX => _itemRotatedSFX;
         public AudioSFXConfigBase ItemSelectedSFX => _itemSelectedSFX;
         public AudioSFXConfigBase ItemStoredSFX => _itemStoredSFX;
+        public AudioSFXConfigBase OnDemolishConfirmSFX => _onDemolishConfirmSFX;
+        public AudioSFXConfigBase OnDemolishSelectionStartSFX => _onDemolishSelectionStartSFX;
+        public AudioSFXConfigBase OnDemolishUnselectionStartSFX => _onDemolishUnselectionStartSFX;
+        public AudioSFXConfigBase OnDemolishSelectionAreaIncreaseSfx => _onDemolishSelectionAreaIncreaseSfx;
+        public AudioSFXConfigBase OnDemolishSelectionAreaDecreaseSFX => _onDemolishSelectionAreaDecreaseSFX;
 
         /// <summary>The entry matching both tags, else the one matching the material, else the default.</summary>
         public AudioSFXConfigBase GetItemPlacedSFX(ItemMaterialTag material, ItemSizeTag size)

@@ -1,7 +1,6 @@
 using System;
 using Cysharp.Threading.Tasks;
 using CALVAREN.Items.Data;
-using Moonfrost.Common.Extensions;
 using Moonfrost.Items.Data;
 using Moonfrost.PlayerData;
 using Moonfrost.PlayerData.Goals;

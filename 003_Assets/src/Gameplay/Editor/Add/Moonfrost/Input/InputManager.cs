@@ -6,10 +6,11 @@ using UnityEngine.InputSystem;
 
 namespace Moonfrost.Input
 {
-    public class InputManager : IGameService
+    public partial class InputManager : IGameService
     {
         private MoonfrostInputScheme _inputScheme;
         private IUIStatusProvider _uiStatusProvider;
+        private bool _isInBuildMode;
 
         public PlayerInputMapCallbacks PlayerInputMap { get; } = new PlayerInputMapCallbacks();
         public BuildModeInputMapCallbacks BuildModeInputMap { get; } = new BuildModeInputMapCallbacks();
@@ -61,7 +62,23 @@ namespace Moonfrost.Input
 
         private void OnUIBlockPlayerInput(bool isBlocked)
         {
-            SetPlayerInputEnabled(!isBlocked);
+            SetPlayerInputEnabled(!isBlocked && !_isInBuildMode);
+        }
+
+        // Build mode swaps the Player map for the BuildMode map.
+        private void OnBuildModeStateChanged(bool isInBuildMode)
+        {
+            _isInBuildMode = isInBuildMode;
+            if (isInBuildMode)
+            {
+                SetPlayerInputEnabled(false);
+                _inputScheme.BuildMode.Enable();
+            }
+            else
+            {
+                _inputScheme.BuildMode.Disable();
+                SetPlayerInputEnabled(_uiStatusProvider == null || !_uiStatusProvider.IsPlayerInputBlocked);
+            }
         }
 
         private void SetPlayerInputEnabled(bool inputEnabled)

@@ -68,7 +68,7 @@ namespace Moonfrost.Creatures
 
                     if (tile.IsGroundFlatAround &&
                         map.ShapeIsUnoccupiedAt(creature.AreaShape, tile.WorldPos) &&
-                        tagsToAvoid.TrueForAll(x => !tile.HasTag(x)))
+                        System.Array.TrueForAll(tagsToAvoid, x => !tile.HasTag(x)))
                     {
                         // remove all surrounding tiles so that there isn't another option for spawning on the same tile
                         new List<TileTerrain>(tile.AllNeighboursPerDir).ForEach(x => allTiles.Remove(x));

@@ -1,6 +1,6 @@
 using Moonfrost.PlayerData;
 
-using NPCDefinition = Moonfrost.Creatures.NPCDefinition;
+using NPCDefinition = Moonfrost.NPCDefinition;
 
 namespace Moonfrost.Creatures.Data
 {

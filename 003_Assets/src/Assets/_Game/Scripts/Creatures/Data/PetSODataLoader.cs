@@ -6,7 +6,7 @@ namespace Moonfrost.Creatures.Data
 
         public const string DEFAULT_TEMPLATE = "{0}_Pet";
 
-        public const string DEFAULT_LABEL = "Creature";
+        public const string DEFAULT_LABEL = "Pet";
 
         public PetSODataLoader() : base(DEFAULT_PATH, DEFAULT_TEMPLATE, DEFAULT_LABEL, 20) { }
     }

@@ -1,0 +1,8 @@
+using Moonfrost.Data.DataLoading;
+
+namespace Moonfrost.Creatures.Data
+{
+    public interface IPetDataLoader : IDataLoader<PetDefinition, string>
+    {
+    }
+}

@@ -10,7 +10,7 @@ namespace Moonfrost.Creatures.InteractionComponents
 
         private bool _isLocked;
 
-        public override bool Interact(Objects.IItemUser user)
+        public override bool Interact(IItemUser user)
         {
             base.Interact(user);
 

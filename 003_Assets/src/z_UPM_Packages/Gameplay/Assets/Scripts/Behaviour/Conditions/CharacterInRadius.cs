@@ -1,6 +1,7 @@
 using UnityEngine;
 using Moonfrost.Services;
 using Moonfrost.Character;
+using Moonfrost.WorldMap;
 
 namespace Moonfrost.Behaviour {
 

@@ -1,5 +1,7 @@
 using System;
 using CALVAREN.Serialisation;
+using Moonfrost.Creatures.Data;
+using UnityEngine;
 
 namespace Moonfrost.Creatures
 {
@@ -10,15 +12,35 @@ namespace Moonfrost.Creatures
         [Serializable]
         public class PetDataModel
         {
+            public string Definition;
+        }
+
+        [SerializeField] private PetDefinition _definition;
+
+        public PetData()
+        {
+        }
+
+        public PetData(PetDefinition definition)
+        {
+            _definition = definition;
+        }
+
+        public PetDefinition Definition => _definition;
+
+        public Pet Instantiate()
+        {
+            return _definition.GetInstanceForWorld();
         }
 
         public PetDataModel GetSerializableModel()
         {
-            return new PetDataModel();
+            return new PetDataModel { Definition = _definition != null ? _definition.Name : null };
         }
 
         public void DeserializeFromModel(PetDataModel model)
         {
+            _definition = string.IsNullOrEmpty(model?.Definition) ? null : new PetSODataLoader().Get(model.Definition);
         }
     }
 }

@@ -10,7 +10,7 @@ namespace Moonfrost.Creatures
     public class PetInventory : ISerializable, IModelSerializable<PetInventory.PetInventoryModel>
     {
         [field: SerializeField] public PetData ActivePet { get; set; }
-        [field: SerializeField] public List<PetData> OwnedPets { get; set; }
+        [field: SerializeField] public List<PetData> OwnedPets { get; set; } = new List<PetData>();
 
         [Serializable]
         public class PetInventoryModel
@@ -20,7 +20,7 @@ namespace Moonfrost.Creatures
 
             public PetInventoryModel(PetInventory inventory)
             {
-                ActivePet = inventory.ActivePet.GetSerializableModel();
+                ActivePet = inventory.ActivePet?.GetSerializableModel();
                 OwnedPets = new PetData.PetDataModel[inventory.OwnedPets.Count];
 
                 for (int i = 0; i < inventory.OwnedPets.Count; i++)

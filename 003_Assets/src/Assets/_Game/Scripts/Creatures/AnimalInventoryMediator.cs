@@ -29,35 +29,32 @@ namespace Moonfrost.Creatures
 
         public PetData ActivePet
         {
-            get => _activePet;
+            get => _petInventory.ActivePet;
 
             set
             {
-                if (_activePet == value) return;
+                if (_petInventory.ActivePet == value) return;
 
-                PetData oldPet = _activePet;
+                PetData oldPet = _petInventory.ActivePet;
 
-                _activePet = value;
+                _petInventory.ActivePet = value;
 
-                OnActivePetChanged(oldPet, _activePet);
+                OnActivePetChanged(oldPet, value);
             }
         }
 
-        private PetData _activePet;
+        private readonly PetInventory _petInventory;
 
-        private List<PetData> _ownedPets;
-
-        public IReadOnlyCollection<PetData> OwnedPets => _ownedPets;
+        public IReadOnlyCollection<PetData> OwnedPets => _petInventory.OwnedPets;
 
         public AnimalInventoryMediator(PetInventory petInventory)
         {
-            _activePet = petInventory.ActivePet;
-            _ownedPets = petInventory.OwnedPets;
+            _petInventory = petInventory;
         }
 
         public void Add(PetData pet)
         {
-            _ownedPets.Add(pet);
+            _petInventory.OwnedPets.Add(pet);
         }
     }
 }

@@ -17,6 +17,7 @@ namespace Moonfrost.Creatures
 
         void IGameService.Initialize(System.Action<bool> callback)
         {
+            ServiceLocator.Active.Get<MapLoader>().OnMapLoaded += map => { if (map != null) SpawnRandomlyOn(map, new List<CreatureDefinition>(new Data.CreatureSODataLoader().GetAll())); };
             callback(true);
         }
 

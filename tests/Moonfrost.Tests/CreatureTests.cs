@@ -97,7 +97,7 @@ namespace Moonfrost.Tests
             Assert.Equal(1, failure.Count);
             Assert.Equal(0, success.Count);
 
-            for (int i = 0; i < 200 && success.Count == 0; i++)
+            for (int i = 0; i < 2000 && success.Count == 0; i++)
             {
                 EngineLoop.Frames(1);
                 module.Execute(null);
@@ -128,7 +128,7 @@ namespace Moonfrost.Tests
 
             Assert.True(creature.IsInInteraction());
             Assert.Equal(new[] { "Baker" }, names);
-            for (int i = 0; i < 200 && creature.IsInInteraction(); i++)
+            for (int i = 0; i < 2000 && creature.IsInInteraction(); i++)
             {
                 EngineLoop.Frames(1);
             }

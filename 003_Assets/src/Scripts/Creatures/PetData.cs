@@ -1,5 +1,6 @@
 using System;
 using CALVAREN.Serialisation;
+using UnityEngine;
 
 namespace Moonfrost.Creatures
 {
@@ -10,6 +11,14 @@ namespace Moonfrost.Creatures
         [Serializable]
         public class PetDataModel
         {
+        }
+
+        [field: SerializeField] public PetDefinition Definition { get; private set; }
+
+        /// <summary>Puts a new instance of this pet in the world.</summary>
+        public Pet Instantiate()
+        {
+            return Definition.GetInstanceForWorld();
         }
 
         public PetDataModel GetSerializableModel()

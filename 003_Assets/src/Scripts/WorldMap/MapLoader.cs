@@ -251,16 +251,6 @@ namespace Moonfrost.WorldMap
                 dataMap.FloorGrid.FloorTiles = new List<DataFloorTile>();
             }
 
-            foreach (string t in tilesStructureData)
-            {
-                if (string.IsNullOrEmpty(t))
-                {
-                    break;
-                }
-                
-                dataMap.EntityGrid.ItemsData.Add(new DataStaticItem(t));
-            }
-
             dataMap.EntityGrid.DoorData = new List<DoorData>();
             
             if (segments.Length >= 9)

@@ -1,0 +1,33 @@
+using Moonfrost.Items;
+
+namespace Moonfrost.WorldMap
+{
+    /// <summary>Exceptions to the placement rules for plants that grow back.</summary>
+    public static class Hacks
+    {
+        // A plant is regrowing when it stands at the stage its definition returns to after a harvest.
+        private static bool IsRegrowing(IContainer container, out Plant plant)
+        {
+            plant = container?.Content as Plant;
+            return plant != null && plant.PlantDefinition != null
+                && !string.IsNullOrEmpty(plant.PlantDefinition.RegrowthStageItemId)
+                && plant.DefinitionId == plant.PlantDefinition.RegrowthStageItemId;
+        }
+
+        public static bool CanPlaceItemOverPlant(IContainer container)
+        {
+            return IsRegrowing(container, out _);
+        }
+
+        public static bool ClearContentIfRegrowthStage(Space target)
+        {
+            if (!IsRegrowing(target as IContainer, out var plant))
+            {
+                return false;
+            }
+
+            plant.Release();
+            return true;
+        }
+    }
+}

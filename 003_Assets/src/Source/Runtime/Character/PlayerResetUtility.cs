@@ -6,6 +6,7 @@ using Moonfrost.Services;
 using Moonfrost.WorldMap;
 
 using UnityEngine;
+using Space = Moonfrost.WorldMap.Space;
 
 
 namespace Moonfrost.Character
@@ -38,7 +39,7 @@ namespace Moonfrost.Character
 
             _cameraSystem.Targeting.GetGroundAtWorldPosition(position, out Vector3 ground);
 
-            Moonfrost.WorldMap.Space safeArea = _mapLoader.MapToUse.FindUnoccupiedGroundNearby(ground, maxRange:20);
+            Moonfrost.WorldMap.Space safeArea = _mapLoader.MapToUse.FindUnoccupiedGroundNearby(ground, radius:20);
 
             if (safeArea != null)
             {               

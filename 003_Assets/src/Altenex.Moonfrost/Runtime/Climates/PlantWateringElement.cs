@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Moonfrost.Events;
 using Moonfrost.Items;
 using Moonfrost.Services;
 using Moonfrost.Tags;

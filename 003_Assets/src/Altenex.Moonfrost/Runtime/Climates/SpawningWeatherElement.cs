@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Cysharp.Threading.Tasks;
 using Moonfrost.Items;
 using Moonfrost.Services;
+using Moonfrost.Tags;
 using Moonfrost.WorldMap;
 using Moonfrost.WorldMap.Tiling;
 using MFAttributes;

@@ -98,6 +98,29 @@ namespace Moonfrost.Tests
             Assert.True((_world.Timestamp - start).TotalHours >= 1);
         }
 
+        [Theory]
+        [InlineData(true, "Noon")]     // 4h at noon is nearer 6h than the 10h of the evening event
+        [InlineData(false, "Evening")]
+        public void EventTimerExpiresOnTheTimedEventNearestItsHours(bool allowRoundingDown, string expectedEvent)
+        {
+            var events = new List<TimedEvent>();
+            foreach (string name in new[] { "Morning", "Noon", "Evening" })
+            {
+                events.Add(Addressables.LoadAssetAsync<TimedEvent>("Moonfrost/World/TimedEvents/" + name).WaitForCompletion());
+            }
+            var timer = new Timer(true, events, 6f, allowRoundingDown, false, string.Empty);
+            var expired = new List<string>();
+            timer.Start(e => expired.Add(e.Name));
+
+            _world.SetTimestamp(new GameTimestamp { Day = 0, Seconds = 12 * HOUR - 30 });
+            RunGameSeconds(60);
+            _world.SetTimestamp(new GameTimestamp { Day = 0, Seconds = 18 * HOUR - 30 });
+            RunGameSeconds(60);
+
+            Assert.Equal(new[] { expectedEvent }, expired);
+            Assert.False(timer.IsRunning);
+        }
+
         [Fact]
         public void NightFallsAtTheConfiguredHourAndDayReturns()
         {

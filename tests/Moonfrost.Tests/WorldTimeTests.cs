@@ -98,6 +98,22 @@ namespace Moonfrost.Tests
             Assert.True((_world.Timestamp - start).TotalHours >= 1);
         }
 
+        [Fact]
+        public void SimulatingARealTimeGapCatchesTheClockUpAndFiresTheEventsOnTheWay()
+        {
+            var noon = Addressables.LoadAssetAsync<TimedEvent>("Moonfrost/World/TimedEvents/Noon").WaitForCompletion();
+            int noons = 0;
+            _world.SubscribeToEvent(noon, e => noons++);
+            GameTimestamp start = _world.Timestamp;
+
+            EngineLoop.Run(_world.SimulateRealtime(TimeSpan.FromMinutes(6), null), 600);
+
+            Assert.InRange((_world.Timestamp - start).TotalHours, 6, 6.01); // 6 real minutes are 6 game hours
+            Assert.Equal(1, noons);
+            Assert.Equal(1f, Time.timeScale);
+            Assert.False(_world.IsSimulationUnderway);
+        }
+
         [Theory]
         [InlineData(true, "Noon")]     // 4h at noon is nearer 6h than the 10h of the evening event
         [InlineData(false, "Evening")]

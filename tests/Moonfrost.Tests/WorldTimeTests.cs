@@ -114,6 +114,21 @@ namespace Moonfrost.Tests
             Assert.False(_world.IsSimulationUnderway);
         }
 
+        [Fact]
+        public void TimeOfDayConditionComparesTheClockWithItsHour()
+        {
+            var after1830 = JsonUtility.FromJson<Moonfrost.Behaviour.TimeOfDayCondition>("{\"m_value\":1830,\"m_comparison\":0}");
+            var before1830 = JsonUtility.FromJson<Moonfrost.Behaviour.TimeOfDayCondition>("{\"m_value\":1830,\"m_comparison\":1}");
+
+            _world.SetTimestamp(new GameTimestamp { Day = 0, Seconds = 18 * HOUR + 29 * 60 });
+            Assert.False(after1830.Evaluate(null));
+            Assert.True(before1830.Evaluate(null));
+
+            RunGameSeconds(2 * 60);
+            Assert.True(after1830.Evaluate(null));
+            Assert.False(before1830.Evaluate(null));
+        }
+
         [Theory]
         [InlineData(true, "Noon")]     // 4h at noon is nearer 6h than the 10h of the evening event
         [InlineData(false, "Evening")]

@@ -67,9 +67,10 @@ namespace Moonfrost.AudioSystem
             }
         }
 
-        public void PlaySFX(AudioSFXConfigBase config, Transform source = null)
+        // Sound assets come as ScriptableObject too: the dialogue package holds the game's AudioSFXConfigBase assets as such.
+        public void PlaySFX(ScriptableObject sfxAsset, Transform source = null)
         {
-            if (config == null)
+            if (!(sfxAsset is AudioSFXConfigBase config))
             {
                 return;
             }
@@ -80,9 +81,9 @@ namespace Moonfrost.AudioSystem
             audioSource.PlayOneShot(audioSource.clip, audioSource.volume);
         }
 
-        public int StartContinuousSFX(AudioSFXConfigBase config, Transform source = null)
+        public int StartContinuousSFX(ScriptableObject sfxAsset, Transform source = null)
         {
-            if (config == null)
+            if (!(sfxAsset is AudioSFXConfigBase config))
             {
                 return -1;
             }

@@ -2,6 +2,7 @@ using Moonfrost.Behaviour;
 using Moonfrost.Items.Data;
 using CALVAREN.Items.Data;
 using Moonfrost.Tags;
+using Moonfrost.Services;
 using UnityEngine;
 using UnityEngine.Events;
 

@@ -1,6 +1,7 @@
 using Moonfrost.Common.ObjectPooling;
 using UnityEngine;
 using UnityEngine.Serialization;
+using Cysharp.Threading.Tasks;
 using Moonfrost.Items.Components;
 using Moonfrost.Items.Data;
 using CALVAREN.Items.Data;

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 
 namespace Moonfrost.WorldMap
@@ -7,5 +8,6 @@ namespace Moonfrost.WorldMap
     {
         string Serialised { get; }
         IEnumerable<TEntity> Instances { get; }
+        event Action<TEntity> OnPlaced;
     }
 }

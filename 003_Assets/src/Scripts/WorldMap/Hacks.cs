@@ -29,5 +29,27 @@ namespace Moonfrost.WorldMap
             plant.Release();
             return true;
         }
+
+        // The combo status overlay shows only while the plant stands in its container.
+        public static void CheckComboOverlayStatus(Plant plant)
+        {
+            if (plant.ComboStatusOverlay != null)
+            {
+                bool placed = plant.Container != null && plant.Container.Content == plant;
+                if (plant.ComboStatusOverlay.activeSelf != placed)
+                {
+                    plant.ComboStatusOverlay.SetActive(placed);
+                }
+            }
+        }
+
+        public static void ReleaseComboOverlay(Plant plant)
+        {
+            if (plant.ComboStatusOverlay != null)
+            {
+                UnityEngine.Object.Destroy(plant.ComboStatusOverlay);
+                plant.ComboStatusOverlay = null;
+            }
+        }
     }
 }

@@ -1,0 +1,121 @@
+// Kept out of the test build until Map, MapLoader, MapSerialization and the room finder compile (they wait on
+// SaveManager/PlayerProfile, Climate and the item classes in LeftOut.props): define MOONFROST_MAP, or drop this guard.
+#if MOONFROST_MAP
+using System;
+using System.Linq;
+using CALVAREN.WorldMap.Grid;
+using Moonfrost.Items.Data;
+using Moonfrost.Services;
+using Moonfrost.WorldMap;
+using Moonfrost.WorldMap.Data;
+using Moonfrost.WorldMap.Data.Rooms;
+using UnityEngine;
+using UnityEngine.AddressableAssets;
+using Xunit;
+
+namespace Moonfrost.Tests
+{
+    [Collection("ServiceLocator")]
+    public sealed class MapTests : IDisposable
+    {
+        private readonly MapLoader _loader;
+
+        public MapTests()
+        {
+            ServiceLocator.Create();
+            ItemDataService.InsertClientTypes();
+            EngineLoop.Run(new CoroutineManagerInitializer().InstallServices());
+            EngineLoop.Run(ServiceLocator.Active.Register(new EventBus()));
+            EngineLoop.Run(new DataLoaderInitializer().InstallServices());
+            _loader = new MapLoader();
+            EngineLoop.Run(ServiceLocator.Active.Register(_loader));
+        }
+
+        public void Dispose()
+        {
+            ServiceLocator.Active.DestroyAll();
+            EngineLoop.Frames(1);
+        }
+
+        private static InfoMap Info(string name) => Addressables.LoadAssetAsync<InfoMap>($"Moonfrost/Map/{name}_Map").WaitForCompletion();
+
+        private Map LoadFarm()
+        {
+            Map loaded = null;
+            _loader.OnMapLoaded += m => loaded = m;
+            EngineLoop.Run(_loader.StartLoadFirstMap(Info("Farm"), null, null));
+            Assert.NotNull(loaded);
+            Assert.True(loaded.Initialized);
+            return loaded;
+        }
+
+        [Fact]
+        public void FirstMapLoadsFromItsDataWithItsRegrowables()
+        {
+            var map = LoadFarm();
+
+            Assert.Equal("Farm", map.InfoMap.Id);
+            Assert.NotNull(map.GetAreaAt(new GridEntitiesCoordinate(4, 0, 4)));
+            Assert.Equal(2, map.Entities.PlantEntities.Instances.Count());
+        }
+
+        [Fact]
+        public void PlacedObjectsOccupyTheirTilesUntilRemoved()
+        {
+            var map = LoadFarm();
+            var plant = map.Entities.PlantEntities.Instances.First();
+            var position = plant.transform.position;
+
+            Assert.False(map.ShapeIsUnoccupiedAt(plant.Shape, position));
+            Assert.NotNull(map.FindUnoccupiedGroundNearby(position, 2));
+            map.RemoveObject(plant);
+            Assert.True(map.ShapeIsUnoccupiedAt(plant.Shape, position));
+        }
+
+        [Fact]
+        public void WallsClosingFloorsMakeAnInsideRoomAndOpeningOneMakesItOutside()
+        {
+            var map = LoadFarm();
+            int refreshed = 0;
+            map.Rooms.OnRoomsRefreshed += () => refreshed++;
+            var floor = new GridFloorCoordinate(2, 0, 2);
+            EngineLoop.Run(map.Floor.AddFloorTilesSaved(new[] { new DataFloorTile(floor, "Wood", "Wood") }));
+            var walls = MapTransforms.GetWallsAdjacentToFloor(floor).Select(p => new DataWallSegment(p, "Straight", "BuildMode")).ToArray();
+            EngineLoop.Run(map.Walls.AddWallEntitySegments(walls));
+
+            Assert.True(refreshed > 0);
+            Assert.Equal(DataRoomType.Inside, Assert.Single(map.Rooms.GetAllRooms()).Type);
+            Assert.Single(map.Buildings.Buildings);
+
+            EngineLoop.Run(map.Walls.RemoveWallEntitySegments(new[] { walls[0] }));
+            Assert.Equal(DataRoomType.Outside, Assert.Single(map.Rooms.GetAllRooms()).Type);
+        }
+
+        [Fact]
+        public void SavedMapReloadsTheSameWallsAndPlants()
+        {
+            var map = LoadFarm();
+            var walls = MapTransforms.GetWallsAdjacentToFloor(new GridFloorCoordinate(1, 0, 1)).Select(p => new DataWallSegment(p, "Straight", "BuildMode")).ToArray();
+            EngineLoop.Run(map.Walls.AddWallEntitySegments(walls));
+            string saved = map.MapSerialization.Serialize();
+
+            ServiceLocator.Active.Get<SaveManager>().MapSavedData.Set("Farm", saved);
+            EngineLoop.Run(_loader.ChangeMap(Info("Cave")));
+            EngineLoop.Run(_loader.ChangeMap(Info("Farm")));
+
+            Assert.Equal(saved, _loader.MapToUse.MapSerialization.Serialize());
+        }
+
+        [Fact]
+        public void ChangeMapUnloadsOneMapAndLoadsTheOther()
+        {
+            LoadFarm();
+
+            EngineLoop.Run(_loader.ChangeMap(Info("Cave")));
+
+            Assert.Equal("Cave", _loader.MapToUse.InfoMap.Id);
+            Assert.Equal(16, _loader.MapToUse.Data.TerrainGrid.TileTerrainData.Count);
+        }
+    }
+}
+#endif

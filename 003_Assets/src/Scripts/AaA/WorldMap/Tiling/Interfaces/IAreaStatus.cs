@@ -12,6 +12,7 @@ namespace Moonfrost.WorldMap
     {
         bool IsInState(Func<IPhysicalState, bool> condition) =>
             ((ITagContainer<PhysicalStateTag, PhysicalStateCollection>)this).HasTag(condition);
+        IPhysicalState PhysicalState => ((ITagContainer<PhysicalStateTag, PhysicalStateCollection>)this).Tags;
         bool IsTerrainType(string terrainType);
         bool IsElevationType(EnumTileElevationType elevationType);
         bool IsGroundFlatAround { get; }

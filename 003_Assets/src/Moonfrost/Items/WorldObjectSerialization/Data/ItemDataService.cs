@@ -19,7 +19,7 @@ namespace Moonfrost.Items.Data
         private ClientItemAccessor _softCurrency;
             
         private ItemDataStorage _storage;
-        private ITagDataLoader _tagDataLoader = new TagSODataLoader("", "{0}", "Tag");
+        private ITagDataLoader _tagDataLoader = new TagSODataLoader();
         private IRarityDataLoader _raritySoDataLoader = new RaritySODataLoader();
         private IDamageTypeDataLoader _damageSoDataLoader = new DamageTypeSODataLoader();
 

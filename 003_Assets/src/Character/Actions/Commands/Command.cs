@@ -43,7 +43,7 @@ namespace Moonfrost.Character.Actions.Commands
         {
         }
 
-        public virtual string GetAnimationCommand() => null;
+        public virtual string GetAnimationCommand() => string.Empty;
 
         public virtual string GetContinuousAnimationKey() => null;
 

@@ -3,22 +3,20 @@ using Moonfrost.WorldMap;
 
 namespace Moonfrost.Character.Actions.Commands
 {
-    // Places the carried item into a map container (a tile) and takes one from its slot.
+    // Places one of the carried item's stack into a free spot of the map.
     public record PlaceCommand : ItemCommand
     {
-        private bool _success;
+        private readonly IContainer _container;
 
         public PlaceCommand(IContainer container, EquippableItem item) : base(container, item)
         {
-            Container = container;
+            _container = container;
         }
-
-        public IContainer Container { get; }
 
         public override float MaxDistance => 2f;
         public override int MaxCommandQueueSize => 1;
         public override float Duration => 0.3f;
-        public override bool IsShowActionIcon => false;
+        public override bool IsShowActionIcon => true;
         public override bool IsContinuous => false;
         public override bool BlockMovement => true;
         public override bool BlockRotation => false;
@@ -27,20 +25,14 @@ namespace Moonfrost.Character.Actions.Commands
         public override bool Execute(ICharacterCommandExecutor sender)
         {
             var item = (EquippableItem)Item;
-            _success = item != null && item.CanBePlaced(Container);
-            base.Execute(sender);
-            if (_success)
+            if (!item.CanBePlaced(_container))
             {
-                item.Place(sender, Container);
+                return false;
             }
+            base.Execute(sender);
+            item.Place(sender, _container);
             sender.NotifyCommandFinished(this);
-            return _success;
+            return true;
         }
-
-        public override bool IsResultSuccessful() => _success;
-
-        public virtual bool Equals(PlaceCommand other) => base.Equals(other);
-
-        public override int GetHashCode() => base.GetHashCode();
     }
 }

@@ -1,62 +1,58 @@
 using Moonfrost.Items;
+using UnityEngine;
 
 namespace Moonfrost.Character.Actions.Commands
 {
-    // Uses the held item on a target; built from the targeting data it takes the use target when it runs.
+    // Uses an item on a target: the item's components act in turn (pre-use, use, post-use, finished).
     public record UseCommand : ItemCommand
     {
-        private readonly ITargetingDataReader _targetingData;
-        private bool _success;
+        private const float DEFAULT_DISTANCE = 1.5f;
+
+        private readonly ITargetingDataReader _targetingDataReader;
 
         public UseCommand(ITarget target, BaseItem item) : base(target, item)
         {
         }
 
-        public UseCommand(ITargetingDataReader targetingData, BaseItem item) : base(targetingData.GetUseTarget(), item)
+        // The target is read again when the command runs (what is under the pointer then).
+        public UseCommand(ITargetingDataReader targetingDataReader, BaseItem item) : base(targetingDataReader.GetUseTarget(), item)
         {
-            _targetingData = targetingData;
+            _targetingDataReader = targetingDataReader;
         }
 
-        public ITarget UseTarget => _targetingData?.GetUseTarget() ?? Target;
-        public override UnityEngine.Vector3 Position => UseTarget.Position;
-
-        public override float MaxDistance => 1.5f;
-        public override int MaxCommandQueueSize => 3;
+        public override Vector3 Position => Target != null ? Target.Position : Item.transform.position;
+        public override float MaxDistance => Item.MaxCommandUsageDistance >= 0f ? Item.MaxCommandUsageDistance : DEFAULT_DISTANCE;
+        public override int MaxCommandQueueSize => 1;
         public override float Duration => Item.UsageDuration;
         public override bool IsShowActionIcon => true;
-        public override bool IsContinuous => false;
+        public override bool IsContinuous => !string.IsNullOrEmpty(Item.GetPlayerContinousKey());
         public override bool BlockMovement => true;
-        public override bool BlockRotation => false;
-        public override bool AllowNavigationToTarget => true;
+        public override bool BlockRotation => true;
+        public override bool AllowNavigationToTarget => Target != null;
 
         public override bool Execute(ICharacterCommandExecutor sender)
         {
-            var target = UseTarget;
-            _success = Item != null && Item.CanBeUsed(sender, target) && Item.IsUseValid(sender, target);
+            ITarget target = _targetingDataReader?.GetUseTarget() ?? Target;
+            bool valid = Item.IsUseValid(sender, target);
+            Item.MarkUseAsSuccessful(valid);
             base.Execute(sender);
-            if (!_success)
+            if (!valid)
             {
-                Item?.OnUsePrevented();
+                Item.OnUsePrevented();
                 return false;
             }
             Item.PreUse(sender);
             Item.Use(sender, target);
-            (Item as EquippableItem)?.OnUseStarted(sender, target);
             Item.PostUse();
-            _success = Item.GetUseResult();
             Item.OnUseFinished(sender, target);
             sender.NotifyCommandFinished(this);
-            return _success;
+            return true;
         }
 
-        public override string GetAnimationCommand() => Item.GetPlayerAnimationKey();
+        public override string GetAnimationCommand() => Item.GetPlayerAnimationKey() ?? string.Empty;
 
         public override string GetContinuousAnimationKey() => Item.GetPlayerContinousKey();
 
-        public override bool IsResultSuccessful() => _success;
-
-        public virtual bool Equals(UseCommand other) => base.Equals(other);
-
-        public override int GetHashCode() => base.GetHashCode();
+        public override bool IsResultSuccessful() => Item.GetUseResult();
     }
 }

@@ -78,7 +78,7 @@ namespace Moonfrost.WorldMap
             return new Vector3(x, y, z);
         }
         
-        public static GridTerrainCoordinate WorldToTerrainGrid(Vector3 posWorld)
+        public static GridTerrainCoordinate WorldToTerrainGrid(this Vector3 posWorld)
         {
             var x = Mathf.FloorToInt((posWorld.x + SIZE_TERRAIN_GRID_XZ / 2f) / SIZE_TERRAIN_GRID_XZ);
             var z = Mathf.FloorToInt((posWorld.z + SIZE_TERRAIN_GRID_XZ / 2f) / SIZE_TERRAIN_GRID_XZ);

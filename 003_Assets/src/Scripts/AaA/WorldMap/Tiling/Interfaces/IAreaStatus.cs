@@ -12,6 +12,9 @@ namespace Moonfrost.WorldMap
     {
         bool IsInState(Func<IPhysicalState, bool> condition) =>
             ((ITagContainer<PhysicalStateTag, PhysicalStateCollection>)this).HasTag(condition);
+        bool IsInState<TState>(Func<TState, bool> condition) where TState : IPhysicalState =>
+            IsInState(state => state is TState typed && condition(typed));
+        IPhysicalState PhysicalState => ((ITagContainer<PhysicalStateTag, PhysicalStateCollection>)this).Tags;
         bool IsTerrainType(string terrainType);
         bool IsElevationType(EnumTileElevationType elevationType);
         bool IsGroundFlatAround { get; }

@@ -99,6 +99,60 @@ namespace Moonfrost.Tests
         }
 
         [Fact]
+        public void SimulatingARealTimeGapCatchesTheClockUpAndFiresTheEventsOnTheWay()
+        {
+            var noon = Addressables.LoadAssetAsync<TimedEvent>("Moonfrost/World/TimedEvents/Noon").WaitForCompletion();
+            int noons = 0;
+            _world.SubscribeToEvent(noon, e => noons++);
+            GameTimestamp start = _world.Timestamp;
+
+            EngineLoop.Run(_world.SimulateRealtime(TimeSpan.FromMinutes(6), null), 600);
+
+            Assert.InRange((_world.Timestamp - start).TotalHours, 6, 6.01); // 6 real minutes are 6 game hours
+            Assert.Equal(1, noons);
+            Assert.Equal(1f, Time.timeScale);
+            Assert.False(_world.IsSimulationUnderway);
+        }
+
+        [Fact]
+        public void TimeOfDayConditionComparesTheClockWithItsHour()
+        {
+            var after1830 = JsonUtility.FromJson<Moonfrost.Behaviour.TimeOfDayCondition>("{\"m_value\":1830,\"m_comparison\":0}");
+            var before1830 = JsonUtility.FromJson<Moonfrost.Behaviour.TimeOfDayCondition>("{\"m_value\":1830,\"m_comparison\":1}");
+
+            _world.SetTimestamp(new GameTimestamp { Day = 0, Seconds = 18 * HOUR + 29 * 60 });
+            Assert.False(after1830.Evaluate(null));
+            Assert.True(before1830.Evaluate(null));
+
+            RunGameSeconds(2 * 60);
+            Assert.True(after1830.Evaluate(null));
+            Assert.False(before1830.Evaluate(null));
+        }
+
+        [Theory]
+        [InlineData(true, "Noon")]     // 4h at noon is nearer 6h than the 10h of the evening event
+        [InlineData(false, "Evening")]
+        public void EventTimerExpiresOnTheTimedEventNearestItsHours(bool allowRoundingDown, string expectedEvent)
+        {
+            var events = new List<TimedEvent>();
+            foreach (string name in new[] { "Morning", "Noon", "Evening" })
+            {
+                events.Add(Addressables.LoadAssetAsync<TimedEvent>("Moonfrost/World/TimedEvents/" + name).WaitForCompletion());
+            }
+            var timer = new Timer(true, events, 6f, allowRoundingDown, false, string.Empty);
+            var expired = new List<string>();
+            timer.Start(e => expired.Add(e.Name));
+
+            _world.SetTimestamp(new GameTimestamp { Day = 0, Seconds = 12 * HOUR - 30 });
+            RunGameSeconds(60);
+            _world.SetTimestamp(new GameTimestamp { Day = 0, Seconds = 18 * HOUR - 30 });
+            RunGameSeconds(60);
+
+            Assert.Equal(new[] { expectedEvent }, expired);
+            Assert.False(timer.IsRunning);
+        }
+
+        [Fact]
         public void NightFallsAtTheConfiguredHourAndDayReturns()
         {
             var dayNight = Spawn<DayNightManager>("Moonfrost/Gameplay/DayNightManager");

@@ -27,8 +27,37 @@ namespace UnityEngine
         }
     }
 
+    public enum FilterMode
+    {
+        Point,
+        Bilinear,
+        Trilinear
+    }
+
+    public struct RenderTextureDescriptor
+    {
+        public RenderTextureDescriptor(int width, int height, UnityEngine.Experimental.Rendering.GraphicsFormat colorFormat,
+            UnityEngine.Experimental.Rendering.GraphicsFormat depthStencilFormat)
+        {
+            this.width = width;
+            this.height = height;
+        }
+
+        public int width { get; set; }
+        public int height { get; set; }
+    }
+
     public class RenderTexture : Texture
     {
+        public RenderTexture(RenderTextureDescriptor desc)
+        {
+            width = desc.width;
+            height = desc.height;
+        }
+
+        public FilterMode filterMode { get; set; }
+        public bool enableRandomWrite { get; set; }
+
         public RenderTexture(int width, int height, int depth)
         {
             this.width = width;
@@ -55,6 +84,10 @@ namespace UnityEngine
     public class Mesh : Object
     {
         public Bounds bounds { get; set; }
+        public Vector3[] vertices { get; set; }
+        public int[] triangles { get; set; }
+        public Vector3[] normals { get; set; }
+        public Vector2[] uv { get; set; }
     }
 
     public class Shader : Object
@@ -76,6 +109,7 @@ namespace UnityEngine
 
         public static void SetGlobalFloat(int id, float value) => _globals[id] = value;
         public static void SetGlobalFloat(string name, float value) => SetGlobalFloat(PropertyToID(name), value);
+        public static void SetGlobalTexture(string name, Texture value) => _globals[PropertyToID(name)] = value;
         public static void SetGlobalInteger(int id, int value) => _globals[id] = value;
         public static void SetGlobalInteger(string name, int value) => SetGlobalInteger(PropertyToID(name), value);
         public static int GetGlobalInteger(int id) => _globals.TryGetValue(id, out object v) ? (int)v : 0;

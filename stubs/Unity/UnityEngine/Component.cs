@@ -110,6 +110,13 @@ namespace UnityEngine
                 System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic)
                 .Invoke(this, null));
 
+        public Coroutine StartCoroutine(string methodName, object value) =>
+            StartCoroutine((IEnumerator)GetType().GetMethod(methodName,
+                System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic)
+                .Invoke(this, new[] { value }));
+
+        public void StopCoroutine(string methodName) => PlayerLoopRunner.StopCoroutine(this, methodName);
+
         public void StopCoroutine(Coroutine routine) => PlayerLoopRunner.StopCoroutine(routine);
 
         public void StopCoroutine(IEnumerator routine) => PlayerLoopRunner.StopCoroutine(this, routine);

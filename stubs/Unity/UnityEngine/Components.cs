@@ -260,6 +260,7 @@ namespace UnityEngine
     public struct AnimatorStateInfo
     {
         public float normalizedTime { get; set; }
+        public int tagHash { get; set; }
         public float length { get; set; }
         internal string Name { get; set; }
 
@@ -296,9 +297,23 @@ namespace UnityEngine
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo { Name = _state, normalizedTime = 1f };
     }
 
+    public enum PlayMode
+    {
+        StopSameLayer = 0,
+        StopAll = 4
+    }
+
+    public class AnimationClip : Object
+    {
+        public float length { get; set; }
+    }
+
     public class Animation : Behaviour
     {
         public bool isPlaying => false;
+        public AnimationClip clip { get; set; } = new AnimationClip();
+
+        public bool Play(PlayMode mode) => true;
 
         public bool Play() => true;
 
@@ -323,6 +338,26 @@ namespace UnityEngine
     public class ParticleSystem : Component
     {
         public bool isPlaying { get; private set; }
+        public EmissionModule emission { get; } = new EmissionModule();
+        public ForceOverLifetimeModule forceOverLifetime { get; } = new ForceOverLifetimeModule();
+        public ShapeModule shape { get; } = new ShapeModule();
+
+        public class EmissionModule
+        {
+            public float rateOverTimeMultiplier { get; set; } = 1f;
+        }
+
+        public class ForceOverLifetimeModule
+        {
+            public float x { get; set; }
+            public float y { get; set; }
+            public float z { get; set; }
+        }
+
+        public class ShapeModule
+        {
+            public Vector3 scale { get; set; } = Vector3.one;
+        }
 
         public void Play() => isPlaying = true;
 

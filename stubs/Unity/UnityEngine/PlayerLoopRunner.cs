@@ -333,6 +333,14 @@ namespace UnityEngine
             }
         }
 
+        internal static void StopCoroutine(MonoBehaviour owner, string methodName)
+        {
+            foreach (Coroutine co in _coroutines.Where(c => c.Owner == owner && c.Root.GetType().Name.Contains("<" + methodName + ">")).ToList())
+            {
+                co.Finish();
+            }
+        }
+
         internal static void StopAllCoroutines(MonoBehaviour owner)
         {
             foreach (Coroutine co in _coroutines.Where(c => c.Owner == owner).ToList())

@@ -340,3 +340,11 @@ namespace UnityEngine
         }
     }
 }
+
+namespace UnityEngine.Device
+{
+    public static class Application
+    {
+        public static void Quit() => UnityEngine.Application.Quit();
+    }
+}

@@ -242,12 +242,14 @@ namespace UnityEngine
 
         public void LookAt(Transform target) => LookAt(target.position);
 
-        public void LookAt(Vector3 worldPosition)
+        public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, Vector3.up);
+
+        public void LookAt(Vector3 worldPosition, Vector3 worldUp)
         {
             Vector3 dir = worldPosition - position;
             if (dir != Vector3.zero)
             {
-                rotation = Quaternion.LookRotation(dir);
+                rotation = Quaternion.LookRotation(dir, worldUp);
             }
         }
 

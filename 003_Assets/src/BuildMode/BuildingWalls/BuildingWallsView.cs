@@ -2,6 +2,7 @@ using Cysharp.Threading.Tasks;
 using Moonfrost.AudioSystem;
 using Moonfrost.CameraService;
 using Moonfrost.Common;
+using Moonfrost.UI.Components;
 using Moonfrost.Configurations;
 using Moonfrost.Input;
 using Moonfrost.PlayerData;

@@ -3,7 +3,7 @@ using Moonfrost.WorldMap;
 namespace Moonfrost.Behaviour
 {
     /// <summary>Something behaviours can send to a tile of the map.</summary>
-    public interface IMoving : ITarget
+    public interface IMoving : ITarget, Moonfrost.WorldMap.IWorldObject
     {
         IContainer TargetTile { get; }
 

@@ -8,7 +8,7 @@ namespace Moonfrost.DebugUtils
 
         private void Update()
         {
-            if (Input.GetKeyDown(m_key))
+            if (UnityEngine.Input.GetKeyDown(m_key))
                 OnKeyPressed();
         }
 

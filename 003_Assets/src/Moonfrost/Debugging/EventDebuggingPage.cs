@@ -3,7 +3,6 @@ using UnityDebugSheet.Runtime.Core.Scripts;
 using Moonfrost.Services;
 using Cysharp.Threading.Tasks;
 using Moonfrost.PlayerData;
-using Moonfrost.Inventory;
 using UnityDebugSheet.Runtime.Core.Scripts.DefaultImpl.Cells;
 
 namespace Moonfrost.Debugging

@@ -14,6 +14,7 @@ namespace Moonfrost.AudioSystem
         private const string kAudioConfigAddress = "Moonfrost/Audio/AudioConfig";
         private const string kMixerSFXVolume = "SFXVol";
 
+        private readonly AudioSFXConfigDataLoader _sfxConfigLoader = new AudioSFXConfigDataLoader();
         private AudioConfig _audioConfig;
         private readonly List<AudioSource> _sfxSources = new List<AudioSource>();
         private readonly Dictionary<int, AudioSource> _continuousSources = new Dictionary<int, AudioSource>();
@@ -79,6 +80,14 @@ namespace Moonfrost.AudioSystem
             _nextSFXSource = (_nextSFXSource + 1) % _sfxSources.Count;
             Setup(audioSource, config, source);
             audioSource.PlayOneShot(audioSource.clip, audioSource.volume);
+        }
+
+        public void PlaySFX(string sfxConfigId, Transform source = null)
+        {
+            if (!string.IsNullOrEmpty(sfxConfigId))
+            {
+                PlaySFX(_sfxConfigLoader.Get(sfxConfigId), source);
+            }
         }
 
         public int StartContinuousSFX(ScriptableObject sfxAsset, Transform source = null)

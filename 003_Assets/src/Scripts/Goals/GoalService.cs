@@ -210,7 +210,7 @@ namespace Moonfrost.PlayerData.Goals
                 return;
             }
         
-            if (goal.RequiredTags.Exists(x => !args.Instance.HasTag(x))) {
+            if (goal.RequiredTags.Exists(x => !((Moonfrost.Tags.ITagContainer)args.Instance).HasTag(x))) {
                 return;
             }
 
@@ -251,7 +251,7 @@ namespace Moonfrost.PlayerData.Goals
             if (!goal.IsItemValid(args.Item))
                 return;
         
-            if (goal.RequiredTags.Exists(x => !args.Instance.HasTag(x))) {
+            if (goal.RequiredTags.Exists(x => !((Moonfrost.Tags.ITagContainer)args.Instance).HasTag(x))) {
                 return;
             }
         
@@ -331,7 +331,7 @@ namespace Moonfrost.PlayerData.Goals
             if (!goal.IsItemValid(args.Item))
                 return;
         
-            if (goal.RequiredTags.Exists(x => !args.Instance.HasTag(x))) {
+            if (goal.RequiredTags.Exists(x => !((Moonfrost.Tags.ITagContainer)args.Instance).HasTag(x))) {
                 return;
             }
         

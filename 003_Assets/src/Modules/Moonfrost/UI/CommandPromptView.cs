@@ -6,7 +6,6 @@ using Moonfrost.CameraService;
 using Moonfrost.Input;
 using Moonfrost.PlayerData;
 using Moonfrost.Services;
-using Moonfrost.UI.Command;
 using Moonfrost.Items;
 using Moonfrost.Items.Data;
 using CALVAREN.Items.Data;

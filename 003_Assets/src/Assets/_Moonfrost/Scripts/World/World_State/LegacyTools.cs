@@ -35,7 +35,7 @@ namespace Moonfrost
             }
         }
 
-        public static string GetPath(Transform transform)
+        public static string GetPath(this Transform transform)
         {
             var path = new StringBuilder(transform.name);
             for (Transform parent = transform.parent; parent != null; parent = parent.parent)

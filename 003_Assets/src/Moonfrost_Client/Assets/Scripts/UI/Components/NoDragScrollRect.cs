@@ -17,7 +17,7 @@ namespace Moonfrost.UI.Components
         public void ChangeScroll(float delta)
         {
             float value = verticalNormalizedPosition;
-            value = CALVAREN.Mathf.Clamp01(value + delta);
+            value = UnityEngine.Mathf.Clamp01(value + delta);
             verticalNormalizedPosition = value;
             
             if (_upButton != null)

@@ -25,7 +25,7 @@ namespace Moonfrost.UI.Components
 
         private void Awake()
         {
-            _itemPool = new GameObjectPool<UIItemSelectorGridItem>(reference: _referenceItem, initialPoolSize : 0, maxPoolSize : _poolSize, pooledInstanceParent : null);
+            _itemPool = new GameObjectPool<UIItemSelectorGridItem>(_referenceItem, 0, _poolSize, null);
             _referenceItem.gameObject.SetActive(false);
         }
 

@@ -25,7 +25,7 @@ namespace Moonfrost.UI.Components
 
         private void Awake()
         {
-            _itemPool = new GameObjectPool<UIWallSkinSelectorGridItem>(reference: _referenceItem, initialPoolSize : 0, maxPoolSize : _poolSize, pooledInstanceParent : _contentParent);
+            _itemPool = new GameObjectPool<UIWallSkinSelectorGridItem>(_referenceItem, 0, _poolSize, _contentParent);
             _referenceItem.gameObject.SetActive(false);
         }
 

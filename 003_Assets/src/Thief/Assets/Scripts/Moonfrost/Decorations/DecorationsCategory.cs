@@ -2,7 +2,6 @@ using Moonfrost.Data;
 using MFAttributes;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
-using Moonfrost.Analytics;
 
 namespace Moonfrost
 {

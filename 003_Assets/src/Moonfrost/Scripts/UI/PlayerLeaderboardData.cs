@@ -1,0 +1,8 @@
+namespace Moonfrost.UI
+{
+    [System.Serializable]
+    public class PlayerLeaderboardData
+    {
+        public int value;
+    }
+}

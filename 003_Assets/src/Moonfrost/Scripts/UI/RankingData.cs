@@ -1,0 +1,9 @@
+namespace Moonfrost.UI
+{
+    [System.Serializable]
+    public class RankingData
+    {
+        public int defaultMin;
+        public Bracket[] ranks;
+    }
+}

@@ -272,7 +272,7 @@ namespace Moonfrost.PlayerData.Goals
                 return;
 
             if (goal.Type == GoalType.Till) {
-                if (!(args.Recipient as IAreaStatus).IsInState<IPhysicalState>((x) => x.Tilled))
+                if (!(args.Recipient as IAreaStatus).IsInState((x) => x.Tilled))
                     return;
             }
 
@@ -369,9 +369,13 @@ namespace Moonfrost.PlayerData.Goals
         }
 
         public void CompleteAll() {
+            while (Goal != null)
+                CompleteCurrent();
         }
 
         public void CompleteCurrent() {
+            if (Goal != null)
+                SubmitProgress(GoalProgression, Goal.Quantity - GoalProgression.StepProgress);
         }
 
         private PlayerGoalTrack _goalTrack;

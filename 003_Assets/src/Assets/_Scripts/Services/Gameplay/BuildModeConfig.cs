@@ -1,19 +1,32 @@
 using CALVAREN.Items.Container;
 using Moonfrost.UI;
+using Moonfrost.WorldMap.Components;
+using Moonfrost.WorldMap.Data;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 
 namespace Moonfrost.Services.Gameplay
 {
-    /// <summary>Build mode settings (address "Moonfrost/Config/BuildConfig").</summary>
-    [CreateAssetMenu(fileName = "BuildConfig", menuName = "Moonfrost/Config/BuildConfig")]
+    /// <summary>Settings of build mode: its planes, tools' handles and sounds, the item held meanwhile and the placement screen.</summary>
+    [CreateAssetMenu(fileName = "BuildConfig", menuName = "Moonfrost/Config/Build Mode")]
     public class BuildModeConfig : ScriptableObject
     {
-        [field: SerializeField] public BuildModeAudioConfig BuildModeAudioConfig { get; private set; } = new();
-        [field: SerializeField] public BuildWallsConfig BuildWallsConfig { get; private set; } = new();
-        [field: SerializeField] public UIScreenDefinition PlacementControlsHostScreen { get; private set; }
-        [field: SerializeField] public AssetReferenceGameObject GridPlane { get; private set; }
-        [field: SerializeField] public AssetReferenceGameObject SurfacePlane { get; private set; }
-        [field: SerializeField] public ItemSlotModel EquippableItemDuringMode { get; private set; }
+        [SerializeField] private AssetReferenceGridPlaneComponent _gridPlane;
+        [SerializeField] private AssetReferenceGameObject _surfacePlane;
+        [SerializeField] private BuildModeAudioConfig _buildModeAudioConfig = new BuildModeAudioConfig();
+        [SerializeField] private ItemSlotModel _equippableItemDuringMode;
+        [SerializeField] private UIScreenDefinition _placementControlsHostScreen;
+        [SerializeField] private BuildWallsConfig _buildWallsConfig = new BuildWallsConfig();
+        [SerializeField] private BuildFloorConfig _buildFloorConfig = new BuildFloorConfig();
+        [SerializeField] private DoorConfig _buildDoorConfig;
+
+        public AssetReferenceGridPlaneComponent GridPlane => _gridPlane;
+        public AssetReferenceGameObject SurfacePlane => _surfacePlane;
+        public BuildModeAudioConfig BuildModeAudioConfig => _buildModeAudioConfig;
+        public ItemSlotModel EquippableItemDuringMode => _equippableItemDuringMode;
+        public UIScreenDefinition PlacementControlsHostScreen => _placementControlsHostScreen;
+        public BuildWallsConfig BuildWallsConfig => _buildWallsConfig;
+        public BuildFloorConfig BuildFloorConfig => _buildFloorConfig;
+        public DoorConfig BuildDoorConfig => _buildDoorConfig;
     }
 }

@@ -7,7 +7,7 @@ namespace Moonfrost.Items
     [Serializable]
     public class CustomRigHook
     {
-        public string jointName;
+        public CharacterPrefabData.JointName jointName;
 
         public MultiParentConstraint MultiParentConstraint;
 

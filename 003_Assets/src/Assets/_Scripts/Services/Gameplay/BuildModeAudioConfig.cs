@@ -1,68 +1,73 @@
 using System.Collections.Generic;
 using Moonfrost.Audio.Data;
+using Moonfrost.Data;
 using Moonfrost.Tags;
 using UnityEngine;
 
 namespace Moonfrost.Services.Gameplay
 {
-    /// <summary>Build mode sounds; the placement sound depends on the placed item's material and size.</summary>
+    /// <summary>Sounds of build mode; placing and painting sounds are picked by the item's material (and size) tag id.</summary>
     [System.Serializable]
     public class BuildModeAudioConfig
     {
         [System.Serializable]
-        public class ItemPlacedEntry
+        public class TaggedSFX
         {
-            public ItemMaterialTag Material;
-            public ItemSizeTag Size;
-            public AudioSFXConfigBase Sfx;
+            public string MaterialTag;
+            public string SizeTag;
+            public AudioSFXConfigBase SFX;
         }
 
-        [SerializeField] private AudioSFXConfigBase _buildModeActivatedSFX;
-        [SerializeField] private AudioSFXConfigBase _buildModeDeactivatedSFX;
-        [SerializeField] private AudioSFXConfigBase _invalidPlacementSFX;
-        [SerializeField] private AudioSFXConfigBase _itemRotatedSFX;
-        [SerializeField] private AudioSFXConfigBase _itemSelectedSFX;
-        [SerializeField] private AudioSFXConfigBase _itemStoredSFX;
-        [SerializeField] private AudioSFXConfigBase _onDemolishConfirmSFX;
-        [SerializeField] private AudioSFXConfigBase _onDemolishSelectionStartSFX;
-        [SerializeField] private AudioSFXConfigBase _onDemolishUnselectionStartSFX;
-        [SerializeField] private AudioSFXConfigBase _onDemolishSelectionAreaIncreaseSfx;
-        [SerializeField] private AudioSFXConfigBase _onDemolishSelectionAreaDecreaseSFX;
-        [SerializeField] private AudioSFXConfigBase _defaultItemPlacedSFX;
-        [SerializeField] private List<ItemPlacedEntry> _itemPlacedSFX = new List<ItemPlacedEntry>();
+        [field: SerializeField] public AudioSFXConfigBase BuildModeActivatedSFX { get; private set; }
+        [field: SerializeField] public AudioSFXConfigBase BuildModeDeactivatedSFX { get; private set; }
+        [field: SerializeField] public AudioSFXConfigBase ItemSelectedSFX { get; private set; }
+        [field: SerializeField] public AudioSFXConfigBase ItemRotatedSFX { get; private set; }
+        [field: SerializeField] public AudioSFXConfigBase ItemStoredSFX { get; private set; }
+        [field: SerializeField] public AudioSFXConfigBase InvalidPlacementSFX { get; private set; }
+        [field: SerializeField] public AudioSFXConfigBase OnDemolishConfirmSFX { get; private set; }
+        [field: SerializeField] public AudioSFXConfigBase OnDemolishSelectionStartSFX { get; private set; }
+        [field: SerializeField] public AudioSFXConfigBase OnDemolishUnselectionStartSFX { get; private set; }
+        [field: SerializeField] public AudioSFXConfigBase OnDemolishSelectionAreaIncreaseSfx { get; private set; }
+        [field: SerializeField] public AudioSFXConfigBase OnDemolishSelectionAreaDecreaseSFX { get; private set; }
 
-        public AudioSFXConfigBase BuildModeActivatedSFX => _buildModeActivatedSFX;
-        public AudioSFXConfigBase BuildModeDeactivatedSFX => _buildModeDeactivatedSFX;
-        public AudioSFXConfigBase InvalidPlacementSFX => _invalidPlacementSFX;
-        public AudioSFXConfigBase ItemRotatedSFX => _itemRotatedSFX;
-        public AudioSFXConfigBase ItemSelectedSFX => _itemSelectedSFX;
-        public AudioSFXConfigBase ItemStoredSFX => _itemStoredSFX;
-        public AudioSFXConfigBase OnDemolishConfirmSFX => _onDemolishConfirmSFX;
-        public AudioSFXConfigBase OnDemolishSelectionStartSFX => _onDemolishSelectionStartSFX;
-        public AudioSFXConfigBase OnDemolishUnselectionStartSFX => _onDemolishUnselectionStartSFX;
-        public AudioSFXConfigBase OnDemolishSelectionAreaIncreaseSfx => _onDemolishSelectionAreaIncreaseSfx;
-        public AudioSFXConfigBase OnDemolishSelectionAreaDecreaseSFX => _onDemolishSelectionAreaDecreaseSFX;
+        [SerializeField] private List<TaggedSFX> _itemPlacedSFX = new();
+        [SerializeField] private List<TaggedSFX> _wallPlacedSFX = new();
+        [SerializeField] private List<TaggedSFX> _wallPaintingSFX = new();
+        [SerializeField] private List<TaggedSFX> _floorPlacedSFX = new();
+        [SerializeField] private List<TaggedSFX> _floorPaintingSFX = new();
+        [SerializeField] private List<TaggedSFX> _doorPlacedSFX = new();
 
-        /// <summary>The entry matching both tags, else the one matching the material, else the default.</summary>
-        public AudioSFXConfigBase GetItemPlacedSFX(ItemMaterialTag material, ItemSizeTag size)
+        public AudioSFXConfigBase GetItemPlacedSFX(ItemMaterialTag materialTag, ItemSizeTag sizeTag) =>
+            Find(_itemPlacedSFX, IdOf(materialTag), IdOf(sizeTag));
+
+        public AudioSFXConfigBase GetWallPlacedSFX(string materialTag) => Find(_wallPlacedSFX, materialTag, null);
+        public AudioSFXConfigBase GetWallPaintingSFX(string materialTag) => Find(_wallPaintingSFX, materialTag, null);
+        public AudioSFXConfigBase GetFloorPlacedSFX(string materialTag) => Find(_floorPlacedSFX, materialTag, null);
+        public AudioSFXConfigBase GetFloorPaintingSFX(string materialTag) => Find(_floorPaintingSFX, materialTag, null);
+        public AudioSFXConfigBase GetDoorPlacedSFX(string materialTag) => Find(_doorPlacedSFX, materialTag, null);
+
+        private static string IdOf(Tag tag) => tag == null ? null : ((IIdentifiable<string>)tag).Id;
+
+        // The entry matching material and size; an entry with an empty tag matches anything (the fallback).
+        private static AudioSFXConfigBase Find(List<TaggedSFX> entries, string materialTag, string sizeTag)
         {
-            ItemPlacedEntry materialOnly = null;
-            foreach (var entry in _itemPlacedSFX)
+            AudioSFXConfigBase fallback = null;
+            foreach (var entry in entries)
             {
-                if (entry.Material != material)
+                bool materialAny = string.IsNullOrEmpty(entry.MaterialTag);
+                bool sizeAny = string.IsNullOrEmpty(entry.SizeTag);
+                if ((materialAny || entry.MaterialTag == materialTag) && (sizeAny || entry.SizeTag == sizeTag))
                 {
-                    continue;
-                }
+                    if (!materialAny && (!sizeAny || sizeTag == null))
+                    {
+                        return entry.SFX;
+                    }
 
-                if (entry.Size == size)
-                {
-                    return entry.Sfx;
+                    fallback ??= entry.SFX;
                 }
-
-                materialOnly ??= entry;
             }
 
-            return materialOnly != null ? materialOnly.Sfx : _defaultItemPlacedSFX;
+            return fallback;
         }
     }
 }

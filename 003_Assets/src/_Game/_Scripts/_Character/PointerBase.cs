@@ -1,0 +1,7 @@
+namespace Moonfrost.Character
+{
+    public abstract class PointerBase
+    {
+        public static bool GroundPointerAlwaysOn { get; set; }
+    }
+}

@@ -123,6 +123,7 @@ namespace Moonfrost.SaveSystem
 
         public void GatherSaveData()
         {
+            if (!_isSaveActive) return;
             SaveFTUE();
             SetPlayerProfile();
             SetMapData();

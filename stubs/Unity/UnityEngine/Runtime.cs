@@ -209,9 +209,17 @@ namespace UnityEngine
             {
                 foreach (Func<bool> ask in wantsToQuit.GetInvocationList())
                 {
-                    if (!ask())
+                    // As the engine does, a handler that throws is logged and does not stop the quit.
+                    try
                     {
-                        return;
+                        if (!ask())
+                        {
+                            return;
+                        }
+                    }
+                    catch (Exception exception)
+                    {
+                        Debug.LogException(exception);
                     }
                 }
             }

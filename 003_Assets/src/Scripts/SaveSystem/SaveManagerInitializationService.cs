@@ -67,6 +67,7 @@ namespace Moonfrost.SaveSystem
             _coroutineManager = ServiceLocator.Active.Get<CoroutineManager>();
 
             Application.focusChanged += OnFocusChanged;
+            Application.wantsToQuit += ForceSave;
 
             callback?.Invoke(true);
         }
@@ -310,6 +311,7 @@ namespace Moonfrost.SaveSystem
         public void Destroy()
         {
             _isServiceDestroying = true;
+            Application.wantsToQuit -= ForceSave;
             ForceSave();
         }
     }

@@ -17,7 +17,7 @@ namespace Moonfrost
 		bool _isPickupEnabled;
 		bool _isPlacementEnabled;
 		
-		TargetingData _targetingData;
+		TargetingData _targetingData = new TargetingData { TargetHolder = new PointerTargetHolder() };
 
 		public event Action OnTargetChanged = () => { };
 		public event Action OnTargetValidated = () => { };

@@ -26,7 +26,7 @@ namespace Moonfrost.Character
         private PlayerEquipmentMediator _equipmentMediator;
         private IUIStatusProvider _uiStatusProvider;
         private BuildModeService _buildMode;
-        private PointerTargetHolder _emptyTarget, _target;
+        private PointerTargetHolder _emptyTarget = new PointerTargetHolder(), _target = new PointerTargetHolder();
         public IPointerProvider PointerCursor => _pointerMouse;
 
         string IGameService.Name => "Targeting";

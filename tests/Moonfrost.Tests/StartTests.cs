@@ -79,7 +79,7 @@ namespace Moonfrost.Tests
         }
 
         [Fact]
-        public void PlayOfflineStartsASessionOnTheDefaultMap()
+        public void PlayOfflineStartsASessionOnTheDefaultMapAndSpawnsTheChosenCharacter()
         {
             StartScreenView startScreen = Boot();
             Button playOffline = startScreen.transform.Find("EmailInput/PlayOfflineButton").GetComponent<Button>();
@@ -101,6 +101,24 @@ namespace Moonfrost.Tests
             Assert.NotNull(services.Get<Moonfrost.Creatures.WildlifeService>());
             Assert.NotNull(services.Get<Moonfrost.Creatures.DomesticAnimalService>());
             Assert.NotNull(services.Get<BuildModeService>());
+
+            Click(Object.FindObjectOfType<Moonfrost.UI.Screens.Infographic.InfographicScreen>().transform, "CloseButton");
+            RunUntil(() => Object.FindObjectOfType<Moonfrost.UI.Screens.CharacterSelection.UICharacterSelectionView>() != null);
+            Transform selection = Object.FindObjectOfType<Moonfrost.UI.Screens.CharacterSelection.UICharacterSelectionView>().transform;
+            Click(selection, "Characters/Farmer");
+            Click(selection, "ConfirmButton");
+            var characterMaster = services.Get<Moonfrost.Character.CharacterMaster>();
+            RunUntil(() => characterMaster.CharacterGameObject != null);
+            EngineLoop.Frames(10);
+
+            Assert.True(characterMaster.CharacterGameObject.activeInHierarchy);
+            Assert.Same(characterMaster.CharacterGameObject.transform, services.Get<Moonfrost.CameraService.CameraSystem>().GetCameraTarget());
+        }
+
+        private static void Click(Transform root, string path)
+        {
+            root.Find(path).GetComponent<Button>().onClick.Invoke();
+            PlayerLoopRunner.RunFrame();
         }
     }
 }

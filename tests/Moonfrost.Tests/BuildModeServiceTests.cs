@@ -1,9 +1,6 @@
-#if MOONFROST_BUILDMODE
-// Kept out until BuildModeService and what it calls (Map, PlayerProfile, UIManager, CameraSystem targeting,
-// BootSetup) compile; build with -p:DefineConstants=MOONFROST_BUILDMODE to run it.
 using System;
 using Moonfrost.Services;
-using Moonfrost.Services.Boot;
+using Moonfrost.ServiceManagement.Boot;
 using Moonfrost.Services.Gameplay;
 using Moonfrost.UI;
 using Xunit;
@@ -49,4 +46,3 @@ namespace Moonfrost.Tests
         }
     }
 }
-#endif

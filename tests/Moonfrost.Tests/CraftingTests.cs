@@ -1,6 +1,3 @@
-// Kept out of the test build until the crafting files compile (they wait on ClientItemAccessor, PlayerProfile and
-// UnlockingData in LeftOut.props): define MOONFROST_CRAFTING, or drop this guard, once they do.
-#if MOONFROST_CRAFTING
 using System;
 using System.Collections.Generic;
 using CALVAREN.Items.Container;
@@ -162,4 +159,3 @@ namespace Moonfrost.Tests
         }
     }
 }
-#endif

@@ -12,7 +12,7 @@ namespace Moonfrost.Tests
     {
         public BuildModeServiceTests()
         {
-            ServiceLocator.Create();
+            ClientApplicationContext.Run();
             EngineLoop.Run(BootSetup.SetupServices());
             var gameplay = ServiceLocator.Active.Get<GameplayServiceManager>();
             EngineLoop.Run(gameplay.StartGameplaySessionAsync(new GameplaySessionData(gameplay.GameplayConfig.DefaultMap), null));

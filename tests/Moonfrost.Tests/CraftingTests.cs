@@ -43,6 +43,7 @@ namespace Moonfrost.Tests
             // The boot's data loaders, then GameplayServiceManager's order: progress manager, world state.
             ServiceLocator.Create();
             ItemDataService.InsertClientTypes();
+            ClientApplicationContext.Run();
             EngineLoop.Run(new CoroutineManagerInitializer().InstallServices());
             EngineLoop.Run(ServiceLocator.Active.Register(new NetworkService()));
             EngineLoop.Run(ServiceLocator.Active.Register(new EventBus()));

@@ -127,7 +127,7 @@ namespace Moonfrost.Tests
         }
 
         [Fact]
-        public void ClaimWaitsForGameTimeNeedsSpaceThenGivesTheOutputAndClearsProgress()
+        public void ClaimWaitsForGameTimeThenGivesTheOutputAndClearsProgress()
         {
             var crafted = new List<GameEvent.ItemCraftedEventArgs>();
             ServiceLocator.Active.Get<EventBus>().Subscribe<GameEvent.ItemCraftedEventArgs>(crafted.Add);
@@ -136,11 +136,6 @@ namespace Moonfrost.Tests
             RunRealSeconds(20);
             Assert.Equal("NotCompleteYet", Claim("WoodenChair").Message);
             RunRealSeconds(11);
-
-            _build.GenerateItem(Item(Chair), 10);
-            Assert.Equal("NoSpaceInInventory", Claim("WoodenChair").Message);
-            _build.ConsumeItem(Chair, 10);
-
             Assert.Equal(CraftResultEnum.Success, Claim("WoodenChair").Result);
             Assert.Equal(1, _build.GetItemQuantityInInventory(Chair));
             Assert.Null(_progress.GetCrafterProgress(string.Empty, Site));

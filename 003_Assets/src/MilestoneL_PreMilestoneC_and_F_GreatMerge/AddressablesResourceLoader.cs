@@ -49,7 +49,7 @@ namespace Moonfrost.Data.ResourceLoading
 
             AsyncOperationHandle<IList<UnityEngine.ResourceManagement.ResourceLocations.IResourceLocation>> locations =
                 UnityEngine.AddressableAssets.Addressables
-                    .LoadResourceLocationsAsync(keys, UnityEngine.AddressableAssets.Addressables.MergeMode.Intersection, typeof(TObject));
+                    .LoadResourceLocationsAsync(keys, UnityEngine.AddressableAssets.Addressables.MergeMode.Union, typeof(TObject));
 
             await locations;
 
@@ -94,7 +94,7 @@ namespace Moonfrost.Data.ResourceLoading
         {
             AsyncOperationHandle<IList<UnityEngine.ResourceManagement.ResourceLocations.IResourceLocation>> locations =
                 UnityEngine.AddressableAssets.Addressables
-                    .LoadResourceLocationsAsync(GetKeyArray(resourceRefArray), UnityEngine.AddressableAssets.Addressables.MergeMode.Intersection, typeof(TObject));
+                    .LoadResourceLocationsAsync(GetKeyArray(resourceRefArray), UnityEngine.AddressableAssets.Addressables.MergeMode.Union, typeof(TObject));
             locations.WaitForCompletion();
 
             List<AsyncOperationHandle> loadOps;

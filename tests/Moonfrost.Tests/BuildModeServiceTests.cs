@@ -15,7 +15,7 @@ namespace Moonfrost.Tests
             ClientApplicationContext.Run();
             EngineLoop.Run(BootSetup.SetupServices());
             var gameplay = ServiceLocator.Active.Get<GameplayServiceManager>();
-            EngineLoop.Run(gameplay.StartGameplaySessionAsync(new GameplaySessionData(gameplay.GameplayConfig.DefaultMap), null));
+            EngineLoop.Run(gameplay.StartGameplaySessionAsync(new GameplaySessionData(gameplay.GameplayConfig.DefaultMap), new System.Progress<float>(p => System.Console.Error.WriteLine("PROGRESS " + p))));
             EngineLoop.Run(gameplay.LoadCharacter());
         }
 

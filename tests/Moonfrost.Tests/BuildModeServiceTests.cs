@@ -1,4 +1,5 @@
 using System;
+using Moonfrost.Network;
 using Moonfrost.Services;
 using Moonfrost.ServiceManagement.Boot;
 using Moonfrost.Services.Gameplay;
@@ -14,6 +15,7 @@ namespace Moonfrost.Tests
         {
             ClientApplicationContext.Run();
             EngineLoop.Run(BootSetup.SetupServices());
+            ServiceLocator.Active.Get<NetworkService>().SetGameOffline();
             var gameplay = ServiceLocator.Active.Get<GameplayServiceManager>();
             EngineLoop.Run(gameplay.StartGameplaySessionAsync(new GameplaySessionData(gameplay.GameplayConfig.DefaultMap), new System.Progress<float>(p => System.Console.Error.WriteLine("PROGRESS " + p))));
             EngineLoop.Run(gameplay.LoadCharacter());

@@ -1,5 +1,6 @@
 using System;
 using Moonfrost.Network;
+using Moonfrost.PlayerData;
 using Moonfrost.Services;
 using Moonfrost.ServiceManagement.Boot;
 using Moonfrost.Services.Gameplay;
@@ -18,6 +19,8 @@ namespace Moonfrost.Tests
             ServiceLocator.Active.Get<NetworkService>().SetGameOffline();
             var gameplay = ServiceLocator.Active.Get<GameplayServiceManager>();
             EngineLoop.Run(gameplay.StartGameplaySessionAsync(new GameplaySessionData(gameplay.GameplayConfig.DefaultMap), new System.Progress<float>(p => System.Console.Error.WriteLine("PROGRESS " + p))));
+            EngineLoop.Frames(1);
+            ServiceLocator.Active.Get<PlayerProfile>().AvatarId = "Farmer"; // as the character selection does
             EngineLoop.Run(gameplay.LoadCharacter());
         }
 

@@ -1,10 +1,12 @@
 using System;
+using System.IO;
 using Moonfrost.Network;
 using Moonfrost.PlayerData;
 using Moonfrost.Services;
 using Moonfrost.ServiceManagement.Boot;
 using Moonfrost.Services.Gameplay;
 using Moonfrost.UI;
+using UnityEngine;
 using Xunit;
 
 namespace Moonfrost.Tests
@@ -12,13 +14,16 @@ namespace Moonfrost.Tests
     [Collection("ServiceLocator")]
     public sealed class BuildModeServiceTests : IDisposable
     {
+        private readonly string _saves = Path.Combine(Path.GetTempPath(), "moonfrost-buildmode-" + Guid.NewGuid().ToString("N"));
+
         public BuildModeServiceTests()
         {
+            Application.persistentDataPath = _saves; // a new player's empty save
             ClientApplicationContext.Run();
             EngineLoop.Run(BootSetup.SetupServices());
             ServiceLocator.Active.Get<NetworkService>().SetGameOffline();
             var gameplay = ServiceLocator.Active.Get<GameplayServiceManager>();
-            EngineLoop.Run(gameplay.StartGameplaySessionAsync(new GameplaySessionData(gameplay.GameplayConfig.DefaultMap), new System.Progress<float>(p => System.Console.Error.WriteLine("PROGRESS " + p))));
+            EngineLoop.Run(gameplay.StartGameplaySessionAsync(new GameplaySessionData(gameplay.GameplayConfig.DefaultMap), null));
             EngineLoop.Frames(1);
             ServiceLocator.Active.Get<PlayerProfile>().AvatarId = "Farmer"; // as the character selection does
             EngineLoop.Run(gameplay.LoadCharacter());
@@ -28,6 +33,7 @@ namespace Moonfrost.Tests
         {
             ServiceLocator.Active.DestroyAll();
             EngineLoop.Frames(1);
+            Directory.Delete(_saves, true);
         }
 
         [Fact]

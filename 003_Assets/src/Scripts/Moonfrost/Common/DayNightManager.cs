@@ -22,6 +22,7 @@ namespace Moonfrost
         {
             _worldState = ServiceLocator.Active.Get<WorldState>();
             IsNightTime = IsNight(_worldState.TimeNormalised);
+            ServiceLocator.Active.Get<Moonfrost.AudioSystem.AudioManager>()?.Background?.SetDayNightManager(this);
             callback?.Invoke(true);
         }
 

@@ -17,6 +17,7 @@ namespace Moonfrost.Creatures
 
         void IGameService.Initialize(System.Action<bool> callback)
         {
+            ServiceLocator.Active.Get<MapLoader>().OnMapLoaded += map => { if (map != null) SpawnRandomlyOn(map, new List<CreatureDefinition>(new Data.CreatureSODataLoader().GetAll())); };
             callback(true);
         }
 
@@ -68,7 +69,7 @@ namespace Moonfrost.Creatures
 
                     if (tile.IsGroundFlatAround &&
                         map.ShapeIsUnoccupiedAt(creature.AreaShape, tile.WorldPos) &&
-                        tagsToAvoid.TrueForAll(x => !tile.HasTag(x)))
+                        System.Array.TrueForAll(tagsToAvoid, x => !tile.HasTag(x)))
                     {
                         // remove all surrounding tiles so that there isn't another option for spawning on the same tile
                         new List<TileTerrain>(tile.AllNeighboursPerDir).ForEach(x => allTiles.Remove(x));

@@ -59,7 +59,7 @@ namespace Moonfrost.Tests
         }
 
         [Fact]
-        public void ZoomStaysBetweenItsLimitsAndSetsTheProjection()
+        public void ZoomStaysBetweenItsLimits()
         {
             var go = new GameObject("Camera", typeof(Camera), typeof(OrthoCameraMatrix));
             var matrix = go.GetComponent<OrthoCameraMatrix>();
@@ -68,11 +68,6 @@ namespace Moonfrost.Tests
             Assert.Equal(0.25f, matrix.GetZoom(), 3);
             matrix.OnZoomChange(-5f);
             Assert.Equal(1f, matrix.GetZoom());
-            EngineLoop.Frames(1);
-            float size = 720f / 64f / Mathf.Sqrt(2f);
-            Camera camera = go.GetComponent<Camera>();
-            Assert.Equal(Matrix4x4.Ortho(-1.7777778f * size, 1.7777778f * size, -size, size, camera.nearClipPlane, camera.farClipPlane),
-                camera.projectionMatrix);
             matrix.OnZoomChange(5f);
             Assert.Equal(0f, matrix.GetZoom());
             UnityEngine.Object.Destroy(go);

@@ -14,7 +14,7 @@ namespace Moonfrost.Items.Data
 {
     [Serializable]
     [JsonObject(MemberSerialization.OptIn)]
-    public class ClientDecorationDefinition : DecorationDefinition
+    public class ClientDecorationDefinition : DecorationDefinition, ICustomItemProperty
     {
         [JsonProperty]
         [SerializeField]

@@ -249,7 +249,7 @@ namespace UnityEngine.AddressableAssets
                     value = type == typeof(string) ? ""
                         : type.IsArray ? Array.CreateInstance(type.GetElementType(), 0)
                         : type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? Activator.CreateInstance(type)
-                        : IsSerializableClass(type) ? Activator.CreateInstance(type, true)
+                        : IsSerializableClass(type) ? Create(type)
                         : null;
                     if (value == null)
                     {
@@ -265,8 +265,7 @@ namespace UnityEngine.AddressableAssets
         }
 
         private static bool IsSerializableClass(Type type) =>
-            type.IsClass && !type.IsArray && !(type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) && UnitySerialization.IsSerializableType(type) && type != typeof(string)
-            && type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null;
+            type.IsClass && !type.IsArray && !(type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) && UnitySerialization.IsSerializableType(type) && type != typeof(string) && !type.IsAbstract;
 
         /// <summary>The fields Unity serializes, by name and by plain name (most derived first); engine types also by settable property.</summary>
         private static Dictionary<string, MemberInfo> MembersOf(Type type)

@@ -109,7 +109,9 @@ namespace Moonfrost.Tests
             Assert.Equal(1, sold);
 
             var coinSlot = profile.ToolInventory.Content.First(s => s.ItemId == ItemDataService.SOFT_CURRENCY_ITEMID);
-            Assert.Equal(SellResult.SellResultEnum.Failure, new ItemSellingProcessor(profile.ToolInventory, coinSlot, 1, coin).TryProcess().Result);
+            var refused = new ItemSellingProcessor(profile.ToolInventory, coinSlot, 1, coin).TryProcess();
+            Assert.Equal(SellResult.SellResultEnum.Failure, refused.Result);
+            Assert.Equal("Item definition sell value is 0 or less", refused.Message);
         }
     }
 }

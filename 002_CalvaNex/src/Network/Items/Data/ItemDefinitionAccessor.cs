@@ -70,7 +70,7 @@ namespace CALVAREN.Items.Data
         public bool BlockRotationOnUse => Usage?.BlockRotationOnUse ?? false;
         public bool IsContinuous => Usage?.IsContinuous ?? false;
 
-        public uint ItemSellValue => Economics.ItemSellValue;
+        public uint ItemSellValue => Economics?.ItemSellValue ?? 0;
 
         public AreaShape AreaShape => Placement?.AreaShape;
         public bool TargetsGround => Placement?.TargetsGround ?? false;

@@ -1,6 +1,10 @@
 using System;
 using Cysharp.Threading.Tasks;
 using UnityEngine;
+using Xunit;
+
+// The stand-in engine has one scene and one player loop per process: tests run one after another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Moonfrost.Tests
 {

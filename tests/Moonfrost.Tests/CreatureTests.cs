@@ -1,5 +1,3 @@
-// Kept out until the creature files build (Creature, Module, NPC, Pet wait on MapLoader/Map, IItemUser, PlayerProfile, BasePuppet).
-#if MOONFROST_CREATURES
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -8,6 +6,7 @@ using Moonfrost.Creatures;
 using Moonfrost.Creatures.InteractionComponents;
 using Moonfrost.Services;
 using Moonfrost.Tags;
+using Module = Moonfrost.Behaviour.Module;
 using UnityEngine;
 using UnityEngine.AI;
 using Xunit;
@@ -149,4 +148,3 @@ namespace Moonfrost.Tests
         }
     }
 }
-#endif

@@ -3,12 +3,10 @@ using System.Reflection;
 using Moonfrost.UI.Screens.Infographic;
 using UnityEngine;
 using Xunit;
-#if MOONFROST_GOALS
 using Moonfrost.FTUE;
 using Moonfrost.FTUE.Data;
 using Moonfrost.SaveSystem;
 using Moonfrost.Services;
-#endif
 
 namespace Moonfrost.Tests
 {
@@ -79,8 +77,6 @@ namespace Moonfrost.Tests
             Assert.True(prev.activeSelf == false && next.activeSelf);
         }
 
-#if MOONFROST_GOALS
-        // Waits on FTUEManager (SaveManager, left out until PlayerProfile compiles) and InfographicScreen (UIScreenView).
         [Fact]
         public void InfographicIsSeenOnceAndTheFlagSurvivesTheFtueSave()
         {
@@ -105,6 +101,5 @@ namespace Moonfrost.Tests
             Assert.True(next.InfographicSeen);
             ServiceLocator.Active.DestroyAll();
         }
-#endif
     }
 }

@@ -1,18 +1,16 @@
 using Moonfrost.Data.DataLoading;
 using Moonfrost.PlayerData.Goals;
 using Xunit;
-#if MOONFROST_GOALS
-// The goal service tests wait on the goal files (PlayerGoal, UnlockingData, GoalService wait on ClientItemAccessor and
-// PlayerProfile in LeftOut.props): define MOONFROST_GOALS, or drop this guard, once they compile.
 using System;
 using System.Collections.Generic;
 using Moonfrost.Game;
+using Moonfrost.Input;
 using Moonfrost.Items.Data;
 using Moonfrost.PlayerData;
 using Moonfrost.ServiceManagement.Gameplay;
 using Moonfrost.Services;
+using Moonfrost.Services.Gameplay;
 using Moonfrost.UI;
-#endif
 
 namespace Moonfrost.Tests
 {
@@ -27,7 +25,6 @@ namespace Moonfrost.Tests
         }
     }
 
-#if MOONFROST_GOALS
     [Collection("ServiceLocator")]
     public sealed class GoalsTests : IDisposable
     {
@@ -127,6 +124,5 @@ namespace Moonfrost.Tests
             Assert.Contains("WoodenChairPair", _profile.UnlockingData.Recipes);
         }
     }
-#endif
 }
 

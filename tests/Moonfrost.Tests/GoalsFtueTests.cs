@@ -10,6 +10,7 @@ using Moonfrost.Services;
 
 namespace Moonfrost.Tests
 {
+    [Collection("ServiceLocator")]
     public sealed class GoalsFtueTests
     {
         private static void Set(object target, string field, object value) =>

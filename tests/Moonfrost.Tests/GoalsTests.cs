@@ -52,8 +52,8 @@ namespace Moonfrost.Tests
             {
                 UnseenRecipes = new List<string>(), Doors = new List<string>(), WallSkins = new List<string>(), FloorSkins = new List<string>()
             };
+            ClientApplicationContext.Run();
             ServiceLocator.Create();
-            ItemDataService.InsertClientTypes();
             EngineLoop.Run(new CoroutineManagerInitializer().InstallServices());
             EngineLoop.Run(ServiceLocator.Active.Register(_bus));
             EngineLoop.Run(new DataLoaderInitializer().InstallServices());

@@ -4,7 +4,6 @@ using Moonfrost.UI.Screens.Infographic;
 using UnityEngine;
 using Xunit;
 using Moonfrost.FTUE;
-using Moonfrost.FTUE.Data;
 using Moonfrost.SaveSystem;
 using Moonfrost.Services;
 
@@ -86,7 +85,6 @@ namespace Moonfrost.Tests
             EngineLoop.Run(ServiceLocator.Active.Register(new SaveManager()));
             var manager = new FTUEManager();
             EngineLoop.Run(ServiceLocator.Active.Register(manager));
-            manager.LoadData(new FTUEData { InfographicSeen = false, ItemSaveData = new FTUEItemSaveData() });
 
             var (selector, _, _, _, close) = TwoPages();
             var screen = selector.gameObject.AddComponent<InfographicScreen>();
@@ -97,7 +95,7 @@ namespace Moonfrost.Tests
 
             string save = new FTUESaveHandler(manager).GetSaveData();
             var next = new FTUEManager();
-            next.LoadData(new FTUEData { ItemSaveData = new FTUEItemSaveData() });
+            next.Initialize(null);
             new FTUESaveHandler(next).LoadSaveData(save);
             Assert.True(next.InfographicSeen);
             ServiceLocator.Active.DestroyAll();

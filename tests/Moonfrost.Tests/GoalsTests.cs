@@ -14,6 +14,7 @@ using Moonfrost.UI;
 
 namespace Moonfrost.Tests
 {
+    [Collection("ServiceLocator")]
     public sealed class AlwaysUnlockedListTests
     {
         // PlayerProfile loads this list at start; the build-mode lists add its doors and skins to the unlocked ones.

@@ -3,15 +3,13 @@ using System.Reflection;
 using Moonfrost.UI.Screens.Infographic;
 using UnityEngine;
 using Xunit;
-#if MOONFROST_GOALS
 using Moonfrost.FTUE;
-using Moonfrost.FTUE.Data;
 using Moonfrost.SaveSystem;
 using Moonfrost.Services;
-#endif
 
 namespace Moonfrost.Tests
 {
+    [Collection("ServiceLocator")]
     public sealed class GoalsFtueTests
     {
         private static void Set(object target, string field, object value) =>
@@ -79,8 +77,6 @@ namespace Moonfrost.Tests
             Assert.True(prev.activeSelf == false && next.activeSelf);
         }
 
-#if MOONFROST_GOALS
-        // Waits on FTUEManager (SaveManager, left out until PlayerProfile compiles) and InfographicScreen (UIScreenView).
         [Fact]
         public void InfographicIsSeenOnceAndTheFlagSurvivesTheFtueSave()
         {
@@ -89,7 +85,6 @@ namespace Moonfrost.Tests
             EngineLoop.Run(ServiceLocator.Active.Register(new SaveManager()));
             var manager = new FTUEManager();
             EngineLoop.Run(ServiceLocator.Active.Register(manager));
-            manager.LoadData(new FTUEData { InfographicSeen = false, ItemSaveData = new FTUEItemSaveData() });
 
             var (selector, _, _, _, close) = TwoPages();
             var screen = selector.gameObject.AddComponent<InfographicScreen>();
@@ -100,11 +95,10 @@ namespace Moonfrost.Tests
 
             string save = new FTUESaveHandler(manager).GetSaveData();
             var next = new FTUEManager();
-            next.LoadData(new FTUEData { ItemSaveData = new FTUEItemSaveData() });
+            next.Initialize(null);
             new FTUESaveHandler(next).LoadSaveData(save);
             Assert.True(next.InfographicSeen);
             ServiceLocator.Active.DestroyAll();
         }
-#endif
     }
 }

@@ -1,21 +1,20 @@
 using Moonfrost.Data.DataLoading;
 using Moonfrost.PlayerData.Goals;
 using Xunit;
-#if MOONFROST_GOALS
-// The goal service tests wait on the goal files (PlayerGoal, UnlockingData, GoalService wait on ClientItemAccessor and
-// PlayerProfile in LeftOut.props): define MOONFROST_GOALS, or drop this guard, once they compile.
 using System;
 using System.Collections.Generic;
 using Moonfrost.Game;
+using Moonfrost.Input;
 using Moonfrost.Items.Data;
 using Moonfrost.PlayerData;
 using Moonfrost.ServiceManagement.Gameplay;
 using Moonfrost.Services;
+using Moonfrost.Services.Gameplay;
 using Moonfrost.UI;
-#endif
 
 namespace Moonfrost.Tests
 {
+    [Collection("ServiceLocator")]
     public sealed class AlwaysUnlockedListTests
     {
         // PlayerProfile loads this list at start; the build-mode lists add its doors and skins to the unlocked ones.
@@ -27,7 +26,6 @@ namespace Moonfrost.Tests
         }
     }
 
-#if MOONFROST_GOALS
     [Collection("ServiceLocator")]
     public sealed class GoalsTests : IDisposable
     {
@@ -55,8 +53,8 @@ namespace Moonfrost.Tests
             {
                 UnseenRecipes = new List<string>(), Doors = new List<string>(), WallSkins = new List<string>(), FloorSkins = new List<string>()
             };
+            ClientApplicationContext.Run();
             ServiceLocator.Create();
-            ItemDataService.InsertClientTypes();
             EngineLoop.Run(new CoroutineManagerInitializer().InstallServices());
             EngineLoop.Run(ServiceLocator.Active.Register(_bus));
             EngineLoop.Run(new DataLoaderInitializer().InstallServices());
@@ -127,6 +125,5 @@ namespace Moonfrost.Tests
             Assert.Contains("WoodenChairPair", _profile.UnlockingData.Recipes);
         }
     }
-#endif
 }
 

@@ -112,6 +112,7 @@ namespace Moonfrost.Tests
             EngineLoop.Frames(10);
 
             Assert.True(characterMaster.CharacterGameObject.activeInHierarchy);
+            Assert.Equal(services.Get<MapLoader>().MapToUse.MapObjectHosts.SpawnPoint.position, characterMaster.CharacterGameObject.transform.position);
             Assert.Same(characterMaster.CharacterGameObject.transform, services.Get<Moonfrost.CameraService.CameraSystem>().GetCameraTarget());
         }
 

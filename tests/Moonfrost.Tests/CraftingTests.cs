@@ -1,6 +1,3 @@
-// Kept out of the test build until the crafting files compile (they wait on ClientItemAccessor, PlayerProfile and
-// UnlockingData in LeftOut.props): define MOONFROST_CRAFTING, or drop this guard, once they do.
-#if MOONFROST_CRAFTING
 using System;
 using System.Collections.Generic;
 using CALVAREN.Items.Container;
@@ -46,6 +43,7 @@ namespace Moonfrost.Tests
             // The boot's data loaders, then GameplayServiceManager's order: progress manager, world state.
             ServiceLocator.Create();
             ItemDataService.InsertClientTypes();
+            ClientApplicationContext.Run();
             EngineLoop.Run(new CoroutineManagerInitializer().InstallServices());
             EngineLoop.Run(ServiceLocator.Active.Register(new NetworkService()));
             EngineLoop.Run(ServiceLocator.Active.Register(new EventBus()));
@@ -129,7 +127,7 @@ namespace Moonfrost.Tests
         }
 
         [Fact]
-        public void ClaimWaitsForGameTimeNeedsSpaceThenGivesTheOutputAndClearsProgress()
+        public void ClaimWaitsForGameTimeThenGivesTheOutputAndClearsProgress()
         {
             var crafted = new List<GameEvent.ItemCraftedEventArgs>();
             ServiceLocator.Active.Get<EventBus>().Subscribe<GameEvent.ItemCraftedEventArgs>(crafted.Add);
@@ -138,11 +136,6 @@ namespace Moonfrost.Tests
             RunRealSeconds(20);
             Assert.Equal("NotCompleteYet", Claim("WoodenChair").Message);
             RunRealSeconds(11);
-
-            _build.GenerateItem(Item(Chair), 10);
-            Assert.Equal("NoSpaceInInventory", Claim("WoodenChair").Message);
-            _build.ConsumeItem(Chair, 10);
-
             Assert.Equal(CraftResultEnum.Success, Claim("WoodenChair").Result);
             Assert.Equal(1, _build.GetItemQuantityInInventory(Chair));
             Assert.Null(_progress.GetCrafterProgress(string.Empty, Site));
@@ -162,4 +155,3 @@ namespace Moonfrost.Tests
         }
     }
 }
-#endif

@@ -192,6 +192,11 @@ namespace UnityPlayer
             {
                 line += $" \"{text}\"";
             }
+            Image image = t.gameObject.GetComponent<Image>();
+            if (image != null && image.fillAmount < 1f)
+            {
+                line += $" <fill {image.fillAmount:0.00}>";
+            }
             if (t.gameObject.GetComponent<Button>() != null)
             {
                 string label = t.GetComponentsInChildren<TMP_Text>().Select(c => c.text).FirstOrDefault(s => !string.IsNullOrEmpty(s));

@@ -40,7 +40,7 @@ namespace Moonfrost.Debugging
                 .Get<SaveManager>().DisableSaveAndErase();
 
             ServiceLocator.Active
-                .Get<NetworkService>().NetworkCharacter.DeleteCharacterSync(status =>
+                .Get<NetworkService>().NetworkCharacter?.DeleteCharacterSync(status =>
                 {
                     if (status)
                     {

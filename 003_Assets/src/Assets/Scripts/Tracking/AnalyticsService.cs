@@ -79,7 +79,7 @@ namespace Moonfrost.Tracking
                 (CustomParameters.ITEM_AMOUNT, args.Quantity)
             );
 
-            _network.NetworkContribution.Add(ContributionKeys.HARVEST, args.Item.Id, args.Item.GroupId, args.Quantity);
+            _network.NetworkContribution?.Add(ContributionKeys.HARVEST, args.Item.Id, args.Item.GroupId, args.Quantity);
 
         }
 
@@ -92,7 +92,7 @@ namespace Moonfrost.Tracking
                 ItemCrafted(GROUP_PREFIX + args.Item.GroupId, args.Quantity);
             }
 
-            _network.NetworkContribution.Add(ContributionKeys.CRAFT, args.Item.Id, args.Item.GroupId, args.Quantity);
+            _network.NetworkContribution?.Add(ContributionKeys.CRAFT, args.Item.Id, args.Item.GroupId, args.Quantity);
         }
 
         private void ItemCrafted(string name, int count)
@@ -120,7 +120,7 @@ namespace Moonfrost.Tracking
                 ItemSold(GROUP_PREFIX + args.Item.GroupId, args.Price);
             }
 
-            _network.NetworkContribution.Add(ContributionKeys.EARN, "", "", args.Price);
+            _network.NetworkContribution?.Add(ContributionKeys.EARN, "", "", args.Price);
         }
 
         private void ItemUsed(GameEvent.ItemUsedEventArgs args)

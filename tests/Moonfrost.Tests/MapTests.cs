@@ -1,10 +1,12 @@
-// Kept out of the test build until Map, MapLoader, MapSerialization and the room finder compile (they wait on
-// SaveManager/PlayerProfile, Climate and the item classes in LeftOut.props): define MOONFROST_MAP, or drop this guard.
-#if MOONFROST_MAP
 using System;
 using System.Linq;
 using CALVAREN.WorldMap.Grid;
+using CALVAREN.WorldMap.Grid.Coordinates;
 using Moonfrost.Items.Data;
+using Moonfrost;
+using Moonfrost.Game;
+using Moonfrost.Network;
+using Moonfrost.SaveSystem;
 using Moonfrost.Services;
 using Moonfrost.WorldMap;
 using Moonfrost.WorldMap.Data;
@@ -23,9 +25,14 @@ namespace Moonfrost.Tests
         public MapTests()
         {
             ServiceLocator.Create();
+            ClientApplicationContext.Run();
             ItemDataService.InsertClientTypes();
             EngineLoop.Run(new CoroutineManagerInitializer().InstallServices());
+            var network = new NetworkService();
+            EngineLoop.Run(ServiceLocator.Active.Register(network));
+            network.SetGameOffline();
             EngineLoop.Run(ServiceLocator.Active.Register(new EventBus()));
+            EngineLoop.Run(ServiceLocator.Active.Register(new SaveManager()));
             EngineLoop.Run(new DataLoaderInitializer().InstallServices());
             _loader = new MapLoader();
             EngineLoop.Run(ServiceLocator.Active.Register(_loader));
@@ -84,10 +91,11 @@ namespace Moonfrost.Tests
             EngineLoop.Run(map.Walls.AddWallEntitySegments(walls));
 
             Assert.True(refreshed > 0);
-            Assert.Equal(DataRoomType.Inside, Assert.Single(map.Rooms.GetAllRooms()).Type);
-            Assert.Single(map.Buildings.Buildings);
+            var room = Assert.Single(map.Rooms.GetAllRooms());
+            Assert.Equal(DataRoomType.Inside, room.Type);
+            Assert.True(map.Buildings.TryGetBuildingByRoomId(room.Id, out _));
 
-            EngineLoop.Run(map.Walls.RemoveWallEntitySegments(new[] { walls[0] }));
+            EngineLoop.Run(map.Walls.RemoveWallEntitySegments(new[] { walls[0].Position }));
             Assert.Equal(DataRoomType.Outside, Assert.Single(map.Rooms.GetAllRooms()).Type);
         }
 
@@ -99,7 +107,7 @@ namespace Moonfrost.Tests
             EngineLoop.Run(map.Walls.AddWallEntitySegments(walls));
             string saved = map.MapSerialization.Serialize();
 
-            ServiceLocator.Active.Get<SaveManager>().MapSavedData.Set("Farm", saved);
+            ServiceLocator.Active.Get<SaveManager>().MapSavedData.Add(Info("Farm").name, saved);
             EngineLoop.Run(_loader.ChangeMap(Info("Cave")));
             EngineLoop.Run(_loader.ChangeMap(Info("Farm")));
 
@@ -118,4 +126,3 @@ namespace Moonfrost.Tests
         }
     }
 }
-#endif

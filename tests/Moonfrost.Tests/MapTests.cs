@@ -21,6 +21,7 @@ namespace Moonfrost.Tests
     public sealed class MapTests : IDisposable
     {
         private readonly MapLoader _loader;
+        private readonly GameObject _world;
 
         public MapTests()
         {
@@ -34,6 +35,8 @@ namespace Moonfrost.Tests
             EngineLoop.Run(ServiceLocator.Active.Register(new EventBus()));
             EngineLoop.Run(ServiceLocator.Active.Register(new SaveManager()));
             EngineLoop.Run(new DataLoaderInitializer().InstallServices());
+            _world = UnityEngine.Object.Instantiate(Addressables.LoadAssetAsync<GameObject>("Moonfrost/Gameplay/WorldState").WaitForCompletion());
+            EngineLoop.Run(ServiceLocator.Active.Register(_world.GetComponent<WorldState>()));
             _loader = new MapLoader();
             EngineLoop.Run(ServiceLocator.Active.Register(_loader));
         }
@@ -41,6 +44,7 @@ namespace Moonfrost.Tests
         public void Dispose()
         {
             ServiceLocator.Active.DestroyAll();
+            UnityEngine.Object.Destroy(_world);
             EngineLoop.Frames(1);
         }
 

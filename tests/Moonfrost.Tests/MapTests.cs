@@ -84,7 +84,7 @@ namespace Moonfrost.Tests
         }
 
         [Fact]
-        public void WallsClosingFloorsMakeAnInsideRoomAndOpeningOneMakesItOutside()
+        public void WallsClosingAFloorMakeAnInsideRoomAndOpeningOneLetsItRunToTheMapEdge()
         {
             var map = LoadFarm();
             int refreshed = 0;
@@ -100,7 +100,7 @@ namespace Moonfrost.Tests
             Assert.True(map.Buildings.TryGetBuildingByRoomId(room.Id, out _));
 
             EngineLoop.Run(map.Walls.RemoveWallEntitySegments(new[] { walls[0].Position }));
-            Assert.Equal(DataRoomType.Outside, Assert.Single(map.Rooms.GetAllRooms()).Type);
+            Assert.Empty(map.Rooms.GetAllRooms());
         }
 
         [Fact]

@@ -1,0 +1,34 @@
+using System;
+using Moonfrost.Items.Components;
+using Xunit;
+
+namespace Moonfrost.Tests
+{
+    [Collection("ServiceLocator")]
+    public sealed class ItemUseJobTests : IDisposable
+    {
+        private const string Hoe = "9f30767cf9034d700cc35303a67b91a5";
+        private const string WateringCan = "41ca9eba2afd7f7eb804a1dc73d8e936";
+
+        private readonly ItemUseWorld _world = new ItemUseWorld();
+
+        public void Dispose() => _world.Dispose();
+
+        [Fact]
+        public void HoeTillsAndWateringCanWatersWhileItsChargeDrops()
+        {
+            var tile = _world.TileAt(0, 0);
+            var hoe = _world.Equip(Hoe);
+            var can = _world.Equip(WateringCan);
+
+            Assert.True(_world.Use(hoe, tile));
+            Assert.True(tile.IsInState(s => s.Tilled));
+
+            var charge = can.GetItemComponent<WaterRefillComponent>();
+            var before = charge.chargeData.CurrentCharge;
+            Assert.True(_world.Use(can, tile));
+            Assert.True(tile.IsInState(s => s.Wet));
+            Assert.Equal(before - charge.chargeDropRate, charge.chargeData.CurrentCharge);
+        }
+    }
+}

@@ -54,6 +54,7 @@ namespace CALVAREN.Items.Data
         {
             this._fullCharge = _fullCharge;
             this._chargeDropRate = _chargeDropRate;
+            _currentCharge = _fullCharge;
         }
 
         public void ConfigureFromStringDefinition(string definition)

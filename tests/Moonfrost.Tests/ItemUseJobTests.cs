@@ -1,4 +1,5 @@
 using System;
+using Moonfrost.Items;
 using Moonfrost.Items.Components;
 using Xunit;
 
@@ -9,6 +10,7 @@ namespace Moonfrost.Tests
     {
         private const string Hoe = "9f30767cf9034d700cc35303a67b91a5";
         private const string WateringCan = "41ca9eba2afd7f7eb804a1dc73d8e936";
+        private const string CarrotSeeds = "ffa9c8d95f8cad3cf4e2aba4e79a2f6b";
 
         private readonly ItemUseWorld _world = new ItemUseWorld();
 
@@ -29,6 +31,20 @@ namespace Moonfrost.Tests
             Assert.True(_world.Use(can, tile));
             Assert.True(tile.IsInState(s => s.Wet));
             Assert.Equal(before - charge.chargeDropRate, charge.chargeData.CurrentCharge);
+        }
+    
+        [Fact]
+        public void SeedOnTilledWateredGroundGrowsThroughItsStagesToAHarvestablePlant()
+        {
+            var tile = _world.TileAt(1, 0);
+            Assert.True(_world.Use(_world.Equip(Hoe), tile));
+            Assert.True(_world.Use(_world.Equip(WateringCan), tile));
+            Assert.True(_world.Use(_world.Equip(CarrotSeeds), tile));
+            Assert.False(Assert.IsType<Plant>(_world.TileAt(1, 0).Content).IsHarvestingAllowed);
+
+            _world.RunSeconds(130f);
+
+            Assert.True(Assert.IsType<Plant>(_world.TileAt(1, 0).Content).IsHarvestingAllowed);
         }
     }
 }

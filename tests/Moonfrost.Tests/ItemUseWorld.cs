@@ -53,10 +53,28 @@ namespace Moonfrost.Tests
         public EquippableItem Equip(string itemId)
         {
             var accessor = EngineLoop.Run(ServiceLocator.Active.Get<ItemDataService>().GetItemAccessor(itemId));
-            return accessor.GetInstanceForCharacter();
+            var slot = new CALVAREN.Items.Container.ItemSlot();
+            slot.SetItem(accessor, 1);
+            var item = accessor.GetInstanceForCharacter();
+            item.Equip(slot);
+            return item;
         }
 
         public bool Use(EquippableItem item, ITarget target) => new UseCommand(target, item).Execute(User);
+
+        public void RunSeconds(float seconds)
+        {
+            float step = Time.captureDeltaTime;
+            Time.captureDeltaTime = 0.25f;
+            try
+            {
+                EngineLoop.Frames((int)(seconds / 0.25f));
+            }
+            finally
+            {
+                Time.captureDeltaTime = step;
+            }
+        }
 
         public void Dispose()
         {

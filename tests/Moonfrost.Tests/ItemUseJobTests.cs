@@ -40,6 +40,7 @@ namespace Moonfrost.Tests
             Assert.True(_world.Use(_world.Equip(Hoe), tile));
             Assert.True(_world.Use(_world.Equip(WateringCan), tile));
             Assert.True(_world.Use(_world.Equip(CarrotSeeds), tile));
+            EngineLoop.Frames(5);
             Assert.False(Assert.IsType<Plant>(_world.TileAt(1, 0).Content).IsHarvestingAllowed);
 
             _world.RunSeconds(130f);

@@ -64,15 +64,15 @@ namespace Moonfrost.Tests
 
         public void RunSeconds(float seconds)
         {
-            float step = Time.captureDeltaTime;
-            Time.captureDeltaTime = 0.25f;
+            float step = PlayerLoopRunner.FrameStep;
+            PlayerLoopRunner.FrameStep = 0.25f;
             try
             {
                 EngineLoop.Frames((int)(seconds / 0.25f));
             }
             finally
             {
-                Time.captureDeltaTime = step;
+                PlayerLoopRunner.FrameStep = step;
             }
         }
 

@@ -1,6 +1,8 @@
 using System;
 using Moonfrost.Items;
 using Moonfrost.Items.Components;
+using Moonfrost.Items.LootItems;
+using Cysharp.Threading.Tasks;
 using Xunit;
 
 namespace Moonfrost.Tests
@@ -34,7 +36,7 @@ namespace Moonfrost.Tests
         }
     
         [Fact]
-        public void SeedOnTilledWateredGroundGrowsThroughItsStagesToAHarvestablePlant()
+        public void SeedOnTilledWateredGroundGrowsThroughItsStagesAndHarvestDropsItsYields()
         {
             var tile = _world.TileAt(1, 0);
             Assert.True(_world.Use(_world.Equip(Hoe), tile));
@@ -45,7 +47,13 @@ namespace Moonfrost.Tests
 
             _world.RunSeconds(130f);
 
-            Assert.True(Assert.IsType<Plant>(_world.TileAt(1, 0).Content).IsHarvestingAllowed);
+            var ripe = Assert.IsType<Plant>(_world.TileAt(1, 0).Content);
+            Assert.True(ripe.IsHarvestingAllowed);
+
+            ripe.Harvest(null).Forget();
+            EngineLoop.Frames(10);
+            Assert.NotEmpty(UnityEngine.Object.FindObjectsOfType<LootItem>());
+            Assert.Null(_world.TileAt(1, 0).Content);
         }
     }
 }

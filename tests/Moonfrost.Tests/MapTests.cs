@@ -84,13 +84,14 @@ namespace Moonfrost.Tests
         }
 
         [Fact]
-        public void WallsClosingAFloorMakeAnInsideRoomAndOpeningOneLetsItRunToTheMapEdge()
+        public void WallsAndACeilingClosingAFloorMakeAnInsideRoomAndOpeningAWallLetsItRunToTheMapEdge()
         {
             var map = LoadFarm();
             int refreshed = 0;
             map.Rooms.OnRoomsRefreshed += () => refreshed++;
             var floor = new GridFloorCoordinate(2, 0, 2);
-            EngineLoop.Run(map.Floor.AddFloorTilesSaved(new[] { new DataFloorTile(floor, "Wood", "Wood") }));
+            var ceiling = new GridFloorCoordinate(2, 1, 2);
+            EngineLoop.Run(map.Floor.AddFloorTilesSaved(new[] { new DataFloorTile(floor, "Wood", "Wood"), new DataFloorTile(ceiling, "Wood", "Wood") }));
             var walls = MapTransforms.GetWallsAdjacentToFloor(floor).Select(p => new DataWallSegment(p, "Straight", "BuildMode")).ToArray();
             EngineLoop.Run(map.Walls.AddWallEntitySegments(walls));
 

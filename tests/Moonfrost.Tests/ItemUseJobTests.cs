@@ -1,80 +1,59 @@
-#if MOONFROST_ITEMUSE
-// Kept out until BaseItem/EquippableItem/ClientItemAccessor, Plant, LootItemManager and the map (Space, TileTerrain) compile.
-using System.Linq;
-using System.Threading.Tasks;
-using CALVAREN.Items.LootItems;
-using Moonfrost.Character.Actions.Commands;
+using System;
 using Moonfrost.Items;
 using Moonfrost.Items.Components;
 using Moonfrost.Items.LootItems;
-using Moonfrost.Tags;
-using Moonfrost.WorldMap;
-using UnityEngine;
+using Cysharp.Threading.Tasks;
 using Xunit;
 
 namespace Moonfrost.Tests
 {
-    [Collection("CALVAREN statics")]
-    public class ItemUseJobTests
+    [Collection("ServiceLocator")]
+    public sealed class ItemUseJobTests : IDisposable
     {
+        private const string Hoe = "9f30767cf9034d700cc35303a67b91a5";
+        private const string WateringCan = "41ca9eba2afd7f7eb804a1dc73d8e936";
+        private const string CarrotSeeds = "ffa9c8d95f8cad3cf4e2aba4e79a2f6b";
+
         private readonly ItemUseWorld _world = new ItemUseWorld();
 
-        [Fact]
-        public async Task HoeTillsAndWateringCanWatersWhileItsChargeDrops()
-        {
-            var tile = await _world.TileAt(0, 0);
-            var hoe = await _world.Equip("hoe");
-            var can = await _world.Equip("watering_can");
+        public void Dispose() => _world.Dispose();
 
-            Assert.True(new UseCommand(tile, hoe).Execute(_world.User));
-            Assert.True(tile.PhysicalState.Tilled);
+        [Fact]
+        public void HoeTillsAndWateringCanWatersWhileItsChargeDrops()
+        {
+            var tile = _world.TileAt(0, 0);
+            var hoe = _world.Equip(Hoe);
+            var can = _world.Equip(WateringCan);
+
+            Assert.True(_world.Use(hoe, tile));
+            Assert.True(tile.IsInState(s => s.Tilled));
 
             var charge = can.GetItemComponent<WaterRefillComponent>();
             var before = charge.chargeData.CurrentCharge;
-            Assert.True(new UseCommand(tile, can).Execute(_world.User));
-            Assert.True(tile.PhysicalState.Wet);
+            Assert.True(_world.Use(can, tile));
+            Assert.True(tile.IsInState(s => s.Wet));
             Assert.Equal(before - charge.chargeDropRate, charge.chargeData.CurrentCharge);
         }
-
+    
         [Fact]
-        public async Task SeedOnTilledGroundGrowsWhileWateredAndHarvestRollsItsYields()
+        public void SeedOnTilledWateredGroundGrowsThroughItsStagesAndHarvestDropsItsYields()
         {
-            var tile = await _world.TileAt(1, 0);
-            await _world.Use("hoe", tile);
-            await _world.Use("watering_can", tile);
-            await _world.Use("turnip_seed", tile);
+            var tile = _world.TileAt(1, 0);
+            Assert.True(_world.Use(_world.Equip(Hoe), tile));
+            Assert.True(_world.Use(_world.Equip(WateringCan), tile));
+            Assert.True(_world.Use(_world.Equip(CarrotSeeds), tile));
+            EngineLoop.Frames(5);
+            Assert.False(Assert.IsType<Plant>(_world.TileAt(1, 0).Content).IsHarvestingAllowed);
 
-            var plant = (Plant)tile.Content;
-            _world.RunHours(plant.GrowthTime);
-            Assert.True(plant.IsHarvestingAllowed);
+            _world.RunSeconds(130f);
 
-            await plant.Harvest(null);
-            Assert.True(_world.Inventory.GetItemQuantityInInventory("turnip") > 0 || _world.Loot.Any());
-        }
+            var ripe = Assert.IsType<Plant>(_world.TileAt(1, 0).Content);
+            Assert.True(ripe.IsHarvestingAllowed);
 
-        [Fact]
-        public async Task DamageToZeroDestroysTheItemAndDropsItsLoot()
-        {
-            var rock = await _world.Place("rock", 2, 0);
-            await _world.Equip("pickaxe");
-            for (var i = 0; i < 10 && rock != null; i++)
-            {
-                await _world.Use("pickaxe", rock);
-            }
-
-            Assert.True(rock == null || rock.IsDestructionScheduled);
-            Assert.NotEmpty(_world.Loot);
-        }
-
-        [Fact]
-        public async Task LootNearTheCharacterIsPickedUpIntoTheInventory()
-        {
-            await _world.LootManager.SpawnLootAround(_world.User.Position, new[] { new DropItemResult("stone", 2, 0) });
-            _world.RunSeconds(2f);
-
-            Assert.Empty(_world.Loot);
-            Assert.Equal(2, _world.Inventory.GetItemQuantityInInventory("stone"));
+            ripe.Harvest(null).Forget();
+            EngineLoop.Frames(10);
+            Assert.NotEmpty(UnityEngine.Object.FindObjectsOfType<LootItem>());
+            Assert.Null(_world.TileAt(1, 0).Content);
         }
     }
 }
-#endif

@@ -15,15 +15,30 @@ namespace UnityPlayer
 
         private static readonly string[] PointerActions = { "Point", "MousePosition", "Mouse Position" };
 
-        /// <summary>Taps an input action of the game's maps ("Map/Action" or "Action"), with an optional value ("1", "0 1").</summary>
+        /// <summary>Taps an input action of the game's maps ("Map/Action" or "Action"), with an optional value ("1", "0 1");
+        /// "... for N" holds it: press, run N frames, release.</summary>
         public static void Key(string line)
         {
+            int frames = 0;
+            int hold = line.LastIndexOf(" for ", StringComparison.Ordinal);
+            if (hold > 0)
+            {
+                frames = int.Parse(line.Substring(hold + 5).Trim());
+                line = line.Substring(0, hold);
+            }
             string[] words = line.Split(' ', 2);
             InputAction action = InputAction.Find(words[0]) ?? throw new ArgumentException($"no input action {words[0]}");
-            if (!action.Perform(InputAction.ParseValue(words.Length > 1 ? words[1] : null)))
+            if (!action.Press(InputAction.ParseValue(words.Length > 1 ? words[1] : null)))
             {
                 Console.WriteLine($"  {action} is disabled");
+                return;
             }
+            for (int i = 0; i < frames; i++)
+            {
+                PlayerLoopRunner.RunFrame();
+            }
+            action.Release();
+            Console.WriteLine("  DBG char " + GameObject.Find("default_playable_character")?.transform.position);
         }
 
         /// <summary>Puts the mouse over world point (x, 0, z) as seen by the main camera, and moves the enabled pointer actions there.</summary>

@@ -38,7 +38,6 @@ namespace UnityPlayer
                 PlayerLoopRunner.RunFrame();
             }
             action.Release();
-            Console.WriteLine("  DBG char " + GameObject.Find("default_playable_character")?.transform.position);
         }
 
         /// <summary>Puts the mouse over world point (x, 0, z) as seen by the main camera, and moves the enabled pointer actions there.</summary>

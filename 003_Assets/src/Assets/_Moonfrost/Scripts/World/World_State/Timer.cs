@@ -58,11 +58,11 @@ namespace Moonfrost
 
 
         [JsonConstructor]
-        public Timer(bool m_roundToEvents, List<TimedEvent> m_events, float m_hours, bool m_allowRoundingDown, bool m_isPersistent, string _startTimestamp)
+        public Timer(bool m_roundToEvents, List<TimedEvent> m_events, float _hours, bool m_allowRoundingDown, bool m_isPersistent, string _startTimestamp)
         {
             this.m_roundToEvents = m_roundToEvents;
             this.m_events = m_events;
-            this._hours = m_hours;
+            this._hours = _hours;
             this.m_allowRoundingDown = m_allowRoundingDown;
             this.m_isPersistent = m_isPersistent;
             this._startTimestamp = GameTimestamp.Parse(_startTimestamp);

@@ -20,6 +20,7 @@ namespace Moonfrost.Tests
         {
             Application.persistentDataPath = _saves; // a new player's empty save
             ClientApplicationContext.Run();
+            PlayerLoopRunner.InstallContext(); // the boot's awaits resume on the player loop, not on the test runner's context
             EngineLoop.Run(BootSetup.SetupServices());
             ServiceLocator.Active.Get<NetworkService>().SetGameOffline();
             var gameplay = ServiceLocator.Active.Get<GameplayServiceManager>();

@@ -40,7 +40,8 @@ namespace Moonfrost.Tests
 
         private static MoonfrostDialogueUI OpenView()
         {
-            for (int i = 0; i < 100 && UnityEngine.Object.FindObjectOfType<MoonfrostDialogueUI>() == null; i++)
+            // The screen loads over several frames; its conversation starts once it is initialized.
+            for (int i = 0; i < 100 && (UnityEngine.Object.FindObjectOfType<MoonfrostDialogueUI>() == null || !DialogueManager.isConversationActive); i++)
             {
                 EngineLoop.Frames(1);
             }
@@ -116,11 +117,15 @@ namespace Moonfrost.Tests
         {
             var screen = Addressables.LoadAssetAsync<UIScreenDefinition>("Moonfrost/Dialogue/DialogueDebugScreen").WaitForCompletion();
             ServiceLocator.Active.Get<UIManager>().LoadScreen(screen);
-            EngineLoop.Frames(3);
+            for (int i = 0; i < 100 && UnityEngine.Object.FindObjectOfType<DialogueDebugComponent>() == null; i++)
+            {
+                EngineLoop.Frames(1);
+            }
 
             Press(UnityEngine.Object.FindObjectOfType<DialogueDebugComponent>().GetComponent<Button>());
+            MoonfrostDialogueUI ui = OpenView();
             Assert.Equal("Favour", DialogueManager.instance.lastConversationStarted);
-            Assert.Equal(1, OpenView().CurrentSubtitle.dialogueEntry.id);
+            Assert.Equal(1, ui.CurrentSubtitle.dialogueEntry.id);
         }
 
         [Fact]

@@ -116,7 +116,15 @@ namespace Moonfrost.Tests
             EngineLoop.Run(_loader.ChangeMap(Info("Cave")));
             EngineLoop.Run(_loader.ChangeMap(Info("Farm")));
 
-            Assert.Equal(saved, _loader.MapToUse.MapSerialization.Serialize());
+            // The world clock ran on while the maps loaded: the saved timestamp (part 5) is left out.
+            Assert.Equal(WithoutTimestamp(saved), WithoutTimestamp(_loader.MapToUse.MapSerialization.Serialize()));
+        }
+
+        private static string[] WithoutTimestamp(string serialized)
+        {
+            var parts = serialized.Split(Moonfrost.WorldMap.Serialization.MapSerialization.PARENT_SEPARATOR).ToList();
+            parts.RemoveAt(5);
+            return parts.ToArray();
         }
 
         [Fact]

@@ -21,7 +21,8 @@ namespace Cysharp.Threading.Tasks
                 return UniTask.FromResult(default(T));
             }
             var source = new TaskCompletionSource<T>();
-            handle.Operation.OnDone(() =>
+            // In the engine a load finishes on a later frame than the one that started it.
+            handle.Operation.OnDone(() => UnityEngine.PlayerLoopRunner.RunLater(1, () =>
             {
                 if (handle.OperationException != null)
                 {
@@ -31,7 +32,7 @@ namespace Cysharp.Threading.Tasks
                 {
                     source.SetResult(handle.Result);
                 }
-            });
+            }));
             return new UniTask<T>(source.Task);
         }
     }

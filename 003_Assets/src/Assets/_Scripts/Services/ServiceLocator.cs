@@ -44,7 +44,7 @@ namespace Moonfrost.Services
 
         public void DestroyAll()
         {
-            for (int i = _registrationOrder.Count - 1; i >= 0; i--)
+            for (int i = 0; i < _registrationOrder.Count; i++)
             {
                 IGameService service = _registrationOrder[i];
                 try

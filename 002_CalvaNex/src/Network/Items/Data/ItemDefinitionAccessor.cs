@@ -1,6 +1,7 @@
 using CALVAREN.EntryPoints;
 using CALVAREN.Items.Definition;
 using CALVAREN.WorldMap;
+using Moonfrost.Items.Components;
 
 namespace CALVAREN.Items.Data
 {
@@ -30,11 +31,11 @@ namespace CALVAREN.Items.Data
         #region Known types accessors
 
         public AdditionalData AdditionalData => _itemDefinition.AdditionalData;
-        public UsageDefinition Usage => GetCustomProperty<UsageDefinition>("UsageDefinitionComponent");
-        public EconomicsDefinition Economics => GetCustomProperty<EconomicsDefinition>("EconomicsDefinitionComponent");
-        public PlacementDefinition Placement => GetCustomProperty<PlacementDefinition>("PlacementDefinitionComponent");
-        public BuildModeCostsDefinition BuildModeCosts => GetCustomProperty<BuildModeCostsDefinition>("BuildModeCostsDefinitionComponent");
-        public DecorationDefinition BaseDecoration => GetCustomProperty<DecorationDefinition>("DecorationDefinitionComponent");
+        public UsageDefinition Usage => GetCustomProperty<UsageDefinition>(nameof(UsageDefinitionComponent));
+        public EconomicsDefinition Economics => GetCustomProperty<EconomicsDefinition>(nameof(EconomicsDefinitionComponent));
+        public PlacementDefinition Placement => GetCustomProperty<PlacementDefinition>(nameof(PlacementDefinitionComponent));
+        public BuildModeCostsDefinition BuildModeCosts => GetCustomProperty<BuildModeCostsDefinition>(nameof(BuildModeCostsDefinitionComponent));
+        public DecorationDefinition BaseDecoration => GetCustomProperty<DecorationDefinition>(nameof(DecorationDefinitionComponent));
 
         #endregion
 

@@ -156,10 +156,12 @@ namespace UnityEngine
 
     public static class Physics
     {
+        // Rays hit the enabled, non-trigger colliders of active objects on the mask's layers, as boxes of their bounds.
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = -1)
         {
-            hitInfo = default;
-            return false;
+            RaycastHit[] hits = RaycastAll(ray, maxDistance, layerMask);
+            hitInfo = hits.Length > 0 ? hits[0] : default;
+            return hits.Length > 0;
         }
 
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = -1)
@@ -170,7 +172,43 @@ namespace UnityEngine
 
         public static bool Raycast(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = -1) => false;
 
-        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = -1) => Array.Empty<RaycastHit>();
+        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = -1)
+        {
+            var hits = new List<RaycastHit>();
+            foreach (Collider collider in Object.FindObjectsOfType<Collider>())
+            {
+                if (collider.enabled && !collider.isTrigger && (layerMask & (1 << collider.gameObject.layer)) != 0
+                    && Enter(collider.bounds, ray, out float distance) && distance <= maxDistance)
+                {
+                    hits.Add(new RaycastHit { collider = collider, distance = distance, point = ray.GetPoint(distance) });
+                }
+            }
+            hits.Sort((a, b) => a.distance.CompareTo(b.distance));
+            return hits.ToArray();
+        }
+
+        private static bool Enter(Bounds box, Ray ray, out float distance)
+        {
+            float near = 0f, far = float.PositiveInfinity;
+            for (int axis = 0; axis < 3; axis++)
+            {
+                float origin = ray.origin[axis], direction = ray.direction[axis];
+                if (Mathf.Abs(direction) < 1e-6f)
+                {
+                    if (origin < box.min[axis] || origin > box.max[axis])
+                    {
+                        distance = 0f;
+                        return false;
+                    }
+                    continue;
+                }
+                float t1 = (box.min[axis] - origin) / direction, t2 = (box.max[axis] - origin) / direction;
+                near = Mathf.Max(near, Mathf.Min(t1, t2));
+                far = Mathf.Min(far, Mathf.Max(t1, t2));
+            }
+            distance = near;
+            return near <= far;
+        }
 
         public static void SyncTransforms()
         {

@@ -122,6 +122,7 @@ namespace UnityEngine
                 ? Activator.CreateInstance(t, true)
                 : RuntimeHelpers.GetUninitializedObject(t);
             CopyFields(value, clone, map, depth + 1);
+            (clone as ISerializationCallbackReceiver)?.OnAfterDeserialize();
             return clone;
         }
     }

@@ -76,11 +76,12 @@ namespace UnityEngine
         {
             foreach (FieldInfo f in UnitySerialization.SerializedFields(from.GetType()))
             {
-                f.SetValue(to, CloneValue(f.GetValue(from), map, depth));
+                f.SetValue(to, CloneValue(f.GetValue(from), map, depth, f.IsDefined(typeof(SerializeReference), false)));
             }
         }
 
-        internal static object CloneValue(object value, Dictionary<Object, Object> map, int depth)
+        // A [SerializeReference] field's objects are copied whether or not their class is [Serializable].
+        internal static object CloneValue(object value, Dictionary<Object, Object> map, int depth, bool byReference = false)
         {
             switch (value)
             {
@@ -101,7 +102,7 @@ namespace UnityEngine
                 var copy = Array.CreateInstance(t.GetElementType(), array.Length);
                 for (int i = 0; i < array.Length; i++)
                 {
-                    copy.SetValue(CloneValue(array.GetValue(i), map, depth + 1), i);
+                    copy.SetValue(CloneValue(array.GetValue(i), map, depth + 1, byReference), i);
                 }
                 return copy;
             }
@@ -110,11 +111,11 @@ namespace UnityEngine
                 var copy = (IList)Activator.CreateInstance(t);
                 foreach (object item in list)
                 {
-                    copy.Add(CloneValue(item, map, depth + 1));
+                    copy.Add(CloneValue(item, map, depth + 1, byReference));
                 }
                 return copy;
             }
-            if (!t.IsDefined(typeof(SerializableAttribute), false) || (t.Namespace ?? "").StartsWith("System"))
+            if ((!byReference && !t.IsDefined(typeof(SerializableAttribute), false)) || (t.Namespace ?? "").StartsWith("System"))
             {
                 return value;
             }

@@ -1,0 +1,153 @@
+using System;
+using System.IO;
+using System.Linq;
+using Moonfrost.Character;
+using Moonfrost.Creatures;
+using Moonfrost.Items.Components;
+using Moonfrost.PlayerData;
+using Moonfrost.Services;
+using UnityEngine;
+using UnityEngine.AddressableAssets;
+using UnityEngine.InputSystem;
+using UnityEngine.UI;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Moonfrost.Tests
+{
+    /// <summary>The Farm map's inhabitants, reached as the player reaches them: boot, play offline, pick a character.</summary>
+    [Collection("ServiceLocator")]
+    public sealed class CreaturePlayerTests : IDisposable
+    {
+        private readonly string _dataPath = Path.Combine(Path.GetTempPath(), "moonfrost-creatures-" + Guid.NewGuid().ToString("N"));
+
+        public CreaturePlayerTests()
+        {
+            Directory.CreateDirectory(_dataPath);
+            Application.persistentDataPath = _dataPath;
+            PlayerLoopRunner.InstallContext();
+            Object.Instantiate(Addressables.LoadAssetAsync<GameObject>("Moonfrost/Boot").WaitForCompletion());
+            RunUntil(() => GameObject.Find("StartScreen(Clone)") != null);
+            Click("StartScreen(Clone)/EmailInput/PlayOfflineButton");
+            RunUntil(() => GameObject.Find("InfographicScreen(Clone)") != null);
+            Click("InfographicScreen(Clone)/CloseButton");
+            RunUntil(() => GameObject.Find("CharacterSelection(Clone)") != null);
+            Click("CharacterSelection(Clone)/Characters/Farmer");
+            Click("CharacterSelection(Clone)/ConfirmButton");
+            RunUntil(() => ServiceLocator.Active.Get<CharacterMaster>().CharacterGameObject != null);
+            EngineLoop.Frames(30);
+        }
+
+        public void Dispose()
+        {
+            ServiceLocator.Active?.DestroyAll();
+            PlayerLoopRunner.DestroyAll();
+            EngineLoop.Frames(1);
+            MoonfrostDialogueUI.EnableLogging = false;
+            Directory.Delete(_dataPath, true);
+        }
+
+        private sealed class Whistler : MonoBehaviour, IPetOwner
+        {
+            public Pet ActivePet { get; set; }
+            public Vector3 Position => transform.position;
+        }
+
+        [Fact]
+        public void InteractingWithTheVillagerTalksThroughItsConversationsAndRecordsThemSeen()
+        {
+            Press("Dialogue", null);
+            Press("Debug Logging", "on");
+            Assert.True(MoonfrostDialogueUI.EnableLogging);
+
+            NPC villager = Object.FindObjectOfType<NPC>();
+            GameObject bubble = villager.transform.Find("CallToAction/Available").gameObject;
+            Assert.True(bubble.activeSelf);
+            Point(villager.transform.position);
+            Assert.True(InputAction.Find("Player/Interact").Perform());
+            RunUntil(() => Object.FindObjectOfType<MoonfrostDialogueUI>()?.CurrentSubtitle != null);
+            MoonfrostDialogueUI ui = Object.FindObjectOfType<MoonfrostDialogueUI>();
+            Assert.Equal("Villager", ui.portraitName.text);
+            for (int i = 0; i < 6 && Object.FindObjectOfType<MoonfrostDialogueUI>() != null; i++)
+            {
+                Click("DialogueView(Clone)/Panel/ContinueButton");
+            }
+            PlayerProfile profile = ServiceLocator.Active.Get<PlayerProfile>();
+            Assert.True(profile.DialogueTimestamps.HasSeenDialogue("Villager_Greeting"));
+            Assert.Null(Object.FindObjectOfType<MoonfrostDialogueUI>());
+            Assert.False(profile.DialogueTimestamps.HasSeenDialogue("Villager_Favour"));
+
+            // Greeting seen: the SeenDialogueCondition picks the favour, with its reply; once seen, the bubble goes.
+            RunUntil(() => !((ICreature)villager).IsInInteraction());
+            Assert.True(InputAction.Find("Player/Interact").Perform());
+            RunUntil(() => Object.FindObjectsOfType<MoonfrostDialogueUI>().Any(u => u.CurrentSubtitle?.text == "Could you bring me some wood for the stove?"));
+            Click("DialogueView(Clone)/Panel/ContinueButton");
+            Click("DialogueView(Clone)/Panel/ContinueButton");
+            Click("DialogueView(Clone)/Panel/Responses/Response1");
+            Assert.True(profile.DialogueTimestamps.HasSeenDialogue("Villager_Favour"));
+            RunUntil(() => !bubble.activeSelf, 120);
+        }
+
+        [Fact]
+        public void TheOwnedPetSpawnsWithTheMapWandersFollowsWhenCalledAndIsSaved()
+        {
+            Pet pet = ServiceLocator.Active.Get<DomesticAnimalService>().ActivePet;
+            Assert.NotNull(pet);
+            Vector3 start = pet.transform.position;
+            RunUntil(() => Vector3.Distance(start, pet.transform.position) > 0.5f);
+
+            Whistler owner = new GameObject("Owner").AddComponent<Whistler>();
+            owner.transform.position = new Vector3(6f, 0f, 6f);
+            owner.ActivePet = pet;
+            var whistle = new GameObject("Whistle").AddComponent<CallPetComponent>();
+            Assert.True(((IItemComponent)whistle).CanBeUsed(null, owner));
+            ((IItemComponent)whistle).Use(null, owner);
+            RunUntil(() => Vector3.Distance(owner.transform.position, pet.transform.position) < 4.5f);
+
+            Assert.Contains("\"ActivePet\":{\"Definition\":\"Dog\"}", ServiceLocator.Active.Get<PlayerProfile>().SerializeJSON());
+        }
+
+        [Fact]
+        public void BuildModeHidesTheWildlifeAndLeavingItBringsItBack()
+        {
+            Assert.Contains(Object.FindObjectsOfType<Creature>(), x => x.GetType() == typeof(Creature));
+            Click("BuildModeEnterButton(Clone)/Button");
+            EngineLoop.Frames(2);
+            Assert.DoesNotContain(Object.FindObjectsOfType<Creature>(), x => x.GetType() == typeof(Creature));
+
+            RunUntil(() => GameObject.Find("BuildModeButtons(Clone)") != null);
+            Assert.True(InputAction.Find("UI/ToggleBuildMode").Perform());
+            EngineLoop.Frames(2);
+            Assert.Contains(Object.FindObjectsOfType<Creature>(), x => x.GetType() == typeof(Creature) && x.Definition.Name == "Rabbit");
+        }
+
+        private static void Press(string label, string argument)
+        {
+            UnityDebugSheet.Runtime.Core.Scripts.DebugSheet.Instance.CurrentPage.Cells.First(c => c.Label == label).Press(argument);
+            PlayerLoopRunner.RunFrame();
+        }
+
+        private static void Point(Vector3 world)
+        {
+            Vector3 screen = Camera.main.WorldToScreenPoint(world);
+            Mouse.current.position.value = new Vector2(screen.x, screen.y);
+            InputAction.Find("Player/Point").Press(new Vector2(screen.x, screen.y));
+            EngineLoop.Frames(1);
+        }
+
+        private static void RunUntil(Func<bool> done, int maxFrames = 3000)
+        {
+            for (int i = 0; i < maxFrames && !done(); i++)
+            {
+                PlayerLoopRunner.RunFrame();
+            }
+            Assert.True(done(), "not reached in " + maxFrames + " frames");
+        }
+
+        private static void Click(string path)
+        {
+            GameObject.Find(path.Substring(0, path.IndexOf('/'))).transform.Find(path.Substring(path.IndexOf('/') + 1)).GetComponent<Button>().onClick.Invoke();
+            PlayerLoopRunner.RunFrame();
+        }
+    }
+}

@@ -59,33 +59,41 @@ namespace Moonfrost.Tests
             Press("Dialogue", null);
             Press("Debug Logging", "on");
             Assert.True(MoonfrostDialogueUI.EnableLogging);
+            UnityDebugSheet.Runtime.Core.Scripts.DebugSheet.Instance.PopPage(false);
 
             NPC villager = Object.FindObjectOfType<NPC>();
             GameObject bubble = villager.transform.Find("CallToAction/Available").gameObject;
             Assert.True(bubble.activeSelf);
             Point(villager.transform.position);
-            Assert.True(InputAction.Find("Player/Interact").Perform());
-            RunUntil(() => Object.FindObjectOfType<MoonfrostDialogueUI>()?.CurrentSubtitle != null);
-            MoonfrostDialogueUI ui = Object.FindObjectOfType<MoonfrostDialogueUI>();
-            Assert.Equal("Villager", ui.portraitName.text);
-            for (int i = 0; i < 6 && Object.FindObjectOfType<MoonfrostDialogueUI>() != null; i++)
-            {
-                Click("DialogueView(Clone)/Panel/ContinueButton");
-            }
+            Talk(villager, "Good morning! The frost came early this year.");
             PlayerProfile profile = ServiceLocator.Active.Get<PlayerProfile>();
             Assert.True(profile.DialogueTimestamps.HasSeenDialogue("Villager_Greeting"));
-            Assert.Null(Object.FindObjectOfType<MoonfrostDialogueUI>());
             Assert.False(profile.DialogueTimestamps.HasSeenDialogue("Villager_Favour"));
 
-            // Greeting seen: the SeenDialogueCondition picks the favour, with its reply; once seen, the bubble goes.
-            RunUntil(() => !((ICreature)villager).IsInInteraction());
-            Assert.True(InputAction.Find("Player/Interact").Perform());
-            RunUntil(() => Object.FindObjectsOfType<MoonfrostDialogueUI>().Any(u => u.CurrentSubtitle?.text == "Could you bring me some wood for the stove?"));
-            Click("DialogueView(Clone)/Panel/ContinueButton");
-            Click("DialogueView(Clone)/Panel/ContinueButton");
-            Click("DialogueView(Clone)/Panel/Responses/Response1");
+            // Greeting seen: the SeenDialogueConditions pick the favour (a reply is chosen), then the lower module's daily chat.
+            Talk(villager, "Could you bring me some wood for the stove?");
             Assert.True(profile.DialogueTimestamps.HasSeenDialogue("Villager_Favour"));
+            Assert.True(bubble.activeSelf);
+            Talk(villager, "The crops love this weather.");
             RunUntil(() => !bubble.activeSelf, 120);
+
+            // The chat resets at 6 PM: the bubble comes back.
+            Press("World Time", null);
+            Press("Advance to 1800", null);
+            RunUntil(() => bubble.activeSelf);
+        }
+
+        private static void Talk(ICreature villager, string firstLine)
+        {
+            RunUntil(() => !villager.IsInInteraction() && Object.FindObjectOfType<MoonfrostDialogueUI>() == null);
+            Assert.True(InputAction.Find("Player/Interact").Perform());
+            RunUntil(() => Object.FindObjectsOfType<MoonfrostDialogueUI>().Any(u => u.CurrentSubtitle?.text == firstLine));
+            for (int i = 0; i < 12 && Object.FindObjectOfType<MoonfrostDialogueUI>() != null; i++)
+            {
+                bool reply = GameObject.Find("DialogueView(Clone)").transform.Find("Panel/Responses/Response1")?.gameObject.activeInHierarchy == true;
+                Click(reply ? "DialogueView(Clone)/Panel/Responses/Response1" : "DialogueView(Clone)/Panel/ContinueButton");
+            }
+            Assert.Null(Object.FindObjectOfType<MoonfrostDialogueUI>());
         }
 
         [Fact]

@@ -116,9 +116,13 @@ namespace Moonfrost.Tests
         }
 
         [Fact]
-        public void BuildModeHidesTheWildlifeAndLeavingItBringsItBack()
+        public void TheRabbitHopsAboutAndBuildModeHidesItUntilLeft()
         {
-            Assert.Contains(Object.FindObjectsOfType<Creature>(), x => x.GetType() == typeof(Creature));
+            // Its module waits (WaitingAttempt), then moves it to a random free tile (MoveToRandomTile).
+            Creature rabbit = Object.FindObjectsOfType<Creature>().Single(x => x.GetType() == typeof(Creature));
+            Vector3 start = rabbit.transform.position;
+            RunUntil(() => Vector3.Distance(start, rabbit.transform.position) > 0.5f, 600);
+
             Click("BuildModeEnterButton(Clone)/Button");
             EngineLoop.Frames(2);
             Assert.DoesNotContain(Object.FindObjectsOfType<Creature>(), x => x.GetType() == typeof(Creature));

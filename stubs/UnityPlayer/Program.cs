@@ -227,16 +227,27 @@ namespace UnityPlayer
             throw new ArgumentException($"no active object at {path}");
         }
 
-        /// <summary>Sends a pointer click as the event system does: to the click handlers of the object or its nearest parent with one.</summary>
+        /// <summary>Sends a pointer click as the event system does: down, up and click to the object or its nearest parent with a down or click handler.</summary>
         private static void Click(GameObject target)
         {
             for (Transform t = target.transform; t != null; t = t.parent)
             {
                 IPointerClickHandler[] handlers = t.gameObject.GetComponents<IPointerClickHandler>()
                     .Where(h => !(h is Behaviour b) || b.isActiveAndEnabled).ToArray();
-                if (handlers.Length > 0)
+                IPointerDownHandler[] downHandlers = t.gameObject.GetComponents<IPointerDownHandler>()
+                    .Where(h => !(h is Behaviour b) || b.isActiveAndEnabled).ToArray();
+                if (handlers.Length > 0 || downHandlers.Length > 0)
                 {
                     var data = new PointerEventData(EventSystem.current) { pointerPress = t.gameObject, button = PointerEventData.InputButton.Left };
+                    // A press and release come before the click (views that act on pointer down, e.g. item slots).
+                    foreach (IPointerDownHandler handler in downHandlers)
+                    {
+                        handler.OnPointerDown(data);
+                    }
+                    foreach (IPointerUpHandler handler in t.gameObject.GetComponents<IPointerUpHandler>())
+                    {
+                        handler.OnPointerUp(data);
+                    }
                     foreach (IPointerClickHandler handler in handlers)
                     {
                         handler.OnPointerClick(data);

@@ -14,7 +14,7 @@ namespace Moonfrost.Items.Data
 {
     [Serializable]
     [JsonObject(MemberSerialization.OptIn)]
-    public class ClientDoorDefinition : DoorDefinition
+    public class ClientDoorDefinition : DoorDefinition, ICustomItemProperty
     {
         [JsonProperty]
         [SerializeField]

@@ -44,8 +44,9 @@ namespace Moonfrost.UI.Screens.Inventory
                 slotView.OnActivated += OnInventorySlotActivated;
             }
 
-            _gearPanel.UpdateGear(_profile.Equipment);
+            // The panel passes its handlers on to the slot views when it updates them: subscribe first.
             _gearPanel.OnSlotViewActivated += OnGearSlotActivated;
+            _gearPanel.UpdateGear(_profile.Equipment);
             foreach (UISellbox sellbox in _sellboxes)
             {
                 sellbox.OnSellboxPressed += Sell;

@@ -81,6 +81,8 @@ namespace Moonfrost.Tests
             profile.Hotbar.SetCurrentIndex(1);
             profile.Equipment.Head.SetItem(EngineLoop.Run(_items.GetItemAccessor(WateringCan)), 1);
             profile.ToolInventory.ConsumeItem(profile.ToolInventory.GetItemSlot(2), 4);
+            profile.UnlockingData.UnlockRecipe("recipe1");
+            profile.GoalProgression.AdvanceToNextStep();
 
             _save.ProfileSaveData.playerProfile = profile.SerializeJSON();
             var loaded = StartProfile();
@@ -89,6 +91,8 @@ namespace Moonfrost.Tests
             Assert.Equal(6, loaded.ToolInventory.GetItemSlot(2).Quantity);
             Assert.Equal(WateringCan, loaded.Equipment.Head.ItemId);
             Assert.Equal(2, loaded.BuildInventory.GetItemSlot(0).Quantity);
+            Assert.Contains("recipe1", loaded.UnlockingData.Recipes);
+            Assert.Equal(1, loaded.GoalProgression.TrackStep);
         }
 
         [Fact]

@@ -21,7 +21,7 @@ namespace Moonfrost.Items.Data
         {
             base.ConfigureFromStringDefinition(definition);
 
-            CALVAREN.Items.Data.WallDefinition wallDefinition = JsonConvert.DeserializeObject<CALVAREN.Items.Data.WallDefinition>(DecodeFrom64(definition));
+            CALVAREN.Items.Data.WallDefinition wallDefinition = JsonConvert.DeserializeObject<ClientWallDefinition>(DecodeFrom64(definition));
             ApplyWallDefinition(wallDefinition);
         }
 

@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using Moonfrost.Character;
 using Moonfrost.Creatures;
-using Moonfrost.Items.Components;
 using Moonfrost.PlayerData;
 using Moonfrost.Services;
 using UnityEngine;
@@ -45,12 +44,6 @@ namespace Moonfrost.Tests
             EngineLoop.Frames(1);
             MoonfrostDialogueUI.EnableLogging = false;
             Directory.Delete(_dataPath, true);
-        }
-
-        private sealed class Whistler : MonoBehaviour, IPetOwner
-        {
-            public Pet ActivePet { get; set; }
-            public Vector3 Position => transform.position;
         }
 
         [Fact]
@@ -97,20 +90,24 @@ namespace Moonfrost.Tests
         }
 
         [Fact]
-        public void TheOwnedPetSpawnsWithTheMapWandersFollowsWhenCalledAndIsSaved()
+        public void TheOwnedPetSpawnsByTheCharacterWandersComesToTheWhistleAndIsSaved()
         {
             Pet pet = ServiceLocator.Active.Get<DomesticAnimalService>().ActivePet;
-            Assert.NotNull(pet);
+            Transform character = ServiceLocator.Active.Get<CharacterMaster>().CharacterGameObject.transform;
+            Assert.True(Vector3.Distance(character.position, pet.transform.position) < 4f);
             Vector3 start = pet.transform.position;
             RunUntil(() => Vector3.Distance(start, pet.transform.position) > 0.5f);
 
-            Whistler owner = new GameObject("Owner").AddComponent<Whistler>();
-            owner.transform.position = new Vector3(6f, 0f, 6f);
-            owner.ActivePet = pet;
-            var whistle = new GameObject("Whistle").AddComponent<CallPetComponent>();
-            Assert.True(((IItemComponent)whistle).CanBeUsed(null, owner));
-            ((IItemComponent)whistle).Use(null, owner);
-            RunUntil(() => Vector3.Distance(owner.transform.position, pet.transform.position) < 4.5f);
+            // Walk away, take the whistle (hotbar slot 8) and use it on the ground by the character: the dog comes.
+            InputAction move = InputAction.Find("Player/Move");
+            Assert.True(move.Press(new Vector2(1f, 1f)));
+            EngineLoop.Frames(300);
+            move.Release();
+            Assert.True(Vector3.Distance(character.position, pet.transform.position) > 4f);
+            Assert.True(InputAction.Find("Player/Hotbar8").Perform());
+            Point(character.position);
+            Assert.True(InputAction.Find("Player/Use").Perform());
+            RunUntil(() => Vector3.Distance(character.position, pet.transform.position) < 3f, 150);
 
             Assert.Contains("\"ActivePet\":{\"Definition\":\"Dog\"}", ServiceLocator.Active.Get<PlayerProfile>().SerializeJSON());
         }

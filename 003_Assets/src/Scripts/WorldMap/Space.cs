@@ -4,6 +4,9 @@ using System.Linq;
 using CALVAREN;
 using CALVAREN.WorldMap;
 using CALVAREN.WorldMap.Grid;
+using Moonfrost.Character;
+using Moonfrost.Creatures;
+using Moonfrost.Services;
 using Moonfrost.Tags;
 using Moonfrost.WorldMap.Components;
 using Moonfrost.WorldMap.Data;
@@ -16,7 +19,7 @@ namespace Moonfrost.WorldMap
     /// A set of entity grid cells of the map seen as one place: it takes world objects (through its owner),
     /// and its states and tags are those of the terrain tiles under it.
     /// </summary>
-    public class Space : IContainer, IAreaStatus, ISurfaceEffectSpawner
+    public class Space : IContainer, IAreaStatus, ISurfaceEffectSpawner, IPetOwner
     {
         private readonly ISpaceOwner _owner;
         private readonly GridEntitiesCoordinate _coordinates;
@@ -46,6 +49,10 @@ namespace Moonfrost.WorldMap
         public GridEntitiesCoordinate Coordinates => _coordinates;
         public Vector3 Position => _position;
         public IEnumerable<GridEntitiesCoordinate> CoordinatesInRange => _coordinatesInRange;
+
+        // The player's surroundings: a pet called here follows the player's character.
+        Pet IPetOwner.ActivePet => ServiceLocator.Active?.Get<DomesticAnimalService>()?.ActivePet;
+        Transform IPetOwner.transform => ServiceLocator.Active.Get<CharacterMaster>().CharacterGameObject.transform;
 
         /// <summary>The terrain tile at the origin cell.</summary>
         private IAreaStatus MainArea => _owner.GetAreaAt(_coordinates);

@@ -1,3 +1,4 @@
+using Cysharp.Threading.Tasks;
 using Moonfrost.Character;
 using Moonfrost.PlayerData;
 using Moonfrost.Services;
@@ -50,7 +51,8 @@ namespace Moonfrost.Creatures
 
         private void OnMapLoaded(Map map)
         {
-            SpawnPet();
+            // The pet is placed by the character, which the session creates after the map.
+            UniTask.WaitUntil(() => ServiceLocator.Active.Get<CharacterMaster>().Ready).ContinueWith(SpawnPet).Forget();
         }
 
         private void SpawnPet()
@@ -64,7 +66,8 @@ namespace Moonfrost.Creatures
 
             // Don't destroy current pet because we may need to transfer things on switch pet which can use the SO and/or references to the instance
             ActivePet = activePet.Instantiate();
-            ActivePet.transform.position = _characterTransformInfo.CharacterInformation.position + Vector3.forward * 2f;
+            ActivePet.Initialise(null);
+            ActivePet.transform.position = ServiceLocator.Active.Get<CharacterMaster>().CharacterGameObject.transform.position + Vector3.forward * 2f;
 		}
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using CALVAREN.Serialisation;
 using CALVAREN.WorldMap.Grid.Models;
-using UnityEngine;
 
 namespace CALVAREN.WorldMap.Grid
 {
@@ -63,11 +62,6 @@ namespace CALVAREN.WorldMap.Grid
             z = model.pos[2];
         }
 
-        public Vector3 ToVector3()
-        {
-            return new Vector3(x, y, z);
-        }
-
         public static GridCoordinate Min(GridCoordinate a, GridCoordinate b)
         {
             return new GridCoordinate(Math.Min(a.x, b.x), Math.Min(a.y, b.y), Math.Min(a.z, b.z));
@@ -85,7 +79,6 @@ namespace CALVAREN.WorldMap.Grid
 
         public static GridCoordinate operator +(GridCoordinate a, GridCoordinate b) => new GridCoordinate(a.x + b.x, a.y + b.y, a.z + b.z);
         public static GridCoordinate operator -(GridCoordinate a, GridCoordinate b) => new GridCoordinate(a.x - b.x, a.y - b.y, a.z - b.z);
-        public static GridCoordinate operator -(GridCoordinate a) => new GridCoordinate(-a.x, -a.y, -a.z);
         public static GridCoordinate operator *(GridCoordinate a, int factor) => new GridCoordinate(a.x * factor, a.y * factor, a.z * factor);
         public static GridCoordinate operator *(int factor, GridCoordinate a) => a * factor;
 
@@ -105,7 +98,5 @@ namespace CALVAREN.WorldMap.Grid
         public override bool Equals(object obj) => obj is GridCoordinate other && Equals(other);
 
         public override int GetHashCode() => HashCode.Combine(x, y, z);
-
-        public override string ToString() => $"({x}, {y}, {z})";
     }
 }

@@ -7,7 +7,7 @@ namespace CALVAREN.WorldMap.Grid
 {
     /// <summary>
     /// A cell position on the terrain tile grid, compared by value; kept apart from the other grids' coordinates,
-    /// widened to <see cref="GridCoordinate"/> implicitly and narrowed from it explicitly.
+    /// widened to <see cref="GridCoordinate"/> implicitly.
     /// </summary>
     [Serializable]
     public struct GridTerrainCoordinate : IEquatable<GridTerrainCoordinate>, IModelSerializable<GridCoordinateModel>
@@ -17,13 +17,8 @@ namespace CALVAREN.WorldMap.Grid
         public int z;
 
         public static readonly GridTerrainCoordinate zero = new GridTerrainCoordinate(0, 0, 0);
-        public static readonly GridTerrainCoordinate one = new GridTerrainCoordinate(1, 1, 1);
-        public static readonly GridTerrainCoordinate up = new GridTerrainCoordinate(0, 1, 0);
-        public static readonly GridTerrainCoordinate down = new GridTerrainCoordinate(0, -1, 0);
-        public static readonly GridTerrainCoordinate left = new GridTerrainCoordinate(-1, 0, 0);
         public static readonly GridTerrainCoordinate right = new GridTerrainCoordinate(1, 0, 0);
         public static readonly GridTerrainCoordinate forward = new GridTerrainCoordinate(0, 0, 1);
-        public static readonly GridTerrainCoordinate back = new GridTerrainCoordinate(0, 0, -1);
 
         public GridTerrainCoordinate(int x, int y, int z)
         {
@@ -50,33 +45,15 @@ namespace CALVAREN.WorldMap.Grid
             return new GridCoordinateModel(x, y, z);
         }
 
-        public void DeserializeFromModel(GridCoordinateModel model)
-        {
-            x = model.pos[0];
-            y = model.pos[1];
-            z = model.pos[2];
-        }
-
         public Vector3 ToVector3()
         {
             return new Vector3(x, y, z);
         }
 
-        public static GridTerrainCoordinate Min(GridTerrainCoordinate a, GridTerrainCoordinate b) => new GridTerrainCoordinate(GridCoordinate.Min((GridCoordinate)a, (GridCoordinate)b));
-        public static GridTerrainCoordinate Max(GridTerrainCoordinate a, GridTerrainCoordinate b) => new GridTerrainCoordinate(GridCoordinate.Max((GridCoordinate)a, (GridCoordinate)b));
-
         public static GridTerrainCoordinate operator +(GridTerrainCoordinate a, GridTerrainCoordinate b) => new GridTerrainCoordinate(a.x + b.x, a.y + b.y, a.z + b.z);
         public static GridTerrainCoordinate operator +(GridTerrainCoordinate a, GridCoordinate b) => new GridTerrainCoordinate(a.x + b.x, a.y + b.y, a.z + b.z);
-        public static GridTerrainCoordinate operator -(GridTerrainCoordinate a, GridTerrainCoordinate b) => new GridTerrainCoordinate(a.x - b.x, a.y - b.y, a.z - b.z);
-        public static GridTerrainCoordinate operator -(GridTerrainCoordinate a, GridCoordinate b) => new GridTerrainCoordinate(a.x - b.x, a.y - b.y, a.z - b.z);
-        public static GridTerrainCoordinate operator *(GridTerrainCoordinate a, int factor) => new GridTerrainCoordinate(a.x * factor, a.y * factor, a.z * factor);
-        public static GridTerrainCoordinate operator *(int factor, GridTerrainCoordinate a) => a * factor;
-
-        public static bool operator ==(GridTerrainCoordinate a, GridTerrainCoordinate b) => a.Equals(b);
-        public static bool operator !=(GridTerrainCoordinate a, GridTerrainCoordinate b) => !a.Equals(b);
 
         public static implicit operator GridCoordinate(GridTerrainCoordinate a) => new GridCoordinate(a.x, a.y, a.z);
-        public static explicit operator GridTerrainCoordinate(GridCoordinate a) => new GridTerrainCoordinate(a.x, a.y, a.z);
 
         public bool Equals(GridTerrainCoordinate other) => x == other.x && y == other.y && z == other.z;
 

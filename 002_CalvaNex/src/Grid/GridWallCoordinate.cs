@@ -6,8 +6,7 @@ using UnityEngine;
 namespace CALVAREN.WorldMap.Grid
 {
     /// <summary>
-    /// A cell position on the wall (tile corner) grid, compared by value; kept apart from the other grids' coordinates,
-    /// widened to <see cref="GridCoordinate"/> implicitly and narrowed from it explicitly.
+    /// A cell position on the wall (tile corner) grid, compared by value; kept apart from the other grids' coordinates.
     /// </summary>
     [Serializable]
     public struct GridWallCoordinate : IEquatable<GridWallCoordinate>, IModelSerializable<GridCoordinateModel>
@@ -16,8 +15,6 @@ namespace CALVAREN.WorldMap.Grid
         public int y;
         public int z;
 
-        public static readonly GridWallCoordinate zero = new GridWallCoordinate(0, 0, 0);
-        public static readonly GridWallCoordinate one = new GridWallCoordinate(1, 1, 1);
         public static readonly GridWallCoordinate up = new GridWallCoordinate(0, 1, 0);
         public static readonly GridWallCoordinate down = new GridWallCoordinate(0, -1, 0);
         public static readonly GridWallCoordinate left = new GridWallCoordinate(-1, 0, 0);
@@ -32,16 +29,7 @@ namespace CALVAREN.WorldMap.Grid
             this.z = z;
         }
 
-        public GridWallCoordinate(GridCoordinate coordinate) : this(coordinate.x, coordinate.y, coordinate.z)
-        {
-        }
-
         public GridWallCoordinate(GridCoordinateModel model) : this(model.pos[0], model.pos[1], model.pos[2])
-        {
-        }
-
-        /// <summary>From the "x,y,z" form of <see cref="GridCoordinateModel.SerializeCustom"/>.</summary>
-        public GridWallCoordinate(string serializedData) : this(new GridCoordinateModel(serializedData))
         {
         }
 
@@ -50,33 +38,16 @@ namespace CALVAREN.WorldMap.Grid
             return new GridCoordinateModel(x, y, z);
         }
 
-        public void DeserializeFromModel(GridCoordinateModel model)
-        {
-            x = model.pos[0];
-            y = model.pos[1];
-            z = model.pos[2];
-        }
-
         public Vector3 ToVector3()
         {
             return new Vector3(x, y, z);
         }
 
-        public static GridWallCoordinate Min(GridWallCoordinate a, GridWallCoordinate b) => new GridWallCoordinate(GridCoordinate.Min((GridCoordinate)a, (GridCoordinate)b));
-        public static GridWallCoordinate Max(GridWallCoordinate a, GridWallCoordinate b) => new GridWallCoordinate(GridCoordinate.Max((GridCoordinate)a, (GridCoordinate)b));
-
         public static GridWallCoordinate operator +(GridWallCoordinate a, GridWallCoordinate b) => new GridWallCoordinate(a.x + b.x, a.y + b.y, a.z + b.z);
         public static GridWallCoordinate operator +(GridWallCoordinate a, GridCoordinate b) => new GridWallCoordinate(a.x + b.x, a.y + b.y, a.z + b.z);
-        public static GridWallCoordinate operator -(GridWallCoordinate a, GridWallCoordinate b) => new GridWallCoordinate(a.x - b.x, a.y - b.y, a.z - b.z);
-        public static GridWallCoordinate operator -(GridWallCoordinate a, GridCoordinate b) => new GridWallCoordinate(a.x - b.x, a.y - b.y, a.z - b.z);
-        public static GridWallCoordinate operator *(GridWallCoordinate a, int factor) => new GridWallCoordinate(a.x * factor, a.y * factor, a.z * factor);
-        public static GridWallCoordinate operator *(int factor, GridWallCoordinate a) => a * factor;
 
         public static bool operator ==(GridWallCoordinate a, GridWallCoordinate b) => a.Equals(b);
         public static bool operator !=(GridWallCoordinate a, GridWallCoordinate b) => !a.Equals(b);
-
-        public static implicit operator GridCoordinate(GridWallCoordinate a) => new GridCoordinate(a.x, a.y, a.z);
-        public static explicit operator GridWallCoordinate(GridCoordinate a) => new GridWallCoordinate(a.x, a.y, a.z);
 
         public bool Equals(GridWallCoordinate other) => x == other.x && y == other.y && z == other.z;
 

@@ -1,13 +1,12 @@
 using System;
 using CALVAREN.Serialisation;
 using CALVAREN.WorldMap.Grid.Models;
-using UnityEngine;
 
 namespace CALVAREN.WorldMap.Grid.Coordinates
 {
     /// <summary>
     /// A cell position on the floor grid, compared by value; kept apart from the other grids' coordinates,
-    /// widened to <see cref="GridCoordinate"/> implicitly and narrowed from it explicitly.
+    /// widened to <see cref="GridCoordinate"/> implicitly.
     /// </summary>
     [Serializable]
     public struct GridFloorCoordinate : IEquatable<GridFloorCoordinate>, IModelSerializable<GridCoordinateModel>
@@ -16,8 +15,6 @@ namespace CALVAREN.WorldMap.Grid.Coordinates
         public int y;
         public int z;
 
-        public static readonly GridFloorCoordinate zero = new GridFloorCoordinate(0, 0, 0);
-        public static readonly GridFloorCoordinate one = new GridFloorCoordinate(1, 1, 1);
         public static readonly GridFloorCoordinate up = new GridFloorCoordinate(0, 1, 0);
         public static readonly GridFloorCoordinate down = new GridFloorCoordinate(0, -1, 0);
         public static readonly GridFloorCoordinate left = new GridFloorCoordinate(-1, 0, 0);
@@ -50,33 +47,16 @@ namespace CALVAREN.WorldMap.Grid.Coordinates
             return new GridCoordinateModel(x, y, z);
         }
 
-        public void DeserializeFromModel(GridCoordinateModel model)
-        {
-            x = model.pos[0];
-            y = model.pos[1];
-            z = model.pos[2];
-        }
-
-        public Vector3 ToVector3()
-        {
-            return new Vector3(x, y, z);
-        }
-
         public static GridFloorCoordinate Min(GridFloorCoordinate a, GridFloorCoordinate b) => new GridFloorCoordinate(GridCoordinate.Min((GridCoordinate)a, (GridCoordinate)b));
         public static GridFloorCoordinate Max(GridFloorCoordinate a, GridFloorCoordinate b) => new GridFloorCoordinate(GridCoordinate.Max((GridCoordinate)a, (GridCoordinate)b));
 
         public static GridFloorCoordinate operator +(GridFloorCoordinate a, GridFloorCoordinate b) => new GridFloorCoordinate(a.x + b.x, a.y + b.y, a.z + b.z);
         public static GridFloorCoordinate operator +(GridFloorCoordinate a, GridCoordinate b) => new GridFloorCoordinate(a.x + b.x, a.y + b.y, a.z + b.z);
-        public static GridFloorCoordinate operator -(GridFloorCoordinate a, GridFloorCoordinate b) => new GridFloorCoordinate(a.x - b.x, a.y - b.y, a.z - b.z);
-        public static GridFloorCoordinate operator -(GridFloorCoordinate a, GridCoordinate b) => new GridFloorCoordinate(a.x - b.x, a.y - b.y, a.z - b.z);
-        public static GridFloorCoordinate operator *(GridFloorCoordinate a, int factor) => new GridFloorCoordinate(a.x * factor, a.y * factor, a.z * factor);
-        public static GridFloorCoordinate operator *(int factor, GridFloorCoordinate a) => a * factor;
 
         public static bool operator ==(GridFloorCoordinate a, GridFloorCoordinate b) => a.Equals(b);
         public static bool operator !=(GridFloorCoordinate a, GridFloorCoordinate b) => !a.Equals(b);
 
         public static implicit operator GridCoordinate(GridFloorCoordinate a) => new GridCoordinate(a.x, a.y, a.z);
-        public static explicit operator GridFloorCoordinate(GridCoordinate a) => new GridFloorCoordinate(a.x, a.y, a.z);
 
         public bool Equals(GridFloorCoordinate other) => x == other.x && y == other.y && z == other.z;
 

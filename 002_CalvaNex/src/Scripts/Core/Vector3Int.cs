@@ -17,11 +17,5 @@ namespace CALVAREN
         }
 
         public bool Equals(Vector3Int other) => x == other.x && y == other.y && z == other.z;
-
-        public override bool Equals(object obj) => obj is Vector3Int other && Equals(other);
-
-        public override int GetHashCode() => HashCode.Combine(x, y, z);
-
-        public override string ToString() => $"({x}, {y}, {z})";
     }
 }

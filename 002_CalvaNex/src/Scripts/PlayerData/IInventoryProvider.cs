@@ -10,6 +10,5 @@ namespace CALVAREN.PlayerData
         bool CheckInventoryHasItem(ItemAccessor item, int quantity);
         bool HasSpaceForItem(ItemAccessor item, int quantity);
         bool HasSpaceForItems(List<(ItemAccessor item, int quantity)> itemList);
-        int GetFreeSlotsRequiredForItem(ItemAccessor item, int quantity);
     }
 }

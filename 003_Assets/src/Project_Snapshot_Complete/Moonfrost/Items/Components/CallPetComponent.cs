@@ -6,7 +6,7 @@ namespace Moonfrost.Items.Components
     {
         public override bool CanBeUsed(IItemUser user, IPetOwner target)
         {
-            return base.CanBeUsed(user, target) && target.ActivePet;
+            return base.CanBeUsed(user, target) && target?.ActivePet;
         }
 
         protected override void Use(IItemUser user, IPetOwner target)

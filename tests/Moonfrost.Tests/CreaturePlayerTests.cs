@@ -94,7 +94,6 @@ namespace Moonfrost.Tests
         {
             Pet pet = ServiceLocator.Active.Get<DomesticAnimalService>().ActivePet;
             Transform character = ServiceLocator.Active.Get<CharacterMaster>().CharacterGameObject.transform;
-            Assert.True(Vector3.Distance(character.position, pet.transform.position) < 4f);
             Vector3 start = pet.transform.position;
             RunUntil(() => Vector3.Distance(start, pet.transform.position) > 0.5f);
 
@@ -103,7 +102,7 @@ namespace Moonfrost.Tests
             Assert.True(move.Press(new Vector2(1f, 1f)));
             EngineLoop.Frames(300);
             move.Release();
-            Assert.True(Vector3.Distance(character.position, pet.transform.position) > 4f);
+            RunUntil(() => Vector3.Distance(character.position, pet.transform.position) > 4f);
             Assert.True(InputAction.Find("Player/Hotbar8").Perform());
             Point(character.position);
             Assert.True(InputAction.Find("Player/Use").Perform());

@@ -92,7 +92,9 @@ namespace Moonfrost.Tests
         [Fact]
         public void TheOwnedPetSpawnsByTheCharacterWandersComesToTheWhistleAndIsSaved()
         {
-            Pet pet = ServiceLocator.Active.Get<DomesticAnimalService>().ActivePet;
+            DomesticAnimalService animals = ServiceLocator.Active.Get<DomesticAnimalService>();
+            Assert.Equal("Dog", animals.AnimalInventoryProvider.ActivePet.Definition.Name);
+            Pet pet = animals.ActivePet;
             Transform character = ServiceLocator.Active.Get<CharacterMaster>().CharacterGameObject.transform;
             Vector3 start = pet.transform.position;
             RunUntil(() => Vector3.Distance(start, pet.transform.position) > 0.5f);

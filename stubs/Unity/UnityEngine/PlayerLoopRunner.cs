@@ -40,6 +40,7 @@ namespace UnityEngine
         public static void RunFrame()
         {
             InstallContext();
+            HttpPacing.WaitForAnswers(() => _context.HasPosts);
             Time.Advance(FrameStep);
             foreach (MonoBehaviour b in Snapshot())
             {
@@ -380,6 +381,17 @@ namespace UnityEngine
             }
 
             public override void Send(SendOrPostCallback d, object state) => d(state);
+
+            public bool HasPosts
+            {
+                get
+                {
+                    lock (_queue)
+                    {
+                        return _queue.Count > 0;
+                    }
+                }
+            }
 
             public void Pump()
             {

@@ -74,7 +74,8 @@ namespace Moonfrost.StandInServer
                 Uid = "player-" + _nextUid++,
                 Weak = weak,
                 Password = weak ? null : Str(c.Body, "password"),
-                Username = weak ? "Guest" : key
+                Username = weak ? "Guest" : key,
+                EmailConfirmed = weak || type != "email"
             };
             account.Keys[type] = key;
             _accounts[KeyOf(type, key)] = account;
@@ -111,12 +112,20 @@ namespace Moonfrost.StandInServer
             return Text(200, "ok");
         }
 
-        // The stand-in sends no mail: every key counts as confirmed.
         private Reply CheckConfirm(Call c) =>
-            Session(c) == null ? Text(401, "Unauthorized") : Json(new { status = true });
+            Session(c) == null ? Text(401, "Unauthorized") : Json(new { status = Session(c).EmailConfirmed });
 
-        private Reply ConfirmResend(Call c) =>
-            Session(c) == null ? Text(401, "Unauthorized") : Text(200, "Email already confirmed");
+        // The stand-in sends no mail: a sent confirmation mail counts as opened.
+        private Reply ConfirmResend(Call c)
+        {
+            var account = Session(c);
+            if (account == null)
+            {
+                return Text(401, "Unauthorized");
+            }
+            account.EmailConfirmed = true;
+            return Text(200, "Confirmation sent");
+        }
 
         private Reply PasswordReset(Call c)
         {
@@ -161,7 +170,7 @@ namespace Moonfrost.StandInServer
                 username = account.Username,
                 roles = new[] { "player" },
                 shards = 0,
-                proves = new { email = true, x = false }
+                proves = new { email = account.EmailConfirmed, x = false }
             });
         }
 
@@ -188,6 +197,7 @@ namespace Moonfrost.StandInServer
             public string Password;
             public string Username;
             public bool ResetRequested;
+            public bool EmailConfirmed;
             public readonly Dictionary<string, string> Keys = new Dictionary<string, string>();
 
             // An email account without a password (made through a Steam sign-up) must set one first.

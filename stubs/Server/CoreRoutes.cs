@@ -22,6 +22,14 @@ namespace Moonfrost.StandInServer
             }
         }
 
+        public string CharacterProfile(string uuid)
+        {
+            lock (_lock)
+            {
+                return _characters.TryGetValue(uuid, out var character) ? character.Profile : null;
+            }
+        }
+
         private Reply Timestamp() => Json(new { timestamp = NowMs().ToString() });
 
         private Reply Join(Call c)

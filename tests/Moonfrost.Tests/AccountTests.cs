@@ -79,6 +79,8 @@ namespace Moonfrost.Tests
             PickTheFarmer();
             string uid = ServiceLocator.Active.Get<NetworkService>().NetworkIdentity.identityData.player.uid;
             Assert.Null(_server.CharacterProfile(uid));
+            // The HUD's event timer counts down the event the server's /event/ping names (a week: mm:ss of its last hour).
+            Assert.Matches(@"^\d\d:\d\d$", GameObject.Find("EventTimer(Clone)").transform.Find("TimeLeft").GetComponent<TMP_Text>().text);
             // The save loop sends the profile every `pingseconds` (30) of the world the server lists.
             RunUntil(() => _server.CharacterProfile(uid) != null, 1200);
             Assert.Contains("Farmer", _server.CharacterProfile(uid));

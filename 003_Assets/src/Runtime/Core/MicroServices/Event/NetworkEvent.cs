@@ -88,6 +88,7 @@ namespace Moonfrost.Network.MicroServices.Event
 
             _pingTime = pingResponse.pingTime;
             _endTime = pingResponse.endTime;
+            SetTimeLeft((_endTime - System.DateTimeOffset.UtcNow.ToUnixTimeMilliseconds()) / 1000f);
         }
 
         private struct PingValueResponse

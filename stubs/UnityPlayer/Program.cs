@@ -263,6 +263,12 @@ namespace UnityPlayer
         {
             string[] parts = rest.Split(' ', 2);
             GameObject target = Find(parts[0]);
+            Slider slider = target.GetComponent<Slider>();
+            if (slider != null)
+            {
+                slider.value = float.Parse(parts[1], CultureInfo.InvariantCulture);
+                return;
+            }
             TMP_InputField field = target.GetComponent<TMP_InputField>() ?? throw new ArgumentException($"{target.name} has no input field");
             field.text = parts.Length > 1 ? parts[1] : "";
         }

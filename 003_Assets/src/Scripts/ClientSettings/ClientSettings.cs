@@ -105,6 +105,7 @@ namespace Moonfrost.PlayerData
 
         private void LoadSettings()
         {
+            SupportedResolutions = Screen.resolutions.ToList();
             MasterVolume = PlayerPrefs.HasKey(MASTER_VOLUME_KEY) ? PlayerPrefs.GetFloat(MASTER_VOLUME_KEY) : 1f;
             MusicVolume = PlayerPrefs.HasKey(MUSIC_VOLUME_KEY) ? PlayerPrefs.GetFloat(MUSIC_VOLUME_KEY) : 1f;
             SFXVolume = PlayerPrefs.HasKey(SFX_VOLUME_KEY) ? PlayerPrefs.GetFloat(SFX_VOLUME_KEY) : 1f;

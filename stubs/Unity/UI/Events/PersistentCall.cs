@@ -50,14 +50,14 @@ namespace UnityEngine.Events
                 .GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
                 .Where(m => m.Name == _methodName)
                 .ToList();
-            var dynamicCall = methods.FirstOrDefault(m => eventArgs.Length > 0 && _argument == null && m.GetParameters().Length == eventArgs.Length);
+            var dynamicCall = methods.FirstOrDefault(m => eventArgs.Length > 0 && string.IsNullOrEmpty(_argument) && m.GetParameters().Length == eventArgs.Length);
             if (dynamicCall != null)
             {
                 dynamicCall.Invoke(target, eventArgs);
                 return true;
             }
             var oneArg = methods.FirstOrDefault(m => m.GetParameters().Length == 1);
-            if (_argument != null && oneArg != null)
+            if (!string.IsNullOrEmpty(_argument) && oneArg != null)
             {
                 oneArg.Invoke(target, new[] { Convert(_argument, oneArg.GetParameters()[0].ParameterType) });
                 return true;

@@ -197,6 +197,10 @@ namespace UnityPlayer
             {
                 line += $" <fill {image.fillAmount:0.00}>";
             }
+            foreach (AudioSource audio in t.gameObject.GetComponents<AudioSource>().Where(a => a.isPlaying))
+            {
+                line += $" <playing {audio.clip.name} {audio.volume:0.##}>";
+            }
             if (t.gameObject.GetComponent<Button>() != null)
             {
                 string label = t.GetComponentsInChildren<TMP_Text>().Select(c => c.text).FirstOrDefault(s => !string.IsNullOrEmpty(s));

@@ -80,12 +80,12 @@ namespace Moonfrost
 			{
 				float result = 0;
             	_audioConfig.MusicMixerGroup.audioMixer.GetFloat(MIXER_MUSIC_VOLUME, out result);
-				return result;
+				return result <= -80f ? 0f : Mathf.Pow(10f, result / 20f);
 			}
 
 			set
 			{
-				float normValue = value < 0.0001f ? 0 : Mathf.Log10(value) * 20;
+				float normValue = value < 0.0001f ? -80f : Mathf.Log10(value) * 20;
 				_audioConfig.MusicMixerGroup.audioMixer.SetFloat(MIXER_MUSIC_VOLUME, normValue);
 			}
 		}

@@ -109,6 +109,32 @@ namespace Moonfrost.Tests
             RunUntil(() => ServiceLocator.Active.Get<Moonfrost.Character.CharacterMaster>()?.CharacterGameObject != null);
             Assert.Null(GameObject.Find("CharacterSelection(Clone)"));
             Assert.Equal("Farmer", ServiceLocator.Active.Get<Moonfrost.PlayerData.PlayerProfile>().AvatarId);
+
+            // Selling the seeds (10 coins) is recorded by the analytics service ("local" world: sent and logged)
+            // and contributed to the leaderboard in the next 10-second batch.
+            var log = new System.Collections.Generic.List<string>();
+            Action<LogType, string> onLogged = (type, text) => log.Add(text);
+            Debug.Logged += onLogged;
+            RunUntil(() => GameObject.Find("Hotbar(Clone)") != null);
+            GameObject.Find("Hotbar(Clone)").transform.Find("InventoryButton").GetComponent<Button>().onClick.Invoke();
+            RunUntil(() => GameObject.Find("Inventory(Clone)") != null);
+            PointerDown("Inventory(Clone)/Slots/Slot3");
+            PointerDown("Inventory(Clone)/SellStack");
+            Debug.Logged -= onLogged;
+            Assert.Contains("[Analytics] sold {itemName=Carrot Seeds, sellprice=10}", log);
+            Assert.Contains("ANX event \"sold\", parameters = \"(itemName, Carrot Seeds),(sellprice, 10)\"", log);
+            string uid = ServiceLocator.Active.Get<NetworkService>().NetworkIdentity.identityData.player.uid;
+            RunUntil(() => _server.ContributionTotal(uid, "earn", "") == 10);
+        }
+
+        private static void PointerDown(string path)
+        {
+            Transform target = GameObject.Find(path.Substring(0, path.IndexOf('/'))).transform.Find(path.Substring(path.IndexOf('/') + 1));
+            foreach (UnityEngine.EventSystems.IPointerDownHandler handler in target.GetComponents<UnityEngine.EventSystems.IPointerDownHandler>())
+            {
+                handler.OnPointerDown(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
+            }
+            EngineLoop.Frames(1);
         }
 
         [Fact]

@@ -27,6 +27,11 @@ namespace UnityPlayer
                 line = line.Substring(0, hold);
             }
             string[] words = line.Split(' ', 2);
+            if (InputAction.Find(words[0]) == null && Enum.TryParse(words[0], out KeyCode key))
+            {
+                Input.PressKey(key); // a key of the old input manager
+                return;
+            }
             InputAction action = InputAction.Find(words[0]) ?? throw new ArgumentException($"no input action {words[0]}");
             if (!action.Press(InputAction.ParseValue(words.Length > 1 ? words[1] : null)))
             {

@@ -79,6 +79,10 @@ namespace Moonfrost.Tests
             PickTheFarmer();
             string uid = ServiceLocator.Active.Get<NetworkService>().NetworkIdentity.identityData.player.uid;
             Assert.Null(_server.CharacterProfile(uid));
+            // The username given at sign-up, the world's environment and the account's shards on the HUD.
+            Assert.Equal("Ada", GameObject.Find("DebugLabels(Clone)").transform.Find("Username").GetComponent<TMP_Text>().text);
+            Assert.Equal("Environment : local", GameObject.Find("DebugLabels(Clone)").transform.Find("Environment").GetComponent<TMP_Text>().text);
+            Assert.Equal("0", GameObject.Find("EventTimer(Clone)").transform.Find("Shards").GetComponent<TMP_Text>().text);
             // The HUD's event timer counts down the event the server's /event/ping names (a week: mm:ss of its last hour).
             Assert.Matches(@"^\d\d:\d\d$", GameObject.Find("EventTimer(Clone)").transform.Find("TimeLeft").GetComponent<TMP_Text>().text);
             // The save loop sends the profile every `pingseconds` (30) of the world the server lists.

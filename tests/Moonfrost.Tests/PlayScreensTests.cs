@@ -168,6 +168,19 @@ namespace Moonfrost.Tests
             Assert.DoesNotContain(_log, line => line.StartsWith("[Analytics]"));
         }
 
+        [Fact]
+        public void TheDebugLabelsNameTheEnvironmentAndVersionAndTheTimeHotkeysScaleTime()
+        {
+            Assert.Equal("Environment : offline", Text("DebugLabels(Clone)/Environment"));
+            Assert.Equal(Application.version, Text("DebugLabels(Clone)/Version"));
+            UnityEngine.Input.PressKey(KeyCode.F1);
+            EngineLoop.Frames(1);
+            Assert.Equal(2f, Time.timeScale);
+            UnityEngine.Input.PressKey(KeyCode.F2);
+            EngineLoop.Frames(1);
+            Assert.Equal(1f, Time.timeScale);
+        }
+
         private static void Press(string page, string label, string argument = null)
         {
             DebugSheet sheet = DebugSheet.Instance;

@@ -459,11 +459,20 @@ namespace UnityEngine
         F3 = 284
     }
 
-    /// <summary>The old input manager: no device is attached, so no key is ever down.</summary>
+    /// <summary>The old input manager: no device is attached; the console player's `key KEYCODE` holds a key down for one frame.</summary>
     public static class Input
     {
-        public static bool GetKeyDown(KeyCode key) => false;
-        public static bool GetKey(KeyCode key) => false;
+        private static KeyCode s_pressed;
+        private static int s_pressedFrame = -1;
+
+        public static void PressKey(KeyCode key)
+        {
+            s_pressed = key;
+            s_pressedFrame = Time.frameCount + 1;
+        }
+
+        public static bool GetKeyDown(KeyCode key) => key == s_pressed && Time.frameCount == s_pressedFrame;
+        public static bool GetKey(KeyCode key) => GetKeyDown(key);
         public static Vector3 mousePosition => Vector3.zero;
     }
 }

@@ -153,6 +153,21 @@ namespace Moonfrost.Tests
         }
 
         [Fact]
+        public void RainPlaysItsAmbientTrackAtTheWeathersStrength()
+        {
+            // What the weather machine does on a transition to rain.
+            var rain = Addressables.LoadAssetAsync<Moonfrost.Climates.Weather>("Moonfrost/World/Weather/Rain").WaitForCompletion();
+            rain.Enable();
+            EngineLoop.Frames(2);
+            rain.SetStrength(0.5f);
+            AudioSource track = Find("AudioConfig(Clone)/AmbientAudio/Rain").GetComponent<AudioSource>();
+            Assert.True(track.isPlaying);
+            Assert.Equal("Rain", track.clip.name);
+            Assert.Equal(0.5f, track.volume);
+            rain.Disable();
+        }
+
+        [Fact]
         public void OfflineTheAnalyticsServiceLogsTheGameEventsWithoutSendingThem()
         {
             Assert.True(InputAction.Find("Player/Hotbar1").Perform());

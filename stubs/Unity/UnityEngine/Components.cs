@@ -156,21 +156,40 @@ namespace UnityEngine
 
     public static class Physics
     {
+        // The enabled colliders of active objects on the mask's layers that the ray crosses within maxDistance (their bounds).
+        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = -1)
+        {
+            var hits = new List<RaycastHit>();
+            foreach (Collider collider in Object.FindObjectsOfType<Collider>())
+            {
+                if (collider.enabled && (layerMask & (1 << collider.gameObject.layer)) != 0
+                    && collider.bounds.IntersectRay(ray, out float distance) && distance <= maxDistance)
+                {
+                    hits.Add(new RaycastHit { collider = collider, distance = distance, point = ray.GetPoint(distance), normal = -ray.direction });
+                }
+            }
+            return hits.ToArray();
+        }
+
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = -1)
         {
             hitInfo = default;
-            return false;
+            bool found = false;
+            foreach (RaycastHit hit in RaycastAll(ray, maxDistance, layerMask))
+            {
+                if (!found || hit.distance < hitInfo.distance)
+                {
+                    hitInfo = hit;
+                    found = true;
+                }
+            }
+            return found;
         }
 
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = -1)
-        {
-            hitInfo = default;
-            return false;
-        }
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = -1) =>
+            Raycast(new Ray(origin, direction), out hitInfo, maxDistance, layerMask);
 
-        public static bool Raycast(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = -1) => false;
-
-        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = -1) => Array.Empty<RaycastHit>();
+        public static bool Raycast(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = -1) => Raycast(ray, out _, maxDistance, layerMask);
 
         public static void SyncTransforms()
         {

@@ -74,6 +74,10 @@ namespace UnityEngine
                     Finish();
                     return;
                 }
+                if (Done)
+                {
+                    return; // the routine stopped itself while it ran
+                }
                 if (!more)
                 {
                     _stack.Pop();

@@ -71,6 +71,11 @@ namespace UnityPlayer
         public static void Press(string text)
         {
             DefaultDebugPageBase page = CurrentPage();
+            if (string.Equals(text, "Back", StringComparison.OrdinalIgnoreCase) && page.Cells.All(c => c.Label != "Back"))
+            {
+                DebugSheet.Instance.PopPage(true); // the sheet's own back button
+                return;
+            }
             DebugCell cell = page.Cells.FirstOrDefault(c => string.Equals(c.Label, text, StringComparison.OrdinalIgnoreCase))
                              ?? page.Cells.Where(c => c.Label.Length > 0 && text.StartsWith(c.Label + " ", StringComparison.OrdinalIgnoreCase))
                                  .OrderByDescending(c => c.Label.Length).FirstOrDefault()

@@ -74,6 +74,7 @@ namespace Moonfrost
                         taskCount = 0;
                     }
                 }
+                await UniTask.WhenAll(postProcessTasks);
                 m_allFetched = true;
                 itemList.Sort(SortItemType);
                 _fetchingPaused = false;

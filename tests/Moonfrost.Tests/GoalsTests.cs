@@ -83,20 +83,18 @@ namespace Moonfrost.Tests
         public void TrackLoadsAndOnlyTheCurrentGoalsEventCounts()
         {
             Assert.Equal(4, _goals.TotalSteps);
-            Assert.Equal(GoalType.Collect, _goals.Goal.Type);
+            Assert.Equal(GoalType.Plant, _goals.Goal.Type);
 
             _bus.Publish(new GameEvent.ItemCraftedEventArgs(Item(Chair), 1));
-            _bus.Publish(new GameEvent.ItemPickedUpEventArgs(Item(Chair), 2));
-            Assert.Equal(0, _goals.CurrentStepProgress);
-
             _bus.Publish(new GameEvent.ItemPickedUpEventArgs(Item(Wood), 2));
-            Assert.Equal(2, _goals.CurrentStepProgress);
+            Assert.Equal(0, _goals.CurrentStepProgress);
         }
 
         [Fact]
         public void CompletingAStepGrantsItsUnlocksAndMovesToTheNextGoal()
         {
-            _bus.Publish(new GameEvent.ItemPickedUpEventArgs(Item(Wood), 3));
+            // The Player Goals page's "Complete Current Task" finishes the planting step.
+            _goals.CompleteCurrent();
             EngineLoop.Frames(3);
 
             Assert.Single(_completed);
@@ -105,13 +103,17 @@ namespace Moonfrost.Tests
             Assert.Equal(1, _profile.GoalProgression.TrackStep);
             Assert.Equal(GoalType.Craft, _goals.Goal.Type);
 
-            // The next goal listens for crafting now, no longer for pick-ups.
+            // The next goal listens for crafting the chair only.
             _bus.Publish(new GameEvent.ItemPickedUpEventArgs(Item(Wood), 3));
+            _bus.Publish(new GameEvent.ItemCraftedEventArgs(Item(Wood), 1));
             Assert.Equal(0, _goals.CurrentStepProgress);
             _bus.Publish(new GameEvent.ItemCraftedEventArgs(Item(Chair), 1));
             EngineLoop.Frames(3);
             Assert.Equal(2, _profile.GoalProgression.TrackStep);
             Assert.Contains("WoodenChairPair", _profile.UnlockingData.Recipes);
+
+            _bus.Publish(new GameEvent.ItemPickedUpEventArgs(Item(Wood), 2));
+            Assert.Equal(2, _goals.CurrentStepProgress);
         }
 
         [Fact]

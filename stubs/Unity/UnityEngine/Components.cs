@@ -156,40 +156,59 @@ namespace UnityEngine
 
     public static class Physics
     {
-        // The enabled colliders of active objects on the mask's layers that the ray crosses within maxDistance (their bounds).
+        // Rays hit the enabled, non-trigger colliders of active objects on the mask's layers, as boxes of their bounds.
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = -1)
+        {
+            RaycastHit[] hits = RaycastAll(ray, maxDistance, layerMask);
+            hitInfo = hits.Length > 0 ? hits[0] : default;
+            return hits.Length > 0;
+        }
+
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = -1)
+        {
+            hitInfo = default;
+            return false;
+        }
+
+        public static bool Raycast(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = -1) => false;
+
         public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = -1)
         {
             var hits = new List<RaycastHit>();
             foreach (Collider collider in Object.FindObjectsOfType<Collider>())
             {
-                if (collider.enabled && (layerMask & (1 << collider.gameObject.layer)) != 0
-                    && collider.bounds.IntersectRay(ray, out float distance) && distance <= maxDistance)
+                if (collider.enabled && !collider.isTrigger && (layerMask & (1 << collider.gameObject.layer)) != 0
+                    && Enter(collider.bounds, ray, out float distance) && distance <= maxDistance)
                 {
-                    hits.Add(new RaycastHit { collider = collider, distance = distance, point = ray.GetPoint(distance), normal = -ray.direction });
+                    hits.Add(new RaycastHit { collider = collider, distance = distance, point = ray.GetPoint(distance) });
                 }
             }
+            hits.Sort((a, b) => a.distance.CompareTo(b.distance));
             return hits.ToArray();
         }
 
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = -1)
+        private static bool Enter(Bounds box, Ray ray, out float distance)
         {
-            hitInfo = default;
-            bool found = false;
-            foreach (RaycastHit hit in RaycastAll(ray, maxDistance, layerMask))
+            float near = 0f, far = float.PositiveInfinity;
+            for (int axis = 0; axis < 3; axis++)
             {
-                if (!found || hit.distance < hitInfo.distance)
+                float origin = ray.origin[axis], direction = ray.direction[axis];
+                if (Mathf.Abs(direction) < 1e-6f)
                 {
-                    hitInfo = hit;
-                    found = true;
+                    if (origin < box.min[axis] || origin > box.max[axis])
+                    {
+                        distance = 0f;
+                        return false;
+                    }
+                    continue;
                 }
+                float t1 = (box.min[axis] - origin) / direction, t2 = (box.max[axis] - origin) / direction;
+                near = Mathf.Max(near, Mathf.Min(t1, t2));
+                far = Mathf.Min(far, Mathf.Max(t1, t2));
             }
-            return found;
+            distance = near;
+            return near <= far;
         }
-
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = -1) =>
-            Raycast(new Ray(origin, direction), out hitInfo, maxDistance, layerMask);
-
-        public static bool Raycast(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = -1) => Raycast(ray, out _, maxDistance, layerMask);
 
         public static void SyncTransforms()
         {

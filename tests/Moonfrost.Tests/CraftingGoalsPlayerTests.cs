@@ -80,6 +80,10 @@ namespace Moonfrost.Tests
             Perform("Player/Interact");
             RunUntil(() => GameObject.Find("CraftingScreen(Clone)") != null);
             EngineLoop.Frames(5);
+            Assert.True(Active("Farm(Clone)/Items/Workbench_World(Clone)/Notification/NewRecipe"));
+            Click("CraftingScreen(Clone)/Content/RecipeGrid/Template(Clone)");
+            Assert.DoesNotContain("WoodenChair", profile.UnlockingData.UnseenRecipes);
+            Assert.False(Active("Farm(Clone)/Items/Workbench_World(Clone)/Notification/NewRecipe"));
             Click("CraftingScreen(Clone)/Content/RecipePanel/Actions/CraftButton");
             EngineLoop.Frames(30);
             Assert.Equal(95, profile.ToolInventory.GetItemQuantityInInventory("f233a8f4362fe5c2fba429d6cc4fe2c0"));

@@ -103,6 +103,8 @@ namespace Moonfrost.Tests
             Assert.Equal(4, chair.Inputs[0].Quantity);
             Assert.Equal(Chair, chair.Outputs[0].ItemAccessor.Id);
             Assert.Equal("WoodenChair", Array.Find(recipes, r => r.Id == "WoodenChairPair").VariantParent);
+            // The label's recipes, as "Unlock All Recipes" asks for them.
+            Assert.Equal(3, EngineLoop.Run(_recipes.GetAllAsync()).Length);
         }
 
         [Fact]

@@ -76,10 +76,13 @@ namespace Moonfrost.Tests
             Press("Items");
             Press("Add Item");
             Press("0 - Wood");
+            Assert.True(Active("Farm(Clone)/Items/Workbench_World(Clone)/FirstUse/Icon"));
             Point(0, 2);
             Perform("Player/Interact");
             RunUntil(() => GameObject.Find("CraftingScreen(Clone)") != null);
             EngineLoop.Frames(5);
+            Assert.False(Active("Farm(Clone)/Items/Workbench_World(Clone)/FirstUse/Icon"));
+            Assert.True(ServiceLocator.Active.Get<FTUEManager>().FTUEItemManager.HasUsedItem("f304921969554ade9d3b16f872746fa6"));
             Assert.True(Active("Farm(Clone)/Items/Workbench_World(Clone)/Notification/NewRecipe"));
             Click("CraftingScreen(Clone)/Content/RecipeGrid/Template(Clone)");
             Assert.DoesNotContain("WoodenChair", profile.UnlockingData.UnseenRecipes);

@@ -100,6 +100,12 @@ namespace Moonfrost.Tests
             Assert.Equal(2, profile.GoalProgression.TrackStep);
             Assert.Equal((chairs + 1, 0), (profile.BuildInventory.GetItemQuantityInInventory(Chair), profile.ToolInventory.GetItemQuantityInInventory(Chair)));
             Assert.Equal("Collect wood", Text("GoalTracker(Clone)/Root/Task"));
+
+            // The Crafting page unlocks the rest.
+            DebugSheet.Instance.PopPage(true);
+            Press("Crafting");
+            Press("Unlock All Recipes");
+            Assert.Contains("CarrotSeeds", profile.UnlockingData.Recipes);
         }
 
         private static void RunUntil(Func<bool> done, int maxFrames = 3000)

@@ -76,6 +76,10 @@ namespace Moonfrost.Tests
             Press("Items");
             Press("Add Item");
             Press("0 - Wood");
+            Assert.Equal("Wood", Text("SideNotifications(Clone)/Items/Item(Clone)/Label"));
+            Assert.True(Active("SideNotifications(Clone)/Items/Item(Clone)/New"));
+            FTUEItemManager firstTimes = ServiceLocator.Active.Get<FTUEManager>().FTUEItemManager;
+            Assert.False(firstTimes.HasSeenItem("f233a8f4362fe5c2fba429d6cc4fe2c0"));
             Assert.True(Active("Farm(Clone)/Items/Workbench_World(Clone)/FirstUse/Icon"));
             Point(0, 2);
             Perform("Player/Interact");
@@ -88,7 +92,8 @@ namespace Moonfrost.Tests
             Assert.DoesNotContain("WoodenChair", profile.UnlockingData.UnseenRecipes);
             Assert.False(Active("Farm(Clone)/Items/Workbench_World(Clone)/Notification/NewRecipe"));
             Click("CraftingScreen(Clone)/Content/RecipePanel/Actions/CraftButton");
-            EngineLoop.Frames(30);
+            EngineLoop.Frames(150);
+            Assert.True(firstTimes.HasSeenItem("f233a8f4362fe5c2fba429d6cc4fe2c0"));
             Assert.Equal(95, profile.ToolInventory.GetItemQuantityInInventory("f233a8f4362fe5c2fba429d6cc4fe2c0"));
             Assert.True(Active("Farm(Clone)/Items/Workbench_World(Clone)/Status/Crafting"));
             int chairs = profile.BuildInventory.GetItemQuantityInInventory(Chair);

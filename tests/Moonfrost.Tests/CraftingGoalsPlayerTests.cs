@@ -76,8 +76,8 @@ namespace Moonfrost.Tests
             Press("Items");
             Press("Add Item");
             Press("0 - Wood");
-            Assert.Equal("Wood", Text("SideNotifications(Clone)/Items/Item(Clone)/Label"));
-            Assert.True(Active("SideNotifications(Clone)/Items/Item(Clone)/New"));
+            Assert.Equal("Wood", Text("SideNotifications(Clone)/Container/Pickup(Clone)/Label"));
+            Assert.True(Active("SideNotifications(Clone)/Container/Pickup(Clone)/New"));
             FTUEItemManager firstTimes = ServiceLocator.Active.Get<FTUEManager>().FTUEItemManager;
             Assert.False(firstTimes.HasSeenItem("f233a8f4362fe5c2fba429d6cc4fe2c0"));
             Assert.True(Active("Farm(Clone)/Items/Workbench_World(Clone)/FirstUse/Icon"));

@@ -26,14 +26,9 @@ namespace Moonfrost.AudioSystem
 
         public float SFXVolume
         {
-            get
-            {
-                _audioConfig.SFXMixerGroup.audioMixer.GetFloat(kMixerSFXVolume, out float result);
-                return result;
-            }
             set
             {
-                float normValue = value < 0.0001f ? 0 : Mathf.Log10(value) * 20;
+                float normValue = value < 0.0001f ? -80f : Mathf.Log10(value) * 20;
                 _audioConfig.SFXMixerGroup.audioMixer.SetFloat(kMixerSFXVolume, normValue);
             }
         }

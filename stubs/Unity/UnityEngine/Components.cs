@@ -62,6 +62,7 @@ namespace UnityEngine
     public class Collider : Component
     {
         public bool enabled { get; set; } = true;
+        [field: SerializeField]
         public bool isTrigger { get; set; }
         public Bounds bounds => new Bounds(transform.position, Vector3.one);
         public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
@@ -71,20 +72,27 @@ namespace UnityEngine
 
     public class BoxCollider : Collider
     {
+        [field: SerializeField]
         public Vector3 center { get; set; }
+        [field: SerializeField]
         public Vector3 size { get; set; } = Vector3.one;
     }
 
     public class SphereCollider : Collider
     {
+        [field: SerializeField]
         public Vector3 center { get; set; }
+        [field: SerializeField]
         public float radius { get; set; } = 0.5f;
     }
 
     public class CapsuleCollider : Collider
     {
+        [field: SerializeField]
         public Vector3 center { get; set; }
+        [field: SerializeField]
         public float radius { get; set; } = 0.5f;
+        [field: SerializeField]
         public float height { get; set; } = 2f;
     }
 
@@ -133,8 +141,11 @@ namespace UnityEngine
     {
         public Vector3 velocity { get; private set; }
         public bool isGrounded => true;
+        [field: SerializeField]
         public float height { get; set; } = 2f;
+        [field: SerializeField]
         public float radius { get; set; } = 0.5f;
+        [field: SerializeField]
         public Vector3 center { get; set; }
         public float stepOffset { get; set; }
         public float slopeLimit { get; set; }
@@ -154,26 +165,158 @@ namespace UnityEngine
         }
     }
 
+    /// <summary>Raycasts and trigger contacts against the colliders' shapes (boxes, spheres; capsules as boxes); no dynamics.</summary>
     public static class Physics
     {
+        private static readonly HashSet<(Collider, Collider)> _touching = new HashSet<(Collider, Collider)>();
+
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = -1)
         {
-            hitInfo = default;
-            return false;
+            RaycastHit[] hits = RaycastAll(ray, maxDistance, layerMask);
+            hitInfo = hits.Length > 0 ? hits[0] : default;
+            return hits.Length > 0;
         }
 
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = -1)
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = -1) =>
+            Raycast(new Ray(origin, direction), out hitInfo, maxDistance, layerMask);
+
+        public static bool Raycast(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = -1) => Raycast(ray, out _, maxDistance, layerMask);
+
+        /// <summary>The hits nearest first.</summary>
+        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = -1)
         {
-            hitInfo = default;
-            return false;
+            var hits = new List<RaycastHit>();
+            foreach (Collider c in Object.FindObjectsOfType<Collider>())
+            {
+                if (c.enabled && (layerMask & (1 << c.gameObject.layer)) != 0 && Hit(c, ray, out float distance) && distance <= maxDistance)
+                {
+                    hits.Add(new RaycastHit { collider = c, distance = distance, point = ray.GetPoint(distance), normal = -ray.direction });
+                }
+            }
+            hits.Sort((a, b) => a.distance.CompareTo(b.distance));
+            return hits.ToArray();
         }
-
-        public static bool Raycast(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = -1) => false;
-
-        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = -1) => Array.Empty<RaycastHit>();
 
         public static void SyncTransforms()
         {
+        }
+
+        /// <summary>The physics step: OnTriggerEnter/OnTriggerExit for pairs with a trigger and a rigidbody or character controller.</summary>
+        internal static void StepTriggers()
+        {
+            Collider[] all = Array.FindAll(Object.FindObjectsOfType<Collider>(), c => c.enabled);
+            var now = new HashSet<(Collider, Collider)>();
+            for (int i = 0; i < all.Length; i++)
+            {
+                for (int j = i + 1; j < all.Length; j++)
+                {
+                    Collider a = all[i], b = all[j];
+                    if ((a.isTrigger || b.isTrigger) && (a.attachedRigidbody == null || a.attachedRigidbody != b.attachedRigidbody) && (Moves(a) || Moves(b)) && Overlap(a, b))
+                    {
+                        now.Add((a, b));
+                        if (!_touching.Contains((a, b)))
+                        {
+                            Send(a, b, "OnTriggerEnter");
+                        }
+                    }
+                }
+            }
+            foreach ((Collider a, Collider b) in _touching)
+            {
+                if (!now.Contains((a, b)) && a != null && b != null)
+                {
+                    Send(a, b, "OnTriggerExit");
+                }
+            }
+            _touching.Clear();
+            _touching.UnionWith(now);
+        }
+
+        private static bool Moves(Collider c) => c is CharacterController || c.attachedRigidbody != null;
+
+        private static void Send(Collider a, Collider b, string message)
+        {
+            foreach (MonoBehaviour m in a.GetComponents<MonoBehaviour>())
+            {
+                PlayerLoopRunner.Invoke(m, message, b);
+            }
+            foreach (MonoBehaviour m in b.GetComponents<MonoBehaviour>())
+            {
+                PlayerLoopRunner.Invoke(m, message, a);
+            }
+        }
+
+        private static bool Sphere(Collider c, out Vector3 centre, out float radius)
+        {
+            Vector3 s = c.transform.lossyScale;
+            radius = c is SphereCollider sphere ? sphere.radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Max(Mathf.Abs(s.y), Mathf.Abs(s.z))) : 0f;
+            centre = c is SphereCollider sc ? c.transform.TransformPoint(sc.center) : Vector3.zero;
+            return c is SphereCollider;
+        }
+
+        private static Bounds Box(Collider c)
+        {
+            Vector3 s = c.transform.lossyScale;
+            switch (c)
+            {
+                case BoxCollider box:
+                    return new Bounds(c.transform.TransformPoint(box.center), Vector3.Scale(box.size, s));
+                case CapsuleCollider cap:
+                    return new Bounds(c.transform.TransformPoint(cap.center), Vector3.Scale(new Vector3(cap.radius * 2f, cap.height, cap.radius * 2f), s));
+                case CharacterController cc:
+                    return new Bounds(c.transform.TransformPoint(cc.center), Vector3.Scale(new Vector3(cc.radius * 2f, cc.height, cc.radius * 2f), s));
+                default:
+                    return c.bounds;
+            }
+        }
+
+        private static bool Overlap(Collider a, Collider b)
+        {
+            if (Sphere(a, out Vector3 ca, out float ra))
+            {
+                return Sphere(b, out Vector3 cb, out float rb) ? Vector3.Distance(ca, cb) <= ra + rb : Vector3.Distance(Box(b).ClosestPoint(ca), ca) <= ra;
+            }
+            return Sphere(b, out _, out _) ? Overlap(b, a) : Box(a).Intersects(Box(b));
+        }
+
+        private static bool Hit(Collider c, Ray ray, out float distance)
+        {
+            distance = 0f;
+            if (Sphere(c, out Vector3 centre, out float radius))
+            {
+                Vector3 m = ray.origin - centre;
+                float bDot = Vector3.Dot(m, ray.direction), cDot = Vector3.Dot(m, m) - radius * radius;
+                float disc = bDot * bDot - cDot;
+                if (cDot > 0f && bDot > 0f || disc < 0f)
+                {
+                    return false;
+                }
+                distance = Mathf.Max(0f, -bDot - Mathf.Sqrt(disc));
+                return true;
+            }
+            Bounds box = Box(c);
+            float near = 0f, far = float.PositiveInfinity;
+            for (int axis = 0; axis < 3; axis++)
+            {
+                float o = ray.origin[axis], d = ray.direction[axis], min = box.min[axis], max = box.max[axis];
+                if (Mathf.Abs(d) < 1e-6f)
+                {
+                    if (o < min || o > max)
+                    {
+                        return false;
+                    }
+                    continue;
+                }
+                float t1 = (min - o) / d, t2 = (max - o) / d;
+                near = Mathf.Max(near, Mathf.Min(t1, t2));
+                far = Mathf.Min(far, Mathf.Max(t1, t2));
+                if (near > far)
+                {
+                    return false;
+                }
+            }
+            distance = near;
+            return true;
         }
     }
 

@@ -56,6 +56,7 @@ namespace UnityEngine
                     InvokeMessage(b, "FixedUpdate");
                 }
             }
+            Physics.StepTriggers();
             foreach (MonoBehaviour b in Snapshot())
             {
                 if (b._started && b.isActiveAndEnabled)

@@ -13,6 +13,7 @@ namespace Moonfrost.Tests
         private const string Hoe = "9f30767cf9034d700cc35303a67b91a5";
         private const string WateringCan = "41ca9eba2afd7f7eb804a1dc73d8e936";
         private const string CarrotSeeds = "ffa9c8d95f8cad3cf4e2aba4e79a2f6b";
+        private const string Pickaxe = "c4f1d2a7b9e03856a1d4c7e2f9b06a31";
 
         private readonly ItemUseWorld _world = new ItemUseWorld();
 
@@ -54,6 +55,21 @@ namespace Moonfrost.Tests
             EngineLoop.Frames(10);
             Assert.NotEmpty(UnityEngine.Object.FindObjectsOfType<LootItem>());
             Assert.Null(_world.TileAt(1, 0).Content);
+        }
+
+        [Fact]
+        public void PickaxeBreaksTheRockInTwoHitsAndItDropsStone()
+        {
+            var rock = UnityEngine.Object.FindObjectOfType<DamageReceptionComponent>().GetComponent<StaticItem>();
+            var pickaxe = _world.Equip(Pickaxe);
+
+            Assert.True(_world.Use(pickaxe, rock));
+            Assert.False(rock.IsDestructionScheduled);
+            Assert.True(_world.Use(pickaxe, rock));
+            EngineLoop.Frames(10);
+
+            Assert.True(rock == null);
+            Assert.Contains(UnityEngine.Object.FindObjectsOfType<LootItem>(), l => l.Definition.Name == "Stone");
         }
     }
 }

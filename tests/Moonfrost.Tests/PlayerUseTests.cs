@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using Moonfrost.Items.Data;
+using Moonfrost.PlayerData;
 using Moonfrost.Services;
 using Moonfrost.WorldMap;
 using UnityEngine;
@@ -34,6 +36,65 @@ namespace Moonfrost.Tests
         [Fact]
         public void TheMoveActionWalksTheCharacterAndUseWithTheHoeTillsThePointedTile()
         {
+            var characterMaster = Boot();
+            Vector3 start = characterMaster.CharacterGameObject.transform.position;
+
+            Walk(1f, 0f, 30);
+            Assert.True(Vector3.Distance(start, characterMaster.CharacterGameObject.transform.position) > 0.1f);
+
+            Assert.True(InputAction.Find("Player/Hotbar2").Perform());
+            EngineLoop.Frames(1);
+            Point(1f, 0f);
+            Assert.True(InputAction.Find("Player/Use").Perform());
+            EngineLoop.Frames(30);
+
+            Transform statusItems = ServiceLocator.Active.Get<MapLoader>().MapToUse.MapObjectHosts.StatusItems;
+            Assert.NotNull(statusItems.Find("TilledSoil(Clone)"));
+        }
+
+        [Fact]
+        public void InteractHarvestsTheRipeCarrotAndItsLootIsPickedUpIntoTheInventory()
+        {
+            Boot();
+            int pickedUp = 0;
+            ServiceLocator.Active.Get<EventBus>().Subscribe<GameEvent.ItemPickedUpEventArgs>(e => pickedUp++);
+
+            Point(1f, 1f);
+            Assert.True(InputAction.Find("Player/Interact").Perform());
+            EngineLoop.Frames(60);
+
+            Assert.Equal(2, pickedUp);
+            Assert.True(HasItem("fbe13719fd3abcd69c779141f9eb473e", 2));
+        }
+
+        [Fact]
+        public void ThePickaxeBreaksTheRockAndItsStoneIsPickedUpWhenTheCharacterComesNear()
+        {
+            Boot();
+            var pickaxe = EngineLoop.Run(ServiceLocator.Active.Get<ItemDataService>().GetItemAccessor("c4f1d2a7b9e03856a1d4c7e2f9b06a31"));
+            ServiceLocator.Active.Get<PlayerProfile>().AutoInventory.GenerateItem(pickaxe, 1);
+            EngineLoop.Frames(2);
+            int destroyed = 0;
+            ServiceLocator.Active.Get<EventBus>().Subscribe<GameEvent.ItemDestroyedEventArgs>(e => destroyed++);
+
+            Walk(1f, 0f, 30);
+            Assert.True(InputAction.Find("Player/Hotbar5").Perform());
+            Point(2f, 0f);
+            for (int i = 0; i < 2; i++)
+            {
+                Assert.True(InputAction.Find("Player/Use").Perform());
+                EngineLoop.Frames(30);
+            }
+            Assert.Equal(1, destroyed);
+            Assert.False(HasItem("a93e5f17c2b84d06e7f1a2c5b9d3e408", 2));
+
+            Walk(1f, 0f, 30);
+            EngineLoop.Frames(30);
+            Assert.True(HasItem("a93e5f17c2b84d06e7f1a2c5b9d3e408", 2));
+        }
+
+        private static Moonfrost.Character.CharacterMaster Boot()
+        {
             Object.Instantiate(Addressables.LoadAssetAsync<GameObject>("Moonfrost/Boot").WaitForCompletion());
             RunUntil(() => GameObject.Find("StartScreen(Clone)") != null);
             Click("StartScreen(Clone)/EmailInput/PlayOfflineButton");
@@ -45,25 +106,29 @@ namespace Moonfrost.Tests
             var characterMaster = ServiceLocator.Active.Get<Moonfrost.Character.CharacterMaster>();
             RunUntil(() => characterMaster.CharacterGameObject != null);
             EngineLoop.Frames(30);
-            Vector3 start = characterMaster.CharacterGameObject.transform.position;
+            return characterMaster;
+        }
 
+        private static void Walk(float x, float z, int frames)
+        {
             InputAction move = InputAction.Find("Player/Move");
-            Assert.True(move.Press(new Vector2(1f, 0f)));
-            EngineLoop.Frames(30);
+            Assert.True(move.Press(new Vector2(x, z)));
+            EngineLoop.Frames(frames);
             move.Release();
-            Assert.True(Vector3.Distance(start, characterMaster.CharacterGameObject.transform.position) > 0.1f);
+        }
 
-            Assert.True(InputAction.Find("Player/Hotbar2").Perform());
-            EngineLoop.Frames(1);
-            Vector3 screen = Camera.main.WorldToScreenPoint(new Vector3(1f, 0f, 0f));
+        private static void Point(float x, float z)
+        {
+            Vector3 screen = Camera.main.WorldToScreenPoint(new Vector3(x, 0f, z));
             Mouse.current.position.value = new Vector2(screen.x, screen.y);
             InputAction.Find("Player/Point").Press(new Vector2(screen.x, screen.y));
             EngineLoop.Frames(1);
-            Assert.True(InputAction.Find("Player/Use").Perform());
-            EngineLoop.Frames(30);
+        }
 
-            Transform statusItems = ServiceLocator.Active.Get<MapLoader>().MapToUse.MapObjectHosts.StatusItems;
-            Assert.NotNull(statusItems.Find("TilledSoil(Clone)"));
+        private static bool HasItem(string itemId, int quantity)
+        {
+            var item = EngineLoop.Run(ServiceLocator.Active.Get<ItemDataService>().GetItemAccessor(itemId));
+            return ServiceLocator.Active.Get<PlayerProfile>().AutoInventory.CheckInventoryHasItem(item, quantity);
         }
 
         private static void RunUntil(Func<bool> done, int maxFrames = 3000)

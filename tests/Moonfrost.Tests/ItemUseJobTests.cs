@@ -71,5 +71,32 @@ namespace Moonfrost.Tests
             Assert.True(rock == null);
             Assert.Contains(UnityEngine.Object.FindObjectsOfType<LootItem>(), l => l.Definition.Name == "Stone");
         }
+
+        [Fact]
+        public void SeedsOnUntilledGroundAndThePickaxeOnBareGroundAreRefused()
+        {
+            var tile = _world.TileAt(3, 3);
+            Assert.False(_world.Use(_world.Equip(CarrotSeeds), tile));
+            Assert.False(_world.Use(_world.Equip(Pickaxe), tile));
+            Assert.Null(tile.Content);
+        }
+
+        [Fact]
+        public void EachUsePublishesItsGameEvent()
+        {
+            var published = new System.Collections.Generic.List<object>();
+            var bus = Moonfrost.Services.ServiceLocator.Active.Get<EventBus>();
+            bus.Subscribe<GameEvent.ItemUsedEventArgs>(published.Add);
+            bus.Subscribe<GameEvent.TagAppliedByToolEventArgs>(published.Add);
+            bus.Subscribe<GameEvent.PlantPlantedEventArgs>(published.Add);
+            var tile = _world.TileAt(2, 2);
+
+            _world.Use(_world.Equip(Hoe), tile);
+            _world.Use(_world.Equip(CarrotSeeds), tile);
+
+            Assert.Contains(published, e => e is GameEvent.TagAppliedByToolEventArgs);
+            Assert.Contains(published, e => e is GameEvent.PlantPlantedEventArgs);
+            Assert.Equal(2, published.FindAll(e => e is GameEvent.ItemUsedEventArgs).Count);
+        }
     }
 }

@@ -188,7 +188,7 @@ namespace UnityEngine
             var hits = new List<RaycastHit>();
             foreach (Collider c in Object.FindObjectsOfType<Collider>())
             {
-                if (c.enabled && (layerMask & (1 << c.gameObject.layer)) != 0 && Hit(c, ray, out float distance) && distance <= maxDistance)
+                if (c.enabled && !c.isTrigger && (layerMask & (1 << c.gameObject.layer)) != 0 && Hit(c, ray, out float distance) && distance <= maxDistance)
                 {
                     hits.Add(new RaycastHit { collider = c, distance = distance, point = ray.GetPoint(distance), normal = -ray.direction });
                 }

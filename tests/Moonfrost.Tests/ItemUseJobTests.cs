@@ -89,7 +89,7 @@ namespace Moonfrost.Tests
             bus.Subscribe<GameEvent.ItemUsedEventArgs>(published.Add);
             bus.Subscribe<GameEvent.TagAppliedByToolEventArgs>(published.Add);
             bus.Subscribe<GameEvent.PlantPlantedEventArgs>(published.Add);
-            var tile = _world.TileAt(2, 2);
+            var tile = _world.TileAt(6, 1);
 
             _world.Use(_world.Equip(Hoe), tile);
             _world.Use(_world.Equip(CarrotSeeds), tile);

@@ -93,6 +93,28 @@ namespace Moonfrost.Tests
             Assert.True(HasItem("a93e5f17c2b84d06e7f1a2c5b9d3e408", 2));
         }
 
+        [Fact]
+        public void TheHoeWearsOutWithEachUseAndBreaksAtZero()
+        {
+            Boot();
+            Walk(1f, 0f, 30);
+            Assert.True(InputAction.Find("Player/Hotbar2").Perform());
+            EngineLoop.Frames(1);
+            var wearout = (CALVAREN.Items.Data.WearoutData)Object.FindObjectOfType<Moonfrost.Items.Components.WearoutComponent>().GetPropertyDefinition();
+            int before = wearout.DurabilityLeft;
+
+            Point(1f, 0f);
+            Assert.True(InputAction.Find("Player/Use").Perform());
+            EngineLoop.Frames(30);
+            Assert.Equal(before - 1, wearout.DurabilityLeft);
+
+            wearout.DurabilityLeft = 1;
+            Point(0f, 0f);
+            Assert.True(InputAction.Find("Player/Use").Perform());
+            EngineLoop.Frames(30);
+            Assert.False(HasItem("9f30767cf9034d700cc35303a67b91a5", 1));
+        }
+
         private static Moonfrost.Character.CharacterMaster Boot()
         {
             Object.Instantiate(Addressables.LoadAssetAsync<GameObject>("Moonfrost/Boot").WaitForCompletion());

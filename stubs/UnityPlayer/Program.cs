@@ -197,6 +197,10 @@ namespace UnityPlayer
             {
                 line += $" <fill {image.fillAmount:0.00}>";
             }
+            foreach (AudioSource audio in t.gameObject.GetComponents<AudioSource>().Where(a => a.isPlaying))
+            {
+                line += $" <playing {audio.clip.name} {audio.volume:0.##}>";
+            }
             if (t.gameObject.GetComponent<Button>() != null)
             {
                 string label = t.GetComponentsInChildren<TMP_Text>().Select(c => c.text).FirstOrDefault(s => !string.IsNullOrEmpty(s));
@@ -263,6 +267,12 @@ namespace UnityPlayer
         {
             string[] parts = rest.Split(' ', 2);
             GameObject target = Find(parts[0]);
+            Slider slider = target.GetComponent<Slider>();
+            if (slider != null)
+            {
+                slider.value = float.Parse(parts[1], CultureInfo.InvariantCulture);
+                return;
+            }
             TMP_InputField field = target.GetComponent<TMP_InputField>() ?? throw new ArgumentException($"{target.name} has no input field");
             field.text = parts.Length > 1 ? parts[1] : "";
         }

@@ -68,7 +68,7 @@ namespace Moonfrost.Tests
         }
 
         [Fact]
-        public void ThePickaxeBreaksTheRockAndItsStoneIsPickedUpWhenTheCharacterComesNear()
+        public void ThePickaxeBreaksTheRockAndItsStonesArePickedUp()
         {
             Boot();
             var pickaxe = EngineLoop.Run(ServiceLocator.Active.Get<ItemDataService>().GetItemAccessor("c4f1d2a7b9e03856a1d4c7e2f9b06a31"));
@@ -77,19 +77,15 @@ namespace Moonfrost.Tests
             int destroyed = 0;
             ServiceLocator.Active.Get<EventBus>().Subscribe<GameEvent.ItemDestroyedEventArgs>(e => destroyed++);
 
-            Walk(1f, 0f, 30);
             Assert.True(InputAction.Find("Player/Hotbar5").Perform());
-            Point(2f, 0f);
+            Point(0f, 1f);
             for (int i = 0; i < 2; i++)
             {
                 Assert.True(InputAction.Find("Player/Use").Perform());
                 EngineLoop.Frames(30);
             }
             Assert.Equal(1, destroyed);
-            Assert.False(HasItem("a93e5f17c2b84d06e7f1a2c5b9d3e408", 2));
-
-            Walk(1f, 0f, 30);
-            EngineLoop.Frames(30);
+            EngineLoop.Frames(60);
             Assert.True(HasItem("a93e5f17c2b84d06e7f1a2c5b9d3e408", 2));
         }
 

@@ -13,6 +13,7 @@ namespace Moonfrost.Tests
         private const string Hoe = "9f30767cf9034d700cc35303a67b91a5";
         private const string WateringCan = "41ca9eba2afd7f7eb804a1dc73d8e936";
         private const string CarrotSeeds = "ffa9c8d95f8cad3cf4e2aba4e79a2f6b";
+        private const string Pickaxe = "c4f1d2a7b9e03856a1d4c7e2f9b06a31";
 
         private readonly ItemUseWorld _world = new ItemUseWorld();
 
@@ -54,6 +55,48 @@ namespace Moonfrost.Tests
             EngineLoop.Frames(10);
             Assert.NotEmpty(UnityEngine.Object.FindObjectsOfType<LootItem>());
             Assert.Null(_world.TileAt(1, 0).Content);
+        }
+
+        [Fact]
+        public void PickaxeBreaksTheRockInTwoHitsAndItDropsStone()
+        {
+            var rock = UnityEngine.Object.FindObjectOfType<DamageReceptionComponent>().GetComponent<StaticItem>();
+            var pickaxe = _world.Equip(Pickaxe);
+
+            Assert.True(_world.Use(pickaxe, rock));
+            Assert.False(rock.IsDestructionScheduled);
+            Assert.True(_world.Use(pickaxe, rock));
+            EngineLoop.Frames(10);
+
+            Assert.True(rock == null);
+            Assert.Contains(UnityEngine.Object.FindObjectsOfType<LootItem>(), l => l.Definition.Name == "Stone");
+        }
+
+        [Fact]
+        public void SeedsOnUntilledGroundAndThePickaxeOnBareGroundAreRefused()
+        {
+            var tile = _world.TileAt(3, 3);
+            Assert.False(_world.Use(_world.Equip(CarrotSeeds), tile));
+            Assert.False(_world.Use(_world.Equip(Pickaxe), tile));
+            Assert.Null(tile.Content);
+        }
+
+        [Fact]
+        public void EachUsePublishesItsGameEvent()
+        {
+            var published = new System.Collections.Generic.List<object>();
+            var bus = Moonfrost.Services.ServiceLocator.Active.Get<EventBus>();
+            bus.Subscribe<GameEvent.ItemUsedEventArgs>(published.Add);
+            bus.Subscribe<GameEvent.TagAppliedByToolEventArgs>(published.Add);
+            bus.Subscribe<GameEvent.PlantPlantedEventArgs>(published.Add);
+            var tile = _world.TileAt(6, 1);
+
+            _world.Use(_world.Equip(Hoe), tile);
+            _world.Use(_world.Equip(CarrotSeeds), tile);
+
+            Assert.Contains(published, e => e is GameEvent.TagAppliedByToolEventArgs);
+            Assert.Contains(published, e => e is GameEvent.PlantPlantedEventArgs);
+            Assert.Equal(2, published.FindAll(e => e is GameEvent.ItemUsedEventArgs).Count);
         }
     }
 }

@@ -207,11 +207,13 @@ namespace UnityEngine
         public Color backgroundColor { get; set; }
         public RenderTexture targetTexture { get; set; }
         public Matrix4x4 projectionMatrix { get; set; }
+        // A projection the game sets (an orthographic matrix) sizes the view instead of orthographicSize, as in the engine.
+        private float OrthoHalfHeight => projectionMatrix.m11 != 0f ? 1f / projectionMatrix.m11 : orthographicSize;
 
         public Vector3 WorldToViewportPoint(Vector3 position)
         {
             Vector3 local = transform.InverseTransformPoint(position);
-            float halfHeight = orthographic ? orthographicSize : Mathf.Max(local.z, 0.0001f) * Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
+            float halfHeight = orthographic ? OrthoHalfHeight : Mathf.Max(local.z, 0.0001f) * Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
             float halfWidth = halfHeight * aspect;
             return new Vector3(0.5f + local.x / (2f * halfWidth), 0.5f + local.y / (2f * halfHeight), local.z);
         }
@@ -229,7 +231,7 @@ namespace UnityEngine
             float vx = position.x / Screen.width - 0.5f, vy = position.y / Screen.height - 0.5f;
             if (orthographic)
             {
-                Vector3 origin = transform.TransformPoint(new Vector3(vx * 2f * orthographicSize * aspect, vy * 2f * orthographicSize, 0f));
+                Vector3 origin = transform.TransformPoint(new Vector3(vx * 2f * OrthoHalfHeight * aspect, vy * 2f * OrthoHalfHeight, 0f));
                 return new Ray(origin, transform.forward);
             }
             float halfHeight = Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);

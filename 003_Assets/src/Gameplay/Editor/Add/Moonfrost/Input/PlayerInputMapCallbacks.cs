@@ -83,8 +83,9 @@ namespace Moonfrost.Input
                 {
                     return;
                 }
-                OnInteractAction.Invoke(true);
+                // Walking toward the pointer first; a click on open ground then hands over to the walk to that tile.
                 OnNavigateToCursor.Invoke(true, true);
+                OnInteractAction.Invoke(true);
             }
             else if (context.canceled)
             {

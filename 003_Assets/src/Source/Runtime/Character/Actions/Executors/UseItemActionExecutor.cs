@@ -40,7 +40,7 @@ namespace Moonfrost.Character.Actions.Executors
 
             if (!isContinuous)
             {
-                bool hadCancelled = true, hadCurrentTargetCancelled = false;
+                bool hadCancelled = false, hadCurrentTargetCancelled = false;
                 if (targetToUse is StaticItem isp && isp.GetItemComponent<YieldOnInteractionComponent>())
                 {
                     command = InteractWith(targetToUse);

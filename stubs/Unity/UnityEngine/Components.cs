@@ -156,21 +156,56 @@ namespace UnityEngine
 
     public static class Physics
     {
+        // Rays hit the bounds of the enabled colliders on the mask's layers, nearest first; nothing else is simulated.
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = -1)
         {
-            hitInfo = default;
-            return false;
+            RaycastHit[] hits = RaycastAll(ray, maxDistance, layerMask);
+            hitInfo = hits.Length > 0 ? hits[0] : default;
+            return hits.Length > 0;
         }
 
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = -1)
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = -1) =>
+            Raycast(new Ray(origin, direction), out hitInfo, maxDistance, layerMask);
+
+        public static bool Raycast(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = -1) => Raycast(ray, out _, maxDistance, layerMask);
+
+        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = -1)
         {
-            hitInfo = default;
-            return false;
+            var hits = new List<RaycastHit>();
+            foreach (Collider collider in Object.FindObjectsOfType<Collider>())
+            {
+                if (collider.enabled && (layerMask & (1 << collider.gameObject.layer)) != 0
+                    && HitsBox(ray, collider.bounds, out float distance) && distance <= maxDistance)
+                {
+                    hits.Add(new RaycastHit { point = ray.GetPoint(distance), distance = distance, collider = collider });
+                }
+            }
+            hits.Sort((a, b) => a.distance.CompareTo(b.distance));
+            return hits.ToArray();
         }
 
-        public static bool Raycast(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = -1) => false;
-
-        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = -1) => Array.Empty<RaycastHit>();
+        private static bool HitsBox(Ray ray, Bounds box, out float distance)
+        {
+            float near = 0f, far = float.PositiveInfinity;
+            for (int axis = 0; axis < 3; axis++)
+            {
+                float origin = ray.origin[axis], direction = ray.direction[axis];
+                if (Mathf.Abs(direction) < 1e-6f)
+                {
+                    if (origin < box.min[axis] || origin > box.max[axis])
+                    {
+                        distance = 0f;
+                        return false;
+                    }
+                    continue;
+                }
+                float t1 = (box.min[axis] - origin) / direction, t2 = (box.max[axis] - origin) / direction;
+                near = Mathf.Max(near, Mathf.Min(t1, t2));
+                far = Mathf.Min(far, Mathf.Max(t1, t2));
+            }
+            distance = near;
+            return near <= far;
+        }
 
         public static void SyncTransforms()
         {
@@ -197,11 +232,18 @@ namespace UnityEngine
             }
         }
 
-        public float orthographicSize { get; set; } = 5f;
-        public bool orthographic { get; set; }
-        public float fieldOfView { get; set; } = 60f;
-        public float nearClipPlane { get; set; } = 0.3f;
-        public float farClipPlane { get; set; } = 1000f;
+        // Serialized as in the engine, so an instantiated camera keeps its projection settings.
+        [SerializeField] private float _orthographicSize = 5f;
+        [SerializeField] private bool _orthographic;
+        [SerializeField] private float _fieldOfView = 60f;
+        [SerializeField] private float _nearClipPlane = 0.3f;
+        [SerializeField] private float _farClipPlane = 1000f;
+
+        public float orthographicSize { get => _orthographicSize; set => _orthographicSize = value; }
+        public bool orthographic { get => _orthographic; set => _orthographic = value; }
+        public float fieldOfView { get => _fieldOfView; set => _fieldOfView = value; }
+        public float nearClipPlane { get => _nearClipPlane; set => _nearClipPlane = value; }
+        public float farClipPlane { get => _farClipPlane; set => _farClipPlane = value; }
         public float aspect => (float)Screen.width / Screen.height;
         public int cullingMask { get; set; } = -1;
         public Color backgroundColor { get; set; }

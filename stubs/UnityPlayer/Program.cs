@@ -197,6 +197,10 @@ namespace UnityPlayer
             {
                 line += $" <fill {image.fillAmount:0.00}>";
             }
+            foreach (AudioSource source in t.gameObject.GetComponents<AudioSource>().Where(a => a.isPlaying && a.clip != null))
+            {
+                line += $" <plays {source.clip.name}>";
+            }
             if (t.gameObject.GetComponent<Button>() != null)
             {
                 string label = t.GetComponentsInChildren<TMP_Text>().Select(c => c.text).FirstOrDefault(s => !string.IsNullOrEmpty(s));

@@ -99,6 +99,22 @@ namespace Moonfrost.Tests
         }
 
         [Fact]
+        public void ARunningTimerReloadedFromItsSaveKeepsItsHoursAndStartTime()
+        {
+            string saved = Newtonsoft.Json.JsonConvert.SerializeObject(new Timer(false, null, 2f, false, false, string.Empty));
+            _world.SetTimestamp(new GameTimestamp { Day = 1, Seconds = 8 * HOUR });
+            var timer = Newtonsoft.Json.JsonConvert.DeserializeObject<Timer>(saved);
+            bool expired = false;
+
+            // Its owner saved the start (07:00); reloaded at 08:00, one of its two hours is left.
+            timer.Load(e => expired = true, new GameTimestamp { Day = 1, Seconds = 7 * HOUR });
+            RunGameSeconds(HOUR - 3 * 60);
+            Assert.False(expired);
+            RunGameSeconds(5 * 60);
+            Assert.True(expired);
+        }
+
+        [Fact]
         public void SimulatingARealTimeGapCatchesTheClockUpAndFiresTheEventsOnTheWay()
         {
             var noon = Addressables.LoadAssetAsync<TimedEvent>("Moonfrost/World/TimedEvents/Noon").WaitForCompletion();

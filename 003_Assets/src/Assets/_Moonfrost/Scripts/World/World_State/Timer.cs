@@ -92,6 +92,7 @@ namespace Moonfrost
             }
 
             OnExpired = callback;
+            _startTimestamp = startTime;
 
             Subscribe();
             worldState.RegisterTimer(this);
@@ -134,7 +135,7 @@ namespace Moonfrost
             }
             else
             {
-                _oneShotEventRecord = worldState.SetOneShotTimer(_hours * 60 * 60, OnOneShotEventTriggered);
+                _oneShotEventRecord = worldState.SetOneShotTimer(_hours * 60 * 60 - (float)GetTimePassed().TotalSeconds, OnOneShotEventTriggered);
             }
         }
 

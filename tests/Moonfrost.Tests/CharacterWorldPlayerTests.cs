@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using Moonfrost.CameraService;
 using Moonfrost.Character;
+using Moonfrost.Climates;
 using Moonfrost.Services;
 using Moonfrost.WorldMap;
 using UnityEngine;
@@ -13,14 +14,14 @@ using Object = UnityEngine.Object;
 
 namespace Moonfrost.Tests
 {
-    /// <summary>The character and the camera, driven as the player does: offline session, then keys, the pointer and clicks.</summary>
+    /// <summary>The character, the camera and the world's weather and music, driven as the player does: offline session, then keys, the pointer and clicks.</summary>
     [Collection("ServiceLocator")]
-    public sealed class CharacterPlayerTests : IDisposable
+    public sealed class CharacterWorldPlayerTests : IDisposable
     {
         private readonly string _dataPath = Path.Combine(Path.GetTempPath(), "moonfrost-char-" + Guid.NewGuid().ToString("N"));
         private CharacterMaster _master;
 
-        public CharacterPlayerTests()
+        public CharacterWorldPlayerTests()
         {
             Directory.CreateDirectory(_dataPath);
             Application.persistentDataPath = _dataPath;
@@ -162,12 +163,72 @@ namespace Moonfrost.Tests
             Assert.Same(_master.CharacterGameObject.transform, cameraSystem.GetCameraTarget());
         }
 
-        private static int CountCarrots(Transform items)
+        [Fact]
+        public void RainPutsItsElementsOnTheMapWetsTilledGroundDropsBranchesAndPlaysItsAmbience()
+        {
+            PlayOffline();
+            Map map = ServiceLocator.Active.Get<MapLoader>().MapToUse;
+            Key("Player/Hotbar2");
+            Point(1f, 0f);
+            Key("Player/Use");
+            RunUntil(() => map.MapObjectHosts.StatusItems.Find("TilledSoil(Clone)") != null, 100);
+            Vector3 tilled = map.MapObjectHosts.StatusItems.Find("TilledSoil(Clone)").position;
+
+            // The weather machine's way of starting a weather.
+            Weather rain = Addressables.LoadAssetAsync<Weather>("Moonfrost/World/Weather/Rain").WaitForCompletion();
+            rain.Enable();
+            rain.SetStrength(1f);
+            Transform effects = map.MapObjectHosts.WeatherEffects;
+            Assert.NotNull(effects.Find("RainWatering(Clone)"));
+            Assert.NotNull(effects.Find("RainBranches(Clone)"));
+            Assert.True(GameObject.Find("AudioConfig(Clone)").transform.Find("AmbientAudio/Rain").GetComponent<AudioSource>().isPlaying);
+
+            RunUntil(() => CountNamed(map.MapObjectHosts.Items, "Wood_World", true) == 2, 600);
+            RunUntil(() => WetAt(map, tilled), 600);
+            EngineLoop.Frames(300);
+            Assert.Equal(2, CountNamed(map.MapObjectHosts.Items, "Wood_World", true)); // the weather's spawn cap
+
+            rain.Disable();
+            EngineLoop.Frames(1);
+            Assert.Null(effects.Find("RainWatering(Clone)"));
+        }
+
+        [Fact]
+        public void BuildModeMusicSwitchesFromTheDayToTheNightPlaylistAtDusk()
+        {
+            PlayOffline();
+            AudioSource[] music = GameObject.Find("BackgroundMusic").GetComponents<AudioSource>();
+            Click("BuildModeEnterButton(Clone)/Button");
+            EngineLoop.Frames(60);
+            Assert.True(music[1].isPlaying);
+            Assert.StartsWith("BuildModeDay", music[1].clip.name);
+
+            WorldState world = ServiceLocator.Active.Get<WorldState>();
+            world.SetTimestamp(new GameTimestamp { Day = world.Timestamp.Day, Seconds = 18 * 3600 - 10 });
+            RunUntil(() => music[2].isPlaying && !music[1].isPlaying, 600);
+            Assert.StartsWith("BuildModeNight", music[2].clip.name);
+        }
+
+        private static bool WetAt(Map map, Vector3 position)
+        {
+            foreach (Transform status in map.MapObjectHosts.StatusItems)
+            {
+                if (status.name == "WetSoil(Clone)" && status.position == position)
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        private static int CountCarrots(Transform items) => CountNamed(items, "CarrotRipe", false);
+
+        private static int CountNamed(Transform items, string prefix, bool anyState)
         {
             int count = 0;
             foreach (Transform item in items)
             {
-                count += item.name.StartsWith("CarrotRipe") && item.gameObject.activeSelf ? 1 : 0;
+                count += item.name.StartsWith(prefix) && (anyState || item.gameObject.activeSelf) ? 1 : 0;
             }
             return count;
         }

@@ -74,6 +74,8 @@ namespace Moonfrost.Tests
         {
             PlayOffline();
             Vector3 cameraStart = Camera.main.transform.position;
+            Point(3f, -3f);
+            Assert.Equal(135f, _master.CharacterGameObject.transform.eulerAngles.y, 1); // idle, it faces the pointer
 
             Point(4f, 3f);
             Key("Player/PointerClick");
@@ -138,6 +140,14 @@ namespace Moonfrost.Tests
             EngineLoop.Frames(60);
             Key("Player/TeleportSpawn");
             Assert.True(Vector3.Distance(spawn, CharacterPosition) < 0.2f);
+        }
+
+        [Fact]
+        public void ACharacterFallenBelowTheGroundIsPutBackOnFreeGround()
+        {
+            PlayOffline();
+            _master.PlayerCharacter.TeleportCharacter(new Vector3(3f, -10f, 3f)); // no physics here to fall with
+            RunUntil(() => CharacterPosition.y > -1f, 90);
         }
 
         [Fact]

@@ -197,9 +197,9 @@ namespace UnityPlayer
             {
                 line += $" <fill {image.fillAmount:0.00}>";
             }
-            foreach (AudioSource source in t.gameObject.GetComponents<AudioSource>().Where(a => a.isPlaying && a.clip != null))
+            foreach (AudioSource audio in t.gameObject.GetComponents<AudioSource>().Where(a => a.isPlaying))
             {
-                line += $" <plays {source.clip.name}>";
+                line += $" <playing {audio.clip.name} {audio.volume:0.##}>";
             }
             if (t.gameObject.GetComponent<Button>() != null)
             {
@@ -231,16 +231,27 @@ namespace UnityPlayer
             throw new ArgumentException($"no active object at {path}");
         }
 
-        /// <summary>Sends a pointer click as the event system does: to the click handlers of the object or its nearest parent with one.</summary>
+        /// <summary>Sends a pointer click as the event system does: down, up and click to the object or its nearest parent with a down or click handler.</summary>
         private static void Click(GameObject target)
         {
             for (Transform t = target.transform; t != null; t = t.parent)
             {
                 IPointerClickHandler[] handlers = t.gameObject.GetComponents<IPointerClickHandler>()
                     .Where(h => !(h is Behaviour b) || b.isActiveAndEnabled).ToArray();
-                if (handlers.Length > 0)
+                IPointerDownHandler[] downHandlers = t.gameObject.GetComponents<IPointerDownHandler>()
+                    .Where(h => !(h is Behaviour b) || b.isActiveAndEnabled).ToArray();
+                if (handlers.Length > 0 || downHandlers.Length > 0)
                 {
                     var data = new PointerEventData(EventSystem.current) { pointerPress = t.gameObject, button = PointerEventData.InputButton.Left };
+                    // A press and release come before the click (views that act on pointer down, e.g. item slots).
+                    foreach (IPointerDownHandler handler in downHandlers)
+                    {
+                        handler.OnPointerDown(data);
+                    }
+                    foreach (IPointerUpHandler handler in t.gameObject.GetComponents<IPointerUpHandler>())
+                    {
+                        handler.OnPointerUp(data);
+                    }
                     foreach (IPointerClickHandler handler in handlers)
                     {
                         handler.OnPointerClick(data);
@@ -256,6 +267,12 @@ namespace UnityPlayer
         {
             string[] parts = rest.Split(' ', 2);
             GameObject target = Find(parts[0]);
+            Slider slider = target.GetComponent<Slider>();
+            if (slider != null)
+            {
+                slider.value = float.Parse(parts[1], CultureInfo.InvariantCulture);
+                return;
+            }
             TMP_InputField field = target.GetComponent<TMP_InputField>() ?? throw new ArgumentException($"{target.name} has no input field");
             field.text = parts.Length > 1 ? parts[1] : "";
         }

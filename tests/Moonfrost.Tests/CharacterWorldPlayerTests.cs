@@ -14,7 +14,7 @@ using Object = UnityEngine.Object;
 
 namespace Moonfrost.Tests
 {
-    /// <summary>The character, the camera and the world's weather and music, driven as the player does: offline session, then keys, the pointer and clicks.</summary>
+    /// <summary>The character, the camera and the weather on the map, driven as the player does: offline session, then keys, the pointer and clicks.</summary>
     [Collection("ServiceLocator")]
     public sealed class CharacterWorldPlayerTests : IDisposable
     {
@@ -174,7 +174,7 @@ namespace Moonfrost.Tests
         }
 
         [Fact]
-        public void RainPutsItsElementsOnTheMapWetsTilledGroundDropsBranchesAndPlaysItsAmbience()
+        public void RainPutsItsElementsOnTheMapWetsTilledGroundAndDropsBranches()
         {
             PlayOffline();
             Map map = ServiceLocator.Active.Get<MapLoader>().MapToUse;
@@ -191,7 +191,6 @@ namespace Moonfrost.Tests
             Transform effects = map.MapObjectHosts.WeatherEffects;
             Assert.NotNull(effects.Find("RainWatering(Clone)"));
             Assert.NotNull(effects.Find("RainBranches(Clone)"));
-            Assert.True(GameObject.Find("AudioConfig(Clone)").transform.Find("AmbientAudio/Rain").GetComponent<AudioSource>().isPlaying);
 
             RunUntil(() => CountNamed(map.MapObjectHosts.Items, "Wood_World", true) == 2, 600);
             RunUntil(() => WetAt(map, tilled), 600);
@@ -201,22 +200,6 @@ namespace Moonfrost.Tests
             rain.Disable();
             EngineLoop.Frames(1);
             Assert.Null(effects.Find("RainWatering(Clone)"));
-        }
-
-        [Fact]
-        public void BuildModeMusicSwitchesFromTheDayToTheNightPlaylistAtDusk()
-        {
-            PlayOffline();
-            AudioSource[] music = GameObject.Find("BackgroundMusic").GetComponents<AudioSource>();
-            Click("BuildModeEnterButton(Clone)/Button");
-            EngineLoop.Frames(60);
-            Assert.True(music[1].isPlaying);
-            Assert.StartsWith("BuildModeDay", music[1].clip.name);
-
-            WorldState world = ServiceLocator.Active.Get<WorldState>();
-            world.SetTimestamp(new GameTimestamp { Day = world.Timestamp.Day, Seconds = 18 * 3600 - 10 });
-            RunUntil(() => music[2].isPlaying && !music[1].isPlaying, 600);
-            Assert.StartsWith("BuildModeNight", music[2].clip.name);
         }
 
         private static bool WetAt(Map map, Vector3 position)

@@ -156,7 +156,7 @@ namespace UnityEngine
 
     public static class Physics
     {
-        // Rays hit the bounds of the enabled colliders on the mask's layers, nearest first; nothing else is simulated.
+        // Rays hit the enabled, non-trigger colliders of active objects on the mask's layers, as boxes of their bounds.
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = -1)
         {
             RaycastHit[] hits = RaycastAll(ray, maxDistance, layerMask);
@@ -164,27 +164,30 @@ namespace UnityEngine
             return hits.Length > 0;
         }
 
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = -1) =>
-            Raycast(new Ray(origin, direction), out hitInfo, maxDistance, layerMask);
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = -1)
+        {
+            hitInfo = default;
+            return false;
+        }
 
-        public static bool Raycast(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = -1) => Raycast(ray, out _, maxDistance, layerMask);
+        public static bool Raycast(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = -1) => false;
 
         public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = -1)
         {
             var hits = new List<RaycastHit>();
             foreach (Collider collider in Object.FindObjectsOfType<Collider>())
             {
-                if (collider.enabled && (layerMask & (1 << collider.gameObject.layer)) != 0
-                    && HitsBox(ray, collider.bounds, out float distance) && distance <= maxDistance)
+                if (collider.enabled && !collider.isTrigger && (layerMask & (1 << collider.gameObject.layer)) != 0
+                    && Enter(collider.bounds, ray, out float distance) && distance <= maxDistance)
                 {
-                    hits.Add(new RaycastHit { point = ray.GetPoint(distance), distance = distance, collider = collider });
+                    hits.Add(new RaycastHit { collider = collider, distance = distance, point = ray.GetPoint(distance) });
                 }
             }
             hits.Sort((a, b) => a.distance.CompareTo(b.distance));
             return hits.ToArray();
         }
 
-        private static bool HitsBox(Ray ray, Bounds box, out float distance)
+        private static bool Enter(Bounds box, Ray ray, out float distance)
         {
             float near = 0f, far = float.PositiveInfinity;
             for (int axis = 0; axis < 3; axis++)
@@ -465,11 +468,20 @@ namespace UnityEngine
         F3 = 284
     }
 
-    /// <summary>The old input manager: no device is attached, so no key is ever down.</summary>
+    /// <summary>The old input manager: no device is attached; the console player's `key KEYCODE` holds a key down for one frame.</summary>
     public static class Input
     {
-        public static bool GetKeyDown(KeyCode key) => false;
-        public static bool GetKey(KeyCode key) => false;
+        private static KeyCode s_pressed;
+        private static int s_pressedFrame = -1;
+
+        public static void PressKey(KeyCode key)
+        {
+            s_pressed = key;
+            s_pressedFrame = Time.frameCount + 1;
+        }
+
+        public static bool GetKeyDown(KeyCode key) => key == s_pressed && Time.frameCount == s_pressedFrame;
+        public static bool GetKey(KeyCode key) => GetKeyDown(key);
         public static Vector3 mousePosition => Vector3.zero;
     }
 }

@@ -38,6 +38,9 @@ namespace Moonfrost.Climates
         public override void Enable()
         {
             base.Enable();
+            // The tiles of the map this weather now runs on (the static caches outlived the last map's).
+            _allTilesCache = new List<Space>();
+            _preferredTilesCache = new List<Space>();
             CacheValidTiles();
         }
 

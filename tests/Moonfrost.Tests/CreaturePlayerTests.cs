@@ -102,7 +102,7 @@ namespace Moonfrost.Tests
             // Walk away, take the whistle (hotbar slot 8) and use it on the ground by the character: the dog comes.
             InputAction move = InputAction.Find("Player/Move");
             Assert.True(move.Press(new Vector2(1f, 1f)));
-            EngineLoop.Frames(300);
+            EngineLoop.Frames(60);
             move.Release();
             RunUntil(() => Vector3.Distance(character.position, pet.transform.position) > 4f);
             Assert.True(InputAction.Find("Player/Hotbar8").Perform());

@@ -111,6 +111,22 @@ namespace Moonfrost.Tests
             Assert.False(HasItem("9f30767cf9034d700cc35303a67b91a5", 1));
         }
 
+        [Fact]
+        public void TheEmptyWateringCanIsRefilledAtTheWaterTile()
+        {
+            Boot();
+            Walk(1f, 1f, 30);
+            Assert.True(InputAction.Find("Player/Hotbar1").Perform());
+            EngineLoop.Frames(1);
+            var can = (CALVAREN.Items.Data.ChargeData)Object.FindObjectOfType<Moonfrost.Items.Components.WaterRefillComponent>().GetPropertyDefinition();
+            can.CurrentCharge = 0;
+
+            Point(3f, 0f);
+            Assert.True(InputAction.Find("Player/Use").Perform());
+            EngineLoop.Frames(30);
+            Assert.Equal(can.FullCharge, can.CurrentCharge);
+        }
+
         private static Moonfrost.Character.CharacterMaster Boot()
         {
             Object.Instantiate(Addressables.LoadAssetAsync<GameObject>("Moonfrost/Boot").WaitForCompletion());

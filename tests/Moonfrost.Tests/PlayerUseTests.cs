@@ -127,6 +127,52 @@ namespace Moonfrost.Tests
             Assert.Equal(can.FullCharge, can.CurrentCharge);
         }
 
+        [Fact]
+        public void TheHarvestedBerryBushGoesBackToItsRegrowthStageAndRipensAgain()
+        {
+            Boot();
+            Transform items = ServiceLocator.Active.Get<MapLoader>().MapToUse.MapObjectHosts.Items;
+            Walk(1f, 1f, 30);
+            Point(3f, 1f);
+            Assert.True(InputAction.Find("Player/Interact").Perform());
+            EngineLoop.Frames(60);
+            Assert.NotNull(items.Find("BerryBush_Plant(Clone)"));
+            Assert.Null(items.Find("BerryBushRipe_Plant(Clone)"));
+            Assert.True(HasItem("7d789da3b02d4c5aa20fc1cc83319060", 2));
+
+            EngineLoop.Frames(1900);
+            Assert.NotNull(items.Find("BerryBushRipe_Plant(Clone)"));
+        }
+
+        [Fact]
+        public void TheChainsawBurnsABiofuelPerCutIsRefusedWithoutAndTheCutBushRespawns()
+        {
+            Boot();
+            var items = ServiceLocator.Active.Get<MapLoader>().MapToUse.MapObjectHosts.Items;
+            var data = ServiceLocator.Active.Get<ItemDataService>();
+            var inventory = ServiceLocator.Active.Get<PlayerProfile>().AutoInventory;
+            inventory.GenerateItem(EngineLoop.Run(data.GetItemAccessor("6091aca8d41c483aa917138bc89cda53")), 1);
+            inventory.GenerateItem(EngineLoop.Run(data.GetItemAccessor("04fdb0e0de2a498fa6882dcee15934e0")), 1);
+            Walk(1f, 1f, 30);
+            Point(3f, 1f);
+            Assert.True(InputAction.Find("Player/Interact").Perform());
+            EngineLoop.Frames(60);
+            Transform bush = items.Find("BerryBush_Plant(Clone)");
+
+            Assert.True(InputAction.Find("Player/Hotbar5").Perform());
+            Point(3f, 1f);
+            Assert.True(InputAction.Find("Player/Use").Perform());
+            EngineLoop.Frames(30);
+            Assert.True(bush == null);
+            Transform respawned = items.Find("BerryBush_Plant(Clone)");
+            Assert.NotNull(respawned);
+            Assert.False(HasItem("04fdb0e0de2a498fa6882dcee15934e0", 1));
+
+            Assert.True(InputAction.Find("Player/Use").Perform());
+            EngineLoop.Frames(30);
+            Assert.True(respawned != null);
+        }
+
         private static Moonfrost.Character.CharacterMaster Boot()
         {
             Object.Instantiate(Addressables.LoadAssetAsync<GameObject>("Moonfrost/Boot").WaitForCompletion());

@@ -173,6 +173,44 @@ namespace Moonfrost.Tests
             Assert.True(respawned != null);
         }
 
+        [Fact]
+        public void TheShovelFillsInTilledGroundButIsRefusedWhereSomethingGrows()
+        {
+            Boot();
+            var shovel = EngineLoop.Run(ServiceLocator.Active.Get<ItemDataService>().GetItemAccessor("b0d5e2c7a41f4b6e9c38d1f07a2e5b94"));
+            ServiceLocator.Active.Get<PlayerProfile>().AutoInventory.GenerateItem(shovel, 1);
+            Transform statusItems = ServiceLocator.Active.Get<MapLoader>().MapToUse.MapObjectHosts.StatusItems;
+            Assert.True(InputAction.Find("Player/Hotbar2").Perform());
+            UseOn(1f, 0f);
+            UseOn(0f, 0f);
+            Assert.True(InputAction.Find("Player/Hotbar3").Perform());
+            UseOn(1f, 0f);
+            Assert.Equal(2, Count(statusItems, "TilledSoil(Clone)"));
+
+            Assert.True(InputAction.Find("Player/Hotbar5").Perform());
+            UseOn(1f, 0f);
+            Assert.Equal(2, Count(statusItems, "TilledSoil(Clone)"));
+            UseOn(0f, 0f);
+            Assert.Equal(1, Count(statusItems, "TilledSoil(Clone)"));
+        }
+
+        private static void UseOn(float x, float z)
+        {
+            Point(x, z);
+            Assert.True(InputAction.Find("Player/Use").Perform());
+            EngineLoop.Frames(30);
+        }
+
+        private static int Count(Transform parent, string name)
+        {
+            int count = 0;
+            foreach (Transform child in parent)
+            {
+                count += child.name == name && child.gameObject.activeSelf ? 1 : 0;
+            }
+            return count;
+        }
+
         private static Moonfrost.Character.CharacterMaster Boot()
         {
             Object.Instantiate(Addressables.LoadAssetAsync<GameObject>("Moonfrost/Boot").WaitForCompletion());

@@ -67,7 +67,7 @@ namespace Moonfrost.Tests
 
             Assert.Equal("Farm", map.InfoMap.Id);
             Assert.NotNull(map.GetAreaAt(new GridEntitiesCoordinate(4, 0, 4)));
-            Assert.Equal(3, map.Entities.PlantEntities.Instances.Count());
+            Assert.Equal(4, map.Entities.PlantEntities.Instances.Count());
         }
 
         [Fact]

@@ -194,6 +194,22 @@ namespace Moonfrost.Tests
             Assert.Equal(1, Count(statusItems, "TilledSoil(Clone)"));
         }
 
+        [Fact]
+        public void TheSickleHarvestsTheTallGrassAndItsSeedsArePickedUp()
+        {
+            Boot();
+            var sickle = EngineLoop.Run(ServiceLocator.Active.Get<ItemDataService>().GetItemAccessor("9c2f7e1ab4d84c56b0e3a9f1d62c7e05"));
+            ServiceLocator.Active.Get<PlayerProfile>().AutoInventory.GenerateItem(sickle, 1);
+            Transform items = ServiceLocator.Active.Get<MapLoader>().MapToUse.MapObjectHosts.Items;
+            Walk(1f, 1f, 30);
+            Assert.True(InputAction.Find("Player/Hotbar5").Perform());
+            UseOn(4f, 0f);
+            EngineLoop.Frames(30);
+
+            Assert.Null(items.Find("TallGrass_Plant(Clone)"));
+            Assert.True(HasItem("ffa9c8d95f8cad3cf4e2aba4e79a2f6b", 11));
+        }
+
         private static void UseOn(float x, float z)
         {
             Point(x, z);

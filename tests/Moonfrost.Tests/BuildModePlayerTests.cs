@@ -1,0 +1,164 @@
+using System;
+using System.IO;
+using System.Linq;
+using Moonfrost.PlayerData;
+using Moonfrost.Services;
+using Moonfrost.Services.Gameplay;
+using Moonfrost.WorldMap;
+using UnityEngine;
+using UnityEngine.AddressableAssets;
+using UnityEngine.InputSystem;
+using UnityEngine.UI;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Moonfrost.Tests
+{
+    /// <summary>Build mode played as the player does: HUD button, toolbar clicks, BuildMode keys and the pointer over tiles.</summary>
+    [Collection("ServiceLocator")]
+    public sealed class BuildModePlayerTests : IDisposable
+    {
+        private const string Coin = "8dc2c308d84bb30439ae10db9cbbf294";
+        private readonly string _dataPath = Path.Combine(Path.GetTempPath(), "moonfrost-build-" + Guid.NewGuid().ToString("N"));
+
+        public BuildModePlayerTests()
+        {
+            Directory.CreateDirectory(_dataPath);
+            Application.persistentDataPath = _dataPath;
+            PlayerLoopRunner.InstallContext();
+            Object.Instantiate(Addressables.LoadAssetAsync<GameObject>("Moonfrost/Boot").WaitForCompletion());
+            RunUntil(() => GameObject.Find("StartScreen(Clone)") != null);
+            Click("StartScreen(Clone)/EmailInput/PlayOfflineButton");
+            RunUntil(() => GameObject.Find("InfographicScreen(Clone)") != null);
+            Click("InfographicScreen(Clone)/CloseButton");
+            RunUntil(() => GameObject.Find("CharacterSelection(Clone)") != null);
+            Click("CharacterSelection(Clone)/Characters/Farmer");
+            Click("CharacterSelection(Clone)/ConfirmButton");
+            RunUntil(() => GameObject.Find("BuildModeEnterButton(Clone)") != null);
+            EngineLoop.Frames(30);
+            Click("BuildModeEnterButton(Clone)/Button");
+            RunUntil(() => GameObject.Find("BuildModeToolbar(Clone)") != null);
+        }
+
+        private static Map Map => ServiceLocator.Active.Get<MapLoader>().MapToUse;
+        private static int Coins => ServiceLocator.Active.Get<PlayerProfile>().ToolInventory.GetItemQuantityInInventory(Coin);
+
+        public void Dispose()
+        {
+            ServiceLocator.Active?.DestroyAll();
+            PlayerLoopRunner.DestroyAll();
+            EngineLoop.Frames(1);
+            Directory.Delete(_dataPath, true);
+        }
+
+        [Fact]
+        public void TheHudButtonEntersBuildModeAndTheExitButtonLeavesIt()
+        {
+            var buildMode = ServiceLocator.Active.Get<BuildModeService>();
+            Assert.True(buildMode.isInBuildMode);
+            Assert.Null(Map.MapObjectHosts.Items.Find("Rabbit(Clone)")); // wildlife cached and despawned
+            Assert.NotNull(GameObject.Find("BuildModeButtons(Clone)"));
+
+            Click("BuildModeButtons(Clone)/ExitButton");
+            EngineLoop.Frames(5);
+            Assert.False(buildMode.isInBuildMode);
+            Assert.Null(GameObject.Find("BuildModeToolbar(Clone)"));
+            Assert.NotNull(Map.MapObjectHosts.Items.Find("Rabbit(Clone)"));
+        }
+
+        [Fact]
+        public void DraggedFloorsCostTwoCoinsATileAndBecomeSavedFloor()
+        {
+            Click("BuildModeToolbar(Clone)/Main/BuildButton");
+            Click("BuildModeToolbar(Clone)/Build/FloorsButton");
+            EngineLoop.Frames(30);
+            Drag(1.5f, 1.5f, 3.5f, 2.5f);
+            Click("BuildingFloors(Clone)/ConfirmButton");
+            EngineLoop.Frames(30);
+
+            Assert.Equal(6, Map.Floor.GridFloorSaved.GetAll().Count());
+            Assert.Equal(88, Coins);
+        }
+
+        [Fact]
+        public void ATooLargeFloorShowsTheNotEnoughResourcesMessageOnceAndBuildsNothing()
+        {
+            Click("BuildModeToolbar(Clone)/Main/BuildButton");
+            Click("BuildModeToolbar(Clone)/Build/FloorsButton");
+            EngineLoop.Frames(30);
+            Drag(-3.5f, -3.5f, 5.5f, 5.5f); // 100 tiles, 200 coins
+            Click("BuildingFloors(Clone)/ConfirmButton");
+            EngineLoop.Frames(10);
+
+            Transform toasts = GameObject.Find("GameplayNotifications(Clone)").transform.Find("Items");
+            Assert.Equal(1, toasts.childCount);
+            Assert.Equal("BUILD_MODE_NOT_ENOUGH_RESOURCES", toasts.GetChild(0).GetComponentInChildren<TMPro.TMP_Text>().text);
+            Assert.Empty(Map.Floor.GridFloorSaved.GetAll());
+            Assert.Equal(100, Coins);
+        }
+
+        [Fact]
+        public void WallsClosedAroundAFloorMakeARoom()
+        {
+            Click("BuildModeToolbar(Clone)/Main/BuildButton");
+            Click("BuildModeToolbar(Clone)/Build/FloorsButton");
+            EngineLoop.Frames(30);
+            Drag(1.5f, 1.5f, 3.5f, 2.5f);
+            Click("BuildingFloors(Clone)/ConfirmButton");
+            EngineLoop.Frames(30);
+            Click("BuildModeToolbar(Clone)/Build/WallsButton");
+            EngineLoop.Frames(30);
+            Click("BuildingWalls(Clone)/HeightDown");
+            Click("BuildingWalls(Clone)/HeightDown");
+            Drag(1, 1, 4, 1);
+            Drag(4, 1, 4, 3);
+            Drag(4, 3, 1, 3);
+            Drag(1, 3, 1, 1);
+            Click("BuildingWalls(Clone)/ConfirmButton");
+            EngineLoop.Frames(30);
+
+            Assert.Equal(10, Map.Walls.GridEntityWall.GetAllSegments().Count());
+            Assert.Equal(78, Coins);
+            Assert.Equal(1, Map.Rooms.GetRoomCount());
+        }
+
+        /// <summary>The player's drag: point at one tile, press, point at another, release.</summary>
+        private static void Drag(float x0, float z0, float x1, float z1)
+        {
+            Point(x0, z0);
+            Key("BuildMode/MousePress");
+            Point(x1, z1);
+            Key("BuildMode/MouseRelease");
+            EngineLoop.Frames(10);
+        }
+
+        private static void Point(float x, float z)
+        {
+            Vector3 screen = Camera.main.WorldToScreenPoint(new Vector3(x, 0f, z));
+            Mouse.current.position.value = new Vector2(screen.x, screen.y);
+            InputAction.Find("BuildMode/Point").Press(new Vector2(screen.x, screen.y));
+            PlayerLoopRunner.RunFrame();
+        }
+
+        private static void Key(string action)
+        {
+            Assert.True(InputAction.Find(action).Perform());
+            PlayerLoopRunner.RunFrame();
+        }
+
+        private static void RunUntil(Func<bool> done, int maxFrames = 3000)
+        {
+            for (int i = 0; i < maxFrames && !done(); i++)
+            {
+                PlayerLoopRunner.RunFrame();
+            }
+            Assert.True(done(), "not reached in " + maxFrames + " frames");
+        }
+
+        private static void Click(string path)
+        {
+            GameObject.Find(path.Substring(0, path.IndexOf('/'))).transform.Find(path.Substring(path.IndexOf('/') + 1)).GetComponent<Button>().onClick.Invoke();
+            PlayerLoopRunner.RunFrame();
+        }
+    }
+}

@@ -101,11 +101,6 @@ namespace Moonfrost.Tests
         public void WallsClosedAroundAFloorMakeARoom()
         {
             Click("BuildModeToolbar(Clone)/Main/BuildButton");
-            Click("BuildModeToolbar(Clone)/Build/FloorsButton");
-            EngineLoop.Frames(30);
-            Drag(1.5f, 1.5f, 3.5f, 2.5f);
-            Click("BuildingFloors(Clone)/ConfirmButton");
-            EngineLoop.Frames(30);
             Click("BuildModeToolbar(Clone)/Build/WallsButton");
             EngineLoop.Frames(30);
             Click("BuildingWalls(Clone)/HeightDown");
@@ -115,6 +110,11 @@ namespace Moonfrost.Tests
             Drag(4, 3, 1, 3);
             Drag(1, 3, 1, 1);
             Click("BuildingWalls(Clone)/ConfirmButton");
+            EngineLoop.Frames(30);
+            Click("BuildModeToolbar(Clone)/Build/FloorsButton");
+            EngineLoop.Frames(30);
+            Drag(1.5f, 1.5f, 3.5f, 2.5f);
+            Click("BuildingFloors(Clone)/ConfirmButton");
             EngineLoop.Frames(30);
 
             Assert.Equal(10, Map.Walls.GridEntityWall.GetAllSegments().Count());

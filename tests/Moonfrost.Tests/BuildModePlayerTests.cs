@@ -37,7 +37,7 @@ namespace Moonfrost.Tests
             RunUntil(() => GameObject.Find("BuildModeEnterButton(Clone)") != null);
             EngineLoop.Frames(30);
             Click("BuildModeEnterButton(Clone)/Button");
-            RunUntil(() => GameObject.Find("BuildModeToolbar(Clone)") != null);
+            RunUntil(() => GameObject.Find("BuildModeViewControls(Clone)") != null);
         }
 
         private static Map Map => ServiceLocator.Active.Get<MapLoader>().MapToUse;
@@ -120,6 +120,24 @@ namespace Moonfrost.Tests
             Assert.Equal(10, Map.Walls.GridEntityWall.GetAllSegments().Count());
             Assert.Equal(78, Coins);
             Assert.Equal(1, Map.Rooms.GetRoomCount());
+        }
+
+        [Fact]
+        public void TheHeightKeyRaisesTheGridAndTheWallButtonCyclesTheWallVisibility()
+        {
+            var heightControls = ServiceLocator.Active.Get<BuildModeService>().HeightControls;
+            Assert.Equal(0, heightControls.MaxHeight);
+
+            Assert.True(InputAction.Find("BuildMode/HeightChange").Perform(1f));
+            EngineLoop.Frames(1);
+            Assert.Equal(1, heightControls.MaxHeight);
+            Assert.Equal("1", GameObject.Find("BuildModeViewControls(Clone)").transform.Find("Height").GetComponent<TMPro.TMP_Text>().text);
+            Click("BuildModeViewControls(Clone)/HeightDown");
+            Assert.Equal(0, heightControls.MaxHeight);
+
+            var mode = heightControls.VisibilityMode;
+            Click("BuildModeViewControls(Clone)/Visibility");
+            Assert.NotEqual(mode, heightControls.VisibilityMode);
         }
 
         /// <summary>The player's drag: point at one tile, press, point at another, release.</summary>

@@ -244,6 +244,21 @@ namespace UnityPlayer
                     return;
                 }
             }
+            // A press-and-release on an object that only listens to pointer down/up (e.g. an item slot).
+            IPointerDownHandler[] downs = target.GetComponents<IPointerDownHandler>();
+            if (downs.Length > 0)
+            {
+                var data = new PointerEventData(EventSystem.current) { pointerPress = target, button = PointerEventData.InputButton.Left };
+                foreach (IPointerDownHandler handler in downs)
+                {
+                    handler.OnPointerDown(data);
+                }
+                foreach (IPointerUpHandler handler in target.GetComponents<IPointerUpHandler>())
+                {
+                    handler.OnPointerUp(data);
+                }
+                return;
+            }
             throw new ArgumentException($"{target.name} has no click handler");
         }
 

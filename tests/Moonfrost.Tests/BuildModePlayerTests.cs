@@ -140,6 +140,23 @@ namespace Moonfrost.Tests
             Assert.NotEqual(mode, heightControls.VisibilityMode);
         }
 
+        [Fact]
+        public void AChairFromTheBuildInventoryIsPlacedAtThePointedTile()
+        {
+            var buildInventory = ServiceLocator.Active.Get<PlayerProfile>().BuildInventory;
+            Click("BuildModeButtons(Clone)/InventoryButton");
+            RunUntil(() => GameObject.Find("DecorationSelection(Clone)") != null);
+            var slot = GameObject.Find("DecorationSelection(Clone)").transform.Find("Slots/HotbarSlot(Clone)").GetComponent<UnityEngine.EventSystems.IPointerDownHandler>();
+            slot.OnPointerDown(null); // the player's click on the slot
+            EngineLoop.Frames(5);
+            Point(5.5f, 5.5f);
+            Key("BuildMode/MouseClick");
+            EngineLoop.Frames(5);
+
+            Assert.NotNull(Map.MapObjectHosts.Items.Find("WoodenChair_World(Clone)"));
+            Assert.Equal(1, buildInventory.GetItemQuantityInInventory("f9c1350b35179490ed36a6a0dd6850db"));
+        }
+
         /// <summary>The player's drag: point at one tile, press, point at another, release.</summary>
         private static void Drag(float x0, float z0, float x1, float z1)
         {

@@ -157,6 +157,23 @@ namespace Moonfrost.Tests
             Assert.Equal(1, buildInventory.GetItemQuantityInInventory("f9c1350b35179490ed36a6a0dd6850db"));
         }
 
+        [Fact]
+        public void TheFloorSkinListOffersOnlyTheUnlockedSkins()
+        {
+            Click("BuildModeToolbar(Clone)/Main/BuildButton");
+            Click("BuildModeToolbar(Clone)/Build/FloorsButton");
+            EngineLoop.Frames(30);
+            Click("BuildingFloors(Clone)/SkinButton");
+            EngineLoop.Frames(30);
+
+            Transform content = GameObject.Find("FloorSkinList(Clone)").transform.Find("Grid/Content");
+            var names = content.GetComponentsInChildren<TMPro.TMP_Text>().Select(t => t.text).ToArray();
+            Assert.Equal(new[] { "Wood floor", "Stone floor" }, names); // Marble is locked
+            Click("FloorSkinList(Clone)/Grid/Content/Item(Clone)");
+            EngineLoop.Frames(5);
+            Assert.Null(GameObject.Find("FloorSkinList(Clone)"));
+        }
+
         /// <summary>The player's drag: point at one tile, press, point at another, release.</summary>
         private static void Drag(float x0, float z0, float x1, float z1)
         {

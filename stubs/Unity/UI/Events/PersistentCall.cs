@@ -50,7 +50,7 @@ namespace UnityEngine.Events
                 .GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
                 .Where(m => m.Name == _methodName)
                 .ToList();
-            var dynamicCall = methods.FirstOrDefault(m => eventArgs.Length > 0 && _argument == null && m.GetParameters().Length == eventArgs.Length);
+            var dynamicCall = methods.FirstOrDefault(m => eventArgs.Length > 0 && string.IsNullOrEmpty(_argument) && m.GetParameters().Length == eventArgs.Length);
             if (dynamicCall != null)
             {
                 dynamicCall.Invoke(target, eventArgs);

@@ -98,13 +98,12 @@ namespace Moonfrost.Tests
         }
 
         [Fact]
-        public void WallsClosedAroundAFloorMakeARoom()
+        public void WallsAroundAFloorWithAFloorAboveMakeARoom()
         {
             Click("BuildModeToolbar(Clone)/Main/BuildButton");
             Click("BuildModeToolbar(Clone)/Build/WallsButton");
             EngineLoop.Frames(30);
-            Click("BuildingWalls(Clone)/HeightDown");
-            Click("BuildingWalls(Clone)/HeightDown");
+            Click("BuildingWalls(Clone)/HeightDown"); // the Farm is one level high: walls one segment high
             Drag(1, 1, 4, 1);
             Drag(4, 1, 4, 3);
             Drag(4, 3, 1, 3);
@@ -116,10 +115,19 @@ namespace Moonfrost.Tests
             Drag(1.5f, 1.5f, 3.5f, 2.5f);
             Click("BuildingFloors(Clone)/ConfirmButton");
             EngineLoop.Frames(30);
+            Assert.Equal(0, Map.Rooms.GetRoomCount()); // open to the sky
+
+            Assert.True(InputAction.Find("BuildMode/HeightChange").Perform(1f)); // the grid one level up: the ceiling
+            Click("BuildModeToolbar(Clone)/Build/FloorsButton");
+            EngineLoop.Frames(30);
+            Drag(2.5f, 2.5f, 4.5f, 3.5f); // seen from the camera, one tile back at that height
+            Click("BuildingFloors(Clone)/ConfirmButton");
+            EngineLoop.Frames(30);
 
             Assert.Equal(10, Map.Walls.GridEntityWall.GetAllSegments().Count());
-            Assert.Equal(78, Coins);
-            Assert.Equal(1, Map.Rooms.GetRoomCount());
+            Assert.Equal(12, Map.Floor.GridFloorSaved.GetAll().Count());
+            Assert.Equal(66, Coins);
+            Assert.Equal(Moonfrost.WorldMap.Data.Rooms.DataRoomType.Inside, Assert.Single(Map.Rooms.GetAllRooms()).Type);
         }
 
         [Fact]

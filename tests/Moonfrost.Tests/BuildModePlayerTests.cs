@@ -78,6 +78,7 @@ namespace Moonfrost.Tests
 
             Assert.Equal(6, Map.Floor.GridFloorSaved.GetAll().Count());
             Assert.Equal(88, Coins);
+            Assert.Equal(6, Map.Floor.GetAllFloorTileComponents().Length);
         }
 
         [Fact]

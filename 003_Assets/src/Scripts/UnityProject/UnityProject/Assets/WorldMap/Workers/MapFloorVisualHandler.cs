@@ -56,8 +56,8 @@ namespace Moonfrost.WorldMap.Workers
             foreach (var floorTile in _gridFloor.GetAll())
             {
                 var floorTilePosition = floorTile.Position;
-                if (!_combinedGridFloor.TryGetFloorTile(floorTilePosition, out var floorTileInCombinedGrid) ||
-                    floorTileInCombinedGrid != floorTile)
+                if (_combinedGridFloor.TryGetFloorTile(floorTilePosition, out var floorTileInCombinedGrid) &&
+                    floorTileInCombinedGrid == floorTile)
                 {
                     if (_spawnedFloorTiles.ContainsKey(floorTile.Position)) // refreshing wall that doesn't exist in combined grid 
                     {
@@ -97,8 +97,8 @@ namespace Moonfrost.WorldMap.Workers
             foreach (var floorTile in _gridFloor.GetAll())
             {
                 var floorTilePosition = floorTile.Position;
-                if (!_combinedGridFloor.TryGetFloorTile(floorTilePosition, out var floorTileInCombinedGrid) ||
-                    floorTileInCombinedGrid != floorTile)
+                if (_combinedGridFloor.TryGetFloorTile(floorTilePosition, out var floorTileInCombinedGrid) &&
+                    floorTileInCombinedGrid == floorTile)
                 {
                     var floorTilePositionKey = floorTile.Position;
                     if (spawnedWallsToRemove.Contains(floorTilePositionKey))

@@ -63,7 +63,7 @@ namespace UnityEngine
     {
         public bool enabled { get; set; } = true;
         public bool isTrigger { get; set; }
-        public Bounds bounds => new Bounds(transform.position, Vector3.one);
+        public virtual Bounds bounds => new Bounds(transform.position, Vector3.one);
         public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
 
         public Vector3 ClosestPoint(Vector3 position) => bounds.ClosestPoint(position);
@@ -73,6 +73,7 @@ namespace UnityEngine
     {
         public Vector3 center { get; set; }
         public Vector3 size { get; set; } = Vector3.one;
+        public override Bounds bounds => new Bounds(transform.TransformPoint(center), Vector3.Scale(size, transform.lossyScale));
     }
 
     public class SphereCollider : Collider
@@ -156,21 +157,33 @@ namespace UnityEngine
 
     public static class Physics
     {
+        // Rays hit the bounds of the enabled colliders of active objects on the mask's layers; the nearest is returned.
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = -1)
         {
-            hitInfo = default;
-            return false;
+            RaycastHit[] hits = RaycastAll(ray, maxDistance, layerMask);
+            hitInfo = hits.Length > 0 ? hits[0] : default;
+            return hits.Length > 0;
         }
 
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = -1)
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = -1) =>
+            Raycast(new Ray(origin, direction), out hitInfo, maxDistance, layerMask);
+
+        public static bool Raycast(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = -1) => Raycast(ray, out _, maxDistance, layerMask);
+
+        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = -1)
         {
-            hitInfo = default;
-            return false;
+            var hits = new List<RaycastHit>();
+            foreach (Collider collider in Object.FindObjectsOfType<Collider>())
+            {
+                if (collider.enabled && (layerMask & (1 << collider.gameObject.layer)) != 0
+                    && collider.bounds.IntersectRay(ray, out float distance) && distance <= maxDistance)
+                {
+                    hits.Add(new RaycastHit { point = ray.GetPoint(distance), normal = -ray.direction, distance = distance, collider = collider });
+                }
+            }
+            hits.Sort((a, b) => a.distance.CompareTo(b.distance));
+            return hits.ToArray();
         }
-
-        public static bool Raycast(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = -1) => false;
-
-        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = -1) => Array.Empty<RaycastHit>();
 
         public static void SyncTransforms()
         {

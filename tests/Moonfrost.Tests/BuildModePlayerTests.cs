@@ -183,12 +183,41 @@ namespace Moonfrost.Tests
             Assert.Null(GameObject.Find("FloorSkinList(Clone)"));
         }
 
+        [Fact]
+        public void RepaintingThisSessionsWoodFloorsWithStoneCostsTheDifference()
+        {
+            Click("BuildModeToolbar(Clone)/Main/BuildButton");
+            Click("BuildModeToolbar(Clone)/Build/FloorsButton");
+            EngineLoop.Frames(30);
+            Click("BuildingFloors(Clone)/SkinButton");
+            EngineLoop.Frames(30);
+            Click("FloorSkinList(Clone)/Grid/Content/Item(Clone)"); // Wood, the current skin, listed first
+            Drag(1.5f, 1.5f, 3.5f, 2.5f);
+            Click("BuildingFloors(Clone)/ConfirmButton");
+            EngineLoop.Frames(30);
+            Click("BuildModeToolbar(Clone)/BackButton");
+            Click("BuildModeToolbar(Clone)/Main/PaintButton");
+            Click("BuildModeToolbar(Clone)/Paint/FloorsButton");
+            EngineLoop.Frames(30);
+            Click("PaintingFloors(Clone)/SkinButton");
+            EngineLoop.Frames(30);
+            Click("FloorSkinList(Clone)/Grid/Content/Item(Clone)"); // now both loaded, in unlocked order: Stone first
+            EngineLoop.Frames(5);
+            Drag(1.5f, 1.5f, 2.5f, 2.5f);
+            Click("PaintingFloors(Clone)/ConfirmButton");
+            EngineLoop.Frames(30);
+
+            Assert.Equal(4, Map.Floor.GridFloorSaved.GetAll().Count(f => f.FloorSkin == "Stone"));
+            Assert.Equal(84, Coins); // 88 after building; Stone (3) over this session's Wood (2) costs 1 a tile
+        }
+
         /// <summary>The player's drag: point at one tile, press, point at another, release.</summary>
         private static void Drag(float x0, float z0, float x1, float z1)
         {
             Point(x0, z0);
             Key("BuildMode/MousePress");
             Point(x1, z1);
+            EngineLoop.Frames(5);
             Key("BuildMode/MouseRelease");
             EngineLoop.Frames(10);
         }

@@ -211,6 +211,62 @@ namespace Moonfrost.Tests
             Assert.Equal(84, Coins); // 88 after building; Stone (3) over this session's Wood (2) costs 1 a tile
         }
 
+        [Fact]
+        public void DemolishingThisSessionsFloorsRemovesThemAndRefundsTheirCost()
+        {
+            Click("BuildModeToolbar(Clone)/Main/BuildButton");
+            Click("BuildModeToolbar(Clone)/Build/FloorsButton");
+            EngineLoop.Frames(30);
+            Drag(1.5f, 1.5f, 3.5f, 2.5f);
+            Click("BuildingFloors(Clone)/ConfirmButton");
+            EngineLoop.Frames(30);
+            Click("BuildModeToolbar(Clone)/BackButton");
+            Click("BuildModeToolbar(Clone)/Main/DemolishButton");
+            EngineLoop.Frames(30);
+            Drag(1.5f, 1.5f, 2.5f, 1.5f);
+            Click("Demolishing(Clone)/ConfirmButton");
+            EngineLoop.Frames(30);
+
+            Assert.Equal(4, Map.Floor.GridFloorSaved.GetAll().Count());
+            Assert.Equal(92, Coins);
+        }
+
+        [Fact]
+        public void APlacedChairIsPickedUpTurnedMovedAndStoredBackWithTheDeleteKey()
+        {
+            var buildInventory = ServiceLocator.Active.Get<PlayerProfile>().BuildInventory;
+            Click("BuildModeButtons(Clone)/InventoryButton");
+            RunUntil(() => GameObject.Find("DecorationSelection(Clone)") != null);
+            GameObject.Find("DecorationSelection(Clone)").transform.Find("Slots/HotbarSlot(Clone)").GetComponent<UnityEngine.EventSystems.IPointerDownHandler>().OnPointerDown(null);
+            EngineLoop.Frames(5);
+            Point(5.5f, 5.5f);
+            Key("BuildMode/MouseClick");
+            Key("BuildMode/Cancel");
+            EngineLoop.Frames(5);
+            Transform chair = Map.MapObjectHosts.Items.Find("WoodenChair_World(Clone)");
+            Vector3 placedAt = chair.position;
+
+            var rotation = chair.GetComponent<Moonfrost.Items.StaticItem>().Rotation;
+
+            Point(placedAt.x, placedAt.z); // click the chair: it is picked up
+            Key("BuildMode/MouseClick");
+            Key("BuildMode/RotateItem");
+            Point(2.5f, 4.5f);
+            Key("BuildMode/MouseClick");
+            EngineLoop.Frames(5);
+            chair = Map.MapObjectHosts.Items.Find("WoodenChair_World(Clone)"); // placed anew
+            Assert.NotEqual(placedAt, chair.position);
+            Assert.NotEqual(rotation, chair.GetComponent<Moonfrost.Items.StaticItem>().Rotation);
+
+            Point(chair.position.x, chair.position.z);
+            Key("BuildMode/MouseClick");
+            EngineLoop.Frames(5);
+            Key("BuildMode/Delete");
+            EngineLoop.Frames(5);
+            Assert.Null(Map.MapObjectHosts.Items.Find("WoodenChair_World(Clone)"));
+            Assert.Equal(2, buildInventory.GetItemQuantityInInventory("f9c1350b35179490ed36a6a0dd6850db"));
+        }
+
         /// <summary>The player's drag: point at one tile, press, point at another, release.</summary>
         private static void Drag(float x0, float z0, float x1, float z1)
         {

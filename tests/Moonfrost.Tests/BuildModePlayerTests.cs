@@ -102,6 +102,11 @@ namespace Moonfrost.Tests
         public void WallsAroundAFloorWithAFloorAboveMakeARoom()
         {
             Click("BuildModeToolbar(Clone)/Main/BuildButton");
+            Click("BuildModeToolbar(Clone)/Build/FloorsButton");
+            EngineLoop.Frames(30);
+            Drag(1.5f, 1.5f, 3.5f, 2.5f);
+            Click("BuildingFloors(Clone)/ConfirmButton");
+            EngineLoop.Frames(30);
             Click("BuildModeToolbar(Clone)/Build/WallsButton");
             EngineLoop.Frames(30);
             Click("BuildingWalls(Clone)/HeightDown"); // the Farm is one level high: walls one segment high
@@ -110,11 +115,6 @@ namespace Moonfrost.Tests
             Drag(4, 3, 1, 3);
             Drag(1, 3, 1, 1);
             Click("BuildingWalls(Clone)/ConfirmButton");
-            EngineLoop.Frames(30);
-            Click("BuildModeToolbar(Clone)/Build/FloorsButton");
-            EngineLoop.Frames(30);
-            Drag(1.5f, 1.5f, 3.5f, 2.5f);
-            Click("BuildingFloors(Clone)/ConfirmButton");
             EngineLoop.Frames(30);
             Assert.Equal(0, Map.Rooms.GetRoomCount()); // open to the sky
 

@@ -33,6 +33,7 @@ namespace Moonfrost.Tests
             EngineLoop.Run(ServiceLocator.Active.Register(network));
             network.SetGameOffline();
             EngineLoop.Run(ServiceLocator.Active.Register(new EventBus()));
+            EngineLoop.Run(ServiceLocator.Active.Register(new GraphicsConfigService())); // wall pieces' puppets read it
             EngineLoop.Run(ServiceLocator.Active.Register(new SaveManager()));
             EngineLoop.Run(new DataLoaderInitializer().InstallServices());
             _world = UnityEngine.Object.Instantiate(Addressables.LoadAssetAsync<GameObject>("Moonfrost/Gameplay/WorldState").WaitForCompletion());

@@ -267,6 +267,35 @@ namespace Moonfrost.Tests
             Assert.Equal(2, buildInventory.GetItemQuantityInInventory("f9c1350b35179490ed36a6a0dd6850db"));
         }
 
+        [Fact]
+        public void PaintingAWallWithBrickChangesItsSegmentsSkin()
+        {
+            Click("BuildModeToolbar(Clone)/Main/BuildButton");
+            Click("BuildModeToolbar(Clone)/Build/WallsButton");
+            EngineLoop.Frames(30);
+            Click("BuildingWalls(Clone)/SkinButton");
+            EngineLoop.Frames(30);
+            Click("WallSkinList(Clone)/Grid/Content/Item(Clone)"); // BuildMode, the current skin, listed first
+            Click("BuildingWalls(Clone)/HeightDown");
+            Drag(1, 1, 4, 1);
+            Click("BuildingWalls(Clone)/ConfirmButton");
+            EngineLoop.Frames(30);
+            Click("BuildModeToolbar(Clone)/BackButton");
+            Click("BuildModeToolbar(Clone)/Main/PaintButton");
+            Click("BuildModeToolbar(Clone)/Paint/WallsButton");
+            EngineLoop.Frames(30);
+            Click("PaintingWalls(Clone)/SkinButton");
+            EngineLoop.Frames(30);
+            Click("WallSkinList(Clone)/Grid/Content/Item(Clone)"); // Brick
+            EngineLoop.Frames(5);
+            Drag(1.5f, 1f, 3.5f, 1f);
+            Click("PaintingWalls(Clone)/ConfirmButton");
+            EngineLoop.Frames(30);
+
+            Assert.Equal(3, Map.Walls.GridEntityWall.GetAllSegments().Count(w => w.WallSkin == "Brick"));
+            Assert.Equal(94, Coins);
+        }
+
         /// <summary>The player's drag: point at one tile, press, point at another, release.</summary>
         private static void Drag(float x0, float z0, float x1, float z1)
         {

@@ -212,7 +212,7 @@ namespace Moonfrost.Tests
         }
 
         [Fact]
-        public void DemolishingThisSessionsFloorsRemovesThemAndRefundsTheirCost()
+        public void DemolishingThisSessionsFloorsAndWallsRemovesThemAndRefundsTheirCost()
         {
             Click("BuildModeToolbar(Clone)/Main/BuildButton");
             Click("BuildModeToolbar(Clone)/Build/FloorsButton");
@@ -220,15 +220,27 @@ namespace Moonfrost.Tests
             Drag(1.5f, 1.5f, 3.5f, 2.5f);
             Click("BuildingFloors(Clone)/ConfirmButton");
             EngineLoop.Frames(30);
+            Click("BuildModeToolbar(Clone)/Build/WallsButton");
+            EngineLoop.Frames(30);
+            Click("BuildingWalls(Clone)/HeightDown");
+            Drag(1, 4, 4, 4);
+            Click("BuildingWalls(Clone)/ConfirmButton");
+            EngineLoop.Frames(30);
             Click("BuildModeToolbar(Clone)/BackButton");
             Click("BuildModeToolbar(Clone)/Main/DemolishButton");
             EngineLoop.Frames(30);
             Drag(1.5f, 1.5f, 2.5f, 1.5f);
             Click("Demolishing(Clone)/ConfirmButton");
             EngineLoop.Frames(30);
+            Click("BuildModeToolbar(Clone)/Main/DemolishButton");
+            EngineLoop.Frames(30);
+            Drag(1.5f, 4f, 2.5f, 4f);
+            Click("Demolishing(Clone)/ConfirmButton");
+            EngineLoop.Frames(30);
 
             Assert.Equal(4, Map.Floor.GridFloorSaved.GetAll().Count());
-            Assert.Equal(92, Coins);
+            Assert.Equal(1, Map.Walls.GridEntityWall.GetAllSegments().Count());
+            Assert.Equal(91, Coins); // 100 - 12 - 3, then 2 tiles (4) and 2 wall segments (2) refunded
         }
 
         [Fact]

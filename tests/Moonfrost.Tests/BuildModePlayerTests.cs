@@ -308,6 +308,29 @@ namespace Moonfrost.Tests
             Assert.Equal(94, Coins);
         }
 
+        [Fact]
+        public void DemolishingAPlacedChairStoresItBackInTheBuildInventory()
+        {
+            var buildInventory = ServiceLocator.Active.Get<PlayerProfile>().BuildInventory;
+            Click("BuildModeButtons(Clone)/InventoryButton");
+            RunUntil(() => GameObject.Find("DecorationSelection(Clone)") != null);
+            GameObject.Find("DecorationSelection(Clone)").transform.Find("Slots/HotbarSlot(Clone)").GetComponent<UnityEngine.EventSystems.IPointerDownHandler>().OnPointerDown(null);
+            EngineLoop.Frames(5);
+            Point(5.5f, 5.5f);
+            Key("BuildMode/MouseClick");
+            Key("BuildMode/Cancel");
+            EngineLoop.Frames(5);
+            Vector3 chair = Map.MapObjectHosts.Items.Find("WoodenChair_World(Clone)").position;
+            Click("BuildModeToolbar(Clone)/Main/DemolishButton");
+            EngineLoop.Frames(30);
+            Drag(chair.x, chair.z, chair.x, chair.z);
+            Click("Demolishing(Clone)/ConfirmButton");
+            EngineLoop.Frames(30);
+
+            Assert.Null(Map.MapObjectHosts.Items.Find("WoodenChair_World(Clone)"));
+            Assert.Equal(2, buildInventory.GetItemQuantityInInventory("f9c1350b35179490ed36a6a0dd6850db"));
+        }
+
         /// <summary>The player's drag: point at one tile, press, point at another, release.</summary>
         private static void Drag(float x0, float z0, float x1, float z1)
         {

@@ -331,6 +331,32 @@ namespace Moonfrost.Tests
             Assert.Equal(2, buildInventory.GetItemQuantityInInventory("f9c1350b35179490ed36a6a0dd6850db"));
         }
 
+        [Fact]
+        public void ADoorGoesIntoAWallForFiveCoinsAndNotOntoOpenGround()
+        {
+            Click("BuildModeToolbar(Clone)/Main/BuildButton");
+            Click("BuildModeToolbar(Clone)/Build/WallsButton");
+            EngineLoop.Frames(30);
+            Click("BuildingWalls(Clone)/HeightDown");
+            Drag(1, 1, 4, 1);
+            Click("BuildingWalls(Clone)/ConfirmButton");
+            EngineLoop.Frames(30);
+            Click("BuildModeToolbar(Clone)/Build/DoorsButton");
+            EngineLoop.Frames(30);
+
+            Point(5.5f, 5.5f);
+            Key("BuildMode/MouseClick");
+            Transform toasts = GameObject.Find("GameplayNotifications(Clone)").transform.Find("Items");
+            Assert.Equal(1, toasts.childCount);
+            Assert.Equal(97, Coins);
+
+            Point(2.5f, 1f);
+            Key("BuildMode/MouseClick");
+            EngineLoop.Frames(5);
+            Assert.NotNull(Map.MapObjectHosts.Items.Find("WoodenDoor_World(Clone)"));
+            Assert.Equal(92, Coins);
+        }
+
         /// <summary>The player's drag: point at one tile, press, point at another, release.</summary>
         private static void Drag(float x0, float z0, float x1, float z1)
         {

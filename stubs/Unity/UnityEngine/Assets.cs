@@ -119,7 +119,7 @@ namespace UnityEngine
         public static void SetGlobalVectorArray(int id, Vector4[] values) => _globals[id] = values;
         public static void SetGlobalVectorArray(string name, Vector4[] values) => SetGlobalVectorArray(PropertyToID(name), values);
         public static void SetGlobalVectorArray(int id, List<Vector4> values) => _globals[id] = values.ToArray();
-        public static Vector4[] GetGlobalVectorArray(int id) => _globals.TryGetValue(id, out object v) ? (Vector4[])v : Array.Empty<Vector4>();
+        public static Vector4[] GetGlobalVectorArray(int id) => _globals.TryGetValue(id, out object v) ? (Vector4[])v : null; // null until set, as in the engine
         public static Vector4[] GetGlobalVectorArray(string name) => GetGlobalVectorArray(PropertyToID(name));
     }
 

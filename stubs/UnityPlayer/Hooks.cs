@@ -27,6 +27,11 @@ namespace UnityPlayer
                 line = line.Substring(0, hold);
             }
             string[] words = line.Split(' ', 2);
+            if (InputAction.Find(words[0]) == null && Enum.TryParse(words[0], out KeyCode key))
+            {
+                Input.PressKey(key); // a key of the old input manager
+                return;
+            }
             InputAction action = InputAction.Find(words[0]) ?? throw new ArgumentException($"no input action {words[0]}");
             if (!action.Press(InputAction.ParseValue(words.Length > 1 ? words[1] : null)))
             {
@@ -71,6 +76,11 @@ namespace UnityPlayer
         public static void Press(string text)
         {
             DefaultDebugPageBase page = CurrentPage();
+            if (string.Equals(text, "Back", StringComparison.OrdinalIgnoreCase) && page.Cells.All(c => c.Label != "Back"))
+            {
+                DebugSheet.Instance.PopPage(true); // the sheet's own back button
+                return;
+            }
             DebugCell cell = page.Cells.FirstOrDefault(c => string.Equals(c.Label, text, StringComparison.OrdinalIgnoreCase))
                              ?? page.Cells.Where(c => c.Label.Length > 0 && text.StartsWith(c.Label + " ", StringComparison.OrdinalIgnoreCase))
                                  .OrderByDescending(c => c.Label.Length).FirstOrDefault()

@@ -57,7 +57,7 @@ namespace UnityEngine.Events
                 return true;
             }
             var oneArg = methods.FirstOrDefault(m => m.GetParameters().Length == 1);
-            if (_argument != null && oneArg != null)
+            if (!string.IsNullOrEmpty(_argument) && oneArg != null)
             {
                 oneArg.Invoke(target, new[] { Convert(_argument, oneArg.GetParameters()[0].ParameterType) });
                 return true;

@@ -174,6 +174,32 @@ namespace Moonfrost.Tests
         }
 
         [Fact]
+        public void InteractingWithAPlacedChairSeatsTheCharacterOnIt()
+        {
+            PlayOffline();
+            Click("BuildModeEnterButton(Clone)/Button");
+            RunUntil(() => GameObject.Find("BuildModeButtons(Clone)") != null);
+            Click("BuildModeButtons(Clone)/InventoryButton");
+            RunUntil(() => GameObject.Find("DecorationSelection(Clone)") != null);
+            GameObject.Find("DecorationSelection(Clone)").transform.Find("Slots/HotbarSlot(Clone)").GetComponent<UnityEngine.EventSystems.IPointerDownHandler>().OnPointerDown(null);
+            EngineLoop.Frames(5);
+            Point(5.5f, 5.5f);
+            Key("BuildMode/MouseClick");
+            Key("BuildMode/Cancel");
+            Click("BuildModeButtons(Clone)/ExitButton");
+            Transform chair = ServiceLocator.Active.Get<MapLoader>().MapToUse.MapObjectHosts.Items.Find("WoodenChair_World(Clone)");
+            Transform seat = null;
+            _master.ActionMediatorInfo.OnSeated += s => seat = s;
+
+            Point(5.5f, 5.5f);
+            Key("Player/Interact");
+            RunUntil(() => seat != null, 300);
+
+            Assert.Same(chair.Find("Seat"), seat);
+            Assert.True(Vector3.Distance(CharacterPosition, chair.position) <= 1.5f);
+        }
+
+        [Fact]
         public void RainPutsItsElementsOnTheMapWetsTilledGroundAndDropsBranches()
         {
             PlayOffline();

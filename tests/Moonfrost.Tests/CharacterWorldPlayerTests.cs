@@ -174,6 +174,27 @@ namespace Moonfrost.Tests
         }
 
         [Fact]
+        public void TheWateringCanRunningDryShakesTheCamera()
+        {
+            PlayOffline();
+            Transform camera = Camera.main.transform;
+            Vector3 rest = camera.localPosition;
+            Key("Player/Hotbar1");
+            Point(1f, 0f);
+            for (int i = 0; i < 10; i++)
+            {
+                Key("Player/Use");
+                EngineLoop.Frames(30);
+                Assert.Equal(rest, camera.localPosition);
+            }
+
+            Key("Player/Use"); // empty: the first commit's RefillCameraShakeComponent triggers its ShakeTrigger
+            RunUntil(() => camera.localPosition != rest, 10);
+            Assert.Equal(rest.z, camera.localPosition.z);
+            RunUntil(() => camera.localPosition == rest, 60);
+        }
+
+        [Fact]
         public void InteractingWithAPlacedChairSeatsTheCharacterOnIt()
         {
             PlayOffline();

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using Moonfrost.Network;
@@ -12,25 +11,19 @@ using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.UI;
 using Xunit;
-using Object = UnityEngine.Object;
 
 namespace Moonfrost.Tests
 {
     /// <summary>The start screen's account panels against the server stand-in, driven as the player does.</summary>
     [Collection("ServiceLocator")]
-    public sealed class AccountTests : IDisposable
+    public sealed class AccountTests : PlaySession
     {
-        private const string Screen = "StartScreen(Clone)";
-        private readonly string _dataPath = Path.Combine(Path.GetTempPath(), "moonfrost-account-" + Guid.NewGuid().ToString("N"));
         private readonly GameServer _server;
         private readonly AccountServiceConfig _accountConfig;
         private readonly string _accountUrl;
 
         public AccountTests()
         {
-            Directory.CreateDirectory(_dataPath);
-            Application.persistentDataPath = _dataPath;
-            PlayerLoopRunner.InstallContext();
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             int port = ((IPEndPoint)probe.LocalEndpoint).Port;
@@ -43,40 +36,39 @@ namespace Moonfrost.Tests
             _accountConfig.accountServiceURL = _server.BaseUrl;
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
-            Quit();
+            base.Dispose();
             _accountConfig.accountServiceURL = _accountUrl;
             _server.Dispose();
-            Directory.Delete(_dataPath, true);
         }
 
         [Fact]
         public void SignUpRefusesBadPasswordsThenConfirmsTheEmailEntersTheWorldAndSavesToTheCloud()
         {
             Boot();
-            Type("EmailInput/EmailField", "ada@example.org");
-            Click("EmailInput/LoginButton");
-            RunUntil(() => Active("EmailInput/NewPasswordField"));
+            Type("StartScreen(Clone)/EmailInput/EmailField", "ada@example.org");
+            Click("StartScreen(Clone)/EmailInput/LoginButton");
+            RunUntil(() => Active("StartScreen(Clone)/EmailInput/NewPasswordField"));
 
-            Type("EmailInput/NewPasswordField", "short");
-            Type("EmailInput/RepeatPasswordField", "short");
-            Click("EmailInput/LoginButton");
-            Assert.Equal("Password length too short", Text("EmailInput/ErrorPanel/ErrorText"));
-            Type("EmailInput/RepeatPasswordField", "shorter");
-            Click("EmailInput/LoginButton");
-            Assert.Equal("Passwords don't match", Text("EmailInput/ErrorPanel/ErrorText"));
+            Type("StartScreen(Clone)/EmailInput/NewPasswordField", "short");
+            Type("StartScreen(Clone)/EmailInput/RepeatPasswordField", "short");
+            Click("StartScreen(Clone)/EmailInput/LoginButton");
+            Assert.Equal("Password length too short", Text("StartScreen(Clone)/EmailInput/ErrorPanel/ErrorText"));
+            Type("StartScreen(Clone)/EmailInput/RepeatPasswordField", "shorter");
+            Click("StartScreen(Clone)/EmailInput/LoginButton");
+            Assert.Equal("Passwords don't match", Text("StartScreen(Clone)/EmailInput/ErrorPanel/ErrorText"));
 
-            Type("EmailInput/UsernameField", "Ada");
-            Type("EmailInput/NewPasswordField", "correct horse");
-            Type("EmailInput/RepeatPasswordField", "correct horse");
-            Click("EmailInput/LoginButton");
-            RunUntil(() => Active("EmailConfirmation/ContinueButton"));
-            Click("EmailConfirmation/ContinueButton");
-            RunUntil(() => Active("ServerSelection") && Text("ServerSelection/EnvironmentText") == "World : local");
+            Type("StartScreen(Clone)/EmailInput/UsernameField", "Ada");
+            Type("StartScreen(Clone)/EmailInput/NewPasswordField", "correct horse");
+            Type("StartScreen(Clone)/EmailInput/RepeatPasswordField", "correct horse");
+            Click("StartScreen(Clone)/EmailInput/LoginButton");
+            RunUntil(() => Active("StartScreen(Clone)/EmailConfirmation/ContinueButton"));
+            Click("StartScreen(Clone)/EmailConfirmation/ContinueButton");
+            RunUntil(() => Active("StartScreen(Clone)/ServerSelection") && Text("StartScreen(Clone)/ServerSelection/EnvironmentText") == "World : local");
 
-            Click("ServerSelection/EnterButton");
-            PickTheFarmer();
+            Click("StartScreen(Clone)/ServerSelection/EnterButton");
+            ChooseFarmer(0);
             string uid = ServiceLocator.Active.Get<NetworkService>().NetworkIdentity.identityData.player.uid;
             Assert.Null(_server.CharacterProfile(uid));
             // The username given at sign-up, the world's environment and the account's shards on the HUD.
@@ -94,22 +86,22 @@ namespace Moonfrost.Tests
         public void TheRememberedLoginLogsInByItselfAndTheWorldBringsBackTheCloudCharacter()
         {
             Boot();
-            Click("EmailInput/GuestButton");
-            RunUntil(() => Active("ServerSelection") && Text("ServerSelection/EnvironmentText") == "World : local");
-            Click("ServerSelection/EnterButton");
-            PickTheFarmer();
+            Click("StartScreen(Clone)/EmailInput/GuestButton");
+            RunUntil(() => Active("StartScreen(Clone)/ServerSelection") && Text("StartScreen(Clone)/ServerSelection/EnvironmentText") == "World : local");
+            Click("StartScreen(Clone)/ServerSelection/EnterButton");
+            ChooseFarmer(0);
             Quit();
 
             Boot();
-            RunUntil(() => Active("ServerSelection") && Text("ServerSelection/EnvironmentText") == "World : local");
-            Assert.False(Active("EmailInput"));
-            Click("ServerSelection/SignOutButton");
-            RunUntil(() => Active("EmailInput/GuestButton"));
-            Assert.False(Active("ServerSelection"));
+            RunUntil(() => Active("StartScreen(Clone)/ServerSelection") && Text("StartScreen(Clone)/ServerSelection/EnvironmentText") == "World : local");
+            Assert.False(Active("StartScreen(Clone)/EmailInput"));
+            Click("StartScreen(Clone)/ServerSelection/SignOutButton");
+            RunUntil(() => Active("StartScreen(Clone)/EmailInput/GuestButton"));
+            Assert.False(Active("StartScreen(Clone)/ServerSelection"));
 
-            Click("EmailInput/GuestButton");
-            RunUntil(() => Active("ServerSelection") && Text("ServerSelection/EnvironmentText") == "World : local");
-            Click("ServerSelection/EnterButton");
+            Click("StartScreen(Clone)/EmailInput/GuestButton");
+            RunUntil(() => Active("StartScreen(Clone)/ServerSelection") && Text("StartScreen(Clone)/ServerSelection/EnvironmentText") == "World : local");
+            Click("StartScreen(Clone)/ServerSelection/EnterButton");
             RunUntil(() => ServiceLocator.Active.Get<Moonfrost.Character.CharacterMaster>()?.CharacterGameObject != null);
             Assert.Null(GameObject.Find("CharacterSelection(Clone)"));
             Assert.Equal("Farmer", ServiceLocator.Active.Get<Moonfrost.PlayerData.PlayerProfile>().AvatarId);
@@ -131,16 +123,6 @@ namespace Moonfrost.Tests
             RunUntil(() => _server.ContributionTotal(uid, "earn", "") == 10);
         }
 
-        private static void PointerDown(string path)
-        {
-            Transform target = GameObject.Find(path.Substring(0, path.IndexOf('/'))).transform.Find(path.Substring(path.IndexOf('/') + 1));
-            foreach (UnityEngine.EventSystems.IPointerDownHandler handler in target.GetComponents<UnityEngine.EventSystems.IPointerDownHandler>())
-            {
-                handler.OnPointerDown(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
-            }
-            EngineLoop.Frames(1);
-        }
-
         [Fact]
         public void AWrongPasswordIsRefusedAndThePasswordResetPanelSetsANewOne()
         {
@@ -150,79 +132,34 @@ namespace Moonfrost.Tests
             account.SetPassword("correct horse");
             Assert.Equal(200, EngineLoop.Run(account.SignupStrong()).code);
 
-            Type("EmailInput/EmailField", "bo@example.org");
-            Click("EmailInput/LoginButton");
-            RunUntil(() => Active("EmailInput/PasswordField"));
-            Type("EmailInput/PasswordField", "wrong horse");
-            Click("EmailInput/LoginButton");
-            RunUntil(() => Active("EmailInput/ErrorPanel"));
-            Assert.Equal("Wrong Email or Password", Text("EmailInput/ErrorPanel/ErrorText"));
+            Type("StartScreen(Clone)/EmailInput/EmailField", "bo@example.org");
+            Click("StartScreen(Clone)/EmailInput/LoginButton");
+            RunUntil(() => Active("StartScreen(Clone)/EmailInput/PasswordField"));
+            Type("StartScreen(Clone)/EmailInput/PasswordField", "wrong horse");
+            Click("StartScreen(Clone)/EmailInput/LoginButton");
+            RunUntil(() => Active("StartScreen(Clone)/EmailInput/ErrorPanel"));
+            Assert.Equal("Wrong Email or Password", Text("StartScreen(Clone)/EmailInput/ErrorPanel/ErrorText"));
 
-            Click("EmailInput/ResetPasswordButton");
-            RunUntil(() => Active("EmailConfirmation/ContinueButton"));
-            Assert.StartsWith("We sent a password reset link", Text("EmailConfirmation/WindowText"));
-            Click("EmailConfirmation/ContinueButton");
-            RunUntil(() => Active("EmailInput/NewPasswordField"));
-            Type("EmailInput/NewPasswordField", "better horse");
-            Type("EmailInput/RepeatPasswordField", "better horse");
-            Click("EmailInput/LoginButton");
+            Click("StartScreen(Clone)/EmailInput/ResetPasswordButton");
+            RunUntil(() => Active("StartScreen(Clone)/EmailConfirmation/ContinueButton"));
+            Assert.StartsWith("We sent a password reset link", Text("StartScreen(Clone)/EmailConfirmation/WindowText"));
+            Click("StartScreen(Clone)/EmailConfirmation/ContinueButton");
+            RunUntil(() => Active("StartScreen(Clone)/EmailInput/NewPasswordField"));
+            Type("StartScreen(Clone)/EmailInput/NewPasswordField", "better horse");
+            Type("StartScreen(Clone)/EmailInput/RepeatPasswordField", "better horse");
+            Click("StartScreen(Clone)/EmailInput/LoginButton");
             // Logged in with the new password; the email, never confirmed, is confirmed first.
-            RunUntil(() => Active("EmailConfirmation/ContinueButton"));
-            Assert.StartsWith("We sent a confirmation link", Text("EmailConfirmation/WindowText"));
-            Click("EmailConfirmation/ContinueButton");
-            RunUntil(() => Active("ServerSelection"));
+            RunUntil(() => Active("StartScreen(Clone)/EmailConfirmation/ContinueButton"));
+            Assert.StartsWith("We sent a confirmation link", Text("StartScreen(Clone)/EmailConfirmation/WindowText"));
+            Click("StartScreen(Clone)/EmailConfirmation/ContinueButton");
+            RunUntil(() => Active("StartScreen(Clone)/ServerSelection"));
 
             account.SetPassword("correct horse");
             Assert.Null(EngineLoop.Run(account.Login()));
         }
 
-        private void PickTheFarmer()
-        {
-            RunUntil(() => GameObject.Find("InfographicScreen(Clone)") != null);
-            GameObject.Find("InfographicScreen(Clone)").transform.Find("CloseButton").GetComponent<Button>().onClick.Invoke();
-            RunUntil(() => GameObject.Find("CharacterSelection(Clone)") != null);
-            Transform selection = GameObject.Find("CharacterSelection(Clone)").transform;
-            selection.Find("Characters/Farmer").GetComponent<Button>().onClick.Invoke();
-            EngineLoop.Frames(1);
-            selection.Find("ConfirmButton").GetComponent<Button>().onClick.Invoke();
-            var characterMaster = ServiceLocator.Active.Get<Moonfrost.Character.CharacterMaster>();
-            RunUntil(() => characterMaster.CharacterGameObject != null);
-        }
-
-        private static void Boot()
-        {
-            Object.Instantiate(Addressables.LoadAssetAsync<GameObject>("Moonfrost/Boot").WaitForCompletion());
-            RunUntil(() => GameObject.Find(Screen) != null && ServiceLocator.Active?.Get<Moonfrost.Debugging.DebuggingMenuService>() != null);
-        }
-
-        private static void Quit()
-        {
-            ServiceLocator.Active?.DestroyAll();
-            PlayerLoopRunner.DestroyAll();
-            EngineLoop.Frames(1);
-        }
-
-        private static Transform Find(string path) => GameObject.Find(Screen).transform.Find(path);
-
-        private static bool Active(string path) => Find(path) != null && Find(path).gameObject.activeInHierarchy;
-
-        private static string Text(string path) => Find(path).GetComponent<TMP_Text>().text;
-
         private static void Type(string path, string text) => Find(path).GetComponent<TMP_InputField>().text = text;
 
-        private static void Click(string path)
-        {
-            Find(path).GetComponent<Button>().onClick.Invoke();
-            EngineLoop.Frames(1);
-        }
-
-        private static void RunUntil(Func<bool> done, int maxFrames = 600)
-        {
-            for (int i = 0; i < maxFrames && !done(); i++)
-            {
-                PlayerLoopRunner.RunFrame();
-            }
-            Assert.True(done(), "not reached in " + maxFrames + " frames");
-        }
+        private static void RunUntil(Func<bool> done) => RunUntil(done, 600);
     }
 }

@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using Moonfrost.CameraService;
 using Moonfrost.Character;
 using Moonfrost.Climates;
@@ -8,74 +6,25 @@ using Moonfrost.WorldMap;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.InputSystem;
-using UnityEngine.UI;
 using Xunit;
-using Object = UnityEngine.Object;
 
 namespace Moonfrost.Tests
 {
     /// <summary>The character, the camera and the weather on the map, driven as the player does: offline session, then keys, the pointer and clicks.</summary>
     [Collection("ServiceLocator")]
-    public sealed class CharacterWorldPlayerTests : IDisposable
+    public sealed class CharacterWorldPlayerTests : PlaySession
     {
-        private readonly string _dataPath = Path.Combine(Path.GetTempPath(), "moonfrost-char-" + Guid.NewGuid().ToString("N"));
-        private CharacterMaster _master;
+        private Vector3 CharacterPosition => Master.CharacterGameObject.transform.position;
 
-        public CharacterWorldPlayerTests()
-        {
-            Directory.CreateDirectory(_dataPath);
-            Application.persistentDataPath = _dataPath;
-            PlayerLoopRunner.InstallContext();
-        }
-
-        public void Dispose()
-        {
-            ServiceLocator.Active?.DestroyAll();
-            PlayerLoopRunner.DestroyAll();
-            EngineLoop.Frames(1);
-            Directory.Delete(_dataPath, true);
-        }
-
-        private Vector3 CharacterPosition => _master.CharacterGameObject.transform.position;
-
-        private void PlayOffline()
-        {
-            Object.Instantiate(Addressables.LoadAssetAsync<GameObject>("Moonfrost/Boot").WaitForCompletion());
-            RunUntil(() => GameObject.Find("StartScreen(Clone)") != null);
-            Click("StartScreen(Clone)/EmailInput/PlayOfflineButton");
-            RunUntil(() => GameObject.Find("InfographicScreen(Clone)") != null);
-            Click("InfographicScreen(Clone)/CloseButton");
-            RunUntil(() => GameObject.Find("CharacterSelection(Clone)") != null);
-            Click("CharacterSelection(Clone)/Characters/Farmer");
-            Click("CharacterSelection(Clone)/ConfirmButton");
-            _master = ServiceLocator.Active.Get<CharacterMaster>();
-            RunUntil(() => _master.CharacterGameObject != null);
-            EngineLoop.Frames(30);
-        }
-
-        private static Vector2 Point(float x, float z)
-        {
-            Vector3 screen = Camera.main.WorldToScreenPoint(new Vector3(x, 0f, z));
-            var position = new Vector2(screen.x, screen.y);
-            Mouse.current.position.value = position;
-            InputAction.Find("Player/Point").Press(position);
-            EngineLoop.Frames(1);
-            return position;
-        }
-
-        private static void Key(string action)
-        {
-            Assert.True(InputAction.Find(action).Perform());
-            EngineLoop.Frames(1);
-        }
+        private static void Key(string action) => Perform(action, 1);
 
         [Fact]
         public void AClickOnOpenGroundWalksToThatTileTheCameraFollowsAndTheZoomKeyChangesTheView()
         {
-            PlayOffline();
+            StartSession();
             Vector3 cameraStart = Camera.main.transform.position;
             Point(3f, -3f);
-            Assert.Equal(135f, _master.CharacterGameObject.transform.eulerAngles.y, 1); // idle, it faces the pointer
+            Assert.Equal(135f, Master.CharacterGameObject.transform.eulerAngles.y, 1); // idle, it faces the pointer
 
             Point(4f, 3f);
             Key("Player/PointerClick");
@@ -93,9 +42,9 @@ namespace Moonfrost.Tests
         [Fact]
         public void OutOfRangeCommandsWalkFirstAndAYieldingUseIsNotReportedCancelled()
         {
-            PlayOffline();
+            StartSession();
             int cancelled = 0;
-            _master.ActionMediatorInfo.OnCommandCancelled += (command, current) => cancelled++;
+            Master.ActionMediatorInfo.OnCommandCancelled += (command, current) => cancelled++;
             Transform statusItems = ServiceLocator.Active.Get<MapLoader>().MapToUse.MapObjectHosts.StatusItems;
 
             // Hoe on a far tile: the character walks into reach, then tills it.
@@ -126,7 +75,7 @@ namespace Moonfrost.Tests
         [Fact]
         public void TheUnstuckButtonAndTheTeleportKeyReturnTheCharacterToTheSpawnPoint()
         {
-            PlayOffline();
+            StartSession();
             Vector3 spawn = ServiceLocator.Active.Get<MapLoader>().MapToUse.MapObjectHosts.SpawnPoint.position;
 
             Point(4f, 3f);
@@ -145,21 +94,21 @@ namespace Moonfrost.Tests
         [Fact]
         public void ACharacterFallenBelowTheGroundIsPutBackOnFreeGround()
         {
-            PlayOffline();
-            _master.PlayerCharacter.TeleportCharacter(new Vector3(3f, -10f, 3f)); // no physics here to fall with
+            StartSession();
+            Master.PlayerCharacter.TeleportCharacter(new Vector3(3f, -10f, 3f)); // no physics here to fall with
             RunUntil(() => CharacterPosition.y > -1f, 90);
         }
 
         [Fact]
         public void BuildModeHandsTheMovementAndTheCameraToTheVirtualCharacterAndBack()
         {
-            PlayOffline();
+            StartSession();
             CameraSystem cameraSystem = ServiceLocator.Active.Get<CameraSystem>();
             Vector3 characterStart = CharacterPosition;
 
             Click("BuildModeEnterButton(Clone)/Button");
-            Assert.False(_master.IsCharacterActive);
-            GameObject anchor = _master.ControllingCharacterGO;
+            Assert.False(Master.IsCharacterActive);
+            GameObject anchor = Master.ControllingCharacterGO;
             Assert.Same(anchor.transform, cameraSystem.GetCameraTarget());
             InputAction move = InputAction.Find("BuildMode/Move");
             Assert.True(move.Press(new Vector2(1f, 0f)));
@@ -169,14 +118,14 @@ namespace Moonfrost.Tests
             Assert.Equal(characterStart, CharacterPosition);
 
             Key("UI/Back");
-            Assert.True(_master.IsCharacterActive);
-            Assert.Same(_master.CharacterGameObject.transform, cameraSystem.GetCameraTarget());
+            Assert.True(Master.IsCharacterActive);
+            Assert.Same(Master.CharacterGameObject.transform, cameraSystem.GetCameraTarget());
         }
 
         [Fact]
         public void TheWateringCanRunningDryShakesTheCamera()
         {
-            PlayOffline();
+            StartSession();
             Transform camera = Camera.main.transform;
             Vector3 rest = camera.localPosition;
             Key("Player/Hotbar1");
@@ -197,7 +146,7 @@ namespace Moonfrost.Tests
         [Fact]
         public void InteractingWithAPlacedChairSeatsTheCharacterOnIt()
         {
-            PlayOffline();
+            StartSession();
             Click("BuildModeEnterButton(Clone)/Button");
             RunUntil(() => GameObject.Find("BuildModeButtons(Clone)") != null);
             Click("BuildModeButtons(Clone)/InventoryButton");
@@ -210,7 +159,7 @@ namespace Moonfrost.Tests
             Click("BuildModeButtons(Clone)/ExitButton");
             Transform chair = ServiceLocator.Active.Get<MapLoader>().MapToUse.MapObjectHosts.Items.Find("WoodenChair_World(Clone)");
             Transform seat = null;
-            _master.ActionMediatorInfo.OnSeated += s => seat = s;
+            Master.ActionMediatorInfo.OnSeated += s => seat = s;
 
             Point(5.5f, 5.5f);
             Key("Player/Interact");
@@ -223,7 +172,7 @@ namespace Moonfrost.Tests
         [Fact]
         public void RainPutsItsElementsOnTheMapWetsTilledGroundAndDropsBranches()
         {
-            PlayOffline();
+            StartSession();
             Map map = ServiceLocator.Active.Get<MapLoader>().MapToUse;
             Key("Player/Hotbar2");
             Point(1f, 0f);
@@ -272,21 +221,6 @@ namespace Moonfrost.Tests
                 count += item.name.StartsWith(prefix) && (anyState || item.gameObject.activeSelf) ? 1 : 0;
             }
             return count;
-        }
-
-        private static void RunUntil(Func<bool> done, int maxFrames = 3000)
-        {
-            for (int i = 0; i < maxFrames && !done(); i++)
-            {
-                PlayerLoopRunner.RunFrame();
-            }
-            Assert.True(done(), "not reached in " + maxFrames + " frames");
-        }
-
-        private static void Click(string path)
-        {
-            GameObject.Find(path.Substring(0, path.IndexOf('/'))).transform.Find(path.Substring(path.IndexOf('/') + 1)).GetComponent<Button>().onClick.Invoke();
-            PlayerLoopRunner.RunFrame();
         }
     }
 }

@@ -1,49 +1,23 @@
-using System;
-using System.IO;
-using System.Linq;
 using Moonfrost.FTUE;
 using Moonfrost.PlayerData;
 using Moonfrost.PlayerData.Goals;
 using Moonfrost.Services;
-using TMPro;
 using UnityDebugSheet.Runtime.Core.Scripts;
 using UnityEngine;
-using UnityEngine.AddressableAssets;
-using UnityEngine.InputSystem;
-using UnityEngine.UI;
 using Xunit;
-using Object = UnityEngine.Object;
 
 namespace Moonfrost.Tests
 {
     // The goal track and the workbench played as the player does: clicks, input actions, the pointer, debug-sheet presses.
     [Collection("ServiceLocator")]
-    public sealed class CraftingGoalsPlayerTests : IDisposable
+    public sealed class CraftingGoalsPlayerTests : PlaySession
     {
         private const string Chair = "f9c1350b35179490ed36a6a0dd6850db";
-        private readonly string _dataPath = Path.Combine(Path.GetTempPath(), "moonfrost-craft-" + Guid.NewGuid().ToString("N"));
-
-        public CraftingGoalsPlayerTests()
-        {
-            Directory.CreateDirectory(_dataPath);
-            Application.persistentDataPath = _dataPath;
-            PlayerLoopRunner.InstallContext();
-        }
-
-        public void Dispose()
-        {
-            ServiceLocator.Active?.DestroyAll();
-            PlayerLoopRunner.DestroyAll();
-            EngineLoop.Frames(1);
-            Directory.Delete(_dataPath, true);
-        }
 
         [Fact]
         public void PlantingCompletesTheFirstGoalAndTheWorkbenchCraftsTheChairOfTheSecond()
         {
-            Object.Instantiate(Addressables.LoadAssetAsync<GameObject>("Moonfrost/Boot").WaitForCompletion());
-            RunUntil(() => GameObject.Find("StartScreen(Clone)") != null);
-            Click("StartScreen(Clone)/EmailInput/PlayOfflineButton");
+            PlayOffline();
             RunUntil(() => GameObject.Find("InfographicScreen(Clone)") != null);
             Click("InfographicScreen(Clone)/NextButton");
             Assert.Equal("Goals and crafting", Text("InfographicScreen(Clone)/Title"));
@@ -113,46 +87,6 @@ namespace Moonfrost.Tests
             Assert.Contains("CarrotSeeds", profile.UnlockingData.Recipes);
         }
 
-        private static void RunUntil(Func<bool> done, int maxFrames = 3000)
-        {
-            for (int i = 0; i < maxFrames && !done(); i++)
-            {
-                PlayerLoopRunner.RunFrame();
-            }
-            Assert.True(done(), "not reached in " + maxFrames + " frames");
-        }
-
-        private static Transform Find(string path) =>
-            GameObject.Find(path.Substring(0, path.IndexOf('/')))?.transform.Find(path.Substring(path.IndexOf('/') + 1));
-
-        private static bool Active(string path) => Find(path)?.gameObject.activeInHierarchy == true;
-
-        private static string Text(string path) => Find(path)?.GetComponent<TextMeshProUGUI>().text;
-
-        private static void Click(string path)
-        {
-            Find(path).GetComponent<Button>().onClick.Invoke();
-            PlayerLoopRunner.RunFrame();
-        }
-
-        private static void Perform(string action)
-        {
-            Assert.True(InputAction.Find(action).Perform());
-            EngineLoop.Frames(2);
-        }
-
-        private static void Point(float x, float z)
-        {
-            Vector3 screen = Camera.main.WorldToScreenPoint(new Vector3(x, 0f, z));
-            Mouse.current.position.value = new Vector2(screen.x, screen.y);
-            InputAction.Find("Player/Point").Press(new Vector2(screen.x, screen.y));
-            EngineLoop.Frames(1);
-        }
-
-        private static void Press(string label)
-        {
-            DebugSheet.Instance.CurrentPage.Cells.First(c => c.Label == label).Press();
-            EngineLoop.Frames(5);
-        }
+        private static void Press(string label) => Press(label, null, 5);
     }
 }

@@ -1,14 +1,10 @@
-using System;
-using System.IO;
 using System.Linq;
 using Moonfrost.Character;
 using Moonfrost.Creatures;
 using Moonfrost.PlayerData;
 using Moonfrost.Services;
 using UnityEngine;
-using UnityEngine.AddressableAssets;
 using UnityEngine.InputSystem;
-using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -16,34 +12,17 @@ namespace Moonfrost.Tests
 {
     /// <summary>The Farm map's inhabitants, reached as the player reaches them: boot, play offline, pick a character.</summary>
     [Collection("ServiceLocator")]
-    public sealed class CreaturePlayerTests : IDisposable
+    public sealed class CreaturePlayerTests : PlaySession
     {
-        private readonly string _dataPath = Path.Combine(Path.GetTempPath(), "moonfrost-creatures-" + Guid.NewGuid().ToString("N"));
-
         public CreaturePlayerTests()
         {
-            Directory.CreateDirectory(_dataPath);
-            Application.persistentDataPath = _dataPath;
-            PlayerLoopRunner.InstallContext();
-            Object.Instantiate(Addressables.LoadAssetAsync<GameObject>("Moonfrost/Boot").WaitForCompletion());
-            RunUntil(() => GameObject.Find("StartScreen(Clone)") != null);
-            Click("StartScreen(Clone)/EmailInput/PlayOfflineButton");
-            RunUntil(() => GameObject.Find("InfographicScreen(Clone)") != null);
-            Click("InfographicScreen(Clone)/CloseButton");
-            RunUntil(() => GameObject.Find("CharacterSelection(Clone)") != null);
-            Click("CharacterSelection(Clone)/Characters/Farmer");
-            Click("CharacterSelection(Clone)/ConfirmButton");
-            RunUntil(() => ServiceLocator.Active.Get<CharacterMaster>().CharacterGameObject != null);
-            EngineLoop.Frames(30);
+            StartSession();
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
-            ServiceLocator.Active?.DestroyAll();
-            PlayerLoopRunner.DestroyAll();
-            EngineLoop.Frames(1);
+            base.Dispose();
             MoonfrostDialogueUI.EnableLogging = false;
-            Directory.Delete(_dataPath, true);
         }
 
         [Fact]
@@ -129,35 +108,6 @@ namespace Moonfrost.Tests
             Assert.True(InputAction.Find("UI/ToggleBuildMode").Perform());
             EngineLoop.Frames(2);
             Assert.Contains(Object.FindObjectsOfType<Creature>(), x => x.GetType() == typeof(Creature) && x.Definition.Name == "Rabbit");
-        }
-
-        private static void Press(string label, string argument)
-        {
-            UnityDebugSheet.Runtime.Core.Scripts.DebugSheet.Instance.CurrentPage.Cells.First(c => c.Label == label).Press(argument);
-            PlayerLoopRunner.RunFrame();
-        }
-
-        private static void Point(Vector3 world)
-        {
-            Vector3 screen = Camera.main.WorldToScreenPoint(world);
-            Mouse.current.position.value = new Vector2(screen.x, screen.y);
-            InputAction.Find("Player/Point").Press(new Vector2(screen.x, screen.y));
-            EngineLoop.Frames(1);
-        }
-
-        private static void RunUntil(Func<bool> done, int maxFrames = 3000)
-        {
-            for (int i = 0; i < maxFrames && !done(); i++)
-            {
-                PlayerLoopRunner.RunFrame();
-            }
-            Assert.True(done(), "not reached in " + maxFrames + " frames");
-        }
-
-        private static void Click(string path)
-        {
-            GameObject.Find(path.Substring(0, path.IndexOf('/'))).transform.Find(path.Substring(path.IndexOf('/') + 1)).GetComponent<Button>().onClick.Invoke();
-            PlayerLoopRunner.RunFrame();
         }
     }
 }

@@ -1,53 +1,34 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Moonfrost.AudioSystem;
 using Moonfrost.Services;
 using Moonfrost.UI;
-using TMPro;
 using UnityDebugSheet.Runtime.Core.Scripts;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.InputSystem;
 using UnityEngine.UI;
 using Xunit;
-using Object = UnityEngine.Object;
 
 namespace Moonfrost.Tests
 {
     /// <summary>The UI around play in an offline session: pause menu and settings, notifications, the debug sheet, audio, analytics.</summary>
     [Collection("ServiceLocator")]
-    public sealed class PlayScreensTests : IDisposable
+    public sealed class PlayScreensTests : PlaySession
     {
-        private readonly string _dataPath = Path.Combine(Path.GetTempPath(), "moonfrost-ui-" + Guid.NewGuid().ToString("N"));
         private readonly List<string> _log = new List<string>();
 
         public PlayScreensTests()
         {
-            Directory.CreateDirectory(_dataPath);
-            Application.persistentDataPath = _dataPath;
-            PlayerLoopRunner.InstallContext();
             Debug.Logged += OnLogged;
-            Object.Instantiate(Addressables.LoadAssetAsync<GameObject>("Moonfrost/Boot").WaitForCompletion());
-            RunUntil(() => GameObject.Find("StartScreen(Clone)") != null && ServiceLocator.Active?.Get<Moonfrost.Debugging.DebuggingMenuService>() != null);
-            Click("StartScreen(Clone)/EmailInput/PlayOfflineButton");
-            RunUntil(() => GameObject.Find("InfographicScreen(Clone)") != null);
-            Click("InfographicScreen(Clone)/CloseButton");
-            RunUntil(() => GameObject.Find("CharacterSelection(Clone)") != null);
-            Click("CharacterSelection(Clone)/Characters/Farmer");
-            Click("CharacterSelection(Clone)/ConfirmButton");
-            RunUntil(() => ServiceLocator.Active.Get<Moonfrost.Character.CharacterMaster>().CharacterGameObject != null);
-            EngineLoop.Frames(10);
+            StartSession(10);
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
             Debug.Logged -= OnLogged;
-            ServiceLocator.Active?.DestroyAll();
-            PlayerLoopRunner.DestroyAll();
-            EngineLoop.Frames(1);
-            Directory.Delete(_dataPath, true);
+            base.Dispose();
         }
 
         private void OnLogged(LogType type, string text) => _log.Add(text);
@@ -172,10 +153,7 @@ namespace Moonfrost.Tests
         {
             Assert.True(InputAction.Find("Player/Hotbar1").Perform());
             EngineLoop.Frames(1);
-            Vector3 screen = Camera.main.WorldToScreenPoint(new Vector3(1f, 0f, 0f));
-            Mouse.current.position.value = new Vector2(screen.x, screen.y);
-            InputAction.Find("Player/Point").Press(new Vector2(screen.x, screen.y));
-            EngineLoop.Frames(1);
+            Point(1f, 0f);
             Assert.True(InputAction.Find("Player/Use").Perform());
             EngineLoop.Frames(30);
 
@@ -217,26 +195,6 @@ namespace Moonfrost.Tests
                 cell.Press(argument);
             }
             EngineLoop.Frames(1);
-        }
-
-        private static Transform Find(string path) =>
-            GameObject.Find(path.Substring(0, path.IndexOf('/')))?.transform.Find(path.Substring(path.IndexOf('/') + 1));
-
-        private static string Text(string path) => Find(path).GetComponent<TMP_Text>().text;
-
-        private static void Click(string path)
-        {
-            Find(path).GetComponent<Button>().onClick.Invoke();
-            PlayerLoopRunner.RunFrame();
-        }
-
-        private static void RunUntil(Func<bool> done, int maxFrames = 3000)
-        {
-            for (int i = 0; i < maxFrames && !done(); i++)
-            {
-                PlayerLoopRunner.RunFrame();
-            }
-            Assert.True(done(), "not reached in " + maxFrames + " frames");
         }
     }
 }

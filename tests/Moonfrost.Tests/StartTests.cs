@@ -1,10 +1,7 @@
-using System;
-using System.IO;
 using Moonfrost.Services;
 using Moonfrost.Services.Gameplay;
 using Moonfrost.WorldMap;
 using UnityEngine;
-using UnityEngine.AddressableAssets;
 using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -13,47 +10,12 @@ using StartScreenView = Moonfrost.UI.Screens.StartScreen.StartScreen;
 namespace Moonfrost.Tests
 {
     [Collection("ServiceLocator")]
-    public sealed class StartTests : IDisposable
+    public sealed class StartTests : PlaySession
     {
-        private readonly string _dataPath = Path.Combine(Path.GetTempPath(), "moonfrost-start-" + Guid.NewGuid().ToString("N"));
-
-        public StartTests()
-        {
-            Directory.CreateDirectory(_dataPath);
-            Application.persistentDataPath = _dataPath;
-            PlayerLoopRunner.InstallContext();
-        }
-
-        public void Dispose()
-        {
-            ServiceLocator.Active?.DestroyAll();
-            PlayerLoopRunner.DestroyAll();
-            EngineLoop.Frames(1);
-            Directory.Delete(_dataPath, true);
-        }
-
-        private static void RunUntil(Func<bool> done, int maxFrames = 3000)
-        {
-            for (int i = 0; i < maxFrames && !done(); i++)
-            {
-                PlayerLoopRunner.RunFrame();
-            }
-            Assert.True(done(), "not reached in " + maxFrames + " frames");
-        }
-
-        private static StartScreenView Boot()
-        {
-            GameObject boot = Addressables.LoadAssetAsync<GameObject>("Moonfrost/Boot").WaitForCompletion();
-            Object.Instantiate(boot);
-            RunUntil(() => ServiceLocator.Active?.Get<Moonfrost.Debugging.DebuggingMenuService>() != null
-                           && Object.FindObjectOfType<StartScreenView>() != null);
-            return Object.FindObjectOfType<StartScreenView>();
-        }
-
         [Fact]
         public void BootPrefabRegistersTheBootServicesAndShowsTheStartScreen()
         {
-            StartScreenView startScreen = Boot();
+            StartScreenView startScreen = Boot().GetComponent<StartScreenView>();
 
             Assert.True(startScreen.gameObject.activeInHierarchy);
             ServiceLocator services = ServiceLocator.Active;
@@ -81,7 +43,7 @@ namespace Moonfrost.Tests
         [Fact]
         public void PlayOfflineStartsASessionOnTheDefaultMapAndSpawnsTheChosenCharacter()
         {
-            StartScreenView startScreen = Boot();
+            StartScreenView startScreen = Boot().GetComponent<StartScreenView>();
             Button playOffline = startScreen.transform.Find("EmailInput/PlayOfflineButton").GetComponent<Button>();
 
             playOffline.onClick.Invoke();
@@ -114,12 +76,6 @@ namespace Moonfrost.Tests
             Assert.True(characterMaster.CharacterGameObject.activeInHierarchy);
             Assert.Equal(services.Get<MapLoader>().MapToUse.MapObjectHosts.SpawnPoint.position, characterMaster.CharacterGameObject.transform.position);
             Assert.Same(characterMaster.CharacterGameObject.transform, services.Get<Moonfrost.CameraService.CameraSystem>().GetCameraTarget());
-        }
-
-        private static void Click(Transform root, string path)
-        {
-            root.Find(path).GetComponent<Button>().onClick.Invoke();
-            PlayerLoopRunner.RunFrame();
         }
     }
 }

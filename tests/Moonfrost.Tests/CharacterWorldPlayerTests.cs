@@ -1,5 +1,4 @@
 using Moonfrost.CameraService;
-using Moonfrost.Character;
 using Moonfrost.Climates;
 using Moonfrost.Services;
 using Moonfrost.WorldMap;

@@ -94,30 +94,6 @@ namespace UnityEngine
             min.x <= b.max.x && max.x >= b.min.x && min.y <= b.max.y && max.y >= b.min.y && min.z <= b.max.z && max.z >= b.min.z;
 
         public Vector3 ClosestPoint(Vector3 point) => Vector3.Max(min, Vector3.Min(max, point));
-
-        // Slab test: the distance along the ray to where it enters the box (0 when it starts inside).
-        public bool IntersectRay(Ray ray, out float distance)
-        {
-            float near = 0f, far = float.PositiveInfinity;
-            for (int axis = 0; axis < 3; axis++)
-            {
-                float o = ray.origin[axis], d = ray.direction[axis], lo = min[axis], hi = max[axis];
-                if (Mathf.Abs(d) < 1e-8f)
-                {
-                    if (o < lo || o > hi)
-                    {
-                        distance = 0f;
-                        return false;
-                    }
-                    continue;
-                }
-                float t1 = (lo - o) / d, t2 = (hi - o) / d;
-                near = Mathf.Max(near, Mathf.Min(t1, t2));
-                far = Mathf.Min(far, Mathf.Max(t1, t2));
-            }
-            distance = near;
-            return near <= far;
-        }
     }
 
     public struct Ray

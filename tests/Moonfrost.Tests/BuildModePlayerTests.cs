@@ -1,39 +1,25 @@
-using System;
-using System.IO;
 using System.Linq;
 using Moonfrost.PlayerData;
 using Moonfrost.Services;
 using Moonfrost.Services.Gameplay;
 using Moonfrost.WorldMap;
 using UnityEngine;
-using UnityEngine.AddressableAssets;
+using UnityEngine.EventSystems;
 using UnityEngine.InputSystem;
-using UnityEngine.UI;
 using Xunit;
-using Object = UnityEngine.Object;
 
 namespace Moonfrost.Tests
 {
     /// <summary>Build mode played as the player does: HUD button, toolbar clicks, BuildMode keys and the pointer over tiles.</summary>
     [Collection("ServiceLocator")]
-    public sealed class BuildModePlayerTests : IDisposable
+    public sealed class BuildModePlayerTests : PlaySession
     {
         private const string Coin = "8dc2c308d84bb30439ae10db9cbbf294";
-        private readonly string _dataPath = Path.Combine(Path.GetTempPath(), "moonfrost-build-" + Guid.NewGuid().ToString("N"));
+        private const string Chair = "f9c1350b35179490ed36a6a0dd6850db";
 
         public BuildModePlayerTests()
         {
-            Directory.CreateDirectory(_dataPath);
-            Application.persistentDataPath = _dataPath;
-            PlayerLoopRunner.InstallContext();
-            Object.Instantiate(Addressables.LoadAssetAsync<GameObject>("Moonfrost/Boot").WaitForCompletion());
-            RunUntil(() => GameObject.Find("StartScreen(Clone)") != null);
-            Click("StartScreen(Clone)/EmailInput/PlayOfflineButton");
-            RunUntil(() => GameObject.Find("InfographicScreen(Clone)") != null);
-            Click("InfographicScreen(Clone)/CloseButton");
-            RunUntil(() => GameObject.Find("CharacterSelection(Clone)") != null);
-            Click("CharacterSelection(Clone)/Characters/Farmer");
-            Click("CharacterSelection(Clone)/ConfirmButton");
+            StartSession(0);
             RunUntil(() => GameObject.Find("BuildModeEnterButton(Clone)") != null);
             EngineLoop.Frames(30);
             Click("BuildModeEnterButton(Clone)/Button");
@@ -42,14 +28,6 @@ namespace Moonfrost.Tests
 
         private static Map Map => ServiceLocator.Active.Get<MapLoader>().MapToUse;
         private static int Coins => ServiceLocator.Active.Get<PlayerProfile>().ToolInventory.GetItemQuantityInInventory(Coin);
-
-        public void Dispose()
-        {
-            ServiceLocator.Active?.DestroyAll();
-            PlayerLoopRunner.DestroyAll();
-            EngineLoop.Frames(1);
-            Directory.Delete(_dataPath, true);
-        }
 
         [Fact]
         public void TheHudButtonEntersBuildModeAndTheExitButtonLeavesIt()
@@ -69,12 +47,8 @@ namespace Moonfrost.Tests
         [Fact]
         public void DraggedFloorsCostTwoCoinsATileAndBecomeSavedFloor()
         {
-            Click("BuildModeToolbar(Clone)/Main/BuildButton");
-            Click("BuildModeToolbar(Clone)/Build/FloorsButton");
-            EngineLoop.Frames(30);
-            Drag(1.5f, 1.5f, 3.5f, 2.5f);
-            Click("BuildingFloors(Clone)/ConfirmButton");
-            EngineLoop.Frames(30);
+            OpenTool("Main/BuildButton", "Build/FloorsButton");
+            Apply("BuildingFloors", 1.5f, 1.5f, 3.5f, 2.5f);
 
             Assert.Equal(6, Map.Floor.GridFloorSaved.GetAll().Count());
             Assert.Equal(88, Coins);
@@ -84,14 +58,10 @@ namespace Moonfrost.Tests
         [Fact]
         public void ATooLargeFloorShowsTheNotEnoughResourcesMessageOnceAndBuildsNothing()
         {
-            Click("BuildModeToolbar(Clone)/Main/BuildButton");
-            Click("BuildModeToolbar(Clone)/Build/FloorsButton");
-            EngineLoop.Frames(30);
-            Drag(-3.5f, -3.5f, 5.5f, 5.5f); // 100 tiles, 200 coins
-            Click("BuildingFloors(Clone)/ConfirmButton");
-            EngineLoop.Frames(10);
+            OpenTool("Main/BuildButton", "Build/FloorsButton");
+            Apply("BuildingFloors", -3.5f, -3.5f, 5.5f, 5.5f, 10); // 100 tiles, 200 coins
 
-            Transform toasts = GameObject.Find("GameplayNotifications(Clone)").transform.Find("Container");
+            Transform toasts = Find("GameplayNotifications(Clone)/Container");
             Assert.Equal(1, toasts.childCount);
             Assert.Equal("BUILD_MODE_NOT_ENOUGH_RESOURCES", toasts.GetChild(0).GetComponentInChildren<TMPro.TMP_Text>().text);
             Assert.Empty(Map.Floor.GridFloorSaved.GetAll());
@@ -101,29 +71,20 @@ namespace Moonfrost.Tests
         [Fact]
         public void WallsAroundAFloorWithAFloorAboveMakeARoom()
         {
-            Click("BuildModeToolbar(Clone)/Main/BuildButton");
-            Click("BuildModeToolbar(Clone)/Build/FloorsButton");
-            EngineLoop.Frames(30);
-            Drag(1.5f, 1.5f, 3.5f, 2.5f);
-            Click("BuildingFloors(Clone)/ConfirmButton");
-            EngineLoop.Frames(30);
-            Click("BuildModeToolbar(Clone)/Build/WallsButton");
-            EngineLoop.Frames(30);
+            OpenTool("Main/BuildButton", "Build/FloorsButton");
+            Apply("BuildingFloors", 1.5f, 1.5f, 3.5f, 2.5f);
+            OpenTool("Build/WallsButton");
             Click("BuildingWalls(Clone)/HeightDown"); // the Farm is one level high: walls one segment high
             Drag(1, 1, 4, 1);
             Drag(4, 1, 4, 3);
             Drag(4, 3, 1, 3);
             Drag(1, 3, 1, 1);
-            Click("BuildingWalls(Clone)/ConfirmButton");
-            EngineLoop.Frames(30);
+            Confirm("BuildingWalls");
             Assert.Equal(0, Map.Rooms.GetRoomCount()); // open to the sky
 
             Assert.True(InputAction.Find("BuildMode/HeightChange").Perform(1f)); // the grid one level up: the ceiling
-            Click("BuildModeToolbar(Clone)/Build/FloorsButton");
-            EngineLoop.Frames(30);
-            Drag(2.5f, 2.5f, 4.5f, 3.5f); // seen from the camera, one tile back at that height
-            Click("BuildingFloors(Clone)/ConfirmButton");
-            EngineLoop.Frames(30);
+            OpenTool("Build/FloorsButton");
+            Apply("BuildingFloors", 2.5f, 2.5f, 4.5f, 3.5f); // seen from the camera, one tile back at that height
 
             Assert.Equal(10, Map.Walls.GridEntityWall.GetAllSegments().Count());
             Assert.Equal(12, Map.Floor.GridFloorSaved.GetAll().Count());
@@ -140,7 +101,7 @@ namespace Moonfrost.Tests
             Assert.True(InputAction.Find("BuildMode/HeightChange").Perform(1f));
             EngineLoop.Frames(1);
             Assert.Equal(1, heightControls.MaxHeight);
-            Assert.Equal("1", GameObject.Find("BuildModeViewControls(Clone)").transform.Find("Height").GetComponent<TMPro.TMP_Text>().text);
+            Assert.Equal("1", Text("BuildModeViewControls(Clone)/Height"));
             Click("BuildModeViewControls(Clone)/HeightDown");
             Assert.Equal(0, heightControls.MaxHeight);
 
@@ -153,29 +114,20 @@ namespace Moonfrost.Tests
         public void AChairFromTheBuildInventoryIsPlacedAtThePointedTile()
         {
             var buildInventory = ServiceLocator.Active.Get<PlayerProfile>().BuildInventory;
-            Click("BuildModeButtons(Clone)/InventoryButton");
-            RunUntil(() => GameObject.Find("DecorationSelection(Clone)") != null);
-            var slot = GameObject.Find("DecorationSelection(Clone)").transform.Find("Slots/HotbarSlot(Clone)").GetComponent<UnityEngine.EventSystems.IPointerDownHandler>();
-            slot.OnPointerDown(null); // the player's click on the slot
-            EngineLoop.Frames(5);
-            Point(5.5f, 5.5f);
-            Key("BuildMode/MouseClick");
+            PlaceChair();
             EngineLoop.Frames(5);
 
             Assert.NotNull(Map.MapObjectHosts.Items.Find("WoodenChair_World(Clone)"));
-            Assert.Equal(1, buildInventory.GetItemQuantityInInventory("f9c1350b35179490ed36a6a0dd6850db"));
+            Assert.Equal(1, buildInventory.GetItemQuantityInInventory(Chair));
         }
 
         [Fact]
         public void TheFloorSkinListOffersOnlyTheUnlockedSkins()
         {
-            Click("BuildModeToolbar(Clone)/Main/BuildButton");
-            Click("BuildModeToolbar(Clone)/Build/FloorsButton");
-            EngineLoop.Frames(30);
-            Click("BuildingFloors(Clone)/SkinButton");
-            EngineLoop.Frames(30);
+            OpenTool("Main/BuildButton", "Build/FloorsButton");
+            OpenSkins("BuildingFloors");
 
-            Transform content = GameObject.Find("FloorSkinList(Clone)").transform.Find("Grid/Content");
+            Transform content = Find("FloorSkinList(Clone)/Grid/Content");
             var names = content.GetComponentsInChildren<TMPro.TMP_Text>().Select(t => t.text).ToArray();
             Assert.Equal(new[] { "Wood floor", "Stone floor" }, names); // Marble is locked
             Click("FloorSkinList(Clone)/Grid/Content/Item(Clone)");
@@ -186,26 +138,13 @@ namespace Moonfrost.Tests
         [Fact]
         public void RepaintingThisSessionsWoodFloorsWithStoneCostsTheDifference()
         {
-            Click("BuildModeToolbar(Clone)/Main/BuildButton");
-            Click("BuildModeToolbar(Clone)/Build/FloorsButton");
-            EngineLoop.Frames(30);
-            Click("BuildingFloors(Clone)/SkinButton");
-            EngineLoop.Frames(30);
-            Click("FloorSkinList(Clone)/Grid/Content/Item(Clone)"); // Wood, the current skin, listed first
-            Drag(1.5f, 1.5f, 3.5f, 2.5f);
-            Click("BuildingFloors(Clone)/ConfirmButton");
-            EngineLoop.Frames(30);
-            Click("BuildModeToolbar(Clone)/BackButton");
-            Click("BuildModeToolbar(Clone)/Main/PaintButton");
-            Click("BuildModeToolbar(Clone)/Paint/FloorsButton");
-            EngineLoop.Frames(30);
-            Click("PaintingFloors(Clone)/SkinButton");
-            EngineLoop.Frames(30);
-            Click("FloorSkinList(Clone)/Grid/Content/Item(Clone)"); // now both loaded, in unlocked order: Stone first
+            OpenTool("Main/BuildButton", "Build/FloorsButton");
+            PickFirstSkin("BuildingFloors", "FloorSkinList"); // Wood, the current skin, listed first
+            Apply("BuildingFloors", 1.5f, 1.5f, 3.5f, 2.5f);
+            OpenTool("BackButton", "Main/PaintButton", "Paint/FloorsButton");
+            PickFirstSkin("PaintingFloors", "FloorSkinList"); // now both loaded, in unlocked order: Stone first
             EngineLoop.Frames(5);
-            Drag(1.5f, 1.5f, 2.5f, 2.5f);
-            Click("PaintingFloors(Clone)/ConfirmButton");
-            EngineLoop.Frames(30);
+            Apply("PaintingFloors", 1.5f, 1.5f, 2.5f, 2.5f);
 
             Assert.Equal(4, Map.Floor.GridFloorSaved.GetAll().Count(f => f.FloorSkin == "Stone"));
             Assert.Equal(84, Coins); // 88 after building; Stone (3) over this session's Wood (2) costs 1 a tile
@@ -214,29 +153,14 @@ namespace Moonfrost.Tests
         [Fact]
         public void DemolishingThisSessionsFloorsAndWallsRemovesThemAndRefundsTheirCost()
         {
-            Click("BuildModeToolbar(Clone)/Main/BuildButton");
-            Click("BuildModeToolbar(Clone)/Build/FloorsButton");
-            EngineLoop.Frames(30);
-            Drag(1.5f, 1.5f, 3.5f, 2.5f);
-            Click("BuildingFloors(Clone)/ConfirmButton");
-            EngineLoop.Frames(30);
-            Click("BuildModeToolbar(Clone)/Build/WallsButton");
-            EngineLoop.Frames(30);
+            OpenTool("Main/BuildButton", "Build/FloorsButton");
+            Apply("BuildingFloors", 1.5f, 1.5f, 3.5f, 2.5f);
+            OpenTool("Build/WallsButton");
             Click("BuildingWalls(Clone)/HeightDown");
-            Drag(1, 4, 4, 4);
-            Click("BuildingWalls(Clone)/ConfirmButton");
-            EngineLoop.Frames(30);
+            Apply("BuildingWalls", 1, 4, 4, 4);
             Click("BuildModeToolbar(Clone)/BackButton");
-            Click("BuildModeToolbar(Clone)/Main/DemolishButton");
-            EngineLoop.Frames(30);
-            Drag(1.5f, 1.5f, 2.5f, 1.5f);
-            Click("Demolishing(Clone)/ConfirmButton");
-            EngineLoop.Frames(30);
-            Click("BuildModeToolbar(Clone)/Main/DemolishButton");
-            EngineLoop.Frames(30);
-            Drag(1.5f, 4f, 2.5f, 4f);
-            Click("Demolishing(Clone)/ConfirmButton");
-            EngineLoop.Frames(30);
+            Demolish(1.5f, 1.5f, 2.5f, 1.5f);
+            Demolish(1.5f, 4f, 2.5f, 4f);
 
             Assert.Equal(4, Map.Floor.GridFloorSaved.GetAll().Count());
             Assert.Equal(1, Map.Walls.GridEntityWall.GetAllSegments().Count());
@@ -247,62 +171,39 @@ namespace Moonfrost.Tests
         public void APlacedChairIsPickedUpTurnedMovedAndStoredBackWithTheDeleteKey()
         {
             var buildInventory = ServiceLocator.Active.Get<PlayerProfile>().BuildInventory;
-            Click("BuildModeButtons(Clone)/InventoryButton");
-            RunUntil(() => GameObject.Find("DecorationSelection(Clone)") != null);
-            GameObject.Find("DecorationSelection(Clone)").transform.Find("Slots/HotbarSlot(Clone)").GetComponent<UnityEngine.EventSystems.IPointerDownHandler>().OnPointerDown(null);
-            EngineLoop.Frames(5);
-            Point(5.5f, 5.5f);
-            Key("BuildMode/MouseClick");
-            Key("BuildMode/Cancel");
-            EngineLoop.Frames(5);
+            PlaceChair();
+            Perform("BuildMode/Cancel", 6);
             Transform chair = Map.MapObjectHosts.Items.Find("WoodenChair_World(Clone)");
             Vector3 placedAt = chair.position;
 
             var rotation = chair.GetComponent<Moonfrost.Items.StaticItem>().Rotation;
 
-            Point(placedAt.x, placedAt.z); // click the chair: it is picked up
-            Key("BuildMode/MouseClick");
-            Key("BuildMode/RotateItem");
-            Point(2.5f, 4.5f);
-            Key("BuildMode/MouseClick");
+            ClickTile(placedAt.x, placedAt.z); // click the chair: it is picked up
+            Perform("BuildMode/RotateItem", 1);
+            ClickTile(2.5f, 4.5f);
             EngineLoop.Frames(5);
             chair = Map.MapObjectHosts.Items.Find("WoodenChair_World(Clone)"); // placed anew
             Assert.NotEqual(placedAt, chair.position);
             Assert.NotEqual(rotation, chair.GetComponent<Moonfrost.Items.StaticItem>().Rotation);
 
-            Point(chair.position.x, chair.position.z);
-            Key("BuildMode/MouseClick");
+            ClickTile(chair.position.x, chair.position.z);
             EngineLoop.Frames(5);
-            Key("BuildMode/Delete");
-            EngineLoop.Frames(5);
+            Perform("BuildMode/Delete", 6);
             Assert.Null(Map.MapObjectHosts.Items.Find("WoodenChair_World(Clone)"));
-            Assert.Equal(2, buildInventory.GetItemQuantityInInventory("f9c1350b35179490ed36a6a0dd6850db"));
+            Assert.Equal(2, buildInventory.GetItemQuantityInInventory(Chair));
         }
 
         [Fact]
         public void PaintingAWallWithBrickChangesItsSegmentsSkin()
         {
-            Click("BuildModeToolbar(Clone)/Main/BuildButton");
-            Click("BuildModeToolbar(Clone)/Build/WallsButton");
-            EngineLoop.Frames(30);
-            Click("BuildingWalls(Clone)/SkinButton");
-            EngineLoop.Frames(30);
-            Click("WallSkinList(Clone)/Grid/Content/Item(Clone)"); // BuildMode, the current skin, listed first
+            OpenTool("Main/BuildButton", "Build/WallsButton");
+            PickFirstSkin("BuildingWalls", "WallSkinList"); // BuildMode, the current skin, listed first
             Click("BuildingWalls(Clone)/HeightDown");
-            Drag(1, 1, 4, 1);
-            Click("BuildingWalls(Clone)/ConfirmButton");
-            EngineLoop.Frames(30);
-            Click("BuildModeToolbar(Clone)/BackButton");
-            Click("BuildModeToolbar(Clone)/Main/PaintButton");
-            Click("BuildModeToolbar(Clone)/Paint/WallsButton");
-            EngineLoop.Frames(30);
-            Click("PaintingWalls(Clone)/SkinButton");
-            EngineLoop.Frames(30);
-            Click("WallSkinList(Clone)/Grid/Content/Item(Clone)"); // Brick
+            Apply("BuildingWalls", 1, 1, 4, 1);
+            OpenTool("BackButton", "Main/PaintButton", "Paint/WallsButton");
+            PickFirstSkin("PaintingWalls", "WallSkinList"); // Brick
             EngineLoop.Frames(5);
-            Drag(1.5f, 1f, 3.5f, 1f);
-            Click("PaintingWalls(Clone)/ConfirmButton");
-            EngineLoop.Frames(30);
+            Apply("PaintingWalls", 1.5f, 1f, 3.5f, 1f);
 
             Assert.Equal(3, Map.Walls.GridEntityWall.GetAllSegments().Count(w => w.WallSkin == "Brick"));
             Assert.Equal(94, Coins);
@@ -312,89 +213,99 @@ namespace Moonfrost.Tests
         public void DemolishingAPlacedChairStoresItBackInTheBuildInventory()
         {
             var buildInventory = ServiceLocator.Active.Get<PlayerProfile>().BuildInventory;
-            Click("BuildModeButtons(Clone)/InventoryButton");
-            RunUntil(() => GameObject.Find("DecorationSelection(Clone)") != null);
-            GameObject.Find("DecorationSelection(Clone)").transform.Find("Slots/HotbarSlot(Clone)").GetComponent<UnityEngine.EventSystems.IPointerDownHandler>().OnPointerDown(null);
-            EngineLoop.Frames(5);
-            Point(5.5f, 5.5f);
-            Key("BuildMode/MouseClick");
-            Key("BuildMode/Cancel");
-            EngineLoop.Frames(5);
+            PlaceChair();
+            Perform("BuildMode/Cancel", 6);
             Vector3 chair = Map.MapObjectHosts.Items.Find("WoodenChair_World(Clone)").position;
-            Click("BuildModeToolbar(Clone)/Main/DemolishButton");
-            EngineLoop.Frames(30);
-            Drag(chair.x, chair.z, chair.x, chair.z);
-            Click("Demolishing(Clone)/ConfirmButton");
-            EngineLoop.Frames(30);
+            Demolish(chair.x, chair.z, chair.x, chair.z);
 
             Assert.Null(Map.MapObjectHosts.Items.Find("WoodenChair_World(Clone)"));
-            Assert.Equal(2, buildInventory.GetItemQuantityInInventory("f9c1350b35179490ed36a6a0dd6850db"));
+            Assert.Equal(2, buildInventory.GetItemQuantityInInventory(Chair));
         }
 
         [Fact]
         public void ADoorGoesIntoAWallForFiveCoinsAndNotOntoOpenGround()
         {
-            Click("BuildModeToolbar(Clone)/Main/BuildButton");
-            Click("BuildModeToolbar(Clone)/Build/WallsButton");
-            EngineLoop.Frames(30);
+            OpenTool("Main/BuildButton", "Build/WallsButton");
             Click("BuildingWalls(Clone)/HeightDown");
-            Drag(1, 1, 4, 1);
-            Click("BuildingWalls(Clone)/ConfirmButton");
-            EngineLoop.Frames(30);
-            Click("BuildModeToolbar(Clone)/Build/DoorsButton");
-            EngineLoop.Frames(30);
+            Apply("BuildingWalls", 1, 1, 4, 1);
+            OpenTool("Build/DoorsButton");
 
-            Point(5.5f, 5.5f);
-            Key("BuildMode/MouseClick");
-            Transform toasts = GameObject.Find("GameplayNotifications(Clone)").transform.Find("Container");
+            ClickTile(5.5f, 5.5f);
+            Transform toasts = Find("GameplayNotifications(Clone)/Container");
             Assert.Equal(1, toasts.childCount);
             Assert.Equal(97, Coins);
 
-            Point(2.5f, 1f);
-            Key("BuildMode/MouseClick");
+            ClickTile(2.5f, 1f);
             EngineLoop.Frames(5);
             Assert.NotNull(Map.MapObjectHosts.Items.Find("WoodenDoor_World(Clone)"));
             Assert.Equal(92, Coins);
         }
 
+        /// <summary>Clicks the toolbar's buttons in turn (paths under BuildModeToolbar), then lets the tool open.</summary>
+        private static void OpenTool(params string[] buttons)
+        {
+            foreach (string button in buttons)
+            {
+                Click("BuildModeToolbar(Clone)/" + button);
+            }
+            EngineLoop.Frames(30);
+        }
+
+        private static void OpenSkins(string tool)
+        {
+            Click(tool + "(Clone)/SkinButton");
+            EngineLoop.Frames(30);
+        }
+
+        private static void PickFirstSkin(string tool, string list)
+        {
+            OpenSkins(tool);
+            Click(list + "(Clone)/Grid/Content/Item(Clone)");
+        }
+
         /// <summary>The player's drag: point at one tile, press, point at another, release.</summary>
         private static void Drag(float x0, float z0, float x1, float z1)
         {
-            Point(x0, z0);
-            Key("BuildMode/MousePress");
-            Point(x1, z1);
+            Point(x0, z0, "BuildMode/Point");
+            Perform("BuildMode/MousePress", 1);
+            Point(x1, z1, "BuildMode/Point");
             EngineLoop.Frames(5);
-            Key("BuildMode/MouseRelease");
-            EngineLoop.Frames(10);
+            Perform("BuildMode/MouseRelease", 11);
         }
 
-        private static void Point(float x, float z)
+        private static void Confirm(string tool, int frames = 30)
         {
-            Vector3 screen = Camera.main.WorldToScreenPoint(new Vector3(x, 0f, z));
-            Mouse.current.position.value = new Vector2(screen.x, screen.y);
-            InputAction.Find("BuildMode/Point").Press(new Vector2(screen.x, screen.y));
-            PlayerLoopRunner.RunFrame();
+            Click(tool + "(Clone)/ConfirmButton");
+            EngineLoop.Frames(frames);
         }
 
-        private static void Key(string action)
+        /// <summary>Drags over the tiles and confirms the open tool (e.g. BuildingFloors).</summary>
+        private static void Apply(string tool, float x0, float z0, float x1, float z1, int frames = 30)
         {
-            Assert.True(InputAction.Find(action).Perform());
-            PlayerLoopRunner.RunFrame();
+            Drag(x0, z0, x1, z1);
+            Confirm(tool, frames);
         }
 
-        private static void RunUntil(Func<bool> done, int maxFrames = 3000)
+        private static void Demolish(float x0, float z0, float x1, float z1)
         {
-            for (int i = 0; i < maxFrames && !done(); i++)
-            {
-                PlayerLoopRunner.RunFrame();
-            }
-            Assert.True(done(), "not reached in " + maxFrames + " frames");
+            OpenTool("Main/DemolishButton");
+            Apply("Demolishing", x0, z0, x1, z1);
         }
 
-        private static void Click(string path)
+        private static void ClickTile(float x, float z)
         {
-            GameObject.Find(path.Substring(0, path.IndexOf('/'))).transform.Find(path.Substring(path.IndexOf('/') + 1)).GetComponent<Button>().onClick.Invoke();
-            PlayerLoopRunner.RunFrame();
+            Point(x, z, "BuildMode/Point");
+            Perform("BuildMode/MouseClick", 1);
+        }
+
+        /// <summary>Picks the build inventory's first slot (the chair) and puts it down at (5.5, 5.5).</summary>
+        private static void PlaceChair()
+        {
+            Click("BuildModeButtons(Clone)/InventoryButton");
+            RunUntil(() => GameObject.Find("DecorationSelection(Clone)") != null);
+            Find("DecorationSelection(Clone)/Slots/HotbarSlot(Clone)").GetComponent<IPointerDownHandler>().OnPointerDown(null); // the player's click on the slot
+            EngineLoop.Frames(5);
+            ClickTile(5.5f, 5.5f);
         }
     }
 }

@@ -117,18 +117,18 @@ namespace Moonfrost.Tests
             EngineLoop.Frames(frames);
         }
 
-        /// <summary>Moves the pointer over a world position (Player/Point), runs a frame; returns the screen position.</summary>
-        protected static Vector2 Point(Vector3 world)
+        /// <summary>Moves the pointer over a world position (<paramref name="action"/>), runs a frame; returns the screen position.</summary>
+        protected static Vector2 Point(Vector3 world, string action = "Player/Point")
         {
             Vector3 screen = Camera.main.WorldToScreenPoint(world);
             var position = new Vector2(screen.x, screen.y);
             Mouse.current.position.value = position;
-            InputAction.Find("Player/Point").Press(position);
+            InputAction.Find(action).Press(position);
             EngineLoop.Frames(1);
             return position;
         }
 
-        protected static Vector2 Point(float x, float z) => Point(new Vector3(x, 0f, z));
+        protected static Vector2 Point(float x, float z, string action = "Player/Point") => Point(new Vector3(x, 0f, z), action);
 
         /// <summary>Presses the debug sheet's cell <paramref name="label"/> on the current page once it is there.</summary>
         protected static void Press(string label, string argument = null, int frames = 1)

@@ -25,6 +25,8 @@ namespace Moonfrost.Tests
             Directory.CreateDirectory(_dataPath);
             Application.persistentDataPath = _dataPath;
             PlayerLoopRunner.InstallContext();
+            // The wandering creatures and the weather roll the engine's random: one sequence a test, the same each run.
+            UnityEngine.Random.InitState(1);
         }
 
         public virtual void Dispose()

@@ -11,7 +11,7 @@ namespace Moonfrost.WorldMap
             plant = container?.Content as Plant;
             return plant != null && plant.PlantDefinition != null
                 && !string.IsNullOrEmpty(plant.PlantDefinition.RegrowthStageItemId)
-                && plant.DefinitionId == plant.PlantDefinition.RegrowthStageItemId;
+                && plant.Definition?.Id == plant.PlantDefinition.RegrowthStageItemId;
         }
 
         public static bool CanPlaceItemOverPlant(IContainer container)

@@ -51,6 +51,7 @@ namespace Moonfrost.Tests
             Point(2f, 6f);
             Key("Player/Use");
             RunUntil(() => statusItems.Find("TilledSoil(Clone)") != null, 300);
+            Assert.True(Vector3.Distance(statusItems.Find("TilledSoil(Clone)").position, new Vector3(2f, 0f, 6f)) < 0.01f);
             Assert.True(Vector3.Distance(CharacterPosition, new Vector3(2f, 0f, 6f)) <= 1.5f);
             EngineLoop.Frames(30); // the hoe's swing ends
 

@@ -8,16 +8,13 @@ namespace Moonfrost.Character.Actions.Commands
     {
         private const float DEFAULT_DISTANCE = 1.5f;
 
-        private readonly ITargetingDataReader _targetingDataReader;
-
         public UseCommand(ITarget target, BaseItem item) : base(target, item)
         {
         }
 
-        // The target is read again when the command runs (what is under the pointer then).
+        // The target is what is under the pointer when the command is made; the queue walks to it and uses the item on it.
         public UseCommand(ITargetingDataReader targetingDataReader, BaseItem item) : base(targetingDataReader.GetUseTarget(), item)
         {
-            _targetingDataReader = targetingDataReader;
         }
 
         public override Vector3 Position => Target != null ? Target.Position : Item.transform.position;
@@ -32,7 +29,7 @@ namespace Moonfrost.Character.Actions.Commands
 
         public override bool Execute(ICharacterCommandExecutor sender)
         {
-            ITarget target = _targetingDataReader?.GetUseTarget() ?? Target;
+            ITarget target = Target;
             bool valid = Item.IsUseValid(sender, target);
             Item.MarkUseAsSuccessful(valid);
             base.Execute(sender);

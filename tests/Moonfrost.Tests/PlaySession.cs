@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Moonfrost.Character;
 using Moonfrost.Services;
 using TMPro;
@@ -27,6 +28,9 @@ namespace Moonfrost.Tests
             PlayerLoopRunner.InstallContext();
             // The wandering creatures and the weather roll the engine's random: one sequence a test, the same each run.
             UnityEngine.Random.InitState(1);
+            // The wildlife service picks the rabbit's spawn tile with CALVAREN's list extension, whose System.Random is unseeded.
+            typeof(CALVAREN.RandomChoice.CollectionExtensions).GetField("Random", BindingFlags.NonPublic | BindingFlags.Static)
+                .SetValue(null, new System.Random(1));
         }
 
         public virtual void Dispose()

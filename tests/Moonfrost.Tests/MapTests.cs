@@ -33,6 +33,7 @@ namespace Moonfrost.Tests
             EngineLoop.Run(ServiceLocator.Active.Register(network));
             network.SetGameOffline();
             EngineLoop.Run(ServiceLocator.Active.Register(new EventBus()));
+            EngineLoop.Run(ServiceLocator.Active.Register(new GraphicsConfigService()));
             EngineLoop.Run(ServiceLocator.Active.Register(new SaveManager()));
             EngineLoop.Run(new DataLoaderInitializer().InstallServices());
             _world = UnityEngine.Object.Instantiate(Addressables.LoadAssetAsync<GameObject>("Moonfrost/Gameplay/WorldState").WaitForCompletion());
@@ -96,6 +97,8 @@ namespace Moonfrost.Tests
             EngineLoop.Run(map.Walls.AddWallEntitySegments(walls));
 
             Assert.True(refreshed > 0);
+            // Each wall segment is built of two wall pieces, chosen by the wall pattern config.
+            Assert.Equal(8, map.MapObjectHosts.Walls.GetComponentsInChildren<Moonfrost.Items.WallItem>().Length);
             var room = Assert.Single(map.Rooms.GetAllRooms());
             Assert.Equal(DataRoomType.Inside, room.Type);
             Assert.True(map.Buildings.TryGetBuildingByRoomId(room.Id, out _));

@@ -96,6 +96,8 @@ namespace UnityEngine.SceneManagement
 
         private static LoadedScene Find(string nameOrPath)
         {
+            // A scene whose objects were all destroyed (the player quit) is gone.
+            s_scenes.RemoveAll(s => s.roots.Count > 0 && s.roots.TrueForAll(r => r == null));
             return s_scenes.Find(s => s.path == nameOrPath || s.name == nameOrPath);
         }
 

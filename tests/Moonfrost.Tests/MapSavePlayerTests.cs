@@ -14,14 +14,14 @@ using Object = UnityEngine.Object;
 
 namespace Moonfrost.Tests
 {
-    // Quit and start again in one process, as the player does with `quit` and a second run.
+    // The map and save jobs driven as the player does; quitting and starting again happen in one process.
     [Collection("ServiceLocator")]
-    public sealed class SavePlayerTests : IDisposable
+    public sealed class MapSavePlayerTests : IDisposable
     {
         private readonly string _dataPath = Path.Combine(Path.GetTempPath(), "moonfrost-saveplay-" + Guid.NewGuid().ToString("N"));
         private string SaveFolder => Path.Combine(_dataPath, "default0");
 
-        public SavePlayerTests()
+        public MapSavePlayerTests()
         {
             Directory.CreateDirectory(_dataPath);
             Application.persistentDataPath = _dataPath;
@@ -76,6 +76,24 @@ namespace Moonfrost.Tests
             RunUntil(() => GameObject.Find("InfographicScreen(Clone)") != null);
         }
 
+        [Fact]
+        public void InteractingWithTheCaveEntranceChangesToTheCaveAndItsExitLeadsBack()
+        {
+            StartOffline(firstTime: true);
+            MapLoader loader = ServiceLocator.Active.Get<MapLoader>();
+
+            PointAt(3f, 0f);
+            InputAction.Find("Player/Interact").Perform();
+            RunUntil(() => loader.MapToUse != null && loader.MapToUse.InfoMap.Id == "Cave" && loader.MapToUse.MapObjectHosts.Items.Find("CaveExit_World(Clone)") != null);
+            EngineLoop.Frames(1);
+            Assert.Null(GameObject.Find("Farm(Clone)"));
+
+            EngineLoop.Frames(60);
+            PointAt(1f, 1f);
+            InputAction.Find("Player/Interact").Perform();
+            RunUntil(() => loader.MapToUse != null && loader.MapToUse.InfoMap.Id == "Farm");
+        }
+
         private static GameObject Character => ServiceLocator.Active.Get<CharacterMaster>().CharacterGameObject;
 
         private static void Boot()
@@ -104,12 +122,17 @@ namespace Moonfrost.Tests
         {
             InputAction.Find(hotbar).Perform();
             EngineLoop.Frames(1);
+            PointAt(x, z);
+            InputAction.Find("Player/Use").Perform();
+            EngineLoop.Frames(30);
+        }
+
+        private static void PointAt(float x, float z)
+        {
             Vector3 screen = Camera.main.WorldToScreenPoint(new Vector3(x, 0f, z));
             Mouse.current.position.value = new Vector2(screen.x, screen.y);
             InputAction.Find("Player/Point").Press(new Vector2(screen.x, screen.y));
             EngineLoop.Frames(1);
-            InputAction.Find("Player/Use").Perform();
-            EngineLoop.Frames(30);
         }
 
         private static void Press(string label)

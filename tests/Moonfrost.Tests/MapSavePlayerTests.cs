@@ -52,6 +52,7 @@ namespace Moonfrost.Tests
             Application.Quit();
 
             StartOffline(firstTime: false);
+            Assert.Null(GameObject.Find("InfographicScreen(Clone)")); // the first-time flag came back
             Assert.True(Vector3.Distance(position, Character.transform.position) < 0.01f);
             Map map = ServiceLocator.Active.Get<MapLoader>().MapToUse;
             Assert.NotNull(map.MapObjectHosts.StatusItems.Find("TilledSoil(Clone)"));

@@ -69,6 +69,7 @@ namespace Moonfrost.Tests
             Assert.Equal("Farm", map.InfoMap.Id);
             Assert.NotNull(map.GetAreaAt(new GridEntitiesCoordinate(4, 0, 4)));
             Assert.Equal(2, map.Entities.PlantEntities.Instances.Count());
+            Assert.True(map.MapObjectHosts.Doodads.childCount > 0); // grass and flowers of the Grass terrain
         }
 
         [Fact]

@@ -90,7 +90,7 @@ namespace Moonfrost.Tests
             Click("BuildingFloors(Clone)/ConfirmButton");
             EngineLoop.Frames(10);
 
-            Transform toasts = GameObject.Find("GameplayNotifications(Clone)").transform.Find("Items");
+            Transform toasts = GameObject.Find("GameplayNotifications(Clone)").transform.Find("Container");
             Assert.Equal(1, toasts.childCount);
             Assert.Equal("BUILD_MODE_NOT_ENOUGH_RESOURCES", toasts.GetChild(0).GetComponentInChildren<TMPro.TMP_Text>().text);
             Assert.Empty(Map.Floor.GridFloorSaved.GetAll());

@@ -78,6 +78,7 @@ namespace Moonfrost.Tests
 
             Assert.Equal(6, Map.Floor.GridFloorSaved.GetAll().Count());
             Assert.Equal(88, Coins);
+            Assert.Equal(6, Map.Floor.GetAllFloorTileComponents().Length);
         }
 
         [Fact]
@@ -101,6 +102,11 @@ namespace Moonfrost.Tests
         public void WallsAroundAFloorWithAFloorAboveMakeARoom()
         {
             Click("BuildModeToolbar(Clone)/Main/BuildButton");
+            Click("BuildModeToolbar(Clone)/Build/FloorsButton");
+            EngineLoop.Frames(30);
+            Drag(1.5f, 1.5f, 3.5f, 2.5f);
+            Click("BuildingFloors(Clone)/ConfirmButton");
+            EngineLoop.Frames(30);
             Click("BuildModeToolbar(Clone)/Build/WallsButton");
             EngineLoop.Frames(30);
             Click("BuildingWalls(Clone)/HeightDown"); // the Farm is one level high: walls one segment high
@@ -109,11 +115,6 @@ namespace Moonfrost.Tests
             Drag(4, 3, 1, 3);
             Drag(1, 3, 1, 1);
             Click("BuildingWalls(Clone)/ConfirmButton");
-            EngineLoop.Frames(30);
-            Click("BuildModeToolbar(Clone)/Build/FloorsButton");
-            EngineLoop.Frames(30);
-            Drag(1.5f, 1.5f, 3.5f, 2.5f);
-            Click("BuildingFloors(Clone)/ConfirmButton");
             EngineLoop.Frames(30);
             Assert.Equal(0, Map.Rooms.GetRoomCount()); // open to the sky
 
@@ -182,12 +183,187 @@ namespace Moonfrost.Tests
             Assert.Null(GameObject.Find("FloorSkinList(Clone)"));
         }
 
+        [Fact]
+        public void RepaintingThisSessionsWoodFloorsWithStoneCostsTheDifference()
+        {
+            Click("BuildModeToolbar(Clone)/Main/BuildButton");
+            Click("BuildModeToolbar(Clone)/Build/FloorsButton");
+            EngineLoop.Frames(30);
+            Click("BuildingFloors(Clone)/SkinButton");
+            EngineLoop.Frames(30);
+            Click("FloorSkinList(Clone)/Grid/Content/Item(Clone)"); // Wood, the current skin, listed first
+            Drag(1.5f, 1.5f, 3.5f, 2.5f);
+            Click("BuildingFloors(Clone)/ConfirmButton");
+            EngineLoop.Frames(30);
+            Click("BuildModeToolbar(Clone)/BackButton");
+            Click("BuildModeToolbar(Clone)/Main/PaintButton");
+            Click("BuildModeToolbar(Clone)/Paint/FloorsButton");
+            EngineLoop.Frames(30);
+            Click("PaintingFloors(Clone)/SkinButton");
+            EngineLoop.Frames(30);
+            Click("FloorSkinList(Clone)/Grid/Content/Item(Clone)"); // now both loaded, in unlocked order: Stone first
+            EngineLoop.Frames(5);
+            Drag(1.5f, 1.5f, 2.5f, 2.5f);
+            Click("PaintingFloors(Clone)/ConfirmButton");
+            EngineLoop.Frames(30);
+
+            Assert.Equal(4, Map.Floor.GridFloorSaved.GetAll().Count(f => f.FloorSkin == "Stone"));
+            Assert.Equal(84, Coins); // 88 after building; Stone (3) over this session's Wood (2) costs 1 a tile
+        }
+
+        [Fact]
+        public void DemolishingThisSessionsFloorsAndWallsRemovesThemAndRefundsTheirCost()
+        {
+            Click("BuildModeToolbar(Clone)/Main/BuildButton");
+            Click("BuildModeToolbar(Clone)/Build/FloorsButton");
+            EngineLoop.Frames(30);
+            Drag(1.5f, 1.5f, 3.5f, 2.5f);
+            Click("BuildingFloors(Clone)/ConfirmButton");
+            EngineLoop.Frames(30);
+            Click("BuildModeToolbar(Clone)/Build/WallsButton");
+            EngineLoop.Frames(30);
+            Click("BuildingWalls(Clone)/HeightDown");
+            Drag(1, 4, 4, 4);
+            Click("BuildingWalls(Clone)/ConfirmButton");
+            EngineLoop.Frames(30);
+            Click("BuildModeToolbar(Clone)/BackButton");
+            Click("BuildModeToolbar(Clone)/Main/DemolishButton");
+            EngineLoop.Frames(30);
+            Drag(1.5f, 1.5f, 2.5f, 1.5f);
+            Click("Demolishing(Clone)/ConfirmButton");
+            EngineLoop.Frames(30);
+            Click("BuildModeToolbar(Clone)/Main/DemolishButton");
+            EngineLoop.Frames(30);
+            Drag(1.5f, 4f, 2.5f, 4f);
+            Click("Demolishing(Clone)/ConfirmButton");
+            EngineLoop.Frames(30);
+
+            Assert.Equal(4, Map.Floor.GridFloorSaved.GetAll().Count());
+            Assert.Equal(1, Map.Walls.GridEntityWall.GetAllSegments().Count());
+            Assert.Equal(91, Coins); // 100 - 12 - 3, then 2 tiles (4) and 2 wall segments (2) refunded
+        }
+
+        [Fact]
+        public void APlacedChairIsPickedUpTurnedMovedAndStoredBackWithTheDeleteKey()
+        {
+            var buildInventory = ServiceLocator.Active.Get<PlayerProfile>().BuildInventory;
+            Click("BuildModeButtons(Clone)/InventoryButton");
+            RunUntil(() => GameObject.Find("DecorationSelection(Clone)") != null);
+            GameObject.Find("DecorationSelection(Clone)").transform.Find("Slots/HotbarSlot(Clone)").GetComponent<UnityEngine.EventSystems.IPointerDownHandler>().OnPointerDown(null);
+            EngineLoop.Frames(5);
+            Point(5.5f, 5.5f);
+            Key("BuildMode/MouseClick");
+            Key("BuildMode/Cancel");
+            EngineLoop.Frames(5);
+            Transform chair = Map.MapObjectHosts.Items.Find("WoodenChair_World(Clone)");
+            Vector3 placedAt = chair.position;
+
+            var rotation = chair.GetComponent<Moonfrost.Items.StaticItem>().Rotation;
+
+            Point(placedAt.x, placedAt.z); // click the chair: it is picked up
+            Key("BuildMode/MouseClick");
+            Key("BuildMode/RotateItem");
+            Point(2.5f, 4.5f);
+            Key("BuildMode/MouseClick");
+            EngineLoop.Frames(5);
+            chair = Map.MapObjectHosts.Items.Find("WoodenChair_World(Clone)"); // placed anew
+            Assert.NotEqual(placedAt, chair.position);
+            Assert.NotEqual(rotation, chair.GetComponent<Moonfrost.Items.StaticItem>().Rotation);
+
+            Point(chair.position.x, chair.position.z);
+            Key("BuildMode/MouseClick");
+            EngineLoop.Frames(5);
+            Key("BuildMode/Delete");
+            EngineLoop.Frames(5);
+            Assert.Null(Map.MapObjectHosts.Items.Find("WoodenChair_World(Clone)"));
+            Assert.Equal(2, buildInventory.GetItemQuantityInInventory("f9c1350b35179490ed36a6a0dd6850db"));
+        }
+
+        [Fact]
+        public void PaintingAWallWithBrickChangesItsSegmentsSkin()
+        {
+            Click("BuildModeToolbar(Clone)/Main/BuildButton");
+            Click("BuildModeToolbar(Clone)/Build/WallsButton");
+            EngineLoop.Frames(30);
+            Click("BuildingWalls(Clone)/SkinButton");
+            EngineLoop.Frames(30);
+            Click("WallSkinList(Clone)/Grid/Content/Item(Clone)"); // BuildMode, the current skin, listed first
+            Click("BuildingWalls(Clone)/HeightDown");
+            Drag(1, 1, 4, 1);
+            Click("BuildingWalls(Clone)/ConfirmButton");
+            EngineLoop.Frames(30);
+            Click("BuildModeToolbar(Clone)/BackButton");
+            Click("BuildModeToolbar(Clone)/Main/PaintButton");
+            Click("BuildModeToolbar(Clone)/Paint/WallsButton");
+            EngineLoop.Frames(30);
+            Click("PaintingWalls(Clone)/SkinButton");
+            EngineLoop.Frames(30);
+            Click("WallSkinList(Clone)/Grid/Content/Item(Clone)"); // Brick
+            EngineLoop.Frames(5);
+            Drag(1.5f, 1f, 3.5f, 1f);
+            Click("PaintingWalls(Clone)/ConfirmButton");
+            EngineLoop.Frames(30);
+
+            Assert.Equal(3, Map.Walls.GridEntityWall.GetAllSegments().Count(w => w.WallSkin == "Brick"));
+            Assert.Equal(94, Coins);
+        }
+
+        [Fact]
+        public void DemolishingAPlacedChairStoresItBackInTheBuildInventory()
+        {
+            var buildInventory = ServiceLocator.Active.Get<PlayerProfile>().BuildInventory;
+            Click("BuildModeButtons(Clone)/InventoryButton");
+            RunUntil(() => GameObject.Find("DecorationSelection(Clone)") != null);
+            GameObject.Find("DecorationSelection(Clone)").transform.Find("Slots/HotbarSlot(Clone)").GetComponent<UnityEngine.EventSystems.IPointerDownHandler>().OnPointerDown(null);
+            EngineLoop.Frames(5);
+            Point(5.5f, 5.5f);
+            Key("BuildMode/MouseClick");
+            Key("BuildMode/Cancel");
+            EngineLoop.Frames(5);
+            Vector3 chair = Map.MapObjectHosts.Items.Find("WoodenChair_World(Clone)").position;
+            Click("BuildModeToolbar(Clone)/Main/DemolishButton");
+            EngineLoop.Frames(30);
+            Drag(chair.x, chair.z, chair.x, chair.z);
+            Click("Demolishing(Clone)/ConfirmButton");
+            EngineLoop.Frames(30);
+
+            Assert.Null(Map.MapObjectHosts.Items.Find("WoodenChair_World(Clone)"));
+            Assert.Equal(2, buildInventory.GetItemQuantityInInventory("f9c1350b35179490ed36a6a0dd6850db"));
+        }
+
+        [Fact]
+        public void ADoorGoesIntoAWallForFiveCoinsAndNotOntoOpenGround()
+        {
+            Click("BuildModeToolbar(Clone)/Main/BuildButton");
+            Click("BuildModeToolbar(Clone)/Build/WallsButton");
+            EngineLoop.Frames(30);
+            Click("BuildingWalls(Clone)/HeightDown");
+            Drag(1, 1, 4, 1);
+            Click("BuildingWalls(Clone)/ConfirmButton");
+            EngineLoop.Frames(30);
+            Click("BuildModeToolbar(Clone)/Build/DoorsButton");
+            EngineLoop.Frames(30);
+
+            Point(5.5f, 5.5f);
+            Key("BuildMode/MouseClick");
+            Transform toasts = GameObject.Find("GameplayNotifications(Clone)").transform.Find("Container");
+            Assert.Equal(1, toasts.childCount);
+            Assert.Equal(97, Coins);
+
+            Point(2.5f, 1f);
+            Key("BuildMode/MouseClick");
+            EngineLoop.Frames(5);
+            Assert.NotNull(Map.MapObjectHosts.Items.Find("WoodenDoor_World(Clone)"));
+            Assert.Equal(92, Coins);
+        }
+
         /// <summary>The player's drag: point at one tile, press, point at another, release.</summary>
         private static void Drag(float x0, float z0, float x1, float z1)
         {
             Point(x0, z0);
             Key("BuildMode/MousePress");
             Point(x1, z1);
+            EngineLoop.Frames(5);
             Key("BuildMode/MouseRelease");
             EngineLoop.Frames(10);
         }

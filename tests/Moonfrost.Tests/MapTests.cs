@@ -69,6 +69,7 @@ namespace Moonfrost.Tests
             Assert.Equal("Farm", map.InfoMap.Id);
             Assert.NotNull(map.GetAreaAt(new GridEntitiesCoordinate(4, 0, 4)));
             Assert.Equal(4, map.Entities.PlantEntities.Instances.Count());
+            Assert.True(map.MapObjectHosts.Doodads.childCount > 0); // grass and flowers of the Grass terrain
         }
 
         [Fact]
@@ -97,6 +98,8 @@ namespace Moonfrost.Tests
             EngineLoop.Run(map.Walls.AddWallEntitySegments(walls));
 
             Assert.True(refreshed > 0);
+            // Each wall segment is built of two wall pieces, chosen by the wall pattern config.
+            Assert.Equal(8, map.MapObjectHosts.Walls.GetComponentsInChildren<Moonfrost.Items.WallItem>().Length);
             var room = Assert.Single(map.Rooms.GetAllRooms());
             Assert.Equal(DataRoomType.Inside, room.Type);
             Assert.True(map.Buildings.TryGetBuildingByRoomId(room.Id, out _));

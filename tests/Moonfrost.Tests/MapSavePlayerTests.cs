@@ -83,7 +83,7 @@ namespace Moonfrost.Tests
             StartOffline(firstTime: true);
             MapLoader loader = ServiceLocator.Active.Get<MapLoader>();
 
-            PointAt(3f, 0f);
+            PointAt(6f, 0f);
             InputAction.Find("Player/Interact").Perform();
             RunUntil(() => loader.MapToUse != null && loader.MapToUse.InfoMap.Id == "Cave" && loader.MapToUse.MapObjectHosts.Items.Find("CaveExit_World(Clone)") != null);
             EngineLoop.Frames(1);

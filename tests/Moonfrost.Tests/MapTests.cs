@@ -109,6 +109,16 @@ namespace Moonfrost.Tests
         }
 
         [Fact]
+        public void FourWallsMeetingAtOneCornerEachGetTheirPieces()
+        {
+            var map = LoadFarm();
+            var cells = new[] { new GridFloorCoordinate(2, 0, 2), new GridFloorCoordinate(3, 0, 2), new GridFloorCoordinate(2, 0, 3), new GridFloorCoordinate(3, 0, 3) };
+            var walls = cells.SelectMany(MapTransforms.GetWallsAdjacentToFloor).Distinct().Select(p => new DataWallSegment(p, "Straight", "BuildMode")).ToArray();
+            EngineLoop.Run(map.Walls.AddWallEntitySegments(walls));
+            Assert.Equal(walls.Length * 2, map.MapObjectHosts.Walls.GetComponentsInChildren<Moonfrost.Items.WallItem>().Length);
+        }
+
+        [Fact]
         public void SavedMapReloadsTheSameWallsAndPlants()
         {
             var map = LoadFarm();

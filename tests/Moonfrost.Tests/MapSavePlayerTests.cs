@@ -1,40 +1,18 @@
-using System;
 using System.IO;
-using System.Linq;
 using Moonfrost.Character;
 using Moonfrost.Services;
 using Moonfrost.WorldMap;
-using UnityDebugSheet.Runtime.Core.Scripts;
 using UnityEngine;
-using UnityEngine.AddressableAssets;
 using UnityEngine.InputSystem;
-using UnityEngine.UI;
 using Xunit;
-using Object = UnityEngine.Object;
 
 namespace Moonfrost.Tests
 {
     // The map and save jobs driven as the player does; quitting and starting again happen in one process.
     [Collection("ServiceLocator")]
-    public sealed class MapSavePlayerTests : IDisposable
+    public sealed class MapSavePlayerTests : PlaySession
     {
-        private readonly string _dataPath = Path.Combine(Path.GetTempPath(), "moonfrost-saveplay-" + Guid.NewGuid().ToString("N"));
-        private string SaveFolder => Path.Combine(_dataPath, "default0");
-
-        public MapSavePlayerTests()
-        {
-            Directory.CreateDirectory(_dataPath);
-            Application.persistentDataPath = _dataPath;
-            PlayerLoopRunner.InstallContext();
-        }
-
-        public void Dispose()
-        {
-            ServiceLocator.Active?.DestroyAll();
-            PlayerLoopRunner.DestroyAll();
-            EngineLoop.Frames(1);
-            Directory.Delete(_dataPath, true);
-        }
+        private static string SaveFolder => Path.Combine(Application.persistentDataPath, "default0");
 
         [Fact]
         public void QuitSavesTheTilledTileThePlantedSeedAndThePositionAndTheNextStartRestoresThem()
@@ -73,7 +51,7 @@ namespace Moonfrost.Tests
             Application.Quit();
             Assert.Empty(Directory.GetFiles(SaveFolder));
 
-            Boot();
+            PlayOffline();
             RunUntil(() => GameObject.Find("InfographicScreen(Clone)") != null);
         }
 
@@ -83,39 +61,27 @@ namespace Moonfrost.Tests
             StartOffline(firstTime: true);
             MapLoader loader = ServiceLocator.Active.Get<MapLoader>();
 
-            PointAt(6f, 0f);
-            InputAction.Find("Player/Interact").Perform();
+            InteractWith(6f, 0f);
             RunUntil(() => loader.MapToUse != null && loader.MapToUse.InfoMap.Id == "Cave" && loader.MapToUse.MapObjectHosts.Items.Find("CaveExit_World(Clone)") != null);
             EngineLoop.Frames(1);
             Assert.Null(GameObject.Find("Farm(Clone)"));
 
             EngineLoop.Frames(60);
-            PointAt(1f, 1f);
-            InputAction.Find("Player/Interact").Perform();
+            InteractWith(1f, 1f);
             RunUntil(() => loader.MapToUse != null && loader.MapToUse.InfoMap.Id == "Farm");
         }
 
-        private static GameObject Character => ServiceLocator.Active.Get<CharacterMaster>().CharacterGameObject;
+        private static GameObject Character => ServiceLocator.Active.Get<CharacterMaster>()?.CharacterGameObject;
 
-        private static void Boot()
+        private void StartOffline(bool firstTime)
         {
-            Object.Instantiate(Addressables.LoadAssetAsync<GameObject>("Moonfrost/Boot").WaitForCompletion());
-            RunUntil(() => GameObject.Find("StartScreen(Clone)") != null);
-            Click("StartScreen(Clone)/EmailInput/PlayOfflineButton");
-        }
-
-        private static void StartOffline(bool firstTime)
-        {
-            Boot();
             if (firstTime)
             {
-                RunUntil(() => GameObject.Find("InfographicScreen(Clone)") != null);
-                Click("InfographicScreen(Clone)/CloseButton");
-                RunUntil(() => GameObject.Find("CharacterSelection(Clone)") != null);
-                Click("CharacterSelection(Clone)/Characters/Farmer");
-                Click("CharacterSelection(Clone)/ConfirmButton");
+                StartSession();
+                return;
             }
-            RunUntil(() => ServiceLocator.Active.Get<CharacterMaster>()?.CharacterGameObject != null);
+            PlayOffline();
+            RunUntil(() => Character != null);
             EngineLoop.Frames(30);
         }
 
@@ -123,38 +89,15 @@ namespace Moonfrost.Tests
         {
             InputAction.Find(hotbar).Perform();
             EngineLoop.Frames(1);
-            PointAt(x, z);
+            Point(x, z);
             InputAction.Find("Player/Use").Perform();
             EngineLoop.Frames(30);
         }
 
-        private static void PointAt(float x, float z)
+        private static void InteractWith(float x, float z)
         {
-            Vector3 screen = Camera.main.WorldToScreenPoint(new Vector3(x, 0f, z));
-            Mouse.current.position.value = new Vector2(screen.x, screen.y);
-            InputAction.Find("Player/Point").Press(new Vector2(screen.x, screen.y));
-            EngineLoop.Frames(1);
-        }
-
-        private static void Press(string label)
-        {
-            DebugSheet.Instance.CurrentPage.Cells.First(c => c.Label == label).Press();
-            EngineLoop.Frames(1);
-        }
-
-        private static void RunUntil(Func<bool> done, int maxFrames = 3000)
-        {
-            for (int i = 0; i < maxFrames && !done(); i++)
-            {
-                PlayerLoopRunner.RunFrame();
-            }
-            Assert.True(done(), "not reached in " + maxFrames + " frames");
-        }
-
-        private static void Click(string path)
-        {
-            GameObject.Find(path.Substring(0, path.IndexOf('/'))).transform.Find(path.Substring(path.IndexOf('/') + 1)).GetComponent<Button>().onClick.Invoke();
-            PlayerLoopRunner.RunFrame();
+            Point(x, z);
+            InputAction.Find("Player/Interact").Perform();
         }
     }
 }

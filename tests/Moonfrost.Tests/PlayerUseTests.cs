@@ -1,67 +1,40 @@
-using System;
-using System.IO;
 using Moonfrost.Items.Data;
 using Moonfrost.PlayerData;
 using Moonfrost.Services;
 using Moonfrost.WorldMap;
 using UnityEngine;
-using UnityEngine.AddressableAssets;
 using UnityEngine.InputSystem;
-using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
 namespace Moonfrost.Tests
 {
     [Collection("ServiceLocator")]
-    public sealed class PlayerUseTests : IDisposable
+    public sealed class PlayerUseTests : PlaySession
     {
-        private readonly string _dataPath = Path.Combine(Path.GetTempPath(), "moonfrost-use-" + Guid.NewGuid().ToString("N"));
-
-        public PlayerUseTests()
-        {
-            Directory.CreateDirectory(_dataPath);
-            Application.persistentDataPath = _dataPath;
-            PlayerLoopRunner.InstallContext();
-        }
-
-        public void Dispose()
-        {
-            ServiceLocator.Active?.DestroyAll();
-            PlayerLoopRunner.DestroyAll();
-            EngineLoop.Frames(1);
-            Directory.Delete(_dataPath, true);
-        }
-
         [Fact]
         public void TheMoveActionWalksTheCharacterAndUseWithTheHoeTillsThePointedTile()
         {
-            var characterMaster = Boot();
-            Vector3 start = characterMaster.CharacterGameObject.transform.position;
+            StartSession();
+            Vector3 start = Master.CharacterGameObject.transform.position;
 
-            Walk(1f, 0f, 30);
-            Assert.True(Vector3.Distance(start, characterMaster.CharacterGameObject.transform.position) > 0.1f);
+            Walk(1f, 0f);
+            Assert.True(Vector3.Distance(start, Master.CharacterGameObject.transform.position) > 0.1f);
 
-            Assert.True(InputAction.Find("Player/Hotbar2").Perform());
-            EngineLoop.Frames(1);
-            Point(1f, 0f);
-            Assert.True(InputAction.Find("Player/Use").Perform());
-            EngineLoop.Frames(30);
+            Perform("Player/Hotbar2", 1);
+            UseOn(1f, 0f);
 
-            Transform statusItems = ServiceLocator.Active.Get<MapLoader>().MapToUse.MapObjectHosts.StatusItems;
-            Assert.NotNull(statusItems.Find("TilledSoil(Clone)"));
+            Assert.NotNull(Hosts.StatusItems.Find("TilledSoil(Clone)"));
         }
 
         [Fact]
         public void InteractHarvestsTheRipeCarrotAndItsLootIsPickedUpIntoTheInventory()
         {
-            Boot();
+            StartSession();
             int pickedUp = 0;
             ServiceLocator.Active.Get<EventBus>().Subscribe<GameEvent.ItemPickedUpEventArgs>(e => pickedUp++);
 
-            Point(1f, 1f);
-            Assert.True(InputAction.Find("Player/Interact").Perform());
-            EngineLoop.Frames(60);
+            InteractWith(1f, 1f);
 
             Assert.Equal(2, pickedUp);
             Assert.True(HasItem("fbe13719fd3abcd69c779141f9eb473e", 2));
@@ -70,19 +43,17 @@ namespace Moonfrost.Tests
         [Fact]
         public void ThePickaxeBreaksTheRockAndItsStonesArePickedUp()
         {
-            Boot();
-            var pickaxe = EngineLoop.Run(ServiceLocator.Active.Get<ItemDataService>().GetItemAccessor("c4f1d2a7b9e03856a1d4c7e2f9b06a31"));
-            ServiceLocator.Active.Get<PlayerProfile>().AutoInventory.GenerateItem(pickaxe, 1);
+            StartSession();
+            Give("c4f1d2a7b9e03856a1d4c7e2f9b06a31");
             EngineLoop.Frames(2);
             int destroyed = 0;
             ServiceLocator.Active.Get<EventBus>().Subscribe<GameEvent.ItemDestroyedEventArgs>(e => destroyed++);
 
-            Assert.True(InputAction.Find("Player/Hotbar5").Perform());
+            Perform("Player/Hotbar5", 0);
             Point(0f, 1f);
             for (int i = 0; i < 2; i++)
             {
-                Assert.True(InputAction.Find("Player/Use").Perform());
-                EngineLoop.Frames(30);
+                Perform("Player/Use", 30);
             }
             Assert.Equal(1, destroyed);
             EngineLoop.Frames(60);
@@ -92,50 +63,40 @@ namespace Moonfrost.Tests
         [Fact]
         public void TheHoeWearsOutWithEachUseAndBreaksAtZero()
         {
-            Boot();
-            Walk(1f, 0f, 30);
-            Assert.True(InputAction.Find("Player/Hotbar2").Perform());
-            EngineLoop.Frames(1);
+            StartSession();
+            Walk(1f, 0f);
+            Perform("Player/Hotbar2", 1);
             var wearout = (CALVAREN.Items.Data.WearoutData)Object.FindObjectOfType<Moonfrost.Items.Components.WearoutComponent>().GetPropertyDefinition();
             int before = wearout.DurabilityLeft;
 
-            Point(1f, 0f);
-            Assert.True(InputAction.Find("Player/Use").Perform());
-            EngineLoop.Frames(30);
+            UseOn(1f, 0f);
             Assert.Equal(before - 1, wearout.DurabilityLeft);
 
             wearout.DurabilityLeft = 1;
-            Point(0f, 0f);
-            Assert.True(InputAction.Find("Player/Use").Perform());
-            EngineLoop.Frames(30);
+            UseOn(0f, 0f);
             Assert.False(HasItem("9f30767cf9034d700cc35303a67b91a5", 1));
         }
 
         [Fact]
         public void TheEmptyWateringCanIsRefilledAtTheWaterTile()
         {
-            Boot();
-            Walk(1f, 1f, 30);
-            Assert.True(InputAction.Find("Player/Hotbar1").Perform());
-            EngineLoop.Frames(1);
+            StartSession();
+            Walk(1f, 1f);
+            Perform("Player/Hotbar1", 1);
             var can = (CALVAREN.Items.Data.ChargeData)Object.FindObjectOfType<Moonfrost.Items.Components.WaterRefillComponent>().GetPropertyDefinition();
             can.CurrentCharge = 0;
 
-            Point(3f, 0f);
-            Assert.True(InputAction.Find("Player/Use").Perform());
-            EngineLoop.Frames(30);
+            UseOn(3f, 0f);
             Assert.Equal(can.FullCharge, can.CurrentCharge);
         }
 
         [Fact]
         public void TheHarvestedBerryBushGoesBackToItsRegrowthStageAndRipensAgain()
         {
-            Boot();
-            Transform items = ServiceLocator.Active.Get<MapLoader>().MapToUse.MapObjectHosts.Items;
-            Walk(1f, 1f, 30);
-            Point(3f, 1f);
-            Assert.True(InputAction.Find("Player/Interact").Perform());
-            EngineLoop.Frames(60);
+            StartSession();
+            Transform items = Hosts.Items;
+            Walk(1f, 1f);
+            InteractWith(3f, 1f);
             Assert.NotNull(items.Find("BerryBush_Plant(Clone)"));
             Assert.Null(items.Find("BerryBushRipe_Plant(Clone)"));
             Assert.True(HasItem("7d789da3b02d4c5aa20fc1cc83319060", 2));
@@ -147,47 +108,39 @@ namespace Moonfrost.Tests
         [Fact]
         public void TheChainsawBurnsABiofuelPerCutIsRefusedWithoutAndTheCutBushRespawns()
         {
-            Boot();
-            var items = ServiceLocator.Active.Get<MapLoader>().MapToUse.MapObjectHosts.Items;
-            var data = ServiceLocator.Active.Get<ItemDataService>();
-            var inventory = ServiceLocator.Active.Get<PlayerProfile>().AutoInventory;
-            inventory.GenerateItem(EngineLoop.Run(data.GetItemAccessor("6091aca8d41c483aa917138bc89cda53")), 1);
-            inventory.GenerateItem(EngineLoop.Run(data.GetItemAccessor("04fdb0e0de2a498fa6882dcee15934e0")), 1);
-            Walk(1f, 1f, 30);
-            Point(3f, 1f);
-            Assert.True(InputAction.Find("Player/Interact").Perform());
-            EngineLoop.Frames(60);
+            StartSession();
+            Transform items = Hosts.Items;
+            Give("6091aca8d41c483aa917138bc89cda53");
+            Give("04fdb0e0de2a498fa6882dcee15934e0");
+            Walk(1f, 1f);
+            InteractWith(3f, 1f);
             Transform bush = items.Find("BerryBush_Plant(Clone)");
 
-            Assert.True(InputAction.Find("Player/Hotbar5").Perform());
-            Point(3f, 1f);
-            Assert.True(InputAction.Find("Player/Use").Perform());
-            EngineLoop.Frames(30);
+            Perform("Player/Hotbar5", 0);
+            UseOn(3f, 1f);
             Assert.True(bush == null);
             Transform respawned = items.Find("BerryBush_Plant(Clone)");
             Assert.NotNull(respawned);
             Assert.False(HasItem("04fdb0e0de2a498fa6882dcee15934e0", 1));
 
-            Assert.True(InputAction.Find("Player/Use").Perform());
-            EngineLoop.Frames(30);
+            Perform("Player/Use", 30);
             Assert.True(respawned != null);
         }
 
         [Fact]
         public void TheShovelFillsInTilledGroundButIsRefusedWhereSomethingGrows()
         {
-            Boot();
-            var shovel = EngineLoop.Run(ServiceLocator.Active.Get<ItemDataService>().GetItemAccessor("b0d5e2c7a41f4b6e9c38d1f07a2e5b94"));
-            ServiceLocator.Active.Get<PlayerProfile>().AutoInventory.GenerateItem(shovel, 1);
-            Transform statusItems = ServiceLocator.Active.Get<MapLoader>().MapToUse.MapObjectHosts.StatusItems;
-            Assert.True(InputAction.Find("Player/Hotbar2").Perform());
+            StartSession();
+            Give("b0d5e2c7a41f4b6e9c38d1f07a2e5b94");
+            Transform statusItems = Hosts.StatusItems;
+            Perform("Player/Hotbar2", 0);
             UseOn(1f, 0f);
             UseOn(0f, 0f);
-            Assert.True(InputAction.Find("Player/Hotbar3").Perform());
+            Perform("Player/Hotbar3", 0);
             UseOn(1f, 0f);
             Assert.Equal(2, Count(statusItems, "TilledSoil(Clone)"));
 
-            Assert.True(InputAction.Find("Player/Hotbar5").Perform());
+            Perform("Player/Hotbar5", 0);
             UseOn(1f, 0f);
             Assert.Equal(2, Count(statusItems, "TilledSoil(Clone)"));
             UseOn(0f, 0f);
@@ -197,12 +150,11 @@ namespace Moonfrost.Tests
         [Fact]
         public void TheSickleHarvestsTheTallGrassAndItsSeedsArePickedUp()
         {
-            Boot();
-            var sickle = EngineLoop.Run(ServiceLocator.Active.Get<ItemDataService>().GetItemAccessor("9c2f7e1ab4d84c56b0e3a9f1d62c7e05"));
-            ServiceLocator.Active.Get<PlayerProfile>().AutoInventory.GenerateItem(sickle, 1);
-            Transform items = ServiceLocator.Active.Get<MapLoader>().MapToUse.MapObjectHosts.Items;
-            Walk(1f, 1f, 30);
-            Assert.True(InputAction.Find("Player/Hotbar5").Perform());
+            StartSession();
+            Give("9c2f7e1ab4d84c56b0e3a9f1d62c7e05");
+            Transform items = Hosts.Items;
+            Walk(1f, 1f);
+            Perform("Player/Hotbar5", 0);
             UseOn(4f, 0f);
             EngineLoop.Frames(30);
 
@@ -210,11 +162,18 @@ namespace Moonfrost.Tests
             Assert.True(HasItem("ffa9c8d95f8cad3cf4e2aba4e79a2f6b", 11));
         }
 
+        private static MapObjectHosts Hosts => ServiceLocator.Active.Get<MapLoader>().MapToUse.MapObjectHosts;
+
         private static void UseOn(float x, float z)
         {
             Point(x, z);
-            Assert.True(InputAction.Find("Player/Use").Perform());
-            EngineLoop.Frames(30);
+            Perform("Player/Use", 30);
+        }
+
+        private static void InteractWith(float x, float z)
+        {
+            Point(x, z);
+            Perform("Player/Interact", 60);
         }
 
         private static int Count(Transform parent, string name)
@@ -227,57 +186,26 @@ namespace Moonfrost.Tests
             return count;
         }
 
-        private static Moonfrost.Character.CharacterMaster Boot()
-        {
-            Object.Instantiate(Addressables.LoadAssetAsync<GameObject>("Moonfrost/Boot").WaitForCompletion());
-            RunUntil(() => GameObject.Find("StartScreen(Clone)") != null);
-            Click("StartScreen(Clone)/EmailInput/PlayOfflineButton");
-            RunUntil(() => GameObject.Find("InfographicScreen(Clone)") != null);
-            Click("InfographicScreen(Clone)/CloseButton");
-            RunUntil(() => GameObject.Find("CharacterSelection(Clone)") != null);
-            Click("CharacterSelection(Clone)/Characters/Farmer");
-            Click("CharacterSelection(Clone)/ConfirmButton");
-            var characterMaster = ServiceLocator.Active.Get<Moonfrost.Character.CharacterMaster>();
-            RunUntil(() => characterMaster.CharacterGameObject != null);
-            EngineLoop.Frames(30);
-            return characterMaster;
-        }
-
-        private static void Walk(float x, float z, int frames)
+        private static void Walk(float x, float z)
         {
             InputAction move = InputAction.Find("Player/Move");
             Assert.True(move.Press(new Vector2(x, z)));
-            EngineLoop.Frames(frames);
+            EngineLoop.Frames(30);
             move.Release();
         }
 
-        private static void Point(float x, float z)
+        private static ClientItemAccessor Item(string itemId) => EngineLoop.Run(ServiceLocator.Active.Get<ItemDataService>().GetItemAccessor(itemId));
+
+        private static void Give(string itemId)
         {
-            Vector3 screen = Camera.main.WorldToScreenPoint(new Vector3(x, 0f, z));
-            Mouse.current.position.value = new Vector2(screen.x, screen.y);
-            InputAction.Find("Player/Point").Press(new Vector2(screen.x, screen.y));
-            EngineLoop.Frames(1);
+            var item = Item(itemId);
+            ServiceLocator.Active.Get<PlayerProfile>().AutoInventory.GenerateItem(item, 1);
         }
 
         private static bool HasItem(string itemId, int quantity)
         {
-            var item = EngineLoop.Run(ServiceLocator.Active.Get<ItemDataService>().GetItemAccessor(itemId));
+            var item = Item(itemId);
             return ServiceLocator.Active.Get<PlayerProfile>().AutoInventory.CheckInventoryHasItem(item, quantity);
-        }
-
-        private static void RunUntil(Func<bool> done, int maxFrames = 3000)
-        {
-            for (int i = 0; i < maxFrames && !done(); i++)
-            {
-                PlayerLoopRunner.RunFrame();
-            }
-            Assert.True(done(), "not reached in " + maxFrames + " frames");
-        }
-
-        private static void Click(string path)
-        {
-            GameObject.Find(path.Substring(0, path.IndexOf('/'))).transform.Find(path.Substring(path.IndexOf('/') + 1)).GetComponent<Button>().onClick.Invoke();
-            PlayerLoopRunner.RunFrame();
         }
     }
 }

@@ -193,9 +193,9 @@ namespace Moonfrost.Climates
             }
             if (activeProviders.Count == 0) yield break;  // Nothing to do
             
-            var map = ServiceLocator.Active.Get<MapLoader>().MapToUse;
             while (true)
             {
+                var map = ServiceLocator.Active.Get<MapLoader>().MapToUse;
                 foreach (var tagProvider in activeProviders)
                 {
                     if (_strength < tagProvider.StrengthThreshold) continue;

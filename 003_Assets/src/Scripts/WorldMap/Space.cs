@@ -212,34 +212,6 @@ namespace Moonfrost.WorldMap
             }
         }
 
-        private ITagContainer<PhysicalStateTag, PhysicalStateCollection> PhysicalStateContainer => this;
-        private ITagContainer<ObjectTypeTag, ObjectTypeCollection> ObjectTypeContainer => this;
-        private ITagContainer<MaterialTag, TagCollection<MaterialTag>> MaterialContainer => this;
-
-        bool ITagContainer.CompatibleWith(Tag tag)
-        {
-            return PhysicalStateContainer.ICompatibleWith(tag) || ObjectTypeContainer.ICompatibleWith(tag) ||
-                   MaterialContainer.ICompatibleWith(tag);
-        }
-
-        bool ITagContainer.AddTag(Tag tag)
-        {
-            return PhysicalStateContainer.IAddTag(tag) || ObjectTypeContainer.IAddTag(tag) ||
-                   MaterialContainer.IAddTag(tag);
-        }
-
-        bool ITagContainer.HasTag(Tag tag)
-        {
-            return PhysicalStateContainer.IHasTag(tag) || ObjectTypeContainer.IHasTag(tag) ||
-                   MaterialContainer.IHasTag(tag);
-        }
-
-        bool ITagContainer.RemoveTag(Tag tag)
-        {
-            return PhysicalStateContainer.IRemoveTag(tag) || ObjectTypeContainer.IRemoveTag(tag) ||
-                   MaterialContainer.IRemoveTag(tag);
-        }
-
         #endregion
     }
 }

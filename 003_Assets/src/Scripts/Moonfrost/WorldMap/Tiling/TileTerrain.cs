@@ -327,32 +327,11 @@ namespace Moonfrost.WorldMap.Tiling
             }
         }
 
-        private ITagContainer<PhysicalStateTag, PhysicalStateCollection> PhysicalStateContainer => this;
-        private ITagContainer<ObjectTypeTag, ObjectTypeCollection> ObjectTypeContainer => this;
-        private ITagContainer<MaterialTag, TagCollection<MaterialTag>> MaterialContainer => this;
-
+        // Public for callers holding a TileTerrain; it implements ITagContainer.HasTag, the rest of which ITerrainTagContainer holds.
         public bool HasTag(Tag tag)
         {
-            return PhysicalStateContainer.IHasTag(tag) || ObjectTypeContainer.IHasTag(tag) ||
-                   MaterialContainer.IHasTag(tag);
-        }
-
-        bool ITagContainer.CompatibleWith(Tag tag)
-        {
-            return PhysicalStateContainer.ICompatibleWith(tag) || ObjectTypeContainer.ICompatibleWith(tag) ||
-                   MaterialContainer.ICompatibleWith(tag);
-        }
-
-        bool ITagContainer.AddTag(Tag tag)
-        {
-            return PhysicalStateContainer.IAddTag(tag) || ObjectTypeContainer.IAddTag(tag) ||
-                   MaterialContainer.IAddTag(tag);
-        }
-
-        bool ITagContainer.RemoveTag(Tag tag)
-        {
-            return PhysicalStateContainer.IRemoveTag(tag) || ObjectTypeContainer.IRemoveTag(tag) ||
-                   MaterialContainer.IRemoveTag(tag);
+            return ((ITagContainer<PhysicalStateTag, PhysicalStateCollection>)this).IHasTag(tag) || ((ITagContainer<ObjectTypeTag, ObjectTypeCollection>)this).IHasTag(tag) ||
+                   ((ITagContainer<MaterialTag, TagCollection<MaterialTag>>)this).IHasTag(tag);
         }
 
         #endregion

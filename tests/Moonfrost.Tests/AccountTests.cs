@@ -1,6 +1,4 @@
 using System;
-using System.Net;
-using System.Net.Sockets;
 using Moonfrost.Network;
 using Moonfrost.Network.DataStructures;
 using Moonfrost.Network.MicroServices;
@@ -24,12 +22,7 @@ namespace Moonfrost.Tests
 
         public AccountTests()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            _server = new GameServer(port);
-            _server.Start();
+            _server = NetworkTests.StartServer();
             // The Moonfrost/Network/Config asset names the account server; it points at this one.
             _accountConfig = Addressables.LoadAssetAsync<NetworkConfiguration>(NetworkService.NETWORK_CONFIG_PATH).WaitForCompletion().AccountServiceConfig;
             _accountUrl = _accountConfig.accountServiceURL;

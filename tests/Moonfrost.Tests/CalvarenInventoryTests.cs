@@ -12,16 +12,18 @@ namespace Moonfrost.Tests
     {
         private readonly StorageItemLoader _loader = new StorageItemLoader();
 
-        private async Task<Inventory> ToolInventory(int slotCount)
+        private Task<Inventory> ToolInventory(int slotCount) => ToolInventory(_loader, slotCount);
+
+        internal static async Task<Inventory> ToolInventory(IItemAccessorLoader<ItemAccessor> loader, int slotCount)
         {
-            var inventory = new Inventory(_loader, new Inventory.InventoryConfig(true, false));
+            var inventory = new Inventory(loader, new Inventory.InventoryConfig(true, false));
             var data = new InventoryData();
             for (int i = 0; i < slotCount; i++)
             {
                 data.ItemList.Add(new ItemSlotModel());
             }
 
-            await inventory.RefreshData(data, _loader);
+            await inventory.RefreshData(data, loader);
             return inventory;
         }
 

@@ -13,18 +13,7 @@ namespace Moonfrost.Tests
     {
         private readonly ItemsLoader _loader = new ItemsLoader();
 
-        private async Task<Inventory> ToolInventory(int slotCount)
-        {
-            var inventory = new Inventory(_loader, new Inventory.InventoryConfig(true, false));
-            var data = new InventoryData();
-            for (int i = 0; i < slotCount; i++)
-            {
-                data.ItemList.Add(new ItemSlotModel());
-            }
-
-            await inventory.RefreshData(data, _loader);
-            return inventory;
-        }
+        private Task<Inventory> ToolInventory(int slotCount) => CalvarenInventoryTests.ToolInventory(_loader, slotCount);
 
         [Fact]
         public async Task SellingNeedsTheQuantityAndAFreeSlotForTheCurrency()

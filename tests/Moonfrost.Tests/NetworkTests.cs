@@ -26,12 +26,7 @@ namespace Moonfrost.Tests
 
         public NetworkTests()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            _server = new GameServer(port);
-            _server.Start();
+            _server = StartServer();
 
             // BootSetup.SetupServices' coroutine host and network service, then PostBootProcess's Activate; the config asset points at this server.
             ServiceLocator.Create();
@@ -43,6 +38,18 @@ namespace Moonfrost.Tests
             _network = ServiceLocator.Active.Get<NetworkService>();
             _network.Activate().Forget();
             Await(UniTask.WaitUntil(() => NetworkService.ACCOUNTS_API_URL == _server.BaseUrl));
+        }
+
+        // The server stand-in on a free port of this machine.
+        internal static GameServer StartServer()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            var server = new GameServer(port);
+            server.Start();
+            return server;
         }
 
         public void Dispose()

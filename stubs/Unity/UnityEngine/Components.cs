@@ -349,7 +349,6 @@ namespace UnityEngine
 
         public float orthographicSize { get => _orthographicSize; set => _orthographicSize = value; }
         public bool orthographic { get => _orthographic; set => _orthographic = value; }
-        public float fieldOfView { get => _fieldOfView; set => _fieldOfView = value; }
         public float nearClipPlane { get => _nearClipPlane; set => _nearClipPlane = value; }
         public float farClipPlane { get => _farClipPlane; set => _farClipPlane = value; }
         public float aspect => (float)Screen.width / Screen.height;
@@ -363,7 +362,7 @@ namespace UnityEngine
         public Vector3 WorldToViewportPoint(Vector3 position)
         {
             Vector3 local = transform.InverseTransformPoint(position);
-            float halfHeight = orthographic ? OrthoHalfHeight : Mathf.Max(local.z, 0.0001f) * Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
+            float halfHeight = orthographic ? OrthoHalfHeight : Mathf.Max(local.z, 0.0001f) * Mathf.Tan(_fieldOfView * 0.5f * Mathf.Deg2Rad);
             float halfWidth = halfHeight * aspect;
             return new Vector3(0.5f + local.x / (2f * halfWidth), 0.5f + local.y / (2f * halfHeight), local.z);
         }
@@ -384,7 +383,7 @@ namespace UnityEngine
                 Vector3 origin = transform.TransformPoint(new Vector3(vx * 2f * OrthoHalfHeight * aspect, vy * 2f * OrthoHalfHeight, 0f));
                 return new Ray(origin, transform.forward);
             }
-            float halfHeight = Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
+            float halfHeight = Mathf.Tan(_fieldOfView * 0.5f * Mathf.Deg2Rad);
             var dir = new Vector3(vx * 2f * halfHeight * aspect, vy * 2f * halfHeight, 1f);
             return new Ray(transform.position, transform.TransformDirection(dir));
         }

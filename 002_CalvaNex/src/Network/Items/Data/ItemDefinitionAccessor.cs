@@ -71,10 +71,10 @@ namespace CALVAREN.Items.Data
         public bool BlockRotationOnUse => Usage?.BlockRotationOnUse ?? false;
         public bool IsContinuous => Usage?.IsContinuous ?? false;
 
-        public uint ItemSellValue => Economics?.ItemSellValue ?? 0;
+        public uint ItemSellValue => Economics.ItemSellValue;
 
         public AreaShape AreaShape => Placement?.AreaShape;
-        public bool TargetsGround => Placement?.TargetsGround ?? false;
+        public bool TargetsGround => Placement.TargetsGround;
 
         #endregion
     }

@@ -201,6 +201,10 @@ namespace UnityPlayer
             {
                 line += $" <playing {audio.clip.name} {audio.volume:0.##}>";
             }
+            foreach (AudioSource audio in t.gameObject.GetComponents<AudioSource>().Where(a => a.oneShotClip != null))
+            {
+                line += $" <one-shot {audio.oneShotClip.name}>";
+            }
             if (t.gameObject.GetComponent<Button>() != null)
             {
                 string label = t.GetComponentsInChildren<TMP_Text>().Select(c => c.text).FirstOrDefault(s => !string.IsNullOrEmpty(s));
@@ -216,19 +220,28 @@ namespace UnityPlayer
             }
         }
 
-        /// <summary>The active GameObject at a path "Root/Child/Grandchild".</summary>
+        /// <summary>The active GameObject at a path "Root/Child/Grandchild"; a step "Name#N" is the N-th active object of that name.</summary>
         internal static GameObject Find(string path)
         {
-            string[] parts = path.Split('/', 2);
-            foreach (GameObject root in Roots().Where(r => r.name == parts[0]))
+            return Find(Roots().Select(r => r.transform), path.Split('/'), 0)?.gameObject
+                   ?? throw new ArgumentException($"no active object at {path}");
+        }
+
+        private static Transform Find(IEnumerable<Transform> among, string[] steps, int step)
+        {
+            string name = steps[step];
+            int hash = name.LastIndexOf('#');
+            int nth = hash > 0 && int.TryParse(name.Substring(hash + 1), out int n) ? n : 0;
+            IEnumerable<Transform> named = among.Where(t => t.gameObject.activeSelf && t.gameObject.name == (nth > 0 ? name.Substring(0, hash) : name));
+            foreach (Transform candidate in nth > 0 ? named.Skip(nth - 1).Take(1) : named)
             {
-                Transform found = parts.Length == 1 ? root.transform : root.transform.Find(parts[1]);
-                if (found != null && found.gameObject.activeInHierarchy)
+                Transform found = step + 1 == steps.Length ? candidate : Find(candidate.Cast<Transform>(), steps, step + 1);
+                if (found != null)
                 {
-                    return found.gameObject;
+                    return found;
                 }
             }
-            throw new ArgumentException($"no active object at {path}");
+            return null;
         }
 
         /// <summary>Sends a pointer click as the event system does: down, up and click to the object or its nearest parent with a down or click handler.</summary>

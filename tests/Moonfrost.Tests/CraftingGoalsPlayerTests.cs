@@ -80,6 +80,15 @@ namespace Moonfrost.Tests
             Assert.Equal((chairs + 1, 0), (profile.BuildInventory.GetItemQuantityInInventory(Chair), profile.ToolInventory.GetItemQuantityInInventory(Chair)));
             Assert.Equal("Collect wood", Text("GoalTracker(Clone)/Root/Task"));
 
+            // The goal's reward, the Wooden Chair Pair, is the recipe's second variant: 7 wood, 50 seconds, two chairs.
+            Click(Find("CraftingScreen(Clone)/Content/RecipePanel/Variants").GetChild(2)); // after the inactive template
+            Assert.Equal("50s", Text("CraftingScreen(Clone)/Content/RecipePanel/Info/Time"));
+            Click("CraftingScreen(Clone)/Content/RecipePanel/Actions/CraftButton");
+            RunUntil(() => Active("CraftingScreen(Clone)/Content/RecipePanel/Actions/ClaimButton"), 2000);
+            Click("CraftingScreen(Clone)/Content/RecipePanel/Actions/ClaimButton");
+            Assert.Equal((88, chairs + 3), (profile.ToolInventory.GetItemQuantityInInventory("f233a8f4362fe5c2fba429d6cc4fe2c0"),
+                profile.BuildInventory.GetItemQuantityInInventory(Chair)));
+
             // The Crafting page unlocks the rest.
             DebugSheet.Instance.PopPage(true);
             Press("Crafting");

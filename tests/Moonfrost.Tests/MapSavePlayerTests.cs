@@ -69,6 +69,13 @@ namespace Moonfrost.Tests
             EngineLoop.Frames(60);
             InteractWith(1f, 1f);
             RunUntil(() => loader.MapToUse != null && loader.MapToUse.InfoMap.Id == "Farm");
+
+            // Each map's scene took its dog and villager with it; the character and the HUD stay.
+            RunUntil(() => Object.FindObjectsOfType<Moonfrost.NPC>().Length > 0);
+            EngineLoop.Frames(30);
+            Assert.Single(Object.FindObjectsOfType<Moonfrost.Creatures.Pet>());
+            Assert.Single(Object.FindObjectsOfType<Moonfrost.NPC>());
+            Assert.True(Character != null && Active("Hotbar(Clone)/Slots"));
         }
 
         private static GameObject Character => ServiceLocator.Active.Get<CharacterMaster>()?.CharacterGameObject;

@@ -123,7 +123,7 @@ namespace Moonfrost.Tests
             Assert.Equal(0f, music[0].volume);
             Assert.Equal("BuildDayLoop", music[1].clip.name);
             Assert.Contains(GameObject.Find("AudioConfig(Clone)").GetComponentsInChildren<AudioSource>(),
-                s => s.clip != null && s.clip.name == "BuildModeActivated");
+                s => s.oneShotClip != null && s.oneShotClip.name == "BuildModeActivated");
 
             Press("World Time", "Advance to 2300");
             RunUntil(() => ServiceLocator.Active.Get<DayNightManager>().IsNightTime, 3000);

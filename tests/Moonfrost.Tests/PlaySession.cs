@@ -102,7 +102,7 @@ namespace Moonfrost.Tests
 
         protected static void Click(Transform root, string path) => Click(root.Find(path));
 
-        private static void Click(Transform button)
+        protected static void Click(Transform button)
         {
             button.GetComponent<Button>().onClick.Invoke();
             PlayerLoopRunner.RunFrame();

@@ -1,7 +1,9 @@
-// Stand-in for UnityEngine.SceneManagement: the game runs in one scene; loading a scene instantiates the prefab at the
-// address named by the scene path, if there is one (e.g. a map), and unloading destroys what that load made.
+// Stand-in for UnityEngine.SceneManagement: the game starts in a first scene that stays loaded; loading a scene
+// instantiates the prefab at the address named by the scene path, if there is one (e.g. a map). A root object belongs to
+// the scene that was active when it was made, and unloading a scene destroys its objects.
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 
 namespace UnityEngine.SceneManagement
 {
@@ -42,6 +44,8 @@ namespace UnityEngine.SceneManagement
 
         private static readonly List<LoadedScene> s_scenes = new List<LoadedScene>();
         private static LoadedScene s_active;
+
+        internal static LoadedScene Active => s_active;
 
         // Build scenes are not here (the player starts from the boot prefab): loading one by index does nothing.
         public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single)
@@ -86,7 +90,7 @@ namespace UnityEngine.SceneManagement
 
         public static Scene GetSceneByPath(string scenePath)
         {
-            return new Scene { _data = s_scenes.Find(s => s.path == scenePath) };
+            return new Scene { _data = Find(scenePath) };
         }
 
         public static Scene GetSceneByName(string name)
@@ -98,6 +102,7 @@ namespace UnityEngine.SceneManagement
         {
             // A scene whose objects were all destroyed (the player quit) is gone.
             s_scenes.RemoveAll(s => s.roots.Count > 0 && s.roots.TrueForAll(r => r == null));
+            s_active = s_scenes.Contains(s_active) ? s_active : null;
             return s_scenes.Find(s => s.path == nameOrPath || s.name == nameOrPath);
         }
 
@@ -115,9 +120,11 @@ namespace UnityEngine.SceneManagement
             if (AddressableAssets.AddressablesFolder.FileOf(path) != null
                 && AddressableAssets.AddressablesFolder.Load(path, typeof(GameObject)) is GameObject prefab)
             {
-                scene.roots.Add(Object.Instantiate(prefab));
+                GameObject instance = Object.Instantiate(prefab);
+                instance._scene = scene;
+                scene.roots.Add(instance);
             }
-            if (s_active == null || mode == LoadSceneMode.Single)
+            if (mode == LoadSceneMode.Single)
             {
                 s_active = scene;
             }
@@ -125,7 +132,7 @@ namespace UnityEngine.SceneManagement
 
         private static void Unload(LoadedScene scene)
         {
-            foreach (GameObject root in scene.roots)
+            foreach (GameObject root in GameObject.SceneRoots.FindAll(r => r._scene == scene).Concat(scene.roots).Distinct())
             {
                 if (root != null)
                 {

@@ -539,9 +539,10 @@ namespace UnityEngine
 
         public void Pause() => isPlaying = false;
 
-        public void PlayOneShot(AudioClip clip, float volumeScale = 1f)
-        {
-        }
+        /// <summary>The clip of the last PlayOneShot (the player's tree shows it).</summary>
+        public AudioClip oneShotClip { get; private set; }
+
+        public void PlayOneShot(AudioClip clip, float volumeScale = 1f) => oneShotClip = clip;
     }
 
     public class AudioListener : Behaviour

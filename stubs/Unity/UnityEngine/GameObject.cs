@@ -12,6 +12,8 @@ namespace UnityEngine
         private readonly List<Component> _components = new List<Component>();
         private bool _activeSelf = true;
         internal bool _inScene;
+        /// <summary>The scene a root object belongs to (null: the first scene, which stays loaded).</summary>
+        internal SceneManagement.SceneManager.LoadedScene _scene;
 
         public GameObject() : this("New Game Object")
         {
@@ -39,6 +41,7 @@ namespace UnityEngine
             if (_inScene)
             {
                 SceneRoots.Add(this);
+                _scene = SceneManagement.SceneManager.Active;
             }
         }
 
@@ -206,6 +209,7 @@ namespace UnityEngine
             if (transform.parent == null && !SceneRoots.Contains(this))
             {
                 SceneRoots.Add(this);
+                _scene = SceneManagement.SceneManager.Active;
             }
             if (activeInHierarchy)
             {

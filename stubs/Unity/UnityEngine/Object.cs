@@ -136,6 +136,11 @@ namespace UnityEngine
 
         public static void DontDestroyOnLoad(Object target)
         {
+            GameObject go = target as GameObject ?? (target as Component)?.gameObject;
+            if (go != null)
+            {
+                go.transform.root.gameObject._scene = null;
+            }
         }
 
         public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();

@@ -76,6 +76,7 @@ namespace UnityEngine
             Quaternion worldRot = rotation;
             GameObject go = gameObject;
             bool wasActive = go.activeInHierarchy;
+            go._scene = root.gameObject._scene; // an object stays in the scene of the root it leaves
             _parent?._children.Remove(this);
             _parent = newParent;
             newParent?._children.Add(this);

@@ -54,6 +54,7 @@ namespace Moonfrost.UI
             _isLoading = true;
             _assetInstance = await _gameObjectLoader.GetAsync(_definition.uiPrefab);
             _screenInstance = GameObject.Instantiate(_assetInstance);
+            GameObject.DontDestroyOnLoad(_screenInstance);
             _screenView = ScreenInstance.GetComponent<UIScreenView>();
 
             if (_screenView != null)

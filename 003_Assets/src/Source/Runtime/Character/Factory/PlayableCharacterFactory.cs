@@ -40,6 +40,7 @@ namespace Moonfrost.Character.Factory
             GameObject instancedPlayerPrefab = GameObject.Instantiate(_playerPrefab);
             GameObject instancedCharacterPrefab = GameObject.Instantiate(characterPrefab);
             instancedCharacterPrefab.transform.SetParent(instancedPlayerPrefab.transform);
+            GameObject.DontDestroyOnLoad(instancedPlayerPrefab);
 
             instancedPlayerPrefab.name = "default_playable_character";
             instancedPlayerPrefab.transform.position = position;

@@ -28,6 +28,7 @@ namespace Moonfrost.Character.Factory
 
             if (!_characterGO)
                 _characterGO = new GameObject("VirtualCharacter");
+            Object.DontDestroyOnLoad(_characterGO);
 
             _controller = new VirtualCharacterController(
                 new PlayerCharacterControllerArgs(

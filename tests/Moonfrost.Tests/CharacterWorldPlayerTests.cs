@@ -1,5 +1,8 @@
+using System.Linq;
 using Moonfrost.CameraService;
 using Moonfrost.Climates;
+using Moonfrost.PlayerData;
+using Moonfrost.PlayerData.Goals;
 using Moonfrost.Services;
 using Moonfrost.WorldMap;
 using UnityEngine;
@@ -13,6 +16,8 @@ namespace Moonfrost.Tests
     [Collection("ServiceLocator")]
     public sealed class CharacterWorldPlayerTests : PlaySession
     {
+        private const string Wood = "f233a8f4362fe5c2fba429d6cc4fe2c0";
+
         private Vector3 CharacterPosition => Master.CharacterGameObject.transform.position;
 
         private static void Key(string action) => Perform(action, 1);
@@ -170,7 +175,7 @@ namespace Moonfrost.Tests
         }
 
         [Fact]
-        public void RainPutsItsElementsOnTheMapWetsTilledGroundAndDropsBranches()
+        public void RainPutsItsElementsOnTheMapWetsTilledGroundAndDropsBranchesWhoseWoodCompletesTheGoal()
         {
             StartSession();
             Map map = ServiceLocator.Active.Get<MapLoader>().MapToUse;
@@ -193,6 +198,38 @@ namespace Moonfrost.Tests
             RunUntil(() => WetAt(map, tilled), 600);
             EngineLoop.Frames(300);
             Assert.Equal(branches, CountNamed(map.MapObjectHosts.Items, "Wood_World", true)); // the weather's spawn cap
+
+            // The goal track's "Collect wood" by play: a pickaxe breaks each branch, and its wood is picked up where it fell.
+            GoalService goals = ServiceLocator.Active.Get<GoalService>();
+            foreach (GoalType done in new[] { GoalType.Plant, GoalType.Craft })
+            {
+                Assert.Equal(done, goals.Goal.Type);
+                goals.CompleteCurrent();
+                RunUntil(() => GameObject.Find("GoalAchievedPopup(Clone)") != null);
+                EngineLoop.Frames(5);
+                Click("GoalAchievedPopup(Clone)/CloseButton");
+            }
+            Press("Loot");
+            Press("Pickup Radius", "2"); // the wood is picked up where the character stands to break a branch
+            UnityDebugSheet.Runtime.Core.Scripts.DebugSheet.Instance.PopPage(false);
+            Press("Items");
+            Press("Add Item");
+            Press("0 - Pickaxe");
+            Key("Player/Hotbar5");
+            PlayerProfile profile = ServiceLocator.Active.Get<PlayerProfile>();
+            while (goals.Goal.Type == GoalType.Collect)
+            {
+                Transform branch = map.MapObjectHosts.Items.Cast<Transform>().First(t => t.name.StartsWith("Wood_World") && t.gameObject.activeSelf);
+                int wood = profile.ToolInventory.GetItemQuantityInInventory(Wood);
+                // Walk up to it first: after a walk the pointer, still on the same screen point, is over another tile.
+                Point(branch.position);
+                Key("Player/PointerClick");
+                EngineLoop.Frames(150);
+                Point(branch.position);
+                Key("Player/Use");
+                RunUntil(() => profile.ToolInventory.GetItemQuantityInInventory(Wood) == wood + 2, 900);
+            }
+            Assert.Equal(GoalType.Converse, goals.Goal.Type);
 
             rain.Disable();
             EngineLoop.Frames(1);

@@ -36,8 +36,11 @@ namespace Moonfrost.Tests
             NPC villager = Object.FindObjectOfType<NPC>();
             GameObject bubble = villager.transform.Find("CallToAction/Available").gameObject;
             Assert.True(bubble.activeSelf);
+            int talks = 0;
+            ServiceLocator.Active.Get<EventBus>().Subscribe<GameEvent.NPCDialogueEventArgs>(_ => talks++);
             Point(villager.transform.position);
             Talk(villager, "Good morning! The frost came early this year.");
+            Assert.Equal(1, talks); // one conversation, one report
             PlayerProfile profile = ServiceLocator.Active.Get<PlayerProfile>();
             Assert.True(profile.DialogueTimestamps.HasSeenDialogue("Villager_Greeting"));
             Assert.False(profile.DialogueTimestamps.HasSeenDialogue("Villager_Favour"));

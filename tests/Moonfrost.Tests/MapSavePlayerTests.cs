@@ -15,9 +15,13 @@ namespace Moonfrost.Tests
         private static string SaveFolder => Path.Combine(Application.persistentDataPath, "default0");
 
         [Fact]
-        public void QuitSavesTheTilledTileThePlantedSeedAndThePositionAndTheNextStartRestoresThem()
+        public void QuitSavesTheTilledTileThePlantedSeedThePositionAndTheToolMetersAndTheNextStartRestoresThem()
         {
             StartOffline(firstTime: true);
+            for (int i = 0; i < 3; i++)
+            {
+                Use("Player/Hotbar1", 2f, 0f);
+            }
             Use("Player/Hotbar2", 1f, 0f);
             Use("Player/Hotbar3", 1f, 0f);
             InputAction move = InputAction.Find("Player/Move");
@@ -35,6 +39,11 @@ namespace Moonfrost.Tests
             Map map = ServiceLocator.Active.Get<MapLoader>().MapToUse;
             Assert.NotNull(map.MapObjectHosts.StatusItems.Find("TilledSoil(Clone)"));
             Assert.NotNull(map.MapObjectHosts.Items.Find("CarrotSprout_Plant(Clone)"));
+            // The watering can's charge (7 of 10) and the hoe's durability came back with their slots.
+            Assert.Equal("0.99", Find("Hotbar(Clone)/Slots").GetChild(1).Find("Durability/Fill").GetComponent<UnityEngine.UI.Image>().fillAmount.ToString("0.00"));
+            InputAction.Find("Player/Hotbar1").Perform();
+            EngineLoop.Frames(1);
+            Assert.Equal(0.7f, Find("Hotbar(Clone)/Charge/Fill").localScale.x, 3);
         }
 
         [Fact]

@@ -121,6 +121,8 @@ namespace CALVAREN.Items.Container
                 foreach (var entry in model.additionalData)
                 {
                     _additionalData.Add(entry.key, entry.value);
+                    // The item's components and views read this state from the definition's property of the same key.
+                    item.AdditionalData?.GetProperty(entry.key)?.CustomItemProperty.DeserializeCustom(entry.value);
                 }
             }
 

@@ -33,7 +33,6 @@ namespace Moonfrost
             base.FinishInteraction();
 
             _agent.isStopped = false;
-            Moonfrost.Services.ServiceLocator.Active.Get<EventBus>().Publish(new GameEvent.NPCDialogueEventArgs(this));
         }
 
         protected override bool Move(Moonfrost.WorldMap.IContainer target)

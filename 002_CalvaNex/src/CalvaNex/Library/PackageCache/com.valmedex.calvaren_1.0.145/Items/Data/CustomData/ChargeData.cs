@@ -39,8 +39,8 @@ namespace CALVAREN.Items.Data
             get => _currentCharge;
             set
             {
-                OnChange?.Invoke();
                 _currentCharge = value;
+                OnChange?.Invoke();
             }
         }
 

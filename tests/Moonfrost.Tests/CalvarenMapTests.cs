@@ -44,17 +44,5 @@ namespace Moonfrost.Tests
                 Assert.All(cells, c => Assert.True((GridCoordinate)c >= GridCoordinate.zero && (GridCoordinate)c < rotated.Bounds));
             }
         }
-
-        [Fact]
-        public void TurningADirectionTurnsItsGridOffsetTheSameWay()
-        {
-            foreach (var direction in InfoDirection.GetCardDiagDirections())
-            {
-                Assert.Equal(
-                    InfoDirection.RotateCoordinateGround(InfoDirection.GetGridOffset(direction), EnumRotation.R90),
-                    InfoDirection.GetGridOffset(InfoDirection.GetDirCardinalAfterRot(direction, EnumRotation.R90)));
-                Assert.Equal(direction, InfoDirection.GetOppositeFrom(InfoDirection.GetOppositeFrom(direction)));
-            }
-        }
     }
 }

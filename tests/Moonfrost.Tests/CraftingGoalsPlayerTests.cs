@@ -1,6 +1,5 @@
 using Moonfrost.FTUE;
 using Moonfrost.PlayerData;
-using Moonfrost.PlayerData.Goals;
 using Moonfrost.Services;
 using UnityDebugSheet.Runtime.Core.Scripts;
 using UnityEngine;

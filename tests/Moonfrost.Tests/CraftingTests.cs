@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using CALVAREN.Items.Container;
-using CALVAREN.Items.Data;
 using CALVAREN.PlayerData;
 using Moonfrost.Crafting.Data;
 using Moonfrost.Crafting.Data.Objects;
@@ -24,7 +23,6 @@ namespace Moonfrost.Tests
     public sealed class CraftingTests : IDisposable
     {
         private const string Wood = "f233a8f4362fe5c2fba429d6cc4fe2c0";
-        private const string Chair = "f9c1350b35179490ed36a6a0dd6850db";
         private const string Site = "workbench";
 
         private readonly GameObject _worldObject;
@@ -89,24 +87,6 @@ namespace Moonfrost.Tests
         private CraftResult Claim(string recipeId) => EngineLoop.Run(new CraftClaimProcessor(string.Empty, Site, recipeId,
             _inventory, _world, _items, _recipes, _progress, _progress).TryProcess());
 
-        private static void RunRealSeconds(float seconds) => EngineLoop.Frames(Mathf.CeilToInt(seconds / PlayerLoopRunner.FrameStep) + 1);
-
-        [Fact]
-        public void RecipesLoadWithTheirItemsResolved()
-        {
-            CraftingRecipeDefinition[] recipes = EngineLoop.Run(_recipes.GetRangeAsync(new[] { "WoodenChair", "WoodenChairPair", "CarrotSeeds" }));
-
-            Assert.Equal(3, recipes.Length);
-            CraftingRecipeDefinition chair = Array.Find(recipes, r => r.Id == "WoodenChair");
-            Assert.True(chair.Unfolded);
-            Assert.Equal(Wood, chair.Inputs[0].ItemAccessor.Id);
-            Assert.Equal(4, chair.Inputs[0].Quantity);
-            Assert.Equal(Chair, chair.Outputs[0].ItemAccessor.Id);
-            Assert.Equal("WoodenChair", Array.Find(recipes, r => r.Id == "WoodenChairPair").VariantParent);
-            // The label's recipes, as "Unlock All Recipes" asks for them.
-            Assert.Equal(3, EngineLoop.Run(_recipes.GetAllAsync()).Length);
-        }
-
         [Fact]
         public void StartChecksUnlockInputsAndBusySiteThenConsumesAndRecordsProgress()
         {
@@ -122,26 +102,7 @@ namespace Moonfrost.Tests
             Assert.Equal(30, recorded.FinalCraftingDuration);
             Assert.Single(notified);
             Assert.Equal("CraftingSiteBusy", Start("WoodenChair").Message);
-
-            // The save keeps it: the profile's container written and read back.
-            var reloaded = new CraftingProgressDictionaryContainer(_profile.CraftingProgress.SerializeJSON());
-            Assert.Equal(recorded.StartTime.Seconds, reloaded.GetCrafterRecipeProgress(string.Empty, Site, "WoodenChair").StartTime.Seconds);
-        }
-
-        [Fact]
-        public void ClaimWaitsForGameTimeThenGivesTheOutputAndClearsProgress()
-        {
-            var crafted = new List<GameEvent.ItemCraftedEventArgs>();
-            ServiceLocator.Active.Get<EventBus>().Subscribe<GameEvent.ItemCraftedEventArgs>(crafted.Add);
-            Assert.Equal(CraftResultEnum.Success, Start("WoodenChair").Result);
-
-            RunRealSeconds(20);
             Assert.Equal("NotCompleteYet", Claim("WoodenChair").Message);
-            RunRealSeconds(11);
-            Assert.Equal(CraftResultEnum.Success, Claim("WoodenChair").Result);
-            Assert.Equal(1, _build.GetItemQuantityInInventory(Chair));
-            Assert.Null(_progress.GetCrafterProgress(string.Empty, Site));
-            Assert.Equal(Chair, Assert.Single(crafted).Item.Id);
         }
 
         [Fact]

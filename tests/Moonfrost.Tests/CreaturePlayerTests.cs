@@ -96,21 +96,12 @@ namespace Moonfrost.Tests
         }
 
         [Fact]
-        public void TheRabbitHopsAboutAndBuildModeHidesItUntilLeft()
+        public void TheRabbitWaitsThenHopsToAFreeTile()
         {
-            // Its module waits (WaitingAttempt), then moves it to a random free tile (MoveToRandomTile).
+            // Its module waits (WaitingAttempt), then moves it to a random free tile (MoveToRandomTile); build mode hiding it: BuildModePlayerTests.
             Creature rabbit = Object.FindObjectsOfType<Creature>().Single(x => x.GetType() == typeof(Creature));
             Vector3 start = rabbit.transform.position;
             RunUntil(() => Vector3.Distance(start, rabbit.transform.position) > 0.5f, 600);
-
-            Click("BuildModeEnterButton(Clone)/Button");
-            EngineLoop.Frames(2);
-            Assert.DoesNotContain(Object.FindObjectsOfType<Creature>(), x => x.GetType() == typeof(Creature));
-
-            RunUntil(() => GameObject.Find("BuildModeButtons(Clone)") != null);
-            Assert.True(InputAction.Find("UI/ToggleBuildMode").Perform());
-            EngineLoop.Frames(2);
-            Assert.Contains(Object.FindObjectsOfType<Creature>(), x => x.GetType() == typeof(Creature) && x.Definition.Name == "Rabbit");
         }
     }
 }

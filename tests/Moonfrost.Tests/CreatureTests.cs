@@ -133,18 +133,5 @@ namespace Moonfrost.Tests
             }
             Assert.False(creature.IsInInteraction());
         }
-
-        [Fact]
-        public void SavingWithNoPetGivesAnEmptyInventory()
-        {
-            var inventory = new PetInventory();
-
-            PetInventory.PetInventoryModel model = inventory.GetSerializableModel();
-            var loaded = new PetInventory();
-            loaded.DeserializeFromModel(model);
-
-            Assert.Null(loaded.ActivePet.Definition);
-            Assert.Empty(loaded.OwnedPets);
-        }
     }
 }

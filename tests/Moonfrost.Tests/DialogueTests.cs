@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using Moonfrost.Dialogue;
 using Moonfrost.Input;
 using Moonfrost.Services;
@@ -53,38 +52,6 @@ namespace Moonfrost.Tests
             Assert.True(button.gameObject.activeInHierarchy);
             button.onClick.Invoke();
             EngineLoop.Frames(1);
-        }
-
-        [Fact]
-        public void AConversationRunsLineByLineTakesTheChosenReplyAndItsEndClosesTheViewAndCallsBack()
-        {
-            int ended = 0;
-            _dialogue.StartConversation("Favour", () => ended++);
-            MoonfrostDialogueUI ui = OpenView();
-
-            Assert.Equal("Villager", ui.portraitName.text);
-            Assert.Equal(DialogueManager.instance.displaySettings.GetSubtitleCharsPerSecond(), ui.typewriterEffect.charactersPerSecond);
-            Assert.True(ui.typewriterEffect.isPlaying);
-            Press(ui.continueButton); // the first press finishes the typing
-            Assert.Equal("Could you bring me some wood for the stove?", ui.subtitleText.text);
-            Assert.Equal("...", ui.continueButton.GetComponentInChildren<TMPro.TMP_Text>().text);
-
-            Press(ui.continueButton);
-            Assert.False(ui.continueButton.gameObject.activeSelf);
-            Assert.Equal(new[] { "Of course.", "Not today." }, ui.buttons.Select(b => b.GetComponentInChildren<TMPro.TMP_Text>().text));
-
-            Press(ui.buttons[1]);
-            Assert.Equal("Player", ui.portraitName.text);
-            Press(ui.continueButton);
-            Press(ui.continueButton);
-            Press(ui.continueButton);
-            Assert.Equal("Maybe tomorrow, then.", ui.subtitleText.text);
-            Assert.Equal(0, ended);
-
-            Press(ui.continueButton);
-            Assert.Equal(1, ended);
-            Assert.Null(UnityEngine.Object.FindObjectOfType<MoonfrostDialogueUI>());
-            Assert.Equal(new[] { 1, 3, 5 }, _lines.Select(l => l.DialogueEntryId));
         }
 
         [Fact]

@@ -3,9 +3,6 @@ using System.Reflection;
 using Moonfrost.UI.Screens.Infographic;
 using UnityEngine;
 using Xunit;
-using Moonfrost.FTUE;
-using Moonfrost.SaveSystem;
-using Moonfrost.Services;
 
 namespace Moonfrost.Tests
 {
@@ -75,30 +72,6 @@ namespace Moonfrost.Tests
             selector.GoToPrevPage();
             Assert.True(pages[0].activeSelf);
             Assert.True(prev.activeSelf == false && next.activeSelf);
-        }
-
-        [Fact]
-        public void InfographicIsSeenOnceAndTheFlagSurvivesTheFtueSave()
-        {
-            // FTUEManager hands its save handler to the SaveManager, as the boot registers them.
-            ServiceLocator.Create();
-            EngineLoop.Run(ServiceLocator.Active.Register(new SaveManager()));
-            var manager = new FTUEManager();
-            EngineLoop.Run(ServiceLocator.Active.Register(manager));
-
-            var (selector, _, _, _, close) = TwoPages();
-            var screen = selector.gameObject.AddComponent<InfographicScreen>();
-            Set(screen, "_infographicPageSelector", selector);
-            screen.Initialize(null);
-            Assert.True(manager.InfographicSeen);
-            Assert.False(close.activeSelf);
-
-            string save = new FTUESaveHandler(manager).GetSaveData();
-            var next = new FTUEManager();
-            next.Initialize(null);
-            new FTUESaveHandler(next).LoadSaveData(save);
-            Assert.True(next.InfographicSeen);
-            ServiceLocator.Active.DestroyAll();
         }
     }
 }

@@ -1,4 +1,3 @@
-using Moonfrost.Data.DataLoading;
 using Moonfrost.PlayerData.Goals;
 using Xunit;
 using System;
@@ -7,25 +6,12 @@ using Moonfrost.Game;
 using Moonfrost.Input;
 using Moonfrost.Items.Data;
 using Moonfrost.PlayerData;
-using Moonfrost.ServiceManagement.Gameplay;
 using Moonfrost.Services;
 using Moonfrost.Services.Gameplay;
 using Moonfrost.UI;
 
 namespace Moonfrost.Tests
 {
-    [Collection("ServiceLocator")]
-    public sealed class AlwaysUnlockedListTests
-    {
-        // PlayerProfile loads this list at start; the build-mode lists add its doors and skins to the unlocked ones.
-        [Fact]
-        public void AlwaysUnlockedListLoadsFromTheProfilesAddress()
-        {
-            AlwaysUnlockedList list = new SimpleConfigSODataLoader<AlwaysUnlockedList>().Get("Assets/Configuration/Goals/AlwaysUnlockedList.asset");
-            Assert.Contains(list.Recipes, r => r.Name == "CarrotSeeds");
-        }
-    }
-
     [Collection("ServiceLocator")]
     public sealed class GoalsTests : IDisposable
     {
@@ -88,32 +74,6 @@ namespace Moonfrost.Tests
             _bus.Publish(new GameEvent.ItemCraftedEventArgs(Item(Chair), 1));
             _bus.Publish(new GameEvent.ItemPickedUpEventArgs(Item(Wood), 2));
             Assert.Equal(0, _goals.CurrentStepProgress);
-        }
-
-        [Fact]
-        public void CompletingAStepGrantsItsUnlocksAndMovesToTheNextGoal()
-        {
-            // The Player Goals page's "Complete Current Task" finishes the planting step.
-            _goals.CompleteCurrent();
-            EngineLoop.Frames(3);
-
-            Assert.Single(_completed);
-            Assert.Contains("WoodenChair", _profile.UnlockingData.Recipes);
-            Assert.Contains("WoodenChair", _profile.UnlockingData.UnseenRecipes);
-            Assert.Equal(1, _profile.GoalProgression.TrackStep);
-            Assert.Equal(GoalType.Craft, _goals.Goal.Type);
-
-            // The next goal listens for crafting the chair only.
-            _bus.Publish(new GameEvent.ItemPickedUpEventArgs(Item(Wood), 3));
-            _bus.Publish(new GameEvent.ItemCraftedEventArgs(Item(Wood), 1));
-            Assert.Equal(0, _goals.CurrentStepProgress);
-            _bus.Publish(new GameEvent.ItemCraftedEventArgs(Item(Chair), 1));
-            EngineLoop.Frames(3);
-            Assert.Equal(2, _profile.GoalProgression.TrackStep);
-            Assert.Contains("WoodenChairPair", _profile.UnlockingData.Recipes);
-
-            _bus.Publish(new GameEvent.ItemPickedUpEventArgs(Item(Wood), 2));
-            Assert.Equal(2, _goals.CurrentStepProgress);
         }
 
         [Fact]

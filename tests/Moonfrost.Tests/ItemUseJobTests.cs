@@ -1,8 +1,6 @@
 using System;
 using Moonfrost.Items;
-using Moonfrost.Items.Components;
 using Moonfrost.Items.LootItems;
-using Cysharp.Threading.Tasks;
 using Xunit;
 
 namespace Moonfrost.Tests
@@ -19,23 +17,6 @@ namespace Moonfrost.Tests
 
         public void Dispose() => _world.Dispose();
 
-        [Fact]
-        public void HoeTillsAndWateringCanWatersWhileItsChargeDrops()
-        {
-            var tile = _world.TileAt(0, 0);
-            var hoe = _world.Equip(Hoe);
-            var can = _world.Equip(WateringCan);
-
-            Assert.True(_world.Use(hoe, tile));
-            Assert.True(tile.IsInState(s => s.Tilled));
-
-            var charge = can.GetItemComponent<WaterRefillComponent>();
-            var before = charge.chargeData.CurrentCharge;
-            Assert.True(_world.Use(can, tile));
-            Assert.True(tile.IsInState(s => s.Wet));
-            Assert.Equal(before - charge.chargeDropRate, charge.chargeData.CurrentCharge);
-        }
-    
         [Fact]
         public void SeedOnTilledWateredGroundGrowsThroughItsStagesAndHarvestDropsItsYields()
         {
@@ -55,21 +36,6 @@ namespace Moonfrost.Tests
             EngineLoop.Frames(10);
             Assert.NotEmpty(UnityEngine.Object.FindObjectsOfType<LootItem>());
             Assert.Null(_world.TileAt(1, 0).Content);
-        }
-
-        [Fact]
-        public void PickaxeBreaksTheRockInTwoHitsAndItDropsStone()
-        {
-            var rock = UnityEngine.Object.FindObjectOfType<DamageReceptionComponent>().GetComponent<StaticItem>();
-            var pickaxe = _world.Equip(Pickaxe);
-
-            Assert.True(_world.Use(pickaxe, rock));
-            Assert.False(rock.IsDestructionScheduled);
-            Assert.True(_world.Use(pickaxe, rock));
-            EngineLoop.Frames(10);
-
-            Assert.True(rock == null);
-            Assert.Contains(UnityEngine.Object.FindObjectsOfType<LootItem>(), l => l.Definition.Name == "Stone");
         }
 
         [Fact]

@@ -1,5 +1,4 @@
 using System;
-using Cysharp.Threading.Tasks;
 using Moonfrost.Character.Actions.Commands;
 using Moonfrost.Game;
 using Moonfrost.Items;

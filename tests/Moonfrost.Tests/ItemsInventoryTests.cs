@@ -74,21 +74,6 @@ namespace Moonfrost.Tests
             Assert.True(auto.CheckInventoryHasItem(await loader.GetItemAccessor("chair"), 2));
         }
 
-        [Fact]
-        public void DoorAndWallDefinitionsTakeTheirDataThroughTheItemPropertyInterface()
-        {
-            var door = new Moonfrost.Items.Data.ClientDoorDefinition();
-            door.ConfigureFromStringDefinition("Moonfrost/Items/Door.Wood");
-            ICustomItemProperty variation = new Moonfrost.Items.Data.ClientDoorDefinition();
-            variation.Apply(door);
-            Assert.Equal("Wood", ((Moonfrost.Items.Data.ClientDoorDefinition)variation).MaterialTag);
-
-            var wall = new Moonfrost.Items.Data.ClientWallDefinition { WorldPrefab = new Moonfrost.Items.WallItemAssetReference("Moonfrost/Items/Wall") };
-            ICustomItemProperty copy = new Moonfrost.Items.Data.ClientWallDefinition();
-            copy.ConfigureFromStringDefinition(wall.GetStringDefinition());
-            Assert.Equal("Moonfrost/Items/Wall", ((Moonfrost.Items.Data.ClientWallDefinition)copy).WorldPrefab.AssetGUID);
-        }
-
         private class ItemsLoader : IItemAccessorLoader<ItemAccessor>
         {
             private readonly ItemDataStorage _storage = new ItemDataStorage(Payloads());

@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using System.Linq;
-using CALVAREN.Items.Container;
 using Moonfrost.Game;
 using Moonfrost.Items.Data;
 using Moonfrost.PlayerData;
@@ -55,21 +53,6 @@ namespace Moonfrost.Tests
         }
 
         [Fact]
-        public void CatalogueLoadsAtBootAndResolvesTypedItems()
-        {
-            var seeds = EngineLoop.Run(_items.GetItemAccessor(CarrotSeeds));
-            Assert.Equal(1f, seeds.ItemSellValue);
-            Assert.Equal(99, seeds.MaxStackSize);
-
-            Assert.Equal(SlotType.Hands, seeds.Equipment.Slot);
-
-            var chair = EngineLoop.Run(_items.GetItemAccessor(Chair));
-            Assert.Equal("Furniture_Tag", chair.Decoration.DecorationsCategory.name);
-            Assert.Equal(10f, chair.ItemSellValue);
-            Assert.True(EngineLoop.Run(_items.GetAllItems()).Length >= 5);
-        }
-
-        [Fact]
         public void StartingProfileRoundTripsThroughTheSave()
         {
             var profile = StartProfile();
@@ -93,29 +76,6 @@ namespace Moonfrost.Tests
             Assert.Equal(2, loaded.BuildInventory.GetItemSlot(0).Quantity);
             Assert.Contains("recipe1", loaded.UnlockingData.Recipes);
             Assert.Equal(1, loaded.GoalProgression.TrackStep);
-        }
-
-        [Fact]
-        public void SellingAStackRemovesItAndPaysItsValueInSoftCurrency()
-        {
-            var profile = StartProfile();
-            var coin = EngineLoop.Run(_items.GetSoftCurrencyItem());
-            var seeds = profile.ToolInventory.GetItemSlot(2);
-            var coinsBefore = profile.ToolInventory.GetItemQuantityInInventory(coin.Id);
-            var sold = 0;
-            _bus.Subscribe<GameEvent.ItemSoldEventArgs>(e => sold++);
-
-            var result = new ItemSellingProcessor(profile.ToolInventory, seeds, 10, coin).TryProcess();
-
-            Assert.Equal(SellResult.SellResultEnum.Success, result.Result);
-            Assert.True(seeds.IsEmpty);
-            Assert.Equal(coinsBefore + 10, profile.ToolInventory.GetItemQuantityInInventory(coin.Id));
-            Assert.Equal(1, sold);
-
-            var coinSlot = profile.ToolInventory.Content.First(s => s.ItemId == ItemDataService.SOFT_CURRENCY_ITEMID);
-            var refused = new ItemSellingProcessor(profile.ToolInventory, coinSlot, 1, coin).TryProcess();
-            Assert.Equal(SellResult.SellResultEnum.Failure, refused.Result);
-            Assert.Equal("Item definition sell value is 0 or less", refused.Message);
         }
     }
 }

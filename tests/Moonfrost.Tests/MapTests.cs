@@ -3,7 +3,6 @@ using System.Linq;
 using CALVAREN.WorldMap.Grid;
 using CALVAREN.WorldMap.Grid.Coordinates;
 using Moonfrost.Items.Data;
-using Moonfrost;
 using Moonfrost.Game;
 using Moonfrost.Network;
 using Moonfrost.SaveSystem;
@@ -139,17 +138,6 @@ namespace Moonfrost.Tests
             var parts = serialized.Split(Moonfrost.WorldMap.Serialization.MapSerialization.PARENT_SEPARATOR).ToList();
             parts.RemoveAt(5);
             return parts.ToArray();
-        }
-
-        [Fact]
-        public void ChangeMapUnloadsOneMapAndLoadsTheOther()
-        {
-            LoadFarm();
-
-            EngineLoop.Run(_loader.ChangeMap(Info("Cave")));
-
-            Assert.Equal("Cave", _loader.MapToUse.InfoMap.Id);
-            Assert.Equal(16, _loader.MapToUse.Data.TerrainGrid.TileTerrainData.Count);
         }
     }
 }

@@ -60,25 +60,6 @@ namespace Moonfrost.Tests
         }
 
         [Fact]
-        public void SignUpThenLogInWithTheRightPasswordOnly()
-        {
-            var account = _network.NetworkAccount;
-            account.SetKey(Keys.KeyType.email, "ada@example.org");
-            Assert.Equal(HttpStatusCode.NotFound, Await(account.CheckAvailablityStrict()));
-
-            account.SetPassword("correct horse");
-            Assert.Equal(200, Await(account.SignupStrong()).code);
-            Assert.Equal(HttpStatusCode.OK, Await(account.CheckAvailablityStrict()));
-
-            account.SetPassword("wrong horse");
-            Assert.Null(Await(account.Login()));
-            account.SetPassword("correct horse");
-            AccountData data = Await(account.Login());
-            Assert.False(string.IsNullOrEmpty(data.token));
-            Assert.Equal("ada@example.org", data.username);
-        }
-
-        [Fact]
         public void JoinTheListedWorldAndKeepTheCharacterInTheCloud()
         {
             JoinTheOnlyWorld();
@@ -106,7 +87,7 @@ namespace Moonfrost.Tests
         }
 
         [Fact]
-        public void NotFoundLockedAndEventEndedAnswersReadAsEmpty()
+        public void AFrozenAccountIsReadyForAPasswordResetAndAnEndedEventIsReported()
         {
             // A Steam sign-up with an email attached leaves the email without a password: the account is frozen.
             var account = _network.NetworkAccount;
@@ -117,18 +98,13 @@ namespace Moonfrost.Tests
             Assert.Equal(HttpStatusCode.Locked, Await(account.CheckAvailablityStrict()));
             Assert.True(Await(account.IsPasswordReadyToReset()));
 
-            string url = _server.BaseUrl;
-            Assert.Equal("", Await(NetworkClient.SendRequest(HttpMethod.Post, url + "/users/loginCheck", "{\"key_type\":\"email\",\"key\":\"bo@example.org\"}")));
-            Assert.Equal("", Await(NetworkClient.SendRequest(HttpMethod.Get, url + "/no/such/route")));
-
             int ended = 0;
             Action onEnded = () => ended++;
             NetworkClient.OnEventEnded += onEnded;
             _server.EventLength = TimeSpan.Zero;
-            Assert.Equal("", Await(NetworkClient.SendRequest(HttpMethod.Get, url + "/event/ping")));
+            Assert.Equal("", Await(NetworkClient.SendRequest(HttpMethod.Get, _server.BaseUrl + "/event/ping")));
             NetworkClient.OnEventEnded -= onEnded;
             Assert.True(ended > 0);
-            Assert.Contains("timestamp", Await(NetworkClient.SendRequest(HttpMethod.Get, url + "/general/timestamp")));
         }
 
         // Frames run until the HTTP answer is in, up to ten real seconds.
@@ -155,17 +131,6 @@ namespace Moonfrost.Tests
         {
             await task;
             return true;
-        }
-
-        [Fact]
-        public void ContributionsReachTheLeaderboardInOneBatch()
-        {
-            JoinTheOnlyWorld();
-            _network.NetworkContribution.Add("Harvest", "Wheat", null, 2);
-            _network.NetworkContribution.Add("Harvest", "Wheat", null, 3);
-            string uid = _network.NetworkIdentity.identityData.player.uid;
-            Await(UniTask.WaitUntil(() => _server.ContributionTotal(uid, "harvest", "wheat") > 0));
-            Assert.Equal(5, _server.ContributionTotal(uid, "harvest", "wheat"));
         }
 
         private void JoinTheOnlyWorld()

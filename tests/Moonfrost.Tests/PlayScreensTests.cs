@@ -34,7 +34,7 @@ namespace Moonfrost.Tests
         private void OnLogged(LogType type, string text) => _log.Add(text);
 
         [Fact]
-        public void ThePauseMenuBlocksPlayAndKeepsVolumesAndTheMaximizedScreenModeInPlayerPrefs()
+        public void ThePauseMenuBlocksPlayAndKeepsVolumesAndTheScreenModeInPlayerPrefs()
         {
             Click("MenuButton(Clone)/Button");
             RunUntil(() => GameObject.Find("PauseMenu(Clone)") != null);
@@ -44,7 +44,7 @@ namespace Moonfrost.Tests
             Find("PauseMenu(Clone)/SFXVolume").GetComponent<Slider>().value = 0.5f;
             Assert.Equal("Full Screen Windowed", Text("PauseMenu(Clone)/ScreenMode/Value"));
             Click("PauseMenu(Clone)/ScreenMode/Left");
-            Assert.Equal("Maximised Window", Text("PauseMenu(Clone)/ScreenMode/Value"));
+            Assert.Equal("Exclusive Full Screen", Text("PauseMenu(Clone)/ScreenMode/Value"));
             Click("PauseMenu(Clone)/Resolution/Right");
             Assert.True(InputAction.Find("UI/Back").Perform());
             EngineLoop.Frames(2);
@@ -53,14 +53,14 @@ namespace Moonfrost.Tests
 
             Assert.Equal(0.25f, PlayerPrefs.GetFloat("MusicVolume"));
             Assert.Equal(0.5f, PlayerPrefs.GetFloat("SFXVolume"));
-            Assert.Equal(FullScreenMode.MaximizedWindow, Screen.fullScreenMode);
+            Assert.Equal(FullScreenMode.ExclusiveFullScreen, Screen.fullScreenMode);
             Assert.Equal("1600x900", PlayerPrefs.GetString("ScreenResolution"));
             Assert.Equal(0.25f, ServiceLocator.Active.Get<AudioManager>().Background.Volume, 3);
 
-            // Reopened in the maximized window, the menu finds its screen mode.
+            // Reopened, the menu shows the chosen screen mode.
             Click("MenuButton(Clone)/Button");
             RunUntil(() => GameObject.Find("PauseMenu(Clone)") != null);
-            Assert.Equal("Maximised Window", Text("PauseMenu(Clone)/ScreenMode/Value"));
+            Assert.Equal("Exclusive Full Screen", Text("PauseMenu(Clone)/ScreenMode/Value"));
             Assert.Equal(0.25f, Find("PauseMenu(Clone)/MusicVolume").GetComponent<Slider>().value);
         }
 

@@ -5,21 +5,21 @@ using UnityEngine;
 
 namespace Moonfrost
 {
-    // What the player currently targets, and the command that using the equipped item on it would give.
-    public interface ITargetingDataReader
-    {
-        event Action OnTargetChanged;
-        event Action OnTargetValidated;
+	// What the player currently targets, and the command that using the equipped item on it would give.
+	public interface ITargetingDataReader
+	{
+		event Action OnTargetChanged;
+		event Action OnTargetValidated;
 
-        Command Command { get; set; }
+		Command Command { get; set; }
 
-        ITarget GetGroundTarget();
-        Vector3 GetPreciseGroundPosition();
-        ITarget GetUseTarget();
-        ITarget GetInteractTarget();
-        Vector3 GetCharacterPosition();
-        EquippableItem GetPlaceableItem();
-        bool IsPlacementEnabled();
-        bool ShouldHighlightOnUse();
-    }
+		ITarget GetGroundTarget();
+		Vector3 GetPreciseGroundPosition();
+		ITarget GetUseTarget();
+		ITarget GetInteractTarget();
+		Vector3 GetCharacterPosition();
+		EquippableItem GetPlaceableItem();
+		bool IsPlacementEnabled();
+		bool ShouldHighlightOnUse();
+	}
 }

@@ -3,10 +3,10 @@ using Moonfrost.Items;
 
 namespace Moonfrost
 {
-    public interface ITargetingDataWriter : ITargetingDataReader
-    {
-        void SetTarget(PointerTargetHolder target);
+	public interface ITargetingDataWriter : ITargetingDataReader
+	{
+		void SetTarget(PointerTargetHolder target);
 
-        void SetPlaceableItem(EquippableItem item);
-    }
+		void SetPlaceableItem(EquippableItem item);
+	}
 }

@@ -4,10 +4,10 @@ using Moonfrost.Items;
 
 namespace Moonfrost
 {
-    public struct TargetingData
-    {
-        public Command Command;
-        public EquippableItem PlaceableItem;
-        public PointerTargetHolder TargetHolder;
-    }
+	public struct TargetingData
+	{
+		public Command Command;
+		public EquippableItem PlaceableItem;
+		public PointerTargetHolder TargetHolder;
+	}
 }

@@ -16,7 +16,11 @@ namespace Moonfrost.PlayerData
 
         public UnlockingData(string serialised)
         {
-            Recipes = new List<string>(); UnseenRecipes = new List<string>(); Doors = new List<string>(); WallSkins = new List<string>(); FloorSkins = new List<string>();
+            Recipes = new List<string>();
+            UnseenRecipes = new List<string>();
+            Doors = new List<string>();
+            WallSkins = new List<string>();
+            FloorSkins = new List<string>();
             if (string.IsNullOrEmpty(serialised))
                 return;
             var serialisedRecipe = serialised.Split(',');

@@ -21,11 +21,6 @@ namespace Moonfrost.Creatures
         {
         }
 
-        public PetData(PetDefinition definition)
-        {
-            _definition = definition;
-        }
-
         public PetDefinition Definition => _definition;
 
         public Pet Instantiate()

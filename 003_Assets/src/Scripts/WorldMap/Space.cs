@@ -48,7 +48,6 @@ namespace Moonfrost.WorldMap
         public ISpaceOwner Owner => _owner;
         public GridEntitiesCoordinate Coordinates => _coordinates;
         public Vector3 Position => _position;
-        public IEnumerable<GridEntitiesCoordinate> CoordinatesInRange => _coordinatesInRange;
 
         // The player's surroundings: a pet called here follows the player's character.
         Pet IPetOwner.ActivePet => ServiceLocator.Active?.Get<DomesticAnimalService>()?.ActivePet;

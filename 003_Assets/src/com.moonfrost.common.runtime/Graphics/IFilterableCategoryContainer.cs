@@ -1,7 +1,7 @@
 namespace Moonfrost.UI
 {
-    public interface IFilterableCategoryContainer
-    {
-        void SetDecorationsCategory(string category);
-    }
+	public interface IFilterableCategoryContainer
+	{
+		void SetDecorationsCategory(string category);
+	}
 }

@@ -1,5 +1,5 @@
-// Reads a LocalizedString from asset JSON: a plain string is an entry key (answered as is when no table has it),
-// an object is its serialized fields.
+// Stand-in for Unity's serialization of UnityEngine.Localization.LocalizedString in assets: a plain string in asset JSON
+// is an entry key (answered as is when no table has it), an object is its serialized fields.
 using System;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

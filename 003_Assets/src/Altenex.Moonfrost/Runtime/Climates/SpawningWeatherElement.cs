@@ -8,7 +8,6 @@ using Moonfrost.WorldMap.Tiling;
 using MFAttributes;
 using CALVAREN.RandomChoice;
 using UnityEngine;
-using Moonfrost.Tags;
 using Space = Moonfrost.WorldMap.Space;
 
 namespace Moonfrost.Climates

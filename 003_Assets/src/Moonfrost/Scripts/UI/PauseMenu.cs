@@ -39,7 +39,6 @@ namespace Moonfrost.UI
         public static Dictionary<FullScreenMode, string> s_screenModeValues = new Dictionary<FullScreenMode, string>()
         {
             { FullScreenMode.ExclusiveFullScreen, SCREEN_MODE_FULLSCREEN_LOC },
-            { FullScreenMode.MaximizedWindow, SCREEN_MODE_MAXIMISED_LOC },
             { FullScreenMode.FullScreenWindow, SCREEN_MODE_BORDERLESS_LOC },
             { FullScreenMode.Windowed, SCREEN_MODE_WINDOWED_LOC },
         };

@@ -3,8 +3,8 @@ using Moonfrost.Data.DataLoading;
 
 namespace Moonfrost.Crafting.Data
 {
-    public interface ICraftingRecipeDataLoader : IDataLoader<CraftingRecipeDefinition, string>, ICollectionDataLoader<CraftingRecipeDefinition>
-    {
-        void ClearCache();
-    }
+	public interface ICraftingRecipeDataLoader : IDataLoader<CraftingRecipeDefinition, string>, ICollectionDataLoader<CraftingRecipeDefinition>
+	{
+		void ClearCache();
+	}
 }

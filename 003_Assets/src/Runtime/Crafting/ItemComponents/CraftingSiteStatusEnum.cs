@@ -1,9 +1,9 @@
 namespace Moonfrost.Crafting.ItemComponents
 {
-    public enum CraftingSiteStatusEnum
-    {
-        Inactive,
-        Active,
-        Finished
-    }
+	public enum CraftingSiteStatusEnum
+	{
+		Inactive,
+		Active,
+		Finished
+	}
 }

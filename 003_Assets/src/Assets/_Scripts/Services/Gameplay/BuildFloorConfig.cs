@@ -3,11 +3,11 @@ using UnityEngine;
 
 namespace Moonfrost.Services.Gameplay
 {
-    [System.Serializable]
-    public class BuildFloorConfig
-    {
-        [SerializeField] private AssetReferenceBuildModeFloorHandle _handlePrefab;
+	[System.Serializable]
+	public class BuildFloorConfig
+	{
+		[SerializeField] private AssetReferenceBuildModeFloorHandle _handlePrefab;
 
-        public AssetReferenceBuildModeFloorHandle HandlePrefab => _handlePrefab;
-    }
+		public AssetReferenceBuildModeFloorHandle HandlePrefab => _handlePrefab;
+	}
 }

@@ -1,11 +1,11 @@
 namespace Moonfrost.UI.Crafting.Components
 {
-    public enum UICraftingRecipeButtonStatus
-    {
-        Ready,
-        Locked,
-        Unavailable,
-        InProgress,
-        Claimable
-    }
+	public enum UICraftingRecipeButtonStatus
+	{
+		Ready,
+		Locked,
+		Unavailable,
+		InProgress,
+		Claimable
+	}
 }

@@ -17,8 +17,6 @@ namespace Moonfrost.UI.BuildMode
         private IBuildModeCostCalculator _costCalculator;
         private int _refreshVersion;
 
-        public IReadOnlyList<ResourceCostEntryUIComponent> Entries => _entries;
-
         public void SetCost(IBuildModeCostCalculator costCalculator)
         {
             _costCalculator = costCalculator;

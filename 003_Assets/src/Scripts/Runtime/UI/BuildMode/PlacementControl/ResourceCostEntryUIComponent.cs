@@ -12,14 +12,8 @@ namespace Moonfrost.UI.BuildMode
         [SerializeField] private Color _affordableColor = Color.white;
         [SerializeField] private Color _insufficientColor = Color.red;
 
-        public int Cost { get; private set; }
-        public int Owned { get; private set; }
-        public bool IsAffordable => Owned >= Cost;
-
         public void SetCost(Sprite thumbnail, int cost, int owned)
         {
-            Cost = cost;
-            Owned = owned;
             if (_icon != null)
             {
                 _icon.sprite = thumbnail;
@@ -28,7 +22,7 @@ namespace Moonfrost.UI.BuildMode
             if (_costText != null)
             {
                 _costText.text = $"{owned}/{cost}";
-                _costText.color = IsAffordable ? _affordableColor : _insufficientColor;
+                _costText.color = owned >= cost ? _affordableColor : _insufficientColor;
             }
         }
     }

@@ -41,7 +41,7 @@ namespace CALVAREN.Items.LootItems
         public void Add(IExtraYieldData yieldData)
         {
             _weightMultiplier *= yieldData.WeightMultiplier;
-            _extraYieldChance += yieldData.ExtraYieldChance;
+            _extraYieldChance *= yieldData.ExtraYieldChance;
             _dropMultiplier+=yieldData.DropMultiplier;
         }
 

@@ -130,6 +130,7 @@ namespace CALVAREN.WorldMap
 
             if (BoundShapes == null || BoundShapes.Length == 0)
             {
+                clone._validDirections = _validDirections.Select(d => GetDirectionRelativeRotation(d, rotation)).ToArray();
                 return clone;
             }
             
@@ -210,7 +211,7 @@ namespace CALVAREN.WorldMap
             sb.Append(Bounds.GetSerializableModel().SerializeCustom());
             sb.Append(dividerCh);
 
-            for (int i = 0; i < BoundShapes.Length; i++)
+            for (int i = 0; BoundShapes != null && i < BoundShapes.Length; i++)
             {
                 ShapeCoordinates s = BoundShapes[i];
                 sb.Append(s.MinCoordinate.GetSerializableModel().SerializeCustom());

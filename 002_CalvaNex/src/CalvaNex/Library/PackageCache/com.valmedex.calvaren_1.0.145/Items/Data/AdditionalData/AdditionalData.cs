@@ -111,11 +111,27 @@ namespace CALVAREN.Items.Data
                 var details = str.Split(';');
 
                 string key = details[0];
-                Type rawType = Type.GetType(details[1]);
+                Type rawType = ResolveType(details[1]);
                 ICustomItemProperty cip = (ICustomItemProperty)Activator.CreateInstance(rawType);
                 cip.ConfigureFromStringDefinition(details[2]);
                 _properties.Add(key, new ReferencedProperty(cip, rawType));
             }
+        }
+
+        private static Type ResolveType(string fullName)
+        {
+            Type type = Type.GetType(fullName);
+            if (type != null)
+                return type;
+
+            foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                type = assembly.GetType(fullName);
+                if (type != null)
+                    return type;
+            }
+
+            return null;
         }
     }
 }

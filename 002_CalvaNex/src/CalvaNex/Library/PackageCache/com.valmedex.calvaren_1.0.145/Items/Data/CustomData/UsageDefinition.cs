@@ -21,6 +21,7 @@ namespace CALVAREN.Items.Data
             IsPreventUsageAboveBelow = definition.IsPreventUsageAboveBelow;
             BlockMovementOnUse = definition.BlockMovementOnUse;
             BlockRotationOnUse = definition.BlockRotationOnUse;
+            IsPlaceable = definition.IsPlaceable;
         }
 
         public void ConfigureFromStringDefinition(string definition)

@@ -47,7 +47,7 @@ namespace CALVAREN.RandomChoice.Data
 		public void Add(IExtraYieldData yieldData)
 		{
 			_weightMultiplier *= yieldData.WeightMultiplier;
-			_extraYieldChance *= yieldData.ExtraYieldChance;
+			_extraYieldChance *= yieldData.ExtraYieldChance / 100f;
 			_dropMultiplier += yieldData.DropMultiplier - 1;
 		}
 		

@@ -53,8 +53,8 @@ namespace CALVAREN.Items.LootItems
 		public void Add(IExtraYieldData yieldData)
 		{
 			_weightMultiplier *= yieldData.WeightMultiplier;
-			_extraYieldChance *= yieldData.ExtraYieldChance;
-			_dropMultiplier += yieldData.DropMultiplier;
+			_extraYieldChance *= yieldData.ExtraYieldChance / 100f;
+			_dropMultiplier += yieldData.DropMultiplier - 1;
 		}
 		
 		/// <inheritdoc/>

@@ -58,6 +58,9 @@ namespace Moonfrost.Tests
             Assert.Equal(1, destroyed);
             EngineLoop.Frames(60);
             Assert.True(HasItem("a93e5f17c2b84d06e7f1a2c5b9d3e408", 2));
+
+            Perform("Player/Hotbar6", 1);
+            Assert.Equal("a93e5f17c2b84d06e7f1a2c5b9d3e408", ServiceLocator.Active.Get<Moonfrost.Character.PlayerEquipmentService>().EquipmentMediator.EquipmentData.activeHotbarSlot.Definition.Id);
         }
 
         [Fact]

@@ -79,7 +79,7 @@ namespace Moonfrost
 			}
 			EquipmentData.activeHotbarSlot = item;
 			TargetingConfig.Definition = item?.Definition;
-			TargetingConfig.Shape = item?.Definition == null ? new CALVAREN.WorldMap.AreaShape() : item?.Definition.AreaShape;
+			TargetingConfig.Shape = item?.Definition?.AreaShape ?? new CALVAREN.WorldMap.AreaShape();
 			TargetingConfig.TargetsGround = item?.Definition != null ? item?.Definition.TargetsGround : false;
 			NotifyHotbarSlotChange();
 		}

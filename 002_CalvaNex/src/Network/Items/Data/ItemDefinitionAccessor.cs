@@ -74,7 +74,7 @@ namespace CALVAREN.Items.Data
         public uint ItemSellValue => Economics.ItemSellValue;
 
         public AreaShape AreaShape => Placement?.AreaShape;
-        public bool TargetsGround => Placement.TargetsGround;
+        public bool TargetsGround => Placement?.TargetsGround ?? false;
 
         #endregion
     }

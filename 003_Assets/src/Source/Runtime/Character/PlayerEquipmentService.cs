@@ -71,7 +71,7 @@ namespace Moonfrost.Character
             ItemSlot relevantSlot = coupledSlot ?? containingSlot;
             ClientItemAccessor itemDefinition = relevantSlot?.Definition as ClientItemAccessor;
 
-            if (itemDefinition == null || relevantSlot.IsEmpty)
+            if (itemDefinition == null || relevantSlot.IsEmpty || itemDefinition.Equipment == null)
             {
                 _equipmentMediator.OnItemEquipped?.Invoke(null);
                 return;

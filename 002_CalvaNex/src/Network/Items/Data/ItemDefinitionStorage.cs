@@ -76,6 +76,10 @@ namespace CALVAREN.Items.Data
 
         public void SetItem(ItemDefinition itemDefinition)
         {
+            if (_map.TryGetValue(itemDefinition.Id, out var previousType) && previousType != itemDefinition.StorageType)
+            {
+                RemoveItem(itemDefinition.Id, previousType);
+            }
             if (GetItem(itemDefinition.Id, itemDefinition.StorageType) == null)
             {
                 AddItem(itemDefinition);

@@ -206,6 +206,7 @@ namespace CALVAREN.PlayerData
                     newItemSlot.SetItem(item, grantedQuantity);
                     quantity -= newItemSlot.Quantity;
                     _content.Add(newItemSlot);
+                    OnItemAddedToInventory?.Invoke(item, newItemSlot.Quantity);
                 }
             }
             else
@@ -311,6 +312,10 @@ namespace CALVAREN.PlayerData
             if (item.IsStackable && item.MaxStackSize != 0)
             {
                 stackSlots = Mathf.CeilToInt((float) emptySlotsReqForItem / item.MaxStackSize);
+            }
+            else if (item.MaxStackSize == 0)
+            {
+                stackSlots = Mathf.Min(emptySlotsReqForItem, 1);
             }
 
             return stackSlots;

@@ -476,9 +476,10 @@ namespace Moonfrost.WorldMap.Editing
 
         private void ClearSelectedItems()
         {
-            var staticItems = _selectedItems.ToArray();
+            var staticItems = _selectedItems.Concat(_selectedAttachedItems).ToArray();
 
             _selectedItems.Clear();
+            _selectedAttachedItems.Clear();
 
             foreach (var staticItem in staticItems)
             {

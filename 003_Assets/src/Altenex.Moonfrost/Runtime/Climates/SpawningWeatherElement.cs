@@ -63,6 +63,8 @@ namespace Moonfrost.Climates
             StaticItem instance = (await ServiceLocator.Active.Get<Items.Data.ItemDataService>().GetItemAccessor(m_spawnItemDef)).GetInstanceForWorld(null);
             space.Place(instance);
             _instances.Add(instance);
+            _allTilesCache.RemoveAll((t) => Mathf.Abs(instance.Container.Position.x - t.Position.x) < m_minDistanceApart
+                && Mathf.Abs(instance.Container.Position.z - t.Position.z) < m_minDistanceApart);
             _nextSpawnTime = Time.timeSinceLevelLoad + SeededRandom.GetRange(m_spawnCooldownMin, m_spawnCooldownMax);
         }
 
@@ -78,8 +80,8 @@ namespace Moonfrost.Climates
                 .GetGround((x)=> x.IsGroundFlatAround && m_excludedTags.FindIndex((t)=>x.HasTag(t)) < 0))
             {
                 // Check if location already has weather on it
-                if (_instances.FindIndex((i) => Mathf.Abs(i.Container.Position.x - tile.Coordinates.x) < m_minDistanceApart
-                        && Mathf.Abs(i.Container.Position.z - tile.Coordinates.z) < m_minDistanceApart)
+                if (_instances.FindIndex((i) => Mathf.Abs(i.Container.Position.x - tile.Position.x) < m_minDistanceApart
+                        && Mathf.Abs(i.Container.Position.z - tile.Position.z) < m_minDistanceApart)
                     >= 0) continue;
                 
                 if (tile.IsEmpty == false) continue; // check occupation, again need this early before also adding preferred tags

@@ -87,7 +87,7 @@ namespace Moonfrost.WorldMap.Workers
                      direction == EnumDirection.Back ||
                      direction == EnumDirection.Left ||
                      direction == EnumDirection.Forward)
-                    && previousTileType == TileType.Floor)
+                    && previousTileType == TileType.Floor && _roomType != DataRoomType.TouchesEdge)
                     _roomType = DataRoomType.Outside; //Still could've already been touching edge, which has precendence
 
                 return false;

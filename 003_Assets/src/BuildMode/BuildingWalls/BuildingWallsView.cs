@@ -144,10 +144,13 @@ namespace Moonfrost.UI.BuildMode.BuildingWalls
         {
             var costs   = _wallSkinCostCalculator.GetTotalCosts();
             var state = BuildModeCostValidator.ValidateBuildCost(costs, _playerProfile.ToolInventory);
-            if (state == BuildModeCostValidator.ValidationState.InsufficientResources && !_insufficientResourcesErrorText.IsEmpty)
+            if (state == BuildModeCostValidator.ValidationState.InsufficientResources)
             {
-                var error = await _insufficientResourcesErrorText.GetLocalizedStringAsync();
-                _uiManager.OpenGameplayNotification("BUILD_MODE_WALL_PAINT_ERROR", error);
+                if (!_insufficientResourcesErrorText.IsEmpty)
+                {
+                    var error = await _insufficientResourcesErrorText.GetLocalizedStringAsync();
+                    _uiManager.OpenGameplayNotification("BUILD_MODE_WALL_PAINT_ERROR", error);
+                }
                 return;
             }
 

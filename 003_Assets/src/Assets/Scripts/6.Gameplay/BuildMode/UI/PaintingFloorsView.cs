@@ -144,11 +144,13 @@ namespace Moonfrost.UI.BuildMode
         {
             Dictionary<string, int> costDictionary = _floorSkinCostCalculator.GetTotalCosts();
             // Validate money
-            if (BuildModeCostValidator.ValidateBuildCost(costDictionary,_playerProfile.ToolInventory) == BuildModeCostValidator.ValidationState.InsufficientResources &&
-            _insufficientResourcesErrorText.IsEmpty == false)
+            if (BuildModeCostValidator.ValidateBuildCost(costDictionary,_playerProfile.ToolInventory) == BuildModeCostValidator.ValidationState.InsufficientResources)
             {
-                _uiManager.OpenGameplayNotification("BUILD_MODE_FLOOR_PAINT_ERROR",
-                    await _insufficientResourcesErrorText.GetLocalizedStringAsync());
+                if (_insufficientResourcesErrorText.IsEmpty == false)
+                {
+                    _uiManager.OpenGameplayNotification("BUILD_MODE_FLOOR_PAINT_ERROR",
+                        await _insufficientResourcesErrorText.GetLocalizedStringAsync());
+                }
                 return;
             }
             

@@ -136,12 +136,14 @@ namespace Moonfrost.UI.Screens.BuildMode
         private async UniTask ConfirmWallPainting()
         {
             Dictionary<string, int> totalCosts = _wallSkinCostCalculator.GetTotalCosts();
-            if((BuildModeCostValidator.ValidateBuildCost(totalCosts, _playerProfile.ToolInventory) == BuildModeCostValidator.ValidationState.InsufficientResources) &&
-                (!_insufficientResourcesErrorText.IsEmpty))
+            if(BuildModeCostValidator.ValidateBuildCost(totalCosts, _playerProfile.ToolInventory) == BuildModeCostValidator.ValidationState.InsufficientResources)
             {
-                UIManager uiManager = _uiManager;
-                string errorText = await _insufficientResourcesErrorText.GetLocalizedStringAsync();
-                uiManager.OpenGameplayNotification("BUILD_MODE_WALL_PAINT_ERROR", errorText);
+                if (!_insufficientResourcesErrorText.IsEmpty)
+                {
+                    UIManager uiManager = _uiManager;
+                    string errorText = await _insufficientResourcesErrorText.GetLocalizedStringAsync();
+                    uiManager.OpenGameplayNotification("BUILD_MODE_WALL_PAINT_ERROR", errorText);
+                }
             }
             else
             {

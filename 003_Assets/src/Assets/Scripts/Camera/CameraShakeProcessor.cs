@@ -132,7 +132,7 @@ namespace Moonfrost.CameraService
             System.Collections.Generic.List<ShakeParams> removeQueue = new();
             foreach (var shake in _priorityQueue)
             {
-                if (shake.time < _timeSpentShaking)
+                if (shake.time != 0 && shake.time < _timeSpentShaking)
                 {
                     removeQueue.Add(shake);
                 }
@@ -179,7 +179,7 @@ namespace Moonfrost.CameraService
                         float t2 = (_currentParams.time - _timeSpentShaking) / _currentParams.zoomSpeed;
                         t1 = Mathf.Clamp(t1, 0, 1);
                         //if time is close to end, decelerate instead
-                        if(t2 <= 1)
+                        if(_currentParams.time != 0 && t2 <= 1)
                         {
                             SetLocalScale(Vector3.Lerp(Vector3.one, _currentParams.GetZoomVector(), t2));
                         }
@@ -236,7 +236,7 @@ namespace Moonfrost.CameraService
         private void SpeedProcess()
         {
             float timeLeftOnTarget = (_currentParams.time - _timeSpentShaking);
-            if (timeLeftOnTarget > _currentParams.deceleration)
+            if (_currentParams.time == 0 || timeLeftOnTarget > _currentParams.deceleration)
             {
                 _currentSpeed = Mathf.Lerp(0, _currentParams.speed, _timeSpentShaking / _currentParams.acceleration);
             }

@@ -248,8 +248,8 @@ namespace Moonfrost.WorldMap
             var posY = posOnFloorGrid.y * NB_ENTITIES_TILE_PER_FLOOR_SIDE;
             var posZ = posOnFloorGrid.z * NB_ENTITIES_TILE_PER_FLOOR_SIDE;
             
-            var startingPosX = posX - 2; // entity pos adjust
-            var startingPosZ = posZ - 2; // entity pos adjust
+            var startingPosX = posX; // floor and entity grids share origin
+            var startingPosZ = posZ; // floor and entity grids share origin
 
             var i = 0;
             for (int x = 0; x < NB_ENTITIES_TILE_PER_FLOOR_SIDE; x++)
@@ -403,8 +403,8 @@ namespace Moonfrost.WorldMap
                 floor1X--;
             }
 
-            var floor1Z = topRight.z;
-            var floor2Z = topRight.z;
+            var floor1Z = bottomLeft.z;
+            var floor2Z = bottomLeft.z;
             if (bottomLeft.z == topRight.z)
             {
                 floor1Z--;

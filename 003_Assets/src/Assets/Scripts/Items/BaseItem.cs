@@ -61,6 +61,7 @@ namespace Moonfrost.Items
             _componentsSelf.AddRange(GetComponents<IItemComponent>());
             _componentsSelf.ForEach(x => x.Initialise());
 
+            _componentsExt.Clear();
             foreach (Transform t in transform)
             {
                 var comps = t.GetComponents<IItemComponent>();

@@ -80,7 +80,7 @@ namespace Moonfrost.Items
                 else
                 {
                     ITarget otherTarget = _colliders[index]?.GetComponentInParent<ITarget>();
-                    if (otherTarget != null)
+                    if (otherTarget != null && !_targets.Contains(otherTarget))
                     {
                         _targets.Add(otherTarget);
                     }

@@ -106,6 +106,10 @@ namespace Moonfrost.Tests
 
             EngineLoop.Frames(1900);
             Assert.NotNull(items.Find("BerryBushRipe_Plant(Clone)"));
+
+            InteractWith(3f, 1f);
+            Assert.NotNull(items.Find("BerryBush_Plant(Clone)"));
+            Assert.True(HasItem("7d789da3b02d4c5aa20fc1cc83319060", 4));
         }
 
         [Fact]

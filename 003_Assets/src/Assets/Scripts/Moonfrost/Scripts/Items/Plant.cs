@@ -76,7 +76,7 @@ namespace Moonfrost.Items
                 if (HarvestsRemaining == 0 || HarvestsRemaining > 1)
                 {
                     _growthTimer.Stop();
-                    HarvestsRemaining--;
+                    if (HarvestsRemaining > 0) HarvestsRemaining--;
                     await AdvanceToStage(_plantDefinition.RegrowthStageItemId);
                     return;
                 }

@@ -44,7 +44,7 @@ namespace Moonfrost.Common.EventSubscription
             {
                 if (subscriptions != null)
                 {
-                    foreach (var subscriptionCallback in subscriptions)
+                    foreach (var subscriptionCallback in subscriptions.ToArray())
                     {
                         subscriptionCallback.Invoke(callbackParam);
                     }

@@ -126,7 +126,7 @@ namespace Moonfrost.CameraService
 
         public Vector3 GetWorldPosition(Vector2 screenPosition) 
         { 
-            Ray ray = GetRayFromMousePos(); 
+            Ray ray = _camera.ScreenPointToRay(screenPosition); 
             RaycastHit hit = new();
             Physics.Raycast(ray, out hit);
             return hit.point; 

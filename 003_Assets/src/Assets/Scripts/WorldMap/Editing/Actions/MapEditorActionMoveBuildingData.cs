@@ -48,8 +48,8 @@ namespace Moonfrost.WorldMap.Editing
                 {
                     if (_mapRoomManager.TryGetRoomById(roomId, out DataMapRoom room))
                     {
-                        int minY = room.MinYFloor;
-                        int maxY = room.MaxYFloor;
+                        int minY = room.MinYFloor + _delta.y;
+                        int maxY = room.MaxYFloor + _delta.y;
 
 
                         // Move floor:

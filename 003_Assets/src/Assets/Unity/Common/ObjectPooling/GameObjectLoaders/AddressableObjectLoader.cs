@@ -53,6 +53,7 @@ namespace Moonfrost.Common.ObjectPooling.GameObjectLoaders
         public void UnloadAsset()
         {
             Addressables.Release(_asyncOperation);
+            _loadedGameObject = null;
         }
     }
 }

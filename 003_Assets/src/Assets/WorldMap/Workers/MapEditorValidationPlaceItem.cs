@@ -31,7 +31,7 @@ namespace Moonfrost.WorldMap.Workers
 
                         if (spaceOwner.GetFloorAt(boundaryWorldCoordinate) != null)
                         {
-                            return true;
+                            continue;
                         }
                         
                         var area = spaceOwner.GetAreaAt(boundaryWorldCoordinate);

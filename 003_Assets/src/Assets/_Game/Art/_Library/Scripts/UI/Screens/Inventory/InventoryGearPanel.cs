@@ -48,8 +48,13 @@ namespace Moonfrost.UI.Screens.Inventory
         private void SetupGearSlot(InventorySlotView view, ItemSlot slot)
         {
             view.SetItem(slot, 0);
-            view.OnActivated -= OnSlotViewActivated;
-            view.OnActivated += OnSlotViewActivated;
+            view.OnActivated -= HandleSlotViewActivated;
+            view.OnActivated += HandleSlotViewActivated;
+        }
+
+        private void HandleSlotViewActivated(InventorySlotView slotView)
+        {
+            OnSlotViewActivated(slotView);
         }
     }
 }

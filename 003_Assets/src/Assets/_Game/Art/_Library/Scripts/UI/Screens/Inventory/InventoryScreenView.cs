@@ -44,7 +44,6 @@ namespace Moonfrost.UI.Screens.Inventory
                 slotView.OnActivated += OnInventorySlotActivated;
             }
 
-            // The panel passes its handlers on to the slot views when it updates them: subscribe first.
             _gearPanel.OnSlotViewActivated += OnGearSlotActivated;
             _gearPanel.UpdateGear(_profile.Equipment);
             foreach (UISellbox sellbox in _sellboxes)

@@ -179,7 +179,8 @@ namespace Moonfrost.Creatures.InteractionComponents
                 bool allSeen = true;
                 for (int i = 0; i < conversationEntries.Count; i++)
                 {
-                    if (!_profile.DialogueTimestamps.HasSeenDialogue(GetConversationName(conversationEntries[i].Name)))
+                    if (!_profile.DialogueTimestamps.HasSeenDialogue(GetConversationName(conversationEntries[i].Name))
+                        && conversationEntries[i].Conditions.Evaluate(null))
                     {
                         allSeen = false;
                     }

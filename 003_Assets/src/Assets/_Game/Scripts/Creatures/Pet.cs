@@ -82,7 +82,10 @@ namespace Moonfrost.Creatures
             if (_target == null)
             {
                 ChooseIdleTarget();
-                SetDestination(_target.Value);
+                if (_target != null)
+                {
+                    SetDestination(_target.Value);
+                }
             }
 
             // add logic for turning around to face the target

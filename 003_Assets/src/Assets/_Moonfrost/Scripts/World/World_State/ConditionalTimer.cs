@@ -46,6 +46,10 @@ namespace Moonfrost
                 if (GetTimePassed().TotalHours >= _hours)
                 {
                     Expire(null);
+                    if (m_isPersistent)
+                    {
+                        m_timeRunningFor = 0f;
+                    }
                 }
             }
         }

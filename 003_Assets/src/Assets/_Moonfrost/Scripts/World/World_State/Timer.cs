@@ -201,6 +201,10 @@ namespace Moonfrost
             if (m_isPersistent)
             {
                 Restart();
+                if (!IsRoundToEventsSetup())
+                {
+                    Subscribe();
+                }
             }
             else
             {

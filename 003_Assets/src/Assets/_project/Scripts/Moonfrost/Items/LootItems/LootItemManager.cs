@@ -49,6 +49,7 @@ namespace Moonfrost.Items.LootItems
                     _lootItemLoader.ReleaseLootItemInstance(loot);
                 }
             }
+            _spawnedLoot.Clear();
         }
         
         public async UniTask<int> SpawnLootAround(Vector3 worldPos, IEnumerable<DropItemResult> drops)

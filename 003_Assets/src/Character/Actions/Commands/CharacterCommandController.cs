@@ -25,11 +25,6 @@ namespace Moonfrost.Character.Actions.Commands
             StartQueueProcessing();
         }
 
-        ~CharacterCommandController()
-        {
-            StopQueueProcessing();
-        }
-
         public void Dispose()
         {
             StopQueueProcessing();

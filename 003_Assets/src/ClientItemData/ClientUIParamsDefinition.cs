@@ -34,11 +34,17 @@ namespace Moonfrost.Items.Data
 
             string[] splitString = definition.Split('.');
 
-            string[] useActionIdentifyers = splitString[0].Split('|');
-            UseActionPrompt = new UnityEngine.Localization.LocalizedString(new Guid(useActionIdentifyers[0]), long.Parse(useActionIdentifyers[1]));
+            if (!string.IsNullOrEmpty(splitString[0]))
+            {
+                string[] useActionIdentifyers = splitString[0].Split('|');
+                UseActionPrompt = new UnityEngine.Localization.LocalizedString(new Guid(useActionIdentifyers[0]), long.Parse(useActionIdentifyers[1]));
+            }
 
-            string[] interactActionIdentifyers = splitString[1].Split('|');
-            InteractActionPrompt = new UnityEngine.Localization.LocalizedString(new Guid(interactActionIdentifyers[0]), long.Parse(interactActionIdentifyers[1]));
+            if (!string.IsNullOrEmpty(splitString[1]))
+            {
+                string[] interactActionIdentifyers = splitString[1].Split('|');
+                InteractActionPrompt = new UnityEngine.Localization.LocalizedString(new Guid(interactActionIdentifyers[0]), long.Parse(interactActionIdentifyers[1]));
+            }
         }
 
         public override string GetStringDefinition()

@@ -176,6 +176,7 @@ namespace Moonfrost.WorldMap.Grid
 
                 UpdateTerrainTileNeighbours(terrainTile);
             
+                UpdateSurroundingTerrainNeighbours(terrainTile);
                 _dataTerrainList.Add(dataTerrainTile);
             }
             
@@ -194,6 +195,7 @@ namespace Moonfrost.WorldMap.Grid
 
                 if (_initialized)
                 {
+                    UpdateSurroundingTerrainNeighbours(terrainTile);
                     QueueTerrainVisualNeighboursUpdate(terrainTile);
                     ScheduleFlushTerrainVisualUpdateDelayed();
                 
@@ -477,6 +479,19 @@ namespace Moonfrost.WorldMap.Grid
                 int i = InfoDirection.IndexFromDir(dir);
                 GridTerrainCoordinate terrainPos = new GridTerrainCoordinate(tileTerrain.GridPos + InfoDirection.GetGridOffset(dir));
                 tileTerrain.AllNeighboursPerDir[i] = _tileCollection[terrainPos];
+            }
+        }
+
+        private void UpdateSurroundingTerrainNeighbours(TileTerrain tileTerrain)
+        {
+            foreach (EnumDirection dir in InfoDirection.GetCardDiagDirections())
+            {
+                GridTerrainCoordinate terrainPos = new GridTerrainCoordinate(tileTerrain.GridPos + InfoDirection.GetGridOffset(dir));
+                TileTerrain neighbour = _tileCollection[terrainPos];
+                if (neighbour != null)
+                {
+                    UpdateTerrainTileNeighbours(neighbour);
+                }
             }
         }
         

@@ -107,8 +107,15 @@ namespace Moonfrost.Data.ResourceLoading
 
         public TObject[] LoadResourcesSync(TItemID resourceRef)
         {
-            AsyncOperationHandle<IList<TObject>> handle = UnityEngine.AddressableAssets.Addressables.LoadAssetsAsync<TObject>(GetKey(resourceRef), null);
-            IList<TObject> resourceList = handle.WaitForCompletion();
+            AsyncOperationHandle<IList<UnityEngine.ResourceManagement.ResourceLocations.IResourceLocation>> locations =
+                UnityEngine.AddressableAssets.Addressables
+                    .LoadResourceLocationsAsync(GetKey(resourceRef), typeof(TObject));
+            locations.WaitForCompletion();
+
+            List<AsyncOperationHandle> loadOps;
+            var resourceList = PrepareLoadOperation(null, locations, out loadOps);
+            AsyncOperationHandle groupOp = UnityEngine.AddressableAssets.Addressables.ResourceManager.CreateGenericGroupOperation(loadOps, true);
+            groupOp.WaitForCompletion();
 
             return ListToArray(resourceList);
         }

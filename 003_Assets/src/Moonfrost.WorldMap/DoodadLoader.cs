@@ -24,7 +24,14 @@ namespace Moonfrost.WorldMap.Workers.Doodads
                 {
                     pool = new DoodadPool(doodadDefinition.Prefab);
                     await pool.Init();
-                    _doodadPools.Add(doodadId, pool);
+                    if (_doodadPools.TryGetValue(doodadId, out var existingPool))
+                    {
+                        pool = existingPool;
+                    }
+                    else
+                    {
+                        _doodadPools.Add(doodadId, pool);
+                    }
                 }
 
                 return pool.Get();

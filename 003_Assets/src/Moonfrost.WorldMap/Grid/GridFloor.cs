@@ -61,6 +61,11 @@ namespace Moonfrost.WorldMap.Grid
             _floorGrid.Add(floorTile.Position, floorTile);
             
             var floorPos = floorTile.Position;
+            if (_floorGrid.Count == 1)
+            {
+                _minGrid = floorPos;
+                _maxGrid = floorPos;
+            }
             _minGrid = GridFloorCoordinate.Min(_minGrid, floorPos);
             _maxGrid = GridFloorCoordinate.Max(_maxGrid, floorPos);
 

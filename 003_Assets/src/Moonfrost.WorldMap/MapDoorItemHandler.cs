@@ -154,10 +154,12 @@ namespace Moonfrost.WorldMap.Workers.Entities
             Vector3 itemPos = data.posworld;
             if (existingObject.transform.position != itemPos)
             {
+                RemoveDoorWallCut(existingObject);
                 existingObject.Container.Remove(existingObject);
                 var itemData = await _itemDataLoader.GetItemAccessor(data.itemId);
                 var posBotLeft = MapItemHelper.GetBottomLeftItemPosition(itemData.AreaShape.Rotate(data.rotation), itemPos);
                 _ = _placeObjectOnMap.Invoke(existingObject, posBotLeft);
+                AddDoorWallCut(existingObject);
             }
         }
         

@@ -62,7 +62,7 @@ namespace Moonfrost.WorldMap.Workers.Entities
 
             var rotatedShape = itemAccessor.AreaShape.Rotate(plantData.rotation);
             var posBotLeft = MapItemHelper.GetBottomLeftItemPosition(rotatedShape, plantData.posworld);
-            if (!_canFitObjectInMap.Invoke(itemAccessor.AreaShape, posBotLeft)) return null;
+            if (!_canFitObjectInMap.Invoke(rotatedShape, posBotLeft)) return null;
 
             var plantAreaStatus = GetPlantAreaShape(posBotLeft, itemAccessor);
             if (plantAreaStatus is null) return null;
@@ -91,7 +91,7 @@ namespace Moonfrost.WorldMap.Workers.Entities
                 existingObject.Container.Remove(existingObject);
                 var itemData = await _itemAccessorLoader.GetItemAccessor(data.databaseId);
                 var posBotLeft = MapItemHelper.GetBottomLeftItemPosition(itemData.AreaShape.Rotate(data.rotation), plantPos);
-                if (!_canFitObjectInMap.Invoke(itemData.AreaShape, posBotLeft)) return;
+                if (!_canFitObjectInMap.Invoke(itemData.AreaShape.Rotate(data.rotation), posBotLeft)) return;
 
                 var plantAreaStatus = GetPlantAreaShape(posBotLeft, itemData);
                 if (plantAreaStatus is null) return;

@@ -7,7 +7,7 @@ namespace Moonfrost.DebugUtils
         [SerializeField] private bool _autoDisableNonDebug = true;
         private void Start()
         {
-            if (_autoDisableNonDebug)
+            if (_autoDisableNonDebug && !Debug.isDebugBuild)
                 gameObject.SetActive(false);
             else
                 OnStart();

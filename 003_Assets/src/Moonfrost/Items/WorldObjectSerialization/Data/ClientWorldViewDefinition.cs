@@ -15,7 +15,7 @@ namespace Moonfrost.Items.Data
         public AssetReferenceT<StaticItem> WorldViewPrefab;
         
         [JsonIgnore]
-        public bool IsPlaceable => WorldViewPrefab.RuntimeKeyIsValid();
+        public bool IsPlaceable => WorldViewPrefab != null && WorldViewPrefab.RuntimeKeyIsValid();
         
         public bool HasInstanceForWorld()
         {

@@ -17,6 +17,9 @@ namespace Moonfrost.Tests
         [Fact]
         public void QuitSavesTheTilledTileThePlantedSeedThePositionAndTheToolMetersAndTheNextStartRestoresThem()
         {
+            // Saved under a comma-decimal locale, the positions must still read back.
+            System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
             StartOffline(firstTime: true);
             for (int i = 0; i < 3; i++)
             {
@@ -34,6 +37,7 @@ namespace Moonfrost.Tests
             Application.Quit();
 
             StartOffline(firstTime: false);
+            System.Globalization.CultureInfo.CurrentCulture = culture;
             Assert.Null(GameObject.Find("InfographicScreen(Clone)")); // the first-time flag came back
             Assert.True(Vector3.Distance(position, Character.transform.position) < 0.01f);
             Map map = ServiceLocator.Active.Get<MapLoader>().MapToUse;

@@ -34,9 +34,9 @@ namespace Moonfrost.Items.Data
 	        itemId = entries[1];
 	        var vector3 = entries[2].Split(ClientDefinitionSeparator.ArraySeparator);
 	        posworld = new SerializableVector3(
-		        float.Parse(vector3[0]),
-		        float.Parse(vector3[1]),
-		        float.Parse(vector3[2]));
+		        float.Parse(vector3[0], System.Globalization.CultureInfo.InvariantCulture),
+		        float.Parse(vector3[1], System.Globalization.CultureInfo.InvariantCulture),
+		        float.Parse(vector3[2], System.Globalization.CultureInfo.InvariantCulture));
 	        rotation = (EnumRotation)System.Enum.Parse(typeof(EnumRotation), entries[3]);
 	        open = bool.Parse(entries[4]);
 
@@ -46,9 +46,9 @@ namespace Moonfrost.Items.Data
         {
 	        return $"{guid}{ClientDefinitionSeparator.GeneralSeparator}" +
 	               $"{itemId}{ClientDefinitionSeparator.GeneralSeparator}" +
-	               $"{posworld.x}{ClientDefinitionSeparator.ArraySeparator}" +
-	               $"{posworld.y}{ClientDefinitionSeparator.ArraySeparator}" +
-	               $"{posworld.z}{ClientDefinitionSeparator.GeneralSeparator}" +
+	               $"{posworld.x.ToString(System.Globalization.CultureInfo.InvariantCulture)}{ClientDefinitionSeparator.ArraySeparator}" +
+	               $"{posworld.y.ToString(System.Globalization.CultureInfo.InvariantCulture)}{ClientDefinitionSeparator.ArraySeparator}" +
+	               $"{posworld.z.ToString(System.Globalization.CultureInfo.InvariantCulture)}{ClientDefinitionSeparator.GeneralSeparator}" +
 	               $"{rotation}{ClientDefinitionSeparator.GeneralSeparator}" +
 	               $"{open}";
         }

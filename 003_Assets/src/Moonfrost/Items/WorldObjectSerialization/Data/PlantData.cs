@@ -41,12 +41,12 @@ namespace Moonfrost.Items.Data
 	        databaseId = entries[1];
 	        var vector3 = entries[2].Split(ClientDefinitionSeparator.ArraySeparator);
 	        posworld = new SerializableVector3(
-		        float.Parse(vector3[0]),
-		        float.Parse(vector3[1]),
-		        float.Parse(vector3[2]));
+		        float.Parse(vector3[0], System.Globalization.CultureInfo.InvariantCulture),
+		        float.Parse(vector3[1], System.Globalization.CultureInfo.InvariantCulture),
+		        float.Parse(vector3[2], System.Globalization.CultureInfo.InvariantCulture));
 	        rotation = (EnumRotation)System.Enum.Parse(typeof(EnumRotation), entries[3]);
 	        growthIndex = entries.Length > 4 ? int.Parse(entries[4]) : 0;
-	        growthTime = entries.Length > 5 ? float.Parse(entries[5]) : 0;
+	        growthTime = entries.Length > 5 ? float.Parse(entries[5], System.Globalization.CultureInfo.InvariantCulture) : 0;
 	        HarvestsRemaining = entries.Length > 6 ? int.Parse(entries[6]) : 0;
         }
 
@@ -54,12 +54,12 @@ namespace Moonfrost.Items.Data
         {
 	        return $"{guid}{ClientDefinitionSeparator.GeneralSeparator}" +
 	               $"{databaseId}{ClientDefinitionSeparator.GeneralSeparator}" +
-	               $"{posworld.x}{ClientDefinitionSeparator.ArraySeparator}" +
-	               $"{posworld.y}{ClientDefinitionSeparator.ArraySeparator}" +
-	               $"{posworld.z}{ClientDefinitionSeparator.GeneralSeparator}" +
+	               $"{posworld.x.ToString(System.Globalization.CultureInfo.InvariantCulture)}{ClientDefinitionSeparator.ArraySeparator}" +
+	               $"{posworld.y.ToString(System.Globalization.CultureInfo.InvariantCulture)}{ClientDefinitionSeparator.ArraySeparator}" +
+	               $"{posworld.z.ToString(System.Globalization.CultureInfo.InvariantCulture)}{ClientDefinitionSeparator.GeneralSeparator}" +
 	               $"{rotation}{ClientDefinitionSeparator.GeneralSeparator}" +
 	               $"{growthIndex}{ClientDefinitionSeparator.GeneralSeparator}" +
-	               $"{growthTime}{ClientDefinitionSeparator.GeneralSeparator}" +
+	               $"{growthTime.ToString(System.Globalization.CultureInfo.InvariantCulture)}{ClientDefinitionSeparator.GeneralSeparator}" +
 	               $"{HarvestsRemaining}";
         }
 

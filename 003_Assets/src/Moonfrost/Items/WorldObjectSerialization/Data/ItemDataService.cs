@@ -47,6 +47,7 @@ namespace Moonfrost.Items.Data
         {
             InsertClientTypes();
 
+            bool storageProvided = _storage != null;
             if (_storage == null)
                 _storage = new ItemDataStorage(() =>
                 {
@@ -56,6 +57,9 @@ namespace Moonfrost.Items.Data
 
             _itemAccessorFactory = 
                 new ItemAccessorFactory(_storage, _tagDataLoader, _raritySoDataLoader);
+
+            if (storageProvided)
+                callback?.Invoke(true);
         }
 
         public static void InsertClientTypes()

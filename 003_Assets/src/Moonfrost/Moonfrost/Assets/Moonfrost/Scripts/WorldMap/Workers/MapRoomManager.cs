@@ -113,6 +113,7 @@ namespace Moonfrost.WorldMap.Workers
         {
             // Clear Data
             _mapRoomData.Rooms.Clear();
+            _mapRoomsByWall.Clear();
             _mapRoomsByFloor.Clear();
             _mapRoomsById.Clear();
 
@@ -171,6 +172,7 @@ namespace Moonfrost.WorldMap.Workers
         public void RebuildRoomCache()
         {
             _mapRoomsById.Clear();
+            _mapRoomsByWall.Clear();
             _mapRoomsByFloor.Clear();
 
             foreach (DataMapRoom dataMapRoom in _mapRoomData.Rooms)
@@ -347,6 +349,18 @@ namespace Moonfrost.WorldMap.Workers
             foreach (GridFloorCoordinate gridFloorCoordinate in room.Floor)
             {
                 _mapRoomsByFloor.Remove(gridFloorCoordinate);
+            }
+
+            foreach (DataWallSegmentPosition wall in room.Walls)
+            {
+                if (_mapRoomsByWall.TryGetValue(wall, out HashSet<DataMapRoom> wallRooms))
+                {
+                    wallRooms.Remove(room);
+                    if (wallRooms.Count == 0)
+                    {
+                        _mapRoomsByWall.Remove(wall);
+                    }
+                }
             }
 
             // Remove from list

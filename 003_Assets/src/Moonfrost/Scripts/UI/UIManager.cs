@@ -206,12 +206,13 @@ namespace Moonfrost.UI
                 {
                     RemoveStack(i);
                 }
-                else
+                else if (i == _screenStack.Count - 1)
                 {
                     EnableStack(i);
                 }
             }
 
+            _detached.Remove(screenLoader);
             CheckBlockPlayerInputInStack();
         }
 

@@ -35,7 +35,7 @@ namespace Moonfrost.UI
 
             FTUEManager ftueManager = ServiceLocator.Active?.Get<FTUEManager>();
             _ftueItemManager = ftueManager?.FTUEItemManager;
-            _newIndicator.SetActive(!_ftueItemManager.HasSeenItem(item.Id));
+            _newIndicator.SetActive(_ftueItemManager != null && !_ftueItemManager.HasSeenItem(item.Id));
 
             RefreshText();
         }

@@ -11,6 +11,22 @@ namespace UnityEngine.UI
         private bool _isPointerInside;
         private bool _isPointerDown;
 
+        protected enum SelectionState
+        {
+            Normal,
+            Highlighted,
+            Pressed,
+            Selected,
+            Disabled
+        }
+
+        // Nothing is ever selected here: the stand-in has no selected object.
+        protected SelectionState currentSelectionState =>
+            !IsInteractable() ? SelectionState.Disabled
+            : _isPointerDown ? SelectionState.Pressed
+            : _isPointerInside ? SelectionState.Highlighted
+            : SelectionState.Normal;
+
         public bool interactable
         {
             get => _interactable;

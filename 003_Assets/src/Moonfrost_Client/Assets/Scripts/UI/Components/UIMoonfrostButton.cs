@@ -16,7 +16,7 @@ namespace Moonfrost.UI.Components
         public override void OnPointerEnter(PointerEventData eventData)
         {
             base.OnPointerEnter(eventData);
-            if (IsHighlighted())
+            if (IsHighlighted() || currentSelectionState == SelectionState.Selected)
             {
                 OnHighlighted?.Invoke(true);
             }

@@ -133,7 +133,7 @@ namespace Moonfrost.Items.Components
             
             foreach (var col in _collidersCache)
             {
-                col.gameObject.SetActive(false);
+                col.enabled = false;
             }
         }
 

@@ -32,13 +32,14 @@ namespace Moonfrost.Items.Data {
 
         public override LocalizedString ReadJson(JsonReader reader, Type objectType, LocalizedString existingValue,
             bool hasExistingValue, JsonSerializer serializer) {
-            reader.Read();
             if (reader.TokenType == JsonToken.Null) {
                 return null;
             }
 
             reader.Read();
+            reader.Read();
             if (reader.TokenType == JsonToken.Null) {
+                while (reader.TokenType != JsonToken.EndObject && reader.Read()) { }
                 return null;
             }
 
@@ -47,10 +48,12 @@ namespace Moonfrost.Items.Data {
             reader.Read();
             reader.Read();
             if (reader.Value is null) {
+                while (reader.TokenType != JsonToken.EndObject && reader.Read()) { }
                 return new LocalizedString();
             }
 
             string keyId = reader.Value.ToString();
+            while (reader.TokenType != JsonToken.EndObject && reader.Read()) { }
 
             return new LocalizedString(new Guid(tableCollectionNameGuid), long.Parse(keyId));
         }

@@ -46,17 +46,24 @@ namespace Moonfrost.Network.MicroServices
                 await UniTask.Delay(BUFFER_DELAY);
                 if (_contributionActive && !_contributionData.isEmpty)
                 {
-                    SendContribution();
-                    _contributionData.Clear();
+                    ContributionData sending = _contributionData;
+                    _contributionData = new ContributionData();
+                    if (!await SendContribution(sending))
+                    {
+                        foreach (var entry in sending.GetEntries())
+                        {
+                            _contributionData.Commit(entry.actionType, entry.actionItemId, entry.actionItemGroupId, entry.value);
+                        }
+                    }
                 }
             }
         }
 
-        private void SendContribution()
+        private async UniTask<bool> SendContribution(ContributionData contributionData)
         {
             var form = new SendContributionForm();
             form.uuid = _networkIdentityData.player.uid;
-            form.data = _contributionData.ToString();
+            form.data = contributionData.ToString();
 
             Debug.Log("SEND CONTRIBUTION");
             Debug.Log(JsonUtility.ToJson(form));
@@ -69,6 +76,8 @@ namespace Moonfrost.Network.MicroServices
                     return task;
                 }
             );
+
+            return !string.IsNullOrEmpty(await await sendingTask);
         }
     }
 }

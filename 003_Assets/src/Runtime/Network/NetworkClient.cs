@@ -56,7 +56,7 @@ namespace Moonfrost.Network
         public async static UniTask<string> SendRequest(HttpMethod method, string url, string content = "", Dictionary<string, string> headers = null)
         {
             HttpResponseMessage response = await ProcessAsync(method, url, content, headers);
-            if(!HandleResponseCodes(response)) return string.Empty;
+            if(response == null || !HandleResponseCodes(response)) return string.Empty;
             var dataIn = await response.Content.ReadAsStringAsync();
             LogResponce(dataIn);
             return dataIn;
@@ -66,6 +66,7 @@ namespace Moonfrost.Network
         {
             ResponseStruct responseStruct = new ResponseStruct();
             HttpResponseMessage response = await ProcessAsync(method, url, content, headers);
+            if (response == null) return responseStruct;
             responseStruct.code = (int)response.StatusCode;
             var dataIn = await response.Content.ReadAsStringAsync();
             responseStruct.message = dataIn;
@@ -75,7 +76,7 @@ namespace Moonfrost.Network
         public static string SendRequestSync(HttpMethod method, string url, string content = "", Dictionary<string, string> headers = null)
         {
             HttpResponseMessage response = ProcessSync(method, url, content, headers, false);
-            if ((int)response.StatusCode != OK_CODE)
+            if (response == null || (int)response.StatusCode != OK_CODE)
             {
                 return string.Empty;
             }
@@ -98,7 +99,7 @@ namespace Moonfrost.Network
                 {
                     var request = InitializeMessage(method, url, content, headers);
                     var async = HttpClient.SendAsync(request);
-                    async.Wait(TIMOUT_MS);
+                    if (!async.Wait(TIMOUT_MS)) throw new TimeoutException();
                     msg = async.Result;
                     HandleResponseCodes(msg);
                 }
@@ -111,7 +112,7 @@ namespace Moonfrost.Network
                 }
             }
             while (retryRequired);
-            if (log)
+            if (log && msg != null)
             {
                 var msgTask = msg.Content.ReadAsStringAsync();
                 msgTask.Wait(TIMOUT_MS);
@@ -143,7 +144,7 @@ namespace Moonfrost.Network
                 }
             }
             while (retryRequired);
-            if (log)
+            if (log && msg != null)
             {
                 LogResponce(await msg.Content.ReadAsStringAsync());
             }

@@ -88,15 +88,15 @@ namespace Moonfrost.Network.MicroServices
             Debug.LogWarning(loginData.ToString());
             var response = await NetworkClient.ProcessAsync(HttpMethod.Post, URL + "/users/wait/checkKey", loginData.ToString(), null, false);
 
-            return (int) response.StatusCode == 200;
+            return (int?) response?.StatusCode == 200;
         }
 
         public async UniTask<bool> CheckAvailablity()
         {
             var loginData = new LoginCheckForm(_baseType.ToString(), _keyType.ToString(), _key);
             var request = NetworkClient.ProcessAsync(HttpMethod.Post, URL + "/users/loginCheck", loginData.ToString(), null, false);
-            var result = (await request).StatusCode;
-            if ((int) result is 200 or 423)
+            var result = (await request)?.StatusCode;
+            if ((int?) result is 200 or 423)
             {
                 return true;
             }
@@ -109,7 +109,7 @@ namespace Moonfrost.Network.MicroServices
             var loginData = new LoginCheckForm(_baseType.ToString(), _keyType.ToString(), _key);
             var request = NetworkClient.ProcessAsync(HttpMethod.Post, URL + "/users/loginCheck", loginData.ToString(), null, false);
            
-            return (await request).StatusCode;
+            return (await request)?.StatusCode ?? default;
         }
         
       
@@ -118,21 +118,21 @@ namespace Moonfrost.Network.MicroServices
         {
             var loginData = new LoginCheckForm(_baseType.ToString(), _keyType.ToString(), _key);
             var request = NetworkClient.ProcessAsync(HttpMethod.Post, URL + "/users/loginCheckWeak", loginData.ToString(), null, false);
-            return (int) (await request).StatusCode == 200;
+            return (int?) (await request)?.StatusCode == 200;
         }
 
         public async UniTask<bool> DoubleCheckProcessSteam(string steamId)
         {
             var loginData = new DoubleCheckForm(_keyType.ToString(), _key, Keys.KeyType.steam.ToString(), steamId);
             var request = NetworkClient.ProcessAsync(HttpMethod.Post, URL + "/users/loginCheck_double", loginData.ToString(), null, false);
-            return (int) (await request).StatusCode == 200;
+            return (int?) (await request)?.StatusCode == 200;
         }
 
         public async UniTask<bool> SetNewPassword()
         {
             var loginData = new SetNetPasswordForm(_key, _password);
             var request = NetworkClient.ProcessAsync(HttpMethod.Post, URL + "/users/newpassword", loginData.ToString(), null, false);
-            return (int) (await request).StatusCode == 200;
+            return (int?) (await request)?.StatusCode == 200;
         }
 
         public async UniTask<ResponseStruct> SignupStrong()

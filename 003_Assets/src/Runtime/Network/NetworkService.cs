@@ -51,7 +51,6 @@ namespace Moonfrost.Network
             // Load Config
             SimpleConfigSODataLoader<NetworkConfiguration> configLoader = new SimpleConfigSODataLoader<NetworkConfiguration>();
             _networkConfiguration = configLoader.Get(NETWORK_CONFIG_PATH);
-            _initializationCallback?.Invoke(true);
             _mainConfigMediator = new MainConfigMediator();
 
             _networkAccount = new NetworkAccount();
@@ -63,7 +62,10 @@ namespace Moonfrost.Network
             {
                 Debug.LogError("NO INTERNET CONNECTION");
                 _initializationCallback?.Invoke(false);
+                _initializationCallback = null;
+                return;
             }
+            _initializationCallback?.Invoke(true);
         }
 
         public async UniTaskVoid Activate()

@@ -65,8 +65,9 @@ namespace Moonfrost.Network
                 Debug.LogError($"[MF][SocketClient] Socket EXCEPTION -> {e}");
                 return false;
             }
-            await UniTask.Delay(500);
-            return true;
+            float deadline = Time.realtimeSinceStartup + TIMEOUT_S;
+            await UniTask.WaitUntil(() => _socket.Connected || Time.realtimeSinceStartup >= deadline);
+            return _socket.Connected;
         }
 
         public async static UniTask Terminate()

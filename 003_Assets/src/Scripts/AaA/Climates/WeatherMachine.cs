@@ -38,6 +38,8 @@ namespace Moonfrost.Climates {
         private WeightedWeatherListContainer m_nextWeatherChancesOverride;
         private Timer m_transitionTimer;
         private Coroutine m_dynamicWindRoutine;
+        private Coroutine m_transitionRoutine;
+        private Weather m_transitionFromWeather;
 
         public string Name => gameObject.name;
 
@@ -56,6 +58,12 @@ namespace Moonfrost.Climates {
         private void OnClimateChanged(Climate from, Climate to) {
             if (from) {
                 m_transitionTimer.Stop();
+                if (m_transitionRoutine != null) {
+                    StopCoroutine(m_transitionRoutine);
+                    m_transitionRoutine = null;
+                    if (m_transitionFromWeather != CurrentWeather)
+                        m_transitionFromWeather.Disable();
+                }
                 CurrentWeather.Disable();
             }
 
@@ -128,6 +136,7 @@ namespace Moonfrost.Climates {
             }
 
             from.Disable();
+            m_transitionRoutine = null;
             
             m_dbgWeatherLabel.Value = CurrentWeather.name;
             to.SetStrength(1f);
@@ -153,7 +162,8 @@ namespace Moonfrost.Climates {
                 m_nextWeatherChancesOverride = selectionData.WeightedList;
             }
 
-            StartCoroutine(CoTransition(CurrentWeather, newWeather));
+            m_transitionFromWeather = CurrentWeather;
+            m_transitionRoutine = StartCoroutine(CoTransition(CurrentWeather, newWeather));
             CurrentWeather = newWeather;
             m_transitionTimer.Start(OnTransitionTriggered);
         }

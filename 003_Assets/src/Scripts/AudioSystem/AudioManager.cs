@@ -74,7 +74,7 @@ namespace Moonfrost.AudioSystem
             AudioSource audioSource = _sfxSources[_nextSFXSource];
             _nextSFXSource = (_nextSFXSource + 1) % _sfxSources.Count;
             Setup(audioSource, config, source);
-            audioSource.PlayOneShot(audioSource.clip, audioSource.volume);
+            audioSource.PlayOneShot(audioSource.clip);
         }
 
         public void PlaySFX(string sfxConfigId, Transform source = null)

@@ -118,7 +118,18 @@ namespace Moonfrost.Items.Data
             {
                 if (string.IsNullOrEmpty(_description))
                 {
-                    _description = LocalizedStringSerializer.Deserialize(_itemDefinition.Description).GetLocalizedString();
+                    LocalizedString localizedDescription = LocalizedStringSerializer.Deserialize(_itemDefinition.Description);
+                    if (!localizedDescription.IsEmpty)
+                    {
+                        try
+                        {
+                            _description = localizedDescription.GetLocalizedString();
+                        }
+                        catch (ArgumentException)
+                        {
+                            Debug.LogError("Failed to get localized description for item id: " + Id);
+                        }
+                    }
                         
                 }
                 return _description;

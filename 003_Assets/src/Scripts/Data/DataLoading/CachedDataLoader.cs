@@ -61,10 +61,17 @@ namespace Moonfrost.Data.DataLoading
             }
 
             _assetsBeingFetched.Add(itemId);
-            var asset = await _resourceLoader.LoadResourceAsync(itemId);
-            var item = ProcessItem(asset);
-            item = await PostProcessItemAsync(item);
-            _assetsBeingFetched.Remove(itemId);
+            TItem item;
+            try
+            {
+                var asset = await _resourceLoader.LoadResourceAsync(itemId);
+                item = ProcessItem(asset);
+                item = await PostProcessItemAsync(item);
+            }
+            finally
+            {
+                _assetsBeingFetched.Remove(itemId);
+            }
 
             return item;
         }
@@ -105,34 +112,39 @@ namespace Moonfrost.Data.DataLoading
                     _assetsBeingFetched.Add(itemId);
                 }
 
-                var formattedItemArray = await _resourceLoader.LoadResourcesAsync(leftoverIds, rangeItemCallback);
-                List<UniTask> postProcessTasks = new List<UniTask>();
-                int tasksLeft = 0;
-
-                for (int i = 0; i < formattedItemArray.Length; i++)
+                try
                 {
-                    var formattedItem = formattedItemArray[i];
-                    var item = ProcessItem(formattedItem);
+                    var formattedItemArray = await _resourceLoader.LoadResourcesAsync(leftoverIds, rangeItemCallback);
+                    List<UniTask> postProcessTasks = new List<UniTask>();
+                    int tasksLeft = 0;
 
-                    postProcessTasks.Add(PostProcessItemAsync(item).ContinueWith(x => itemList.Add(x)));
+                    for (int i = 0; i < formattedItemArray.Length; i++)
+                    {
+                        var formattedItem = formattedItemArray[i];
+                        var item = ProcessItem(formattedItem);
 
-                    tasksLeft++;
-                    if (tasksLeft >= _simultaneousFetchLimit)
+                        postProcessTasks.Add(PostProcessItemAsync(item).ContinueWith(x => itemList.Add(x)));
+
+                        tasksLeft++;
+                        if (tasksLeft >= _simultaneousFetchLimit)
+                        {
+                            await UniTask.WhenAll(postProcessTasks);
+                            postProcessTasks.Clear();
+                            tasksLeft = 0;
+                        }
+                    }
+
+                    if(tasksLeft > 0)
                     {
                         await UniTask.WhenAll(postProcessTasks);
-                        postProcessTasks.Clear();
-                        tasksLeft = 0;
                     }
                 }
-
-                if(tasksLeft > 0)
+                finally
                 {
-                    await UniTask.WhenAll(postProcessTasks);
-                }
-
-                foreach (var itemId in leftoverIds)
-                {
-                    _assetsBeingFetched.Remove(itemId);
+                    foreach (var itemId in leftoverIds)
+                    {
+                        _assetsBeingFetched.Remove(itemId);
+                    }
                 }
             }
 

@@ -240,7 +240,7 @@ namespace Moonfrost.UI.Screens.StartScreen
                 return;
             }
 
-            accountResponse = await _networkService.NetworkAccount.AttachKey(Keys.KeyType.email, _emailInput.text);
+            accountResponse = await _networkService.NetworkAccount.AttachKey(Keys.KeyType.email, _emailInput.text.Trim().ToLower());
 
             if (accountResponse.code != 200)
             {

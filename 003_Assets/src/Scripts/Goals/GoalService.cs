@@ -54,7 +54,7 @@ namespace Moonfrost.PlayerData.Goals
 
         void IGameService.Destroy()
         {
-            _goalTrackConfigLoader.Release(_goalTrack);
+            _goalTrackConfigLoader?.Release(_goalTrack);
         }
     
         async UniTask LoadGoalConfiguration()
@@ -173,6 +173,8 @@ namespace Moonfrost.PlayerData.Goals
 
             var goalProgress = _playerProfile.GoalProgression;
             var goal = Goal;
+            if (goal == null)
+                return;
         
             if (!goal.IsItemValid(args.Item)) {
                 return;
@@ -195,7 +197,7 @@ namespace Moonfrost.PlayerData.Goals
             var goalProgress = _playerProfile.GoalProgression;
             var goal = Goal;
         
-            if (!goal.IsItemValid(args.Plant.Definition)) {
+            if (goal == null || !goal.IsItemValid(args.Plant.Definition)) {
                 return;
             }
         
@@ -205,6 +207,8 @@ namespace Moonfrost.PlayerData.Goals
         private void OnItemUsed(GameEvent.ItemUsedEventArgs args) {
             var goalProgress = _playerProfile.GoalProgression;
             var goal = Goal;
+            if (goal == null)
+                return;
         
             if (!goal.IsItemValid(args.Item)) {
                 return;
@@ -300,6 +304,8 @@ namespace Moonfrost.PlayerData.Goals
         private void OnItemSold(GameEvent.ItemSoldEventArgs args) {
             var goalProgress = _playerProfile.GoalProgression;
             var goal = Goal;
+            if (goal == null)
+                return;
         
             if (!goal.IsItemValid(args.Item))
                 return;
@@ -327,6 +333,8 @@ namespace Moonfrost.PlayerData.Goals
         private void OnItemPlacedInBuildMode(GameEvent.ItemPlacedEventArgs args) {
             var goalProgress = _playerProfile.GoalProgression;
             var goal = Goal;
+            if (goal == null)
+                return;
         
             if (!goal.IsItemValid(args.Item))
                 return;
@@ -340,6 +348,8 @@ namespace Moonfrost.PlayerData.Goals
     
         private void OnItemRemovedInBuildMode(GameEvent.ItemRemovedEventArgs args) {
             var goalProgress = _playerProfile.GoalProgression;
+            if (Goal == null)
+                return;
         
             SubmitProgress(goalProgress, 1);
         }
@@ -347,6 +357,8 @@ namespace Moonfrost.PlayerData.Goals
         private void OnBuildModeConfirmed(GameEvent.BuildModeConfirmedEventArgs args) {
             var goalProgress = _playerProfile.GoalProgression;
             var goal = Goal;
+            if (goal == null)
+                return;
 
             var amount = 0;
             if (goal.Type == GoalType.Build) {

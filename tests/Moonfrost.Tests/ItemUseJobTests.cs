@@ -39,6 +39,27 @@ namespace Moonfrost.Tests
         }
 
         [Fact]
+        public void WateringAgainKeepsTheGroundWetForADayFromTheLastWatering()
+        {
+            var tile = _world.TileAt(2, 0);
+            Assert.True(_world.Use(_world.Equip(Hoe), tile));
+            var can = _world.Equip(WateringCan);
+            Assert.True(_world.Use(can, tile));
+            SkipHours(20);
+            Assert.True(_world.Use(can, tile));
+            SkipHours(20);
+
+            Assert.True(_world.Map.MapObjectHosts.StatusItems.Find("WetSoil(Clone)").gameObject.activeSelf);
+        }
+
+        private void SkipHours(int hours)
+        {
+            GameTimestamp now = _world.World.Timestamp;
+            _world.World.SetTimestamp(new GameTimestamp { Day = now.Day, Seconds = now.Seconds + hours * 3600f });
+            _world.RunSeconds(5f);
+        }
+
+        [Fact]
         public void SeedsOnUntilledGroundAndThePickaxeOnBareGroundAreRefused()
         {
             var tile = _world.TileAt(3, 3);

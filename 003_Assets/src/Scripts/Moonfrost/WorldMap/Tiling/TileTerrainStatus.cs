@@ -63,7 +63,8 @@ namespace Moonfrost.WorldMap.Tiling
             {
                 if (_statusTimer.IsRunning)
                 {
-                    _statusTimer.Restart();
+                    _statusTimer.Stop();
+                    _activationTimestamp = _statusTimer.Start(OnStateExpired).ToString();
                 }
                 else
                 {

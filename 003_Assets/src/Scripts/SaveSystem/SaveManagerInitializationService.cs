@@ -132,6 +132,8 @@ namespace Moonfrost.SaveSystem
 
         public void SaveToCloud()
         {
+            if (!_isSaveActive) return;
+
             GatherSaveData();
 
             NetworkService ns = ServiceLocator.Active.Get<NetworkService>();

@@ -52,7 +52,7 @@ namespace Moonfrost.WorldMap.Editing
         public void SetSelectedItem(ClientItemAccessor doorItem)
         {
             _doorItem = doorItem;
-            DestroyHandle();
+            CleanUp();
             CreateHandle();
         }
 

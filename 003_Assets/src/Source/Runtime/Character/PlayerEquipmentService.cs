@@ -120,7 +120,7 @@ namespace Moonfrost.Character
 
             _equipmentMediator.OnItemUnequipped?.Invoke(item);
 
-            if (slotType == SlotType.Hands)
+            if (slotType == SlotType.Hands || slotType == SlotType.Carry)
             {
                 _itemPlacementDataWriter?.SetPlaceableItem(null);
             }

@@ -24,6 +24,7 @@ namespace Moonfrost.WorldMap.Editing.Buildings
         private MapWallManager _mapWalls;
         private bool _executing;
         private bool _selecting;
+        private int _selectionId;
         private DataWallSegmentPosition[] _selectedWall;
         private Mode _toolMode = Mode.Add;
         private WallSkin _wallSkin;
@@ -50,6 +51,7 @@ namespace Moonfrost.WorldMap.Editing.Buildings
         {
             _executing = false;
             _selecting = false;
+            _selectionId++;
             _wallSegmentsRemoved.Clear();
             ClearPreviewWalls().Forget();
             ClearPlaceholderWalls().Forget();
@@ -88,6 +90,7 @@ namespace Moonfrost.WorldMap.Editing.Buildings
 
         private async UniTaskVoid SelectionTask()
         {
+            int selectionId = _selectionId;
             _selectedWall = null;
             _wallGridSelector.StartSelection();
             while (_selecting)
@@ -111,7 +114,7 @@ namespace Moonfrost.WorldMap.Editing.Buildings
             {
                 bool isWallValid = IsValidWall();
                 await ClearPreviewWalls();
-                if (isWallValid)
+                if (isWallValid && selectionId == _selectionId)
                 {
                     await AddPlaceholderWalls(wallSegmentPositions);
                 }

@@ -80,7 +80,7 @@ namespace Moonfrost.WorldMap.Workers.Validation
 
         private static bool IsGroundAbove(GridTerrain gridTerrain, GridTerrainCoordinate gridPos)
         {
-            for (int y = gridPos.y + 1; y < gridTerrain.MaxGrid.y; y++)
+            for (int y = gridPos.y + 1; y <= gridTerrain.MaxGrid.y; y++)
             {
                 var pos = new GridTerrainCoordinate(gridPos.x, y, gridPos.z);
                 var tile = gridTerrain[pos];

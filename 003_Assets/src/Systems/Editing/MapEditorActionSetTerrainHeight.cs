@@ -80,7 +80,7 @@ namespace Moonfrost.WorldMap.Editing
             var gridTerrain = _map.GridTerrain;
 
             var elevation = gridPos.y;
-            while (elevation < gridTerrain.MaxGrid.y)
+            while (elevation <= gridTerrain.MaxGrid.y)
             {
                 var curPos = new GridTerrainCoordinate(gridPos.x, elevation, gridPos.z);
                 var curTile = gridTerrain[curPos];

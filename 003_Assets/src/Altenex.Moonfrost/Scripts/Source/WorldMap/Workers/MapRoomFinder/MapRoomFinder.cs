@@ -171,7 +171,7 @@ namespace Moonfrost.WorldMap.Workers
         {
             GridTerrain terrain = _map.GridTerrain;
             
-            for (int y = terrain.MinGrid.y; y < terrain.MaxGrid.y; y++)
+            for (int y = terrain.MinGrid.y; y <= terrain.MaxGrid.y; y++)
             {
                 TileTerrain t = terrain[x, y, z];
                 if (t == null)

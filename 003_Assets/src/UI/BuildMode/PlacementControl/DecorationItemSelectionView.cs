@@ -136,6 +136,7 @@ namespace Moonfrost.UI.BuildMode
             }
             
             UpdateView();
+            SetDecorationsCategory(_decorationsCategoryAll);
             SetupHotkeys();
         }
         

@@ -75,7 +75,7 @@ namespace Moonfrost.UI.Crafting
             _loadingIcon.StartLoading();
 
             _recipeDefinitionsList = await FetchRecipesInList(_payload.RecipeList, categoryFilter);
-            (_recipeDefinitionsList, _recipeVariants) = SplitOffVariants(_recipeDefinitionsList);
+            (_recipeDefinitionsList, _recipeVariants) = SplitOffVariants(_recipeDefinitionsList ?? new CraftingRecipeDefinition[0]);
             await SelectInitialRecipe();
 
             RefreshComponents();

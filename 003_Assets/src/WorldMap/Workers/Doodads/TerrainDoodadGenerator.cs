@@ -43,7 +43,7 @@ namespace Moonfrost.WorldMap.Workers.Doodads
         {
             //exit if the terrain has no doodad configs per layer
             var dicDoodadLayers = tileNeedsDoodad.InfoTerrain.AllConfigsPerDoodadLayer;
-            if (dicDoodadLayers == null || dicDoodadLayers.Count == 0)
+            if (dicDoodadLayers == null || dicDoodadLayers.Count == 0 || !dicDoodadLayers.ContainsKey(typeDoodad))
             {
                 return false;
             }

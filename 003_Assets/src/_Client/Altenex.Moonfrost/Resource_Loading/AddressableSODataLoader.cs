@@ -57,6 +57,8 @@ namespace Moonfrost
             else
             {
                 _fetchingPaused = true;
+                try
+                {
                 var itemList = new List<TItem>();
                 var formattedItemArray = await m_labelResourceLoader.LoadResourcesAsync(m_allDataLabel);
                 var postProcessTasks = new UniTask[_simultaneousFetchLimit];
@@ -71,14 +73,19 @@ namespace Moonfrost
                     if (taskCount >= _simultaneousFetchLimit)
                     {
                         await UniTask.WhenAll(postProcessTasks);
+                        Array.Clear(postProcessTasks, 0, postProcessTasks.Length);
                         taskCount = 0;
                     }
                 }
                 await UniTask.WhenAll(postProcessTasks);
                 m_allFetched = true;
                 itemList.Sort(SortItemType);
-                _fetchingPaused = false;
                 return itemList.ToArray();
+                }
+                finally
+                {
+                    _fetchingPaused = false;
+                }
             }
         }
 

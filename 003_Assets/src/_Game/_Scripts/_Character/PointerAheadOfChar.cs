@@ -39,7 +39,7 @@ namespace Moonfrost.Character
                 Vector3? position = WorldPosition;
                 Map map = ServiceLocator.Active.Get<MapLoader>()?.MapToUse;
                 ITarget ground = position.HasValue && map != null ? map.FindSpaceAt(position.Value, _equipmentMediator.TargetingConfig.Shape) : null;
-                if (_last != null && _last.GroundTarget == ground)
+                if (_last != null && _last.GroundTarget == ground && _last.PreciseGroundTarget == (position ?? Vector3.zero))
                 {
                     return _last;
                 }

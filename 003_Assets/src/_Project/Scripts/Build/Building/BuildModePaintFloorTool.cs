@@ -21,6 +21,8 @@ namespace Moonfrost.WorldMap.Editing
         private BuildModeFloorTileSelector _floorTileSelector;
         private MapFloorManager _mapFloorManager;
         private bool _selecting;
+        private int _selectionVersion;
+        private bool _selectionLoopRunning;
         
         private GridFloorCoordinate[] _selectedFloor;
 
@@ -83,6 +85,7 @@ namespace Moonfrost.WorldMap.Editing
                 return;
             }
             _selecting = true;
+            ++_selectionVersion;
             SelectionTask().Forget();
         }
 
@@ -97,9 +100,16 @@ namespace Moonfrost.WorldMap.Editing
 
         private async UniTaskVoid SelectionTask()
         {
+            int version = _selectionVersion;
+            while (_selectionLoopRunning)
+            {
+                await UniTask.Yield();
+            }
+            _selectionLoopRunning = true;
+            
             _selectedFloor = null;
             
-            while (_selecting)
+            while (_selecting && version == _selectionVersion)
             {
                 _floorTileSelector.UpdateSelector();
 
@@ -143,6 +153,7 @@ namespace Moonfrost.WorldMap.Editing
             _floorTileSelector.StopSelection();
             _floorTilesSelected.Clear();
             _floorTilesRemoved.Clear();
+            _selectionLoopRunning = false;
         }
 
         private void SetToolMode(GridFloorCoordinate[] selectedFloor)
@@ -342,6 +353,7 @@ namespace Moonfrost.WorldMap.Editing
                     {
                         await _floorSkinCostCalculator.ChangeFloorSkinQuantity(previouslyAddedFloorTile.FloorSkin, -1);
                     }
+                    await _floorSkinCostCalculator.ChangeFloorSkinQuantity(addedFloorTile.FloorSkin, 1);
                     ++floorTilesRestoredCount;
 
                     if (string.IsNullOrEmpty(floorSkinToPlaySfx))
@@ -349,8 +361,6 @@ namespace Moonfrost.WorldMap.Editing
                         floorSkinToPlaySfx = addedFloorTile.FloorSkin;
                     }
                 }
-                
-                _floorSkinCostCalculator.ChangeFloorSkinQuantity(_floorSkin, floorTilesRestoredCount);
             }
 
             if (!string.IsNullOrEmpty(floorSkinToPlaySfx))

@@ -23,6 +23,8 @@ namespace Moonfrost.WorldMap.Editing
         private BuildModeWallTileSelector _wallTileSelector;
         private MapWallManager _mapWalls;
         private bool _selecting;
+        private int _selectionVersion;
+        private bool _selectionLoopRunning;
         
         private DataWallSegmentPosition[] _selectedWall;
         
@@ -83,6 +85,7 @@ namespace Moonfrost.WorldMap.Editing
                 return;
             }
             _selecting = true;
+            ++_selectionVersion;
             SelectionTask().Forget();
         }
         
@@ -97,9 +100,16 @@ namespace Moonfrost.WorldMap.Editing
         
         private async UniTaskVoid SelectionTask()
         {
+            int version = _selectionVersion;
+            while (_selectionLoopRunning)
+            {
+                await UniTask.Yield();
+            }
+            _selectionLoopRunning = true;
+            
             _selectedWall = null;
             
-            while (_selecting)
+            while (_selecting && version == _selectionVersion)
             {
                 _wallTileSelector.UpdateSelector();
 
@@ -143,6 +153,7 @@ namespace Moonfrost.WorldMap.Editing
             _wallTileSelector.StopSelection();
             _wallSegmentsSelected.Clear();
             _wallSegmentsRemoved.Clear();
+            _selectionLoopRunning = false;
         }
 
         private void SetToolMode(DataWallSegmentPosition[] selectedWall)

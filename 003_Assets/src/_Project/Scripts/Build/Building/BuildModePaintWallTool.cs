@@ -339,6 +339,7 @@ namespace Moonfrost.WorldMap.Editing
                 foreach (DataWallSegment addedWallSegment in addedSegments)
                 {
                     _wallSegmentsAdded[addedWallSegment.Position] = addedWallSegment;
+                    await _wallSkinCostCalculator.ChangeWallSkinQuantity(addedWallSegment.WallSkin, 1);
                     if (_buildModeSessionTracker.TryGetAddedWall(addedWallSegment.Position, out DataWallSegment previouslyAddedWall))
                     {
                         await _wallSkinCostCalculator.ChangeWallSkinQuantity(previouslyAddedWall.WallSkin, -1);
@@ -350,7 +351,6 @@ namespace Moonfrost.WorldMap.Editing
                     }
                 }
                 
-                _wallSkinCostCalculator.ChangeWallSkinQuantity(_wallSkin, addedSegments.Length);
             }
 
             if (!string.IsNullOrEmpty(wallSkinToPlaySfx))

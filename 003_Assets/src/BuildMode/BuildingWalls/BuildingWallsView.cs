@@ -47,7 +47,7 @@ namespace Moonfrost.UI.BuildMode.BuildingWalls
         {
             base.Initialize(screenLoader);
             _map          = ServiceLocator.Active.Get<MapLoader>().MapToUse;
-            _maxHeight    = _map.Data.MaxGrid.y / 1;
+            _maxHeight    = _map.Data.MaxGrid.y / MapTransforms.NB_TERRAINS_TILE_PER_WALL_SIDE_Y;
             InitializeTools().Forget();
             _playerProfile = ServiceLocator.Active.Get<PlayerProfile>();
             _uiManager     = ServiceLocator.Active.Get<UIManager>();

@@ -185,7 +185,7 @@ namespace Moonfrost.WorldMap.Editing
                 var entity = entityTile.Content;
                 entity.Container.Remove(entity);
                 Vector3 newPosition = entity.Container.Position;
-                newPosition.y+= (float)elevationDelta * 0.8164987f;
+                newPosition.y+= elevationDelta * MapTransforms.SIZE_TERRAIN_GRID_Y;
                 _map.PlaceObject(entity, newPosition);
             }
         }

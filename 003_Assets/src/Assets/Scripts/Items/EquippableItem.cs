@@ -28,7 +28,7 @@ namespace Moonfrost.Items
 
         private readonly List<GridEntitiesCoordinate> _validatedTargetsBuffer = new List<GridEntitiesCoordinate>();
         private readonly List<GridEntitiesCoordinate> _invalidatedTargetsBuffer = new List<GridEntitiesCoordinate>();
-        private GridEntitiesCoordinate[] _targetCoordinateBuffer = new GridEntitiesCoordinate[16];
+        private GridEntitiesCoordinate[] _targetCoordinateBuffer = new GridEntitiesCoordinate[MapTransforms.NB_ENTITIES_TILE_PER_TERRAIN_TILE];
 
         MapLoader _mapLoader;
 
@@ -262,21 +262,21 @@ namespace Moonfrost.Items
             ContainingSlot.Quantity -= 1;
         }
 
-        public bool CanBePlaced(IContainer posPrecise_)
+        public bool CanBePlaced(IContainer container)
         {
-            return Definition.IsPlaceable && !ContainingSlot.IsEmpty && posPrecise_.CanAcceptShape(Definition.AreaShape);
+            return Definition.IsPlaceable && !ContainingSlot.IsEmpty && container.CanAcceptShape(Definition.AreaShape);
         }
 
-        private Character.Actions.Commands.Command GetPlacementCommand(ITarget posPrecise_)
+        private Character.Actions.Commands.Command GetPlacementCommand(ITarget target)
         {
-            if (posPrecise_ is not IContainer billBoard)
+            if (target is not IContainer container)
             {
                 return null;
             }
 
-            return posPrecise_ == null || !CanBePlaced(billBoard)
+            return target == null || !CanBePlaced(container)
                 ? null
-                : new Character.Actions.Commands.PlaceCommand(billBoard, this);
+                : new Character.Actions.Commands.PlaceCommand(container, this);
         }
 
         [SerializeField]

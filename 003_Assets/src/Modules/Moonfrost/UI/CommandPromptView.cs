@@ -130,22 +130,22 @@ namespace Moonfrost.UI
                 {
                     if (INTERACT_IN_CENTER)
                     {
-                        interactPosition.x += item.Definition.Placement.AreaShape.Bounds.x / 2f * 0.25f;
-                        interactPosition.y += item.Definition.Placement.AreaShape.Bounds.y / 2f * 0.204124675f;
-                        interactPosition.z += item.Definition.Placement.AreaShape.Bounds.z / 2f * 0.25f;
+                        interactPosition.x += item.Definition.Placement.AreaShape.Bounds.x / 2f * Moonfrost.WorldMap.MapTransforms.SIZE_ENTITY_GRID_XZ;
+                        interactPosition.y += item.Definition.Placement.AreaShape.Bounds.y / 2f * Moonfrost.WorldMap.MapTransforms.SIZE_ENTITY_GRID_Y;
+                        interactPosition.z += item.Definition.Placement.AreaShape.Bounds.z / 2f * Moonfrost.WorldMap.MapTransforms.SIZE_ENTITY_GRID_XZ;
                     }
                     else
                     {
-                        interactPosition.x += item.Definition.Placement.AreaShape.Bounds.x * 0.25f;
-                        interactPosition.y += item.Definition.Placement.AreaShape.Bounds.y * 0.204124675f;
+                        interactPosition.x += item.Definition.Placement.AreaShape.Bounds.x * Moonfrost.WorldMap.MapTransforms.SIZE_ENTITY_GRID_XZ;
+                        interactPosition.y += item.Definition.Placement.AreaShape.Bounds.y * Moonfrost.WorldMap.MapTransforms.SIZE_ENTITY_GRID_Y;
                     }
                 }
 
                 Vector2 interactPromptOffset = Vector2.zero;
-                GameObject gameObject  = item?.gameObject ?? (interactable as MonoBehaviour)?.gameObject;
-                if (gameObject != null)
+                GameObject targetObject  = item?.gameObject ?? (interactable as MonoBehaviour)?.gameObject;
+                if (targetObject != null)
                 {
-                    InteractPromptOffsetComponent offsetComponent = gameObject.GetComponent<InteractPromptOffsetComponent>();
+                    InteractPromptOffsetComponent offsetComponent = targetObject.GetComponent<InteractPromptOffsetComponent>();
                     interactPromptOffset = offsetComponent != null ? offsetComponent.InteractPromptPixelsOffset : Vector2.zero;
                 }
 

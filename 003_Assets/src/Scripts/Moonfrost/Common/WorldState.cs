@@ -431,7 +431,7 @@ namespace Moonfrost
         private IEnumerator CoSimulate(TimeSpan timeSpan, IProgress<float> progress)
         {
             var day = DayNumber + (ulong)timeSpan.Days;
-            var time = DayTime + (float)(timeSpan.TotalSeconds - (Math.Floor(timeSpan.TotalDays) * 86_400));
+            var time = DayTime + (float)(timeSpan.TotalSeconds - (Math.Floor(timeSpan.TotalDays) * SECONDS_IN_DAY));
             
             while (time >= SECONDS_IN_DAY)
             {

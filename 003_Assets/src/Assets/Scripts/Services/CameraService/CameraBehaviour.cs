@@ -94,7 +94,7 @@ namespace Moonfrost.CameraService
         {
             _worldUnitsInCamera.y = _camera.orthographicSize * 2;
             _worldUnitsInCamera.x = _worldUnitsInCamera.y * Screen.width / Screen.height;
-            _sizePixel = (_worldUnitsInCamera.x / (720*Screen.width/Screen.height));
+            _sizePixel = (_worldUnitsInCamera.x / (CameraSystem.TARGET_RESOLUTION_HEIGHT*Screen.width/Screen.height));
             Snapper.SetupSnapper(_sizePixel);
         }
 

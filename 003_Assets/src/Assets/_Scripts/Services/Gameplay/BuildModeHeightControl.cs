@@ -136,7 +136,7 @@ namespace Moonfrost.Services.Gameplay
 			if (_gridPlane == null)
 				return;
 			
-			var height = newMaxHeight * 0.8164987f;
+			var height = newMaxHeight * MapTransforms.SIZE_TERRAIN_GRID_Y;
 			_gridPlane.SetHeight(height);
 			MaxHeight = newMaxHeight;
 		}

@@ -196,11 +196,11 @@ namespace Moonfrost.WorldMap.Editing
                     var surfaceMax = newSurface.MaxCoordinate;
 
                     var shapeBounds = shapeAfterRotation.Bounds;
-                    var boundsCenter = new Vector3(shapeBounds.x * 0.25f, 0, shapeBounds.z * 0.25f) / 2f;
+                    var boundsCenter = new Vector3(shapeBounds.x * MapTransforms.SIZE_ENTITY_GRID_XZ, 0, shapeBounds.z * MapTransforms.SIZE_ENTITY_GRID_XZ) / 2f;
                     var shapeScaledToWorld = itemPosition - boundsCenter;
 
-                    Vector3 posMin = shapeScaledToWorld + new Vector3(surfaceMin.x * 0.25f, surfaceMin.y * 0.20412467f, surfaceMin.z * 0.25f);
-                    Vector3 posMin2 = shapeScaledToWorld + new Vector3(surfaceMax.x * 0.25f, surfaceMax.y * 0.20412467f, surfaceMax.z * 0.25f);
+                    Vector3 posMin = shapeScaledToWorld + new Vector3(surfaceMin.x * MapTransforms.SIZE_ENTITY_GRID_XZ, surfaceMin.y * MapTransforms.SIZE_ENTITY_GRID_Y, surfaceMin.z * MapTransforms.SIZE_ENTITY_GRID_XZ);
+                    Vector3 posMin2 = shapeScaledToWorld + new Vector3(surfaceMax.x * MapTransforms.SIZE_ENTITY_GRID_XZ, surfaceMax.y * MapTransforms.SIZE_ENTITY_GRID_Y, surfaceMax.z * MapTransforms.SIZE_ENTITY_GRID_XZ);
 
                     EnumDirection localDir = surfaceGrid.ValidAttachmentDirections.Length == 0 || surfaceGrid.ValidAttachmentDirections[0] == EnumDirection.NONE ? EnumDirection.NONE : InfoDirection.GetDirCardinalBeforeRot(surfaceGrid.ValidAttachmentDirections[0], rotation);
 
@@ -259,11 +259,11 @@ namespace Moonfrost.WorldMap.Editing
             //adjust from corner position to center
             if (hitNormal.x < 0)
             {
-                hitPos.x -= shape.Bounds.x * 0.25f;
+                hitPos.x -= shape.Bounds.x * MapTransforms.SIZE_ENTITY_GRID_XZ;
             }
             if (hitNormal.z < 0)
             {
-                hitPos.z -= shape.Bounds.z * 0.25f;
+                hitPos.z -= shape.Bounds.z * MapTransforms.SIZE_ENTITY_GRID_XZ;
             }
 
             return hitPos;

@@ -18,7 +18,7 @@ namespace Moonfrost.WorldMap.Editing
                 }
 
                 //check if we found the floor layer or the ground
-                if (worldPos.y > selectorOptions.TargetY * 0.8164987f)
+                if (worldPos.y > selectorOptions.TargetY * MapTransforms.SIZE_FLOOR_GRID_Y)
                 {
                     return true;
                 }
@@ -26,7 +26,7 @@ namespace Moonfrost.WorldMap.Editing
 
             if (!selectorOptions.TargetAnyY)
             {
-                Plane plane = new Plane(Vector3.up, -selectorOptions.TargetY * 0.8164987f);
+                Plane plane = new Plane(Vector3.up, -selectorOptions.TargetY * MapTransforms.SIZE_FLOOR_GRID_Y);
                 if (camera.FindPlaneUnderCursor(plane, out worldPos))
                 {
                     hitNormal = Vector3.up;

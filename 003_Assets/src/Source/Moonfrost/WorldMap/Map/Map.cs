@@ -396,7 +396,7 @@ namespace Moonfrost.WorldMap
         }
 
         public Space FindSpaceAt(Vector3 worldPosition, AreaShape areaShape,
-            EnumDirection direction = (EnumDirection)9)
+            EnumDirection direction = EnumDirection.Down)
         {
             
             var gridCoordinates = MapTransforms.WorldToTileEntityGrid(worldPosition);
@@ -436,7 +436,7 @@ namespace Moonfrost.WorldMap
             {
                 foreach (var tag in tags)
                 {
-                    if (((ITagContainer)tile).HasTag(tag))
+                    if (tile.HasTag(tag))
                     {
                         return new Space(this, tile);
                     }

@@ -97,7 +97,7 @@ namespace Moonfrost.WorldMap.Editing
             {
                 return;
             }
-            var index = ((int)_itemRotation + 1) % 4;
+            var index = ((int)_itemRotation + 1) % InfoRotation.kNumberOfCorners;
             SetItemRotation(InfoRotation.AllRotations[index]);
         }
     }

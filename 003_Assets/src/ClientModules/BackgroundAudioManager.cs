@@ -17,8 +17,8 @@ namespace Moonfrost
 
         AudioSource _backgroundMusicAudioSource;
         AudioConfig _audioConfig;
-		AudioSource _gameModeAudioSource;
-		AudioSource _gameModeTransitionAudioSource;
+		AudioSource _buildModeDayAudioSource;
+		AudioSource _buildModeNightAudioSource;
 		DayNightManager _dayNightManager;
 		ConcurrentDictionary<string, float> _gameModeVolumeTargets = new ConcurrentDictionary<string, float>();
 		ConcurrentDictionary<string, bool> _skipTrackRequests = new ConcurrentDictionary<string, bool>();
@@ -33,15 +33,15 @@ namespace Moonfrost
             _backgroundMusicAudioSource = audioManagerGO.AddComponent<AudioSource>();
             _backgroundMusicAudioSource.outputAudioMixerGroup = _audioConfig.FarmModeMixerGroup;
 			
-			_gameModeAudioSource = audioManagerGO.AddComponent<AudioSource>();
-			_gameModeAudioSource.volume = 0f;
-			_gameModeAudioSource.loop = false;
-			_gameModeAudioSource.outputAudioMixerGroup = _audioConfig.BuildModeMixerGroup;
+			_buildModeDayAudioSource = audioManagerGO.AddComponent<AudioSource>();
+			_buildModeDayAudioSource.volume = 0f;
+			_buildModeDayAudioSource.loop = false;
+			_buildModeDayAudioSource.outputAudioMixerGroup = _audioConfig.BuildModeMixerGroup;
 
-			_gameModeTransitionAudioSource = audioManagerGO.AddComponent<AudioSource>();
-			_gameModeTransitionAudioSource.volume = 0f;
-			_gameModeTransitionAudioSource.loop = false;
-			_gameModeTransitionAudioSource.outputAudioMixerGroup = _audioConfig.BuildModeMixerGroup;
+			_buildModeNightAudioSource = audioManagerGO.AddComponent<AudioSource>();
+			_buildModeNightAudioSource.volume = 0f;
+			_buildModeNightAudioSource.loop = false;
+			_buildModeNightAudioSource.outputAudioMixerGroup = _audioConfig.BuildModeMixerGroup;
 
 			EnterFarmMode();
 			StartMusicList(FARM_MODE, _audioConfig.Playlist, _backgroundMusicAudioSource).Forget();
@@ -111,22 +111,22 @@ namespace Moonfrost
 			{
 				_isInGameMode[BUILD_MODE_NIGHT] = true;
 				_isInGameMode[BUILD_MODE_DAY] = false;
-				FadeToTargetVolume(BUILD_MODE_NIGHT, _gameModeTransitionAudioSource, 1f, _audioConfig.BuildModeFadeCurve).Forget();
-				StartMusicList(BUILD_MODE_NIGHT, _audioConfig.BuildModeNightPlaylist, _gameModeTransitionAudioSource).Forget();
+				FadeToTargetVolume(BUILD_MODE_NIGHT, _buildModeNightAudioSource, 1f, _audioConfig.BuildModeFadeCurve).Forget();
+				StartMusicList(BUILD_MODE_NIGHT, _audioConfig.BuildModeNightPlaylist, _buildModeNightAudioSource).Forget();
 			}
 			else
 			{
 				_isInGameMode[BUILD_MODE_NIGHT] = false;
 				_isInGameMode[BUILD_MODE_DAY] = true;
-				FadeToTargetVolume(BUILD_MODE_DAY, _gameModeAudioSource, 1f, _audioConfig.BuildModeFadeCurve).Forget();
-				StartMusicList(BUILD_MODE_DAY, _audioConfig.BuildModeDayPlaylist, _gameModeAudioSource).Forget();
+				FadeToTargetVolume(BUILD_MODE_DAY, _buildModeDayAudioSource, 1f, _audioConfig.BuildModeFadeCurve).Forget();
+				StartMusicList(BUILD_MODE_DAY, _audioConfig.BuildModeDayPlaylist, _buildModeDayAudioSource).Forget();
 			}
 		}
 
 		public void ExitBuildMode()
 		{
-			FadeToTargetVolume(BUILD_MODE_DAY, _gameModeAudioSource, 0f, _audioConfig.BuildModeFadeCurve, true).Forget();
-			FadeToTargetVolume(BUILD_MODE_NIGHT, _gameModeTransitionAudioSource, 0f, _audioConfig.BuildModeFadeCurve, true).Forget();
+			FadeToTargetVolume(BUILD_MODE_DAY, _buildModeDayAudioSource, 0f, _audioConfig.BuildModeFadeCurve, true).Forget();
+			FadeToTargetVolume(BUILD_MODE_NIGHT, _buildModeNightAudioSource, 0f, _audioConfig.BuildModeFadeCurve, true).Forget();
 			EnterFarmMode();
 		}
 		
@@ -139,22 +139,22 @@ namespace Moonfrost
 				{
 					_isInGameMode[BUILD_MODE_NIGHT] = true;
 					_isInGameMode[BUILD_MODE_DAY] = false;
-					FadeToTargetVolume(BUILD_MODE_DAY, _gameModeAudioSource, 0f, _audioConfig.BuildModeFadeCurve, true).Forget();
-					FadeToTargetVolume(BUILD_MODE_NIGHT, _gameModeTransitionAudioSource, 1f, _audioConfig.BuildModeFadeCurve).Forget();
-					if (!_gameModeTransitionAudioSource.isPlaying)
+					FadeToTargetVolume(BUILD_MODE_DAY, _buildModeDayAudioSource, 0f, _audioConfig.BuildModeFadeCurve, true).Forget();
+					FadeToTargetVolume(BUILD_MODE_NIGHT, _buildModeNightAudioSource, 1f, _audioConfig.BuildModeFadeCurve).Forget();
+					if (!_buildModeNightAudioSource.isPlaying)
 					{
-						StartMusicList(BUILD_MODE_NIGHT, _audioConfig.BuildModeNightPlaylist, _gameModeTransitionAudioSource).Forget();
+						StartMusicList(BUILD_MODE_NIGHT, _audioConfig.BuildModeNightPlaylist, _buildModeNightAudioSource).Forget();
 					}
 				}
 				else
 				{
 					_isInGameMode[BUILD_MODE_NIGHT] = false;
 					_isInGameMode[BUILD_MODE_DAY] = true;
-					FadeToTargetVolume(BUILD_MODE_DAY, _gameModeAudioSource, 1f, _audioConfig.BuildModeFadeCurve).Forget();
-					FadeToTargetVolume(BUILD_MODE_NIGHT, _gameModeTransitionAudioSource, 0f, _audioConfig.BuildModeFadeCurve, true).Forget();
-					if (!_gameModeAudioSource.isPlaying)
+					FadeToTargetVolume(BUILD_MODE_DAY, _buildModeDayAudioSource, 1f, _audioConfig.BuildModeFadeCurve).Forget();
+					FadeToTargetVolume(BUILD_MODE_NIGHT, _buildModeNightAudioSource, 0f, _audioConfig.BuildModeFadeCurve, true).Forget();
+					if (!_buildModeDayAudioSource.isPlaying)
 					{
-						StartMusicList(BUILD_MODE_DAY, _audioConfig.BuildModeDayPlaylist, _gameModeAudioSource).Forget();
+						StartMusicList(BUILD_MODE_DAY, _audioConfig.BuildModeDayPlaylist, _buildModeDayAudioSource).Forget();
 					}
 				}
 			}

@@ -29,17 +29,16 @@ namespace Moonfrost.WorldMap.Workers.Entities
         {
             get
             {
-                List<string> bigList = new List<string>();
+                List<string> serializedEntities = new List<string>();
                 foreach (var instance in Instances)
                 {
                     if (instance != null && instance.Container != null)
                     {
-                        var x = instance.GetSerializableModel().SerializeCustom();
-                        bigList.Add(x);
+                        serializedEntities.Add(instance.GetSerializableModel().SerializeCustom());
                     }
                 }
 
-                return new StringBuilder().AppendJoin('|', bigList).ToString();
+                return new StringBuilder().AppendJoin('|', serializedEntities).ToString();
             }
         }
 
@@ -64,7 +63,7 @@ namespace Moonfrost.WorldMap.Workers.Entities
             var posBotLeft = MapItemHelper.GetBottomLeftItemPosition(rotatedShape, plantData.posworld);
             if (!_canFitObjectInMap.Invoke(rotatedShape, posBotLeft)) return null;
 
-            var plantAreaStatus = GetPlantAreaShape(posBotLeft, itemAccessor);
+            var plantAreaStatus = GetPlantAreaStatus(posBotLeft, itemAccessor);
             if (plantAreaStatus is null) return null;
 
             var plant = await itemAccessor.GetInstanceForPlantAsync(plantData.guid);
@@ -93,7 +92,7 @@ namespace Moonfrost.WorldMap.Workers.Entities
                 var posBotLeft = MapItemHelper.GetBottomLeftItemPosition(itemData.AreaShape.Rotate(data.rotation), plantPos);
                 if (!_canFitObjectInMap.Invoke(itemData.AreaShape.Rotate(data.rotation), posBotLeft)) return;
 
-                var plantAreaStatus = GetPlantAreaShape(posBotLeft, itemData);
+                var plantAreaStatus = GetPlantAreaStatus(posBotLeft, itemData);
                 if (plantAreaStatus is null) return;
 
                 _placeObjectOnMap.Invoke(existingObject, posBotLeft);
@@ -101,7 +100,7 @@ namespace Moonfrost.WorldMap.Workers.Entities
             }
         }
 
-        private IAreaStatus GetPlantAreaShape(Vector3 posBotLeft, ItemAccessor defToPlant)
+        private IAreaStatus GetPlantAreaStatus(Vector3 posBotLeft, ItemAccessor defToPlant)
         {
             var gridPos = MapTransforms.WorldToTileEntityGrid(posBotLeft);
 

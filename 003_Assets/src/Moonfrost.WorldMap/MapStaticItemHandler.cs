@@ -29,17 +29,16 @@ namespace Moonfrost.WorldMap.Workers.Entities
         {
             get
             {
-                List<string> bigList = new List<string>();
+                List<string> serializedEntities = new List<string>();
                 foreach (var instance in Instances)
                 {
                     if (instance != null && instance.Container != null)
                     {
-                        var x = instance.GetSerializableModel().SerializeCustom();
-                        bigList.Add(x);
+                        serializedEntities.Add(instance.GetSerializableModel().SerializeCustom());
                     }
                 }
 
-                return new StringBuilder().AppendJoin('|', bigList).ToString();
+                return new StringBuilder().AppendJoin('|', serializedEntities).ToString();
             }
         }
 

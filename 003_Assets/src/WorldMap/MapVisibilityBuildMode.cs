@@ -118,9 +118,9 @@ namespace Moonfrost.WorldMap.Visibility
                 return true;
             }
 
-            GridFloorCoordinate terrainCoord = floorTile.Data.Position;
+            GridFloorCoordinate floorCoord = floorTile.Data.Position;
 
-            return IsCoordinateVisible(terrainCoord.y);
+            return IsCoordinateVisible(floorCoord.y);
         }
 
         public override Items.WallItem.VisibilityState IsVisible(Items.WallItem wallItem)

@@ -16,9 +16,9 @@ namespace Moonfrost.Configurations
         public static implicit operator int(LayerPriority layerPriority) => layerPriority._layer;
         public static implicit operator LayerPriority(int intVal)
         {
-            LayerPriority _b = new LayerPriority();
-            _b._layer = intVal;
-            return _b;
+            LayerPriority layerPriority = new LayerPriority();
+            layerPriority._layer = intVal;
+            return layerPriority;
         }
     }
 }

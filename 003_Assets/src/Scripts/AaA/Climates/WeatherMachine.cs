@@ -105,7 +105,7 @@ namespace Moonfrost.Climates {
                 
             float duration = SeededRandom.GetRange(Mathf.Min(fadeIn, fadeOut), Mathf.Max(fadeIn, fadeOut));
             float start = timeSinceLevelLoad;
-            float m_timerStart = 0f;
+            float elapsed = 0f;
 
             Debug.Log($"Transition from {from.name} to {to.name} in {duration}");
             
@@ -119,7 +119,7 @@ namespace Moonfrost.Climates {
             SetGlobalVector("_OutWindDirection", from.WindDirectionModifier);
 
             while (start + duration > timeSinceLevelLoad) {
-                float lerpSpeed = m_timerStart / duration;
+                float lerpSpeed = elapsed / duration;
     
                 m_lightingModifier.Value = Mathf.Lerp(from.LightingModifier, to.LightingModifier, lerpSpeed);
                 m_specularModifier.Value = Mathf.Lerp(from.SpecularModifier, to.SpecularModifier, lerpSpeed);
@@ -131,7 +131,7 @@ namespace Moonfrost.Climates {
                 from.SetStrength(1 - lerpSpeed);
                 to.SetStrength(lerpSpeed);
                                     
-                m_timerStart += deltaTime;
+                elapsed += deltaTime;
                 yield return null;
             }
 
@@ -175,13 +175,13 @@ namespace Moonfrost.Climates {
         }
 
         private IEnumerator CoDynamicWindReceiver() {
-            WaitForSeconds m_delay = new WaitForSeconds(0.1f);
+            WaitForSeconds delay = new WaitForSeconds(0.1f);
             SetGlobalFloat("_DynamicWindRange", m_dynamicWindData.Value.Range);
             SetGlobalFloat("_DynamicWindStrength", m_dynamicWindData.Value.Strength);
             
             for (float time = m_dynamicWindData.Value.Duration; time > 0f; time -= deltaTime + 0.1f) {
                 SetGlobalVector("_DynamicWindPos", m_dynamicWindData.Value.Source);
-                yield return m_delay;
+                yield return delay;
             }
             
             SetGlobalFloat("_DynamicWindStrength", 0f);

@@ -99,8 +99,8 @@ namespace Moonfrost.WorldMap.Editing
                     }
                     else if (_buildModeAudioConfig != null)
                     {
-                        var placementSfxWall = _buildModeAudioConfig.GetDoorPlacedSFX(door.MaterialTag);
-                        _audioManager.PlaySFX(placementSfxWall);
+                        var doorPlacedSfx = _buildModeAudioConfig.GetDoorPlacedSFX(door.MaterialTag);
+                        _audioManager.PlaySFX(doorPlacedSfx);
                     }
                 }
             }

@@ -129,10 +129,10 @@ namespace Moonfrost.WorldMap.Editing
 
             if (_toolMode == Mode.Add)
             {
-                var isValidWall = IsValidFloor();
+                var isValidFloor = IsValidFloor();
                 await ClearPreviewFloor();
 
-                if (isValidWall)
+                if (isValidFloor)
                 {
                     await AddPlaceholderFloorTiles(floorTileCoordinates);
                 }
@@ -239,8 +239,8 @@ namespace Moonfrost.WorldMap.Editing
                 }
                 else
                 {
-                    var placementSfxWall = _buildModeAudioConfig.GetFloorPlacedSFX(_floorSkin.ItemMaterialTag);
-                    _audioManager.PlaySFX(placementSfxWall);
+                    var floorPlacedSfx = _buildModeAudioConfig.GetFloorPlacedSFX(_floorSkin.ItemMaterialTag);
+                    _audioManager.PlaySFX(floorPlacedSfx);
                 }
             }
         }

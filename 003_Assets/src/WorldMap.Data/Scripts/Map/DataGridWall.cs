@@ -16,8 +16,8 @@ namespace Moonfrost.WorldMap.Data
             model.segments = new DataWallSegmentModel[Segments.Count];
             for (var index = 0; index < Segments.Count; index++)
             {
-                DataWallSegment floorTile = Segments[index];
-                model.segments[index] = floorTile.GetSerializableModel();
+                DataWallSegment segment = Segments[index];
+                model.segments[index] = segment.GetSerializableModel();
             }
 
             return model;

@@ -45,14 +45,14 @@ namespace Moonfrost.WorldMap.Data
 
         public DataGridWall GetData()
         {
-            DataGridWall dataGridFloor = new DataGridWall();
-            dataGridFloor.Segments = new List<DataWallSegment>(segments.Length);
+            DataGridWall dataGridWall = new DataGridWall();
+            dataGridWall.Segments = new List<DataWallSegment>(segments.Length);
             for (int i = 0; i < segments.Length; i++)
             {
-                dataGridFloor.Segments.Add(segments[i].GetData());
+                dataGridWall.Segments.Add(segments[i].GetData());
             }
             
-            return dataGridFloor;
+            return dataGridWall;
         }
     }
 }

@@ -67,8 +67,8 @@ namespace Moonfrost
                 {
                     UnityEngine.ScriptableObject formattedItem = formattedItemArray[index];
                     TItem item = ProcessItem(formattedItem);
-                    var maxIndex = index % _simultaneousFetchLimit;
-                    postProcessTasks[maxIndex] = PostProcessItemAsync(item).ContinueWith((item) => itemList.Add(item));
+                    var slotIndex = index % _simultaneousFetchLimit;
+                    postProcessTasks[slotIndex] = PostProcessItemAsync(item).ContinueWith((item) => itemList.Add(item));
                     taskCount++;
                     if (taskCount >= _simultaneousFetchLimit)
                     {

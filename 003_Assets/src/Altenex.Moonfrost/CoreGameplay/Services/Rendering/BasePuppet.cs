@@ -150,11 +150,10 @@ namespace Moonfrost
             UpdatePuppetConfiguration();
             
             float ditherControl = isOccluding ? _graphicsConfig.OccludingDitherValue : _graphicsConfig.DefaultDitherValue;
-            var selected = isSelected;
             var outlineColLookup = GetOutlineColLookupValue(isSelected, isInvalid);
             var materialColor = GetMaterialColorValue(isInvalid, isToDelete);
             
-            SetMaterialState(ditherControl, selected, outlineColLookup, materialColor, isBuildPreview);
+            SetMaterialState(ditherControl, isSelected, outlineColLookup, materialColor, isBuildPreview);
         }
 
         // World Building
@@ -415,14 +414,14 @@ namespace Moonfrost
             // Restore original materials
             if (_originalMaterialCache != null)
             {
-                foreach (var meshFilter in _puppetRenderers)
+                foreach (var meshRenderer in _puppetRenderers)
                 {
-                    if(meshFilter == null)
+                    if(meshRenderer == null)
                         continue;
                     
-                    if (_originalMaterialCache.TryGetValue(meshFilter, out var materials))
+                    if (_originalMaterialCache.TryGetValue(meshRenderer, out var materials))
                     {
-                        meshFilter.materials = materials;
+                        meshRenderer.materials = materials;
                     }
                 }
 

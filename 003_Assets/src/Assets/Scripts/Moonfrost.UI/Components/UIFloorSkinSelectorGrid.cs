@@ -48,9 +48,9 @@ namespace Moonfrost.UI.Components
             _onFloorSkinSelected?.Invoke(floorSkin);
         }
 
-        private void OnFloorSkinHovered(FloorSkin wallSkin)
+        private void OnFloorSkinHovered(FloorSkin floorSkin)
         {
-            _onFloorSkinHovered?.Invoke(wallSkin);
+            _onFloorSkinHovered?.Invoke(floorSkin);
         }
 
         private void ClearGrid()

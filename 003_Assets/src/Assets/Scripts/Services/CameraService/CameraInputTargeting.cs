@@ -185,9 +185,9 @@ namespace Moonfrost.CameraService
             }
         }
 
-        private int GetLayerPriority(int layerPriority)
+        private int GetLayerPriority(int layer)
         {
-            if (_layerPriorityMap.TryGetValue((LayerPriority)layerPriority, out var priority))
+            if (_layerPriorityMap.TryGetValue((LayerPriority)layer, out var priority))
             {
                 return priority;
             }

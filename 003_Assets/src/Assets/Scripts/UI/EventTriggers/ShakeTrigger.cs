@@ -56,17 +56,17 @@ namespace Moonfrost.UI.Behaviour
     private void HandleShake()
     {
       ShakeParams temporaryParams = (ShakeParams)_shakeData;
-      Vector3 tempe = Vector3.zero;
+      Vector3 shakeDirection = Vector3.zero;
 
       switch (this._shakeData._directionType)
       {
         case DirectionType.PlayerLookDirection:
-          tempe = _characterInput.MovementData.lookAtDirection;
-          temporaryParams.SetWorldVectorToDirection(tempe);
+          shakeDirection = _characterInput.MovementData.lookAtDirection;
+          temporaryParams.SetWorldVectorToDirection(shakeDirection);
           break;
         case DirectionType.GameObjectDirection:
-          tempe = this._shakeTarget.forward;
-          temporaryParams.SetWorldVectorToDirection(tempe);
+          shakeDirection = this._shakeTarget.forward;
+          temporaryParams.SetWorldVectorToDirection(shakeDirection);
           break;
       }
 

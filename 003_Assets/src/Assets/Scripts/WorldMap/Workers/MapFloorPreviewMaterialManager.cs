@@ -6,16 +6,16 @@ namespace Moonfrost.WorldMap.Workers
 {
     public class MapFloorPreviewMaterialManager
     {
-        private const float kDefaultPreviewWallTransparency = 0.8f;
+        private const float kDefaultPreviewFloorTransparency = 0.8f;
 
         public MapFloorPreviewMaterialManager(FloorConfig floorConfig)
         {
             _floorConfig = floorConfig;
         }
 
-        public Material GetPreviewMaterial(Material origMaterial, bool validWall)
+        public Material GetPreviewMaterial(Material origMaterial, bool validFloor)
         {
-            if (validWall)
+            if (validFloor)
             {
                 return GetValidPreviewMaterial(origMaterial);
             }
@@ -68,7 +68,7 @@ namespace Moonfrost.WorldMap.Workers
             else
             {
                 var col = previewMat.color;
-                col.a = kDefaultPreviewWallTransparency;
+                col.a = kDefaultPreviewFloorTransparency;
                 previewMat.color = col;
             }
 
@@ -90,7 +90,7 @@ namespace Moonfrost.WorldMap.Workers
             else
             {
                 var col = previewMat.color;
-                col.a = kDefaultPreviewWallTransparency;
+                col.a = kDefaultPreviewFloorTransparency;
                 previewMat.color = col;
             }
 

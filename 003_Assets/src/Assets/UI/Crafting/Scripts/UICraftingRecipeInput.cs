@@ -29,11 +29,11 @@ namespace Moonfrost.UI.Crafting.Components
         {
             if (craftingRecipeComponent != null)
             {
-                ClientItemAccessor component = craftingRecipeComponent.ItemAccessor;
-                if (component != null)
+                ClientItemAccessor itemAccessor = craftingRecipeComponent.ItemAccessor;
+                if (itemAccessor != null)
                 {
-                    SetupName(component);
-                    SetupThumbnail(component);
+                    SetupName(itemAccessor);
+                    SetupThumbnail(itemAccessor);
                     SetupQuantity(craftingRecipeComponent, inputInventory);
                 }
             }

@@ -86,9 +86,9 @@ namespace Moonfrost.WorldMap.Editing
             _selectedFloor.Clear();
         }
 
-        private void SetNewSelection(FloorTileComponent wallItem)
+        private void SetNewSelection(FloorTileComponent floorTile)
         {
-            _currentSelection = wallItem;
+            _currentSelection = floorTile;
         }
 
         public GridFloorCoordinate[] GetSelectedFloor()

@@ -135,7 +135,7 @@ namespace Moonfrost.WorldMap.Tiling
             EnumTileElevationType oldElevation = _data?.typeElevation ?? EnumTileElevationType.None;
 
             _data = data;
-            LoadInfoTerrain();
+            InvalidateInfoTerrain();
 
             if (oldTerrain != null && (oldTerrain != TerrainType || oldElevation != ElevationType))
             {
@@ -160,7 +160,7 @@ namespace Moonfrost.WorldMap.Tiling
                 return;
             }
             _data.typeTerrainId = terrainType;
-            LoadInfoTerrain();
+            InvalidateInfoTerrain();
             OnTerrainTypeElevationChanged(this);
         }
 
@@ -254,7 +254,7 @@ namespace Moonfrost.WorldMap.Tiling
         }
 
         /// <summary>The terrain definition is looked up again on next use, and the tags that come from it rebuilt.</summary>
-        private void LoadInfoTerrain()
+        private void InvalidateInfoTerrain()
         {
             _infoTerrainLoaded = false;
             _infoTerrain = null;

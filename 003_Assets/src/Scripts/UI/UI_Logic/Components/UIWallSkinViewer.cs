@@ -40,14 +40,14 @@ namespace Moonfrost.UI.Components
       }
     }
 
-    private void SetItemIcon(WallSkin floorSkin)
+    private void SetItemIcon(WallSkin wallSkin)
     {
       if (_wallSkinIcon == null)
         return;
 
-      if (floorSkin.Thumbnail != null)
+      if (wallSkin.Thumbnail != null)
       {
-        _wallSkinIcon.sprite = floorSkin.Thumbnail;
+        _wallSkinIcon.sprite = wallSkin.Thumbnail;
         _wallSkinIcon.enabled = true;
       }
       else

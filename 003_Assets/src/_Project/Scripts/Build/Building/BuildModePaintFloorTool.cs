@@ -138,7 +138,7 @@ namespace Moonfrost.WorldMap.Editing
                         switch (_toolMode)
                         {
                             case Mode.Add:
-                                await AddPlaceholderWalls();
+                                await AddPlaceholderFloors();
                                 break;
                             case Mode.Remove:
                                 await RemovePlaceHolderFloor();
@@ -173,7 +173,7 @@ namespace Moonfrost.WorldMap.Editing
             _toolMode = Mode.Add;
         }
 
-        private async UniTask AddPlaceholderWalls()
+        private async UniTask AddPlaceholderFloors()
         {
             if (_selectedFloor == null)
             {

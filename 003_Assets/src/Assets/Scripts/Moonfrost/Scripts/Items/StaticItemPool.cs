@@ -11,7 +11,7 @@ namespace Moonfrost.Items
         public StaticItemPool(
             AssetReferenceT<StaticItem> assetReference,
             int defaultCapacity = kDefaultPoolCapacity,
-            int doodadMaxPool = kDefaultMaxPool) : base(new AddressableRefObjectLoader<StaticItem>(assetReference), defaultCapacity, doodadMaxPool)
+            int maxSize = kDefaultMaxPool) : base(new AddressableRefObjectLoader<StaticItem>(assetReference), defaultCapacity, maxSize)
         {
         }
     }

@@ -195,8 +195,8 @@ namespace Moonfrost.UI.Screens.StartScreen
 
       if (PlayerPrefs.HasKey(LAST_RESEND_KEY))
       {
-        string saveKey = PlayerPrefs.GetString(LAST_RESEND_KEY);
-        lastResendTime = new DateTime(long.Parse(saveKey));
+        string savedTicks = PlayerPrefs.GetString(LAST_RESEND_KEY);
+        lastResendTime = new DateTime(long.Parse(savedTicks));
       }
       else
       {
@@ -229,10 +229,9 @@ namespace Moonfrost.UI.Screens.StartScreen
       while (seconds > 0)
       {
         yield return new WaitForSecondsRealtime(1);
-        int temp = seconds - 1;
-        seconds = temp;
+        seconds--;
 
-        SetResend(temp);
+        SetResend(seconds);
       }
     }
 

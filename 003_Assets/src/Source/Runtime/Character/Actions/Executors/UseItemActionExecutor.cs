@@ -41,7 +41,7 @@ namespace Moonfrost.Character.Actions.Executors
             if (!isContinuous)
             {
                 bool hadCancelled = false, hadCurrentTargetCancelled = false;
-                if (targetToUse is StaticItem isp && isp.GetItemComponent<YieldOnInteractionComponent>())
+                if (targetToUse is StaticItem staticItem && staticItem.GetItemComponent<YieldOnInteractionComponent>())
                 {
                     command = InteractWith(targetToUse);
                     commandAdded = _commandController.AddCommand(command);

@@ -123,8 +123,7 @@ namespace Moonfrost.WorldMap.Workers
         {
             using var enumerator = floorsToCheck.GetEnumerator();
             enumerator.MoveNext();
-            GridFloorCoordinate floorSeed = enumerator.Current;
-            return floorSeed;
+            return enumerator.Current;
         }
 
         private GridFloorCoordinate[] GetFloorTilesAtXZ(int x, int z, int minY, int maxY)
@@ -157,12 +156,12 @@ namespace Moonfrost.WorldMap.Workers
             topTerrains[3] = GetHighestTerrainOnY(x + 1, z + 1);
 
             int y = maxGrid.y;
-            foreach (TileTerrain terrainCoordinate in topTerrains)
+            foreach (TileTerrain topTerrain in topTerrains)
             {
-                if (terrainCoordinate == null)
+                if (topTerrain == null)
                     continue;
                 
-                y = Math.Min(terrainCoordinate.GridPos.y, y); //Choose the lowest height
+                y = Math.Min(topTerrain.GridPos.y, y); //Choose the lowest height
             }
             return new GridFloorCoordinate(x, y, z);
         }

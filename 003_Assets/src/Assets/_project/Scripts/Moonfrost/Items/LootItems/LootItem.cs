@@ -172,12 +172,12 @@ namespace Moonfrost.Items.LootItems
         {
             SetPhysics(false, true);
 
-            var rdy = new Vector3(0, Random.Range(-180, 180), 0);
-            transform.localEulerAngles = rdy;
+            var randomRotation = new Vector3(0, Random.Range(-180, 180), 0);
+            transform.localEulerAngles = randomRotation;
 
             if (Puppet != null)
             {
-                Puppet.transform.localEulerAngles = Vector3.zero - rdy;
+                Puppet.transform.localEulerAngles = Vector3.zero - randomRotation;
             }
 
             var ups = transform.forward + _lootConfig.LootSpawnForce;
@@ -207,9 +207,8 @@ namespace Moonfrost.Items.LootItems
                 _vfx.Destroy();
             }
 
-            var vfxRef = await vfx.PlayVFX(_rarityDefinition.RarityVfx);
+            _vfx = await vfx.PlayVFX(_rarityDefinition.RarityVfx);
 
-            _vfx = vfxRef;
             var vfxTransform = _vfx.transform;
             vfxTransform.parent = transform;
             vfxTransform.position = transform.position;

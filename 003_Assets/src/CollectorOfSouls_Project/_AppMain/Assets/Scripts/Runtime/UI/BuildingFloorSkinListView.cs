@@ -25,8 +25,8 @@ namespace Moonfrost.UI.BuildMode
         {
             base.Initialize(screenLoader);
             
-            if (screenLoader.DataDefinition is BuildingFloorSkinListPayload doorViewPayload)
-                _onFloorSkinSelected = doorViewPayload.OnFloorSkinSelected;
+            if (screenLoader.DataDefinition is BuildingFloorSkinListPayload floorSkinListPayload)
+                _onFloorSkinSelected = floorSkinListPayload.OnFloorSkinSelected;
             else
                 _onFloorSkinSelected = null;
             

@@ -28,14 +28,14 @@ namespace Moonfrost.Items.Components
         public override bool CanBeUsed(IItemUser user, TTarget target)
         {
             // We need a container to check if there's anything occupying space.
-            var result = target as IContainer;
-            if (result == null)
+            var container = target as IContainer;
+            if (container == null)
             {
                 return false;
             }
 
             // Are we allowing tiles with items on them, or just bare tiles?
-            if (m_requiresEmptyTile && result.Content is not null)
+            if (m_requiresEmptyTile && container.Content is not null)
             {
                 return false;
             }
@@ -61,8 +61,8 @@ namespace Moonfrost.Items.Components
         {
             if(m_requiresEmptyTile)
             {
-                var result = target as IContainer;
-                if(result is not null && result.Content is not null) 
+                var container = target as IContainer;
+                if(container is not null && container.Content is not null) 
                 {
                     _owner.MarkUseAsSuccessful(false);
                     return false;

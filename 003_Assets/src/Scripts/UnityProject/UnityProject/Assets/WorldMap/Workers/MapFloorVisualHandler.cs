@@ -92,7 +92,7 @@ namespace Moonfrost.WorldMap.Workers
         {
             List<UniTask> tasks = new List<UniTask>();
 
-            List<GridFloorCoordinate> spawnedWallsToRemove = new List<GridFloorCoordinate>(_spawnedFloorTiles.Keys);
+            List<GridFloorCoordinate> spawnedFloorTilesToRemove = new List<GridFloorCoordinate>(_spawnedFloorTiles.Keys);
             
             foreach (var floorTile in _gridFloor.GetAll())
             {
@@ -101,13 +101,13 @@ namespace Moonfrost.WorldMap.Workers
                     floorTileInCombinedGrid == floorTile)
                 {
                     var floorTilePositionKey = floorTile.Position;
-                    if (spawnedWallsToRemove.Contains(floorTilePositionKey))
+                    if (spawnedFloorTilesToRemove.Contains(floorTilePositionKey))
                     {
-                        spawnedWallsToRemove.Remove(floorTilePositionKey);
+                        spawnedFloorTilesToRemove.Remove(floorTilePositionKey);
                     }
                 }
             }
-            foreach (var floorTilePosition in spawnedWallsToRemove)
+            foreach (var floorTilePosition in spawnedFloorTilesToRemove)
             {
                 if (_spawnedFloorTiles.TryGetValue(floorTilePosition, out var floorTile))
                 {

@@ -23,7 +23,7 @@ namespace Moonfrost
         {
             while (_isRunning)
             {
-                if (_owner.HasValidInteraction(out bool _isInteracting) && !_isInteracting)
+                if (_owner.HasValidInteraction(out bool isInteracting) && !isInteracting)
                 {
                     _state = CTAState.Available;
                 }

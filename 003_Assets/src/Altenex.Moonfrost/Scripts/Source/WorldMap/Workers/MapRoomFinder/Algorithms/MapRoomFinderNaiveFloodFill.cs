@@ -21,7 +21,7 @@ namespace Moonfrost.WorldMap.Workers
             Stack<FillStackElement> stack = new Stack<FillStackElement>();
             stack.Push(new FillStackElement(seedCoordinate, EnumDirection.None, TileType.None));
 
-            DataWallSegmentPosition[] _roomWallsToCheckCache = new DataWallSegmentPosition[4];
+            DataWallSegmentPosition[] roomWallsToCheckCache = new DataWallSegmentPosition[4];
             while (stack.TryPop(out FillStackElement currentElement))
             {
                 GridFloorCoordinate currentCoordinate = currentElement.FloorCoordinate;
@@ -50,9 +50,9 @@ namespace Moonfrost.WorldMap.Workers
 
                 //Add Walls
                 IGridWallRead gridWalls = _map.Walls.GridEntityWall;
-                MapTransforms.GetWallsAdjacentToFloorNoAlloc(currentCoordinate, ref _roomWallsToCheckCache);
+                MapTransforms.GetWallsAdjacentToFloorNoAlloc(currentCoordinate, ref roomWallsToCheckCache);
                 
-                foreach (DataWallSegmentPosition wallPosition in _roomWallsToCheckCache)
+                foreach (DataWallSegmentPosition wallPosition in roomWallsToCheckCache)
                 {
                     if (gridWalls.TryGetWallSegmentPosition(wallPosition, out DataWallSegment _))
                     {

@@ -37,8 +37,8 @@ namespace Moonfrost.Crafting.Workers.Validators
             if (recipeProgress != null && gameTime != null)
             {
                 GameTimestamp currentTime = gameTime.Timestamp;
-                GameTimestamp endTime = recipeProgress.StartTime;
-                int elapsedSeconds = (int)(currentTime - endTime).TotalSeconds;
+                GameTimestamp startTime = recipeProgress.StartTime;
+                int elapsedSeconds = (int)(currentTime - startTime).TotalSeconds;
 
                 int gameSeconds = Mathf.CeilToInt(recipeProgress.FinalCraftingDuration * gameTime.RTToGT);
 

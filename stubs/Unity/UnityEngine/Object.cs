@@ -69,8 +69,7 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
         {
-            T clone = (T)Instantiate((Object)original, parent, false, (position, rotation));
-            return clone;
+            return (T)Instantiate((Object)original, parent, false, (position, rotation));
         }
 
         public static Object Instantiate(Object original) => Instantiate(original, null, false);

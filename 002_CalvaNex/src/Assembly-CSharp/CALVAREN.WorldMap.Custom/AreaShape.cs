@@ -200,16 +200,15 @@ namespace CALVAREN.WorldMap
         public string SerializeCustom()
         {
             StringBuilder sb = new StringBuilder();
-            char dividerCh = DIVIDER;
             
             sb.Append(_shouldSnapToTerrainGrid ? 1 : 0);
-            sb.Append(dividerCh);
+            sb.Append(DIVIDER);
 
             sb.Append(_automaticRotation ? 1 : 0);
-            sb.Append(dividerCh);
+            sb.Append(DIVIDER);
             
             sb.Append(Bounds.GetSerializableModel().SerializeCustom());
-            sb.Append(dividerCh);
+            sb.Append(DIVIDER);
 
             for (int i = 0; BoundShapes != null && i < BoundShapes.Length; i++)
             {

@@ -44,7 +44,7 @@ namespace CALVAREN.RandomChoice
 
             foreach (var extraYieldData in extraYieldDataCollection.ExtraYieldArray)
             {
-                var data = extraYieldData as IExtraYieldData;
+                IExtraYieldData data = extraYieldData;
                 if (_extraYieldDataList.TryGetValue(data.Object, out var value))
                 {
                     value.Add(data);
@@ -185,7 +185,7 @@ namespace CALVAREN.RandomChoice
             {
                 var dropQuantity = resultElement.Quantity * dropMultiplier;
                 var fraction = dropQuantity - Math.Floor(dropQuantity);
-                resultElement.Quantity = SeededRandom.GetNext() > fraction ? Mathf.FloorToInt((float)dropQuantity) : Mathf.CeilToInt((float)dropQuantity);
+                resultElement.Quantity = SeededRandom.GetNext() > fraction ? Mathf.FloorToInt(dropQuantity) : Mathf.CeilToInt(dropQuantity);
             }
         }
 

@@ -47,8 +47,8 @@ namespace CALVAREN.WorldMap.Grid.Coordinates
             return new GridCoordinateModel(x, y, z);
         }
 
-        public static GridFloorCoordinate Min(GridFloorCoordinate a, GridFloorCoordinate b) => new GridFloorCoordinate(GridCoordinate.Min((GridCoordinate)a, (GridCoordinate)b));
-        public static GridFloorCoordinate Max(GridFloorCoordinate a, GridFloorCoordinate b) => new GridFloorCoordinate(GridCoordinate.Max((GridCoordinate)a, (GridCoordinate)b));
+        public static GridFloorCoordinate Min(GridFloorCoordinate a, GridFloorCoordinate b) => new GridFloorCoordinate(GridCoordinate.Min(a, b));
+        public static GridFloorCoordinate Max(GridFloorCoordinate a, GridFloorCoordinate b) => new GridFloorCoordinate(GridCoordinate.Max(a, b));
 
         public static GridFloorCoordinate operator +(GridFloorCoordinate a, GridFloorCoordinate b) => new GridFloorCoordinate(a.x + b.x, a.y + b.y, a.z + b.z);
         public static GridFloorCoordinate operator +(GridFloorCoordinate a, GridCoordinate b) => new GridFloorCoordinate(a.x + b.x, a.y + b.y, a.z + b.z);

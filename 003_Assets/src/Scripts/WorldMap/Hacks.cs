@@ -21,7 +21,7 @@ namespace Moonfrost.WorldMap
 
         public static bool ClearContentIfRegrowthStage(Space target)
         {
-            if (!IsRegrowing(target as IContainer, out var plant))
+            if (!IsRegrowing(target, out var plant))
             {
                 return false;
             }

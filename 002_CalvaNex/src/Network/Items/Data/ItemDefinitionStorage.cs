@@ -92,9 +92,7 @@ namespace CALVAREN.Items.Data
 
         public ItemDefinition GetItem(string id, StorageType type)
         {
-            var def = _storageGroups[(int) type].GetDefinition(id);
-
-            return def;
+            return _storageGroups[(int) type].GetDefinition(id);
 
         }
 

@@ -216,7 +216,7 @@ namespace Moonfrost.CameraService
 
             if (_currentParams.direction != Vector2.zero)
             {
-                Vector3 direction = (Vector3)_currentParams.direction;
+                Vector3 direction = _currentParams.direction;
                 direction.z = 0;
                 direction = (direction.normalized * Random.Range(0, _currentParams.amplitude.x));
                 _nextPosition = Vector3.zero + direction;

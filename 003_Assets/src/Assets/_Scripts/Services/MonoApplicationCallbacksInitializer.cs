@@ -7,8 +7,7 @@ namespace Moonfrost.Services
     {
         public UniTask InstallServices()
         {
-            ServiceLocator serviceLocator = ServiceLocator.Active;
-            Application.quitting += serviceLocator.DestroyAll;
+            Application.quitting += ServiceLocator.Active.DestroyAll;
             return UniTask.CompletedTask;
         }
     }

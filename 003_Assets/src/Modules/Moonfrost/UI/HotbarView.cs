@@ -109,9 +109,8 @@ namespace Moonfrost.UI
             int size = Math.Min(_hotbar.Size, _hotbarCallbacks.Count);
             for (int i = 0; i < size; ++i)
             {
-                int index = i;
                 Action callback = _hotbarCallbacks[i];
-                _inputManager.PlayerInputMap.RemoveHotbarSlotAction(index, callback);
+                _inputManager.PlayerInputMap.RemoveHotbarSlotAction(i, callback);
             }
             _hotbarCallbacks.Clear();
         }

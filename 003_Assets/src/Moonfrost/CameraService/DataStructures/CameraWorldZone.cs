@@ -39,9 +39,7 @@ namespace Moonfrost.CameraService.DataStructures
 
     public Vector3 ProcessAndSnap(Vector3 targetPosition)
     {
-      Vector3 target = Vector3.zero;
-      target = targetPosition;
-      CalculateCorners(target);
+      CalculateCorners(targetPosition);
       return ApplyAdjusments(targetPosition);
     }
 

@@ -161,9 +161,7 @@ namespace Moonfrost.Character
                 return;
             }
 
-            InputMovementData md = _dataMediator.MovementData;
-
-            if (md.movementDirection.magnitude != 0)
+            if (_dataMediator.MovementData.movementDirection.magnitude != 0)
             {
                 _lookAtDirection.x = _dataMediator.MovementData.movementDirection.x;
                 _lookAtDirection.z = _dataMediator.MovementData.movementDirection.y;

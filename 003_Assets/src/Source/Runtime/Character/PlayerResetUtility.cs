@@ -62,9 +62,9 @@ namespace Moonfrost.Character
         {
             while (true)
             {
-                float autoFallTimer = 1000;
+                int autoFallTimer = 1000;
 
-                await UniTask.Delay((int)autoFallTimer);
+                await UniTask.Delay(autoFallTimer);
 
                 Vector3 position = _inputDataMediator.CharacterInformation.position;
                 _cameraSystem.Targeting.GetGroundAtWorldPosition(position, out Vector3 ground);

@@ -114,9 +114,7 @@ namespace Moonfrost.Character
             {
                 if (!provider.IsActive) continue;
                 
-                var rawTarget = provider.TargetHolder;
-
-                Target = rawTarget;
+                Target = provider.TargetHolder;
                 
                 return;
             }

@@ -35,9 +35,7 @@ namespace Moonfrost
 
             _orthoMatrix = new Vector4(-aspect * _orthSize, aspect * _orthSize, -_orthSize, _orthSize);
 
-            Vector4 borders = _orthoMatrix;
-
-            _camera.projectionMatrix = Matrix4x4.Ortho(borders.x, borders.y, borders.z, borders.w,
+            _camera.projectionMatrix = Matrix4x4.Ortho(_orthoMatrix.x, _orthoMatrix.y, _orthoMatrix.z, _orthoMatrix.w,
                                                       _camera.nearClipPlane,               _camera.farClipPlane);
 
             Shader.SetGlobalFloat("_OrthoSize", pixels);

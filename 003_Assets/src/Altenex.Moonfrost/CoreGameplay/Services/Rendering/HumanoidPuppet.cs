@@ -95,8 +95,7 @@ namespace Moonfrost
         {
             get
             {
-                bool return_ = (_animator.GetCurrentAnimatorStateInfo(0).tagHash == _hashStaticActionTag);
-                return return_;
+                return _animator.GetCurrentAnimatorStateInfo(0).tagHash == _hashStaticActionTag;
             }
         }
 

@@ -27,9 +27,8 @@ namespace Moonfrost.ServiceManagement.Boot
         
         private void EnterUI()
         {
-            var startingUIScreen = _bootConfig.StartingUIScreen;
             _uiManager.SetupLoadingScreen(_bootConfig.LoadingScreen);
-            _uiManager.LoadScreen(startingUIScreen, null);
+            _uiManager.LoadScreen(_bootConfig.StartingUIScreen, null);
         }
     }
 }

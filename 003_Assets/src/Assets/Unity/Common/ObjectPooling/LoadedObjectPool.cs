@@ -27,8 +27,7 @@ namespace Moonfrost.Common.ObjectPooling
         {
             if (_initialized == false)
             {
-                var loadedGameObject = await _objectLoader.LoadAsset();
-                _loadedAssetObject = loadedGameObject;
+                _loadedAssetObject = await _objectLoader.LoadAsset();
                 InitPool();
             }
         }

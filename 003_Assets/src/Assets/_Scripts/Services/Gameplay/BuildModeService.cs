@@ -87,8 +87,7 @@ namespace Moonfrost.Services.Gameplay
 			_playerEquipmentService = ServiceLocator.Active.Get<PlayerEquipmentService>();
 			
 			var configLoader = new SimpleConfigSODataLoader<BuildModeConfig>();
-			var config = await configLoader.GetAsync(kBuildConfigAddress);
-			_buildConfig = config;
+			_buildConfig = await configLoader.GetAsync(kBuildConfigAddress);
 			_sessionTracker = new BuildModeSessionTracker();
 
 			await InitGridPlane();
@@ -316,8 +315,7 @@ namespace Moonfrost.Services.Gameplay
 			var cameraSystem = ServiceLocator.Active.Get<CameraSystem>();
 			if (cameraSystem.Targeting.FindByLayerUnderCursor(_physicsMaskLayer.maskBuildModeOcclusion, out var hit))
 			{
-				var position = hit.point;
-				SetOcclusionPosition(position);
+				SetOcclusionPosition(hit.point);
 			}
 		}
     }

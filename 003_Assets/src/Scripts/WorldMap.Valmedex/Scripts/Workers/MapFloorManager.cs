@@ -58,8 +58,7 @@ namespace Moonfrost.WorldMap.Workers
         public async UniTask Init()
         {
             var configLoader = new SimpleConfigSODataLoader<FloorConfig>();
-            var floorConfig = await configLoader.GetAsync(kFloorConfigPath);
-            this._floorConfig = floorConfig;
+            this._floorConfig = await configLoader.GetAsync(kFloorConfigPath);
             
             var gridFloorSaved = new GridFloor();
             var gridFloorPlaceholder = new GridFloor();

@@ -125,7 +125,7 @@ namespace Moonfrost.WorldMap.Editing
             if (_selectedSpace != null )
             {
                 bool hasWalls = _selectedSpace.GetAllWalls().GetEnumerator().MoveNext();
-                canPlace = (_selectedSpace as IContainer).CanAcceptShape(doorShape) && hasWalls;
+                canPlace = _selectedSpace.CanAcceptShape(doorShape) && hasWalls;
             }
             
             _staticItemPreview.Puppet.UpdateIsPlaceable(canPlace);

@@ -35,8 +35,7 @@ namespace Moonfrost.WorldMap.Data
 
         private async UniTask InitializeTask(Action<bool> callback)
         {
-            DoorConfig doorConfig = await _doorConfigDataLoader.GetAsync(DOOR_CONFIG_PATH);
-            _doorConfig = doorConfig;
+            _doorConfig = await _doorConfigDataLoader.GetAsync(DOOR_CONFIG_PATH);
             callback.Invoke(true);
         }
 

@@ -79,12 +79,10 @@ namespace Moonfrost.WorldMap.Workers
             WallPatternManager wallPatternManager = new WallPatternManager(wallTileConfig);
             
             _wallConfigDataLoader = new SimpleConfigSODataLoader<WallConfig>();
-            var wallConfig = await _wallConfigDataLoader.GetAsync(kWallConfigPath);
-            _wallConfig = wallConfig;
+            _wallConfig = await _wallConfigDataLoader.GetAsync(kWallConfigPath);
             
             _wallSkinConfigDataLoader = new SimpleConfigSODataLoader<WallSkinConfig>();
-            var wallSkinConfig = await _wallSkinConfigDataLoader.GetAsync(kWallSkinConfigPath);
-            _wallSkinConfig = wallSkinConfig;
+            _wallSkinConfig = await _wallSkinConfigDataLoader.GetAsync(kWallSkinConfigPath);
             
             foreach (MapWallVisualHandler visualHandler in _allVisualHandlers)
             {

@@ -40,8 +40,7 @@ namespace Moonfrost.Character.Actions.Executors
 
                 if(navigateOnFail)
                 {
-                    ITarget target2 = target.GetGroundTarget();
-                    _actionMediatorProvider.NotifyCommandApproaching(new NavigateToCommand(target2));
+                    _actionMediatorProvider.NotifyCommandApproaching(new NavigateToCommand(target.GetGroundTarget()));
                 }
             }
         }

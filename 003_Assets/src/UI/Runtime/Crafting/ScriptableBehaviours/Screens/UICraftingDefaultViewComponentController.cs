@@ -268,9 +268,7 @@ namespace Moonfrost.UI.Crafting
             if (crafterProgress != null && !crafterProgress.IsEmpty())
             {
                 var recipeId = crafterProgress.GetRecipeProgressArray()[0].RecipeId;
-                var selectedRecipe = await _craftingRecipeFetcher.GetAsync(recipeId);
-
-                _selectedRecipe = selectedRecipe;
+                _selectedRecipe = await _craftingRecipeFetcher.GetAsync(recipeId);
             }
             else if (_recipeDefinitionsList != null && _recipeDefinitionsList.Length > 0)
             {
@@ -344,9 +342,8 @@ namespace Moonfrost.UI.Crafting
             List<CraftingRecipeDefinition> invalidList = new List<CraftingRecipeDefinition>();
             List<CraftingRecipeDefinition> lockedList = new List<CraftingRecipeDefinition>();
 
-            foreach (CraftingRecipeDefinition craftingRecipeDefinition in recipeDefinitions)
+            foreach (CraftingRecipeDefinition definition in recipeDefinitions)
             {
-                CraftingRecipeDefinition definition = craftingRecipeDefinition;
                 switch (CraftStartValidator.CheckRecipeSortingRequirements(definition, inventory, unlocks))
                 {
                     case CraftStartValidationState.Valid:

@@ -140,9 +140,7 @@ namespace Moonfrost.UI.Screens.BuildMode
             {
                 if (!_insufficientResourcesErrorText.IsEmpty)
                 {
-                    UIManager uiManager = _uiManager;
-                    string errorText = await _insufficientResourcesErrorText.GetLocalizedStringAsync();
-                    uiManager.OpenGameplayNotification("BUILD_MODE_WALL_PAINT_ERROR", errorText);
+                    _uiManager.OpenGameplayNotification("BUILD_MODE_WALL_PAINT_ERROR", await _insufficientResourcesErrorText.GetLocalizedStringAsync());
                 }
             }
             else

@@ -22,7 +22,7 @@ namespace Moonfrost.Items.LootItems
         {
             if (itemDefinition != null && itemDefinition.LootItem != null)
             {
-                var guid = (string)itemDefinition.LootItem.AssetGUID;
+                var guid = itemDefinition.LootItem.AssetGUID;
                 if (!_lootPools.TryGetValue(guid, out var pool))
                 {
                     pool = new LootItemPool(itemDefinition.LootItem);
@@ -47,7 +47,7 @@ namespace Moonfrost.Items.LootItems
 
         public void ReleaseLootItemInstance(LootItem lootItem)
         {
-            var guid = (string)lootItem.Definition.LootItem.AssetGUID;
+            var guid = lootItem.Definition.LootItem.AssetGUID;
             if (_lootPools.TryGetValue(guid, out var pool))
             {
                 pool.Release(lootItem);

@@ -105,11 +105,10 @@ namespace Moonfrost.Items.Components
 
         protected override void Use(IItemUser user, ITarget target)
         {
-            bool allowedToConsumeFuel = true;
             base.Use(user, target);
             if (_fuelConsumeData.ConsumeFuelOnFail || _owner.GetUseResult())
             {
-                _isAllowedToConsume |= allowedToConsumeFuel;
+                _isAllowedToConsume = true;
             }
         }
 

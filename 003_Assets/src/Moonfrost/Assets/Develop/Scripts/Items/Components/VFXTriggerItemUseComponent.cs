@@ -14,8 +14,7 @@ namespace Moonfrost.Items.Components
 
             if (vfxOnUse != null)
             {
-                var transform = this._owner.transform;
-                VFXSystemInitializer.system.PlayVFX(vfxOnUse, transform.position, Quaternion.identity).Forget();
+                VFXSystemInitializer.system.PlayVFX(vfxOnUse, _owner.transform.position, Quaternion.identity).Forget();
             }
         }
     }

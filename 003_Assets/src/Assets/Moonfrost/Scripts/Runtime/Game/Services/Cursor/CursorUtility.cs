@@ -97,18 +97,14 @@ namespace Moonfrost
 
             if(_directionalPointerWorldGameObject == null)
             {
-                GameObject directionalPointerWorldGameObject = await
+                _directionalPointerWorldGameObject = await
                     Addressables.LoadAssetAsync<GameObject>(s_DirectionalPointerWorldAsset);
-
-                _directionalPointerWorldGameObject = directionalPointerWorldGameObject;
             }
             
             if(_cursorPointerTexture == null)
             {
-                Texture2D cursorPointerTexture = await
+                _cursorPointerTexture = await
                     Addressables.LoadAssetAsync<Texture2D>(s_cursorPointerAddressable);
-
-                _cursorPointerTexture = cursorPointerTexture;
             }
 
             if(_characterMovementData == null)
@@ -116,10 +112,8 @@ namespace Moonfrost
                 SimpleConfigSODataLoader<CharacterMovementData> 
                     configLoader = new SimpleConfigSODataLoader<CharacterMovementData>();
 
-                CharacterMovementData characterMovementData = 
+                _characterMovementData = 
                     await configLoader.GetAsync(s_characterDataAddress);
-                
-                _characterMovementData = characterMovementData;
             }
     
             GameObject directionalPointer = Object.Instantiate(_directionalPointerWorldGameObject);

@@ -276,9 +276,7 @@ namespace Moonfrost
 
         private GameObject InstantiateHighlight()
         {
-            GameObject result = Object.Instantiate(_actionIconGameObject);
-            
-            return result;
+            return Object.Instantiate(_actionIconGameObject);
         }
 
         private void OnGetHighlightFromPool(GameObject gameObject)

@@ -6,7 +6,7 @@ namespace Moonfrost.Items.Components
     [DisallowMultipleComponent]
     public class EconomicsDefinitionComponent : MonoBehaviour, IDefinitiveItemComponent
     {
-        [SerializeField] private EconomicsDefinition _economicsDefinition = new EconomicsDefinition((uint)0);
+        [SerializeField] private EconomicsDefinition _economicsDefinition = new EconomicsDefinition(0);
 
         public EconomicsDefinition EconomicsDefinition => _economicsDefinition;
 

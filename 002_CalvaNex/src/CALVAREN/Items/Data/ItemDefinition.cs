@@ -176,9 +176,9 @@ namespace CALVAREN.Items.Data
             builder.Append(SERIALIZATION_SEPARATOR);
             builder.Append(GroupId);
             builder.Append(SERIALIZATION_SEPARATOR);
-            builder.Append(Name);
+            builder.Append(EscapeSeparator(Name));
             builder.Append(SERIALIZATION_SEPARATOR);
-            builder.Append(Description);
+            builder.Append(EscapeSeparator(Description));
             builder.Append(SERIALIZATION_SEPARATOR);
             builder.Append(Rarity);
             builder.Append(SERIALIZATION_SEPARATOR);
@@ -207,6 +207,12 @@ namespace CALVAREN.Items.Data
             return builder.ToString();
         }
 
+        // Name and description are free text: '%' and the separator are written as their %XX escapes.
+        private static string EscapeSeparator(string text)
+        {
+            return text?.Replace("%", "%25").Replace(SERIALIZATION_SEPARATOR.ToString(), "%3A");
+        }
+
         public void DeserializeCustom(string data)
         {
             WrappedString wrapper = new WrappedString(data.Split(SERIALIZATION_SEPARATOR));
@@ -217,9 +223,9 @@ namespace CALVAREN.Items.Data
 
             GroupId = wrapper.GetString(2);
 
-            Name = wrapper.GetString(3);
+            Name = Uri.UnescapeDataString(wrapper.GetString(3));
 
-            Description = wrapper.GetString(4);
+            Description = Uri.UnescapeDataString(wrapper.GetString(4));
 
             Rarity = wrapper.GetString(5);
 

@@ -92,7 +92,15 @@ namespace Moonfrost.Items.LootItems
             var lootItem = await _lootItemLoader.GetLootItemInstance(_lootConfig, itemAccessor, rarityDefinition, quantity);
             lootItem.transform.position = position;
             lootItem.SetPickupRadius(_lootPickupRadius);
+            lootItem.OnConsumed -= ForgetConsumedLoot;
+            lootItem.OnConsumed += ForgetConsumedLoot;
             _spawnedLoot.Add(lootItem);
+        }
+
+        // Consumed loot has gone back to its pool already; cleanup must not release it again.
+        private void ForgetConsumedLoot(LootItem lootItem)
+        {
+            _spawnedLoot.Remove(lootItem);
         }
     }
 }

@@ -136,6 +136,14 @@ namespace Moonfrost.Tests
             Click("StartScreen(Clone)/EmailInput/ResetPasswordButton");
             RunUntil(() => Active("StartScreen(Clone)/EmailConfirmation/ContinueButton"));
             Assert.StartsWith("We sent a password reset link", Text("StartScreen(Clone)/EmailConfirmation/WindowText"));
+            // Three minutes on, Resend sends the reset link again.
+            RunUntil(() => Find("StartScreen(Clone)/EmailConfirmation/ResendButton").GetComponent<Button>().interactable, 6000);
+            var log = new System.Collections.Generic.List<string>();
+            Action<LogType, string> onLogged = (type, text) => log.Add(text);
+            Debug.Logged += onLogged;
+            Click("StartScreen(Clone)/EmailConfirmation/ResendButton");
+            RunUntil(() => log.Exists(line => line.EndsWith("/users/passwordReset")));
+            Debug.Logged -= onLogged;
             Click("StartScreen(Clone)/EmailConfirmation/ContinueButton");
             RunUntil(() => Active("StartScreen(Clone)/EmailInput/NewPasswordField"));
             Type("StartScreen(Clone)/EmailInput/NewPasswordField", "better horse");

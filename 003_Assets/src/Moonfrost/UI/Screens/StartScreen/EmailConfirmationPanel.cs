@@ -104,7 +104,7 @@ namespace Moonfrost.UI.Screens.StartScreen
           await _networkService.NetworkAccount.RequestConfirmResend();
           break;
         case EmailConfirmationType.ResetPasswordEmail:
-          await _networkService.NetworkAccount.CheckConfirmation();
+          await _networkService.NetworkAccount.RequestPasswordReset();
           break;
       }
 

@@ -87,13 +87,23 @@ namespace Moonfrost.WorldMap.Workers.Entities
             Vector3 plantPos = data.posworld;
             if (existingObject.transform.position != plantPos)
             {
+                var oldPosBotLeft = existingObject.Container.Position;
                 existingObject.Container.Remove(existingObject);
                 var itemData = await _itemAccessorLoader.GetItemAccessor(data.databaseId);
                 var posBotLeft = MapItemHelper.GetBottomLeftItemPosition(itemData.AreaShape.Rotate(data.rotation), plantPos);
-                if (!_canFitObjectInMap.Invoke(itemData.AreaShape.Rotate(data.rotation), posBotLeft)) return;
+                // A plant that can't stand at the new position goes back where it stood.
+                if (!_canFitObjectInMap.Invoke(itemData.AreaShape.Rotate(data.rotation), posBotLeft))
+                {
+                    _placeObjectOnMap.Invoke(existingObject, oldPosBotLeft);
+                    return;
+                }
 
                 var plantAreaStatus = GetPlantAreaStatus(posBotLeft, itemData);
-                if (plantAreaStatus is null) return;
+                if (plantAreaStatus is null)
+                {
+                    _placeObjectOnMap.Invoke(existingObject, oldPosBotLeft);
+                    return;
+                }
 
                 _placeObjectOnMap.Invoke(existingObject, posBotLeft);
                 existingObject.SetAreaStatus(plantAreaStatus);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using CALVAREN;
 using CALVAREN.Serialisation;
 using CALVAREN.WorldMap.Grid;
@@ -39,7 +40,7 @@ namespace Moonfrost.WorldMap.Data
                 elevation = (int)typeElevation,
                 type = typeTerrainId,
                 gridPos = posOnGrid.GetSerializableModel(),
-                tagCollections = new List<ISerializable>()
+                tagCollections = new List<ISerializable> { new DataTerrainTileTags { tags = Tags } }
             };
         }
 
@@ -48,6 +49,7 @@ namespace Moonfrost.WorldMap.Data
             typeElevation = (EnumTileElevationType)model.elevation;
             typeTerrainId = model.type;
             posOnGrid = new GridTerrainCoordinate(model.gridPos);
+            Tags = string.Concat(model.tagCollections.Select(tagCollection => tagCollection.SerializeJSON()));
         }
 
         public string SerializeJSON()

@@ -267,11 +267,12 @@ namespace Moonfrost.WorldMap
             var topRightCoordinate = pos.TopRightCoordinate;
             
             var minX = bottomLeftCoordinate.x * NB_ENTITIES_TILE_PER_WALL_SIDE_XZ;
-            var maxX = topRightCoordinate.x * NB_ENTITIES_TILE_PER_WALL_SIDE_XZ;
+            // A wall segment is flat along X or Z: it covers the one row of entity cells it stands on.
+            var maxX = Mathf.Max(topRightCoordinate.x * NB_ENTITIES_TILE_PER_WALL_SIDE_XZ, minX + 1);
             var minY = bottomLeftCoordinate.y * NB_ENTITIES_TILE_PER_WALL_SIDE_Y;
             var maxY = topRightCoordinate.y * NB_ENTITIES_TILE_PER_WALL_SIDE_Y;
             var minZ = bottomLeftCoordinate.z * NB_ENTITIES_TILE_PER_WALL_SIDE_XZ;
-            var maxZ = topRightCoordinate.z * NB_ENTITIES_TILE_PER_WALL_SIDE_XZ;
+            var maxZ = Mathf.Max(topRightCoordinate.z * NB_ENTITIES_TILE_PER_WALL_SIDE_XZ, minZ + 1);
             
             var arrayLength = (maxX - minX) * (maxY - minY) * (maxZ - minZ);
 

@@ -105,6 +105,8 @@ namespace Moonfrost.Tests
             Assert.Equal("", Await(NetworkClient.SendRequest(HttpMethod.Get, _server.BaseUrl + "/event/ping")));
             NetworkClient.OnEventEnded -= onEnded;
             Assert.True(ended > 0);
+            // A status the client doesn't list (400: a sign-up without a key) gives no data either.
+            Assert.Equal("", Await(NetworkClient.SendRequest(HttpMethod.Post, _server.BaseUrl + "/users/signup_weak", "{}")));
         }
 
         // Frames run until the HTTP answer is in, up to ten real seconds.

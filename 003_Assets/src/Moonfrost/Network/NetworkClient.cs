@@ -209,7 +209,7 @@ namespace Moonfrost.Network
                     return false;
                 default:
                     Debug.LogError($"[MF][NetworkClient] Unhandled Status Code [{(int)resp.StatusCode}]");
-                    return true;
+                    return false;
             }
         }
         #endregion
